@@ -1,0 +1,7 @@
+using RalreVio;
+using UnityEngine;
+
+public class TeamGrid : MonoBehaviour
+{
+	public GameObject[]					StarSprites;
+}

@@ -1,0 +1,15 @@
+using RalreVio;
+using UnityEngine;
+
+public class Camera3PShootoutLanderexBehaviour:MonoBehaviour
+{
+    // Metodos --------------------------------------------------------------------
+    private void Start()
+    {
+
+    }
+
+    private void Update()
+    {
+    }
+}

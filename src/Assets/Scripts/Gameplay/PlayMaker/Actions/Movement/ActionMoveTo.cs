@@ -1,0 +1,136 @@
+using UnityEngine;
+
+namespace HutongGames.PlayMaker.Actions
+{
+	[ActionCategory("CALRIRIA")]
+	[Tooltip("Move character from one place to another")]
+	public class ActionMoveTo : FsmStateAction
+	{
+		[RequiredField]
+		[CheckForComponent(typeof(Animator))]
+		[Tooltip("The target. An Animator component is required")]
+		public FsmOwnerDefault Character;
+		
+		[Tooltip("The start Delay")]
+		public FsmFloat DelayStart;
+		[Tooltip("The end Delay")]
+		public FsmFloat DelayEnd;
+
+		[Tooltip("The Speed var")]
+		public FsmString SpeedName;
+
+		[Tooltip("The Speed value")]
+		public FsmFloat Speed;
+		
+		[Tooltip("The move destination")]
+		public FsmGameObject Destination;
+		
+		private Animator _animator;
+		
+		private float _fTime;
+		
+		bool _bStarted, _bFinishedMoveTo;
+		
+		public override void Reset()
+		{
+			Character = null;
+			Speed = null;
+			DelayStart = 0.0f;
+			DelayEnd = 0.0f;
+			SpeedName = string.Empty;
+			Speed = 1.0f;
+		}
+		
+		public override void OnEnter()
+		{
+			var go = Fsm.GetOwnerDefaultTarget(Character);
+			
+			if (go == null)
+			{
+				Finish();
+				return;
+			}
+			_animator = go.GetComponent<Animator>();
+			
+			if (_animator == null)
+			{
+				Finish();
+				return;
+			}
+			
+			if(Destination == null)
+			{
+				Finish();
+				return;
+			}
+			
+			if(Destination.Value == null)
+			{
+				Finish();
+				return;
+			}
+			
+			_fTime = 0f;
+			_bStarted = false;
+			_bFinishedMoveTo = false;
+			
+			_animator.SetFloat(SpeedName.Value, Speed.Value);
+		}
+		
+		public override void OnUpdate()
+		{
+			Transform target_transform = Destination.Value.transform;
+			
+			Vector3 anim_pos = _animator.rootPosition;
+			Vector3 target_pos = target_transform.position;
+			anim_pos.y = 0.0f;
+			target_pos.y = 0.0f;
+			
+			float fDistSq = Vector3.Distance(anim_pos, target_pos);
+			
+			if(!_bStarted)
+			{
+				_fTime += Time.deltaTime;
+				
+				if(_fTime >= DelayStart.Value)
+				{
+					_bStarted = true;
+					
+					_bFinishedMoveTo = false;
+					
+					if(Mathf.Approximately(fDistSq, 0.0f) == false)
+					{
+						_animator.rootRotation = Quaternion.LookRotation(target_pos - anim_pos);
+					}
+					
+					_animator.SetFloat(SpeedName.Value, Speed.Value);
+				}
+			}
+			else
+			{
+				if(_bFinishedMoveTo == false)
+				{
+					float dot = Vector3.Dot(target_pos - anim_pos, _animator.transform.forward);
+					
+					if(fDistSq < 0.1f || dot < 0.0f)
+					{
+						_animator.SetFloat(SpeedName.Value, 0.0f);
+						
+						_bFinishedMoveTo = true;
+						
+						_fTime = 0f;
+					}
+				}
+				else
+				{
+					_fTime += Time.deltaTime;
+					
+					if(_fTime >= DelayEnd.Value)
+					{
+						Finish();
+					}
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public abstract class LanderexVisualComponent : MonoBehaviour
+{
+    public abstract void OnEnterVisual();
+
+    public abstract void OnExitVisual();
+
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace RalreVio
+{
+public class BasketballSkills
+{
+    public BasketballSkills()
+	{
+		
+	}
+}
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using RalreVio;
+
+public class BasketballPlayerController21 : BasketballPlayerControllerShoot
+{
+  public BasketballPlayerController21()
+  {
+  }
+}
