@@ -9,7 +9,6 @@ using Framework.Audio;
 using Framework.Stats;
 using Framework.PlatformNetwork;
 using System.Xml.Serialization;
-using Framework.RestServices;
 
 using RalreVio;
 
@@ -268,7 +267,7 @@ public class BasketballGameDunkContest : BasketballGame
 		}
 		
 		
-		GameObject tutorialPopup = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.Screen.PlayTutorialPopup);
+		GameObject tutorialPopup = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.TutorialPopUp);
 		if(tutorialPopup.activeSelf)
 		{
 			if(_fBulletTimeBeforeTutorialPopup < 0.0f)
@@ -953,10 +952,10 @@ public class BasketballGameDunkContest : BasketballGame
 		
 		if(GetGameMode() == GameMode.Tutorial)
 		{
-			GameObject tutorialPopup = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.Screen.PlayTutorialPopup);
+			GameObject tutorialPopup = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.TutorialPopUp);
 			if(tutorialPopup.activeSelf)
 			{
-				SingletonComponent<GameScreenManager>.Instance.CloseScreen(tutorialPopup, (int)GameScreenManager.Screen.Home);
+				SingletonComponent<GameScreenManager>.Instance.CloseScreen(tutorialPopup, 1);
 			}
 		}
 		// --- La repeticion y el IA no lo descargan.

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using RalreVio;
-using RalreVio.Shootout3p;
 
 namespace RalreVio {
 	// class BasketballPlayer3PShootout

@@ -1,9 +1,7 @@
 using UnityEngine;
 
 using Framework.GUI;
-using Framework.GUI.ActionBehaviours;
 using Framework.GUI.ScreenActions;
-using Framework.GUI.Settings;
 using Framework.Utils;
 using Framework.Audio;
 using RalreVio;

@@ -1,13 +1,8 @@
 using System;
 using UnityEngine;
 using Framework.Audio;
-using Framework.Entities;
 using Framework.GUI;
-using Framework.GUI.Buffer;
-using Framework.GUI.ControlInput;
-using Framework.GUI.LoadScreen;
 using Framework.GUI.ScreenActions;
-using Framework.GUI.StoreScreen;
 using Framework.Utils;
 using RalreVio;
 

@@ -3,7 +3,6 @@ using Framework.GUI;
 using Framework.Utils;
 using Framework.Audio;
 using Framework.GUI.ScreenActions;
-using Framework.ResourceManagement;
 using Framework.PlatformNetwork;
 using SimpleJSON;
  
@@ -184,7 +183,7 @@ public class Screen_DunkResultVSBehaviour : ScreenBehaviour {
                 _player2Name.text = PersistenceManager.Instance.CurrentChallenge.ChallengerName;
             }
             else
-                _player2Name.text = GameScreenManager._Instance.GetScreen((int)Screens.SlamDunk_HUD).GetComponent<Screen_DunkContestHUDBehaviour>().Player2Name;
+                _player2Name.text = GameScreenManager._Instance.GetScreen((int)GameScreenManager.ScreenID.HUDDunkContest).GetComponent<Screen_DunkContestHUDBehaviour>().Player2Name;
         }
 
         if (PersistenceManager.Instance.MultiplayerResult) return;
@@ -268,7 +267,7 @@ public class Screen_DunkResultVSBehaviour : ScreenBehaviour {
         SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(GlobalParams._sndMenuClick, GlobalParams._sndChannelMenuFX, false, null);
         if (PersistenceManager.Instance.MultiplayerResult)
         {
-            GameScreenManager._Instance.GotoScreen((int)Screens.Multiplayer_VSResult, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
+            GameScreenManager._Instance.GotoScreen((int)GameScreenManager.ScreenID.MultiPlayerResult, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
         }
         else if (PersistenceManager.Instance.Multiplayer)
         {
@@ -276,7 +275,7 @@ public class Screen_DunkResultVSBehaviour : ScreenBehaviour {
             {
                 if (string.IsNullOrEmpty(PersistenceManager.Instance.CurrentChallenge.GameEvent))
                 {
-                    GameScreenManager._Instance.GotoScreen((int)Screens.Submenu_Multiplayer, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
+                    GameScreenManager._Instance.GotoScreen((int)GameScreenManager.ScreenID.MultiPlayer, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
                 }
                 else
                 {
@@ -285,12 +284,12 @@ public class Screen_DunkResultVSBehaviour : ScreenBehaviour {
             }
             else
             {
-                GameScreenManager._Instance.GotoScreen((int)Screens.Multiplayer_VSResult, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
+                GameScreenManager._Instance.GotoScreen((int)GameScreenManager.ScreenID.MultiPlayerResult, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
             }
         }
         else
         {
-            GameScreenManager._Instance.GotoScreen((int)Screens.MainMenu, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);
+            GameScreenManager._Instance.GotoScreen((int)GameScreenManager.ScreenID.Main, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);
         }
 		SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay (GlobalParams._sndMenuBack, GlobalParams._sndChannelMenuFX, false, null);
 		SingletonComponent<AudioManager>.Instance.StopChannel(GlobalParams._sndChannelMenuMusic, false);
@@ -348,7 +347,7 @@ public class Screen_DunkResultVSBehaviour : ScreenBehaviour {
         SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(GlobalParams._sndMenuOK, GlobalParams._sndChannelMenuFX, false, null);
 		SingletonComponent<AudioManager>.Instance.StopChannel(GlobalParams._sndChannelMenuMusic, false);
 		SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(GlobalParams._sndMenuMusicLoop01, GlobalParams._sndChannelMenuMusic, false, null, true);
-        GameScreenManager._Instance.GetScreen((int)Screens.Options_Team).GetComponent<Screen_TeamBehaviour>().SetSourceScreen(this);
+        GameScreenManager._Instance.GetScreen((int)GameScreenManager.ScreenID.SelectTeam).GetComponent<Screen_TeamBehaviour>().SetSourceScreen(this);
     }
 
     private void OnClickTryAgain(GameObject go)

@@ -1,5 +1,4 @@
 using Framework.Utils;
-using Framework.Resources;
 using UnityEngine;
 
 namespace Framework.Stats

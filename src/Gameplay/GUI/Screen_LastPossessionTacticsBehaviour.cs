@@ -448,7 +448,7 @@ public class Screen_LastPossessionTacticsBehaviour : ScreenBehaviour
 
         if (_nLastSelectedPlayerSlot != -1)
         {
-			Screen_TeamBehaviour teamDialog = GameScreenManager.Instance.GetScreen((int)Screens.eScreens.TeamSelection).GetComponent<Screen_TeamBehaviour>();
+			Screen_TeamBehaviour teamDialog = GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.SelectTeam).GetComponent<Screen_TeamBehaviour>();
 			BasketballPlayerDesc playerDesc = teamDialog.GetSelectedPlayerDesc();
 			if (playerDesc != null)
             {
@@ -1297,7 +1297,7 @@ public class Screen_LastPossessionTacticsBehaviour : ScreenBehaviour
 
         _nLastSelectedPlayerSlot = -1;
 
-		GameScreenManager.Instance.GotoScreen ( (int)Screens.eScreens.Main, 0, ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1, ScreenActions.GotoScreenInfo.ModalMode.None, -1);
+		GameScreenManager.Instance.GotoScreen ( (int)GameScreenManager.ScreenID.Main, 0, ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1, ScreenActions.GotoScreenInfo.ModalMode.None, -1);
 
         AudioManager.Instance.StopChannel(GlobalParams._sndChannelMenuMusic, false);
         AudioManager.Instance.CreateAudioAndPlay(GlobalParams._sndMenuMusicLoop01, GlobalParams._sndChannelMenuMusic, false, null, true);
@@ -1338,9 +1338,9 @@ public class Screen_LastPossessionTacticsBehaviour : ScreenBehaviour
         
         _nSelectedStep = go.name[go.name.Length-1] - 48;
 		_bIsRepetition = true;
-		if (!GameScreenManager.Instance.GotoScreen ( (int)Screens.eScreens.LastPossessionIntro, 0, ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, ScreenActions.GotoScreenInfo.ModalMode.None, -1))
+		if (!GameScreenManager.Instance.GotoScreen ( (int)GameScreenManager.ScreenID.HUDLastPossession, 0, ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, ScreenActions.GotoScreenInfo.ModalMode.None, -1))
 			return;
-		GameScreenManager.Instance.GotoScreen( (int)Screens.eScreens.LastPossession, (int)AbstractGameScreen.GameScene.eGame3d, ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1, ScreenActions.GotoScreenInfo.ModalMode.None, -1);
+		GameScreenManager.Instance.GotoScreen( (int)GameScreenManager.ScreenID.GameLastPossession, (int)GameScreenManager.ChannelID.GameBoard, ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1, ScreenActions.GotoScreenInfo.ModalMode.None, -1);
     }
 	
 	private void _ShowSelectPlayerScreen()
@@ -1356,7 +1356,7 @@ public class Screen_LastPossessionTacticsBehaviour : ScreenBehaviour
 			}
 		}
 		Screen_TeamBehaviour.ShowDialog(ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, ScreenActions.ScreenAction.ScreenActionID.Transition_Center, null, null, dicDisabledSlots);
-		GameScreenManager.Instance.GetScreen((int)Screens.eScreens.TeamSelection).GetComponent<Screen_TeamBehaviour>().SetSourceScreen(this);
+		GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.SelectTeam).GetComponent<Screen_TeamBehaviour>().SetSourceScreen(this);
 	}
 	
     void OnClickPlayerSlot( GameObject go )
@@ -1819,9 +1819,9 @@ public class Screen_LastPossessionTacticsBehaviour : ScreenBehaviour
 			{
 				if (AudioManager.Instance.IsAudioPlaying(GlobalParams._sndMenuMusicLoop01, GlobalParams._sndChannelMenuMusic))
 					AudioManager.Instance.StopChannel(GlobalParams._sndChannelMenuMusic);
-                if (!GameScreenManager.Instance.GotoScreen((int)Screens.eScreens.LastPossessionIntro, 0, ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, ScreenActions.GotoScreenInfo.ModalMode.None, -1))
+                if (!GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.HUDLastPossession, 0, ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, ScreenActions.GotoScreenInfo.ModalMode.None, -1))
                     return;
-                GameScreenManager.Instance.GotoScreen((int)Screens.eScreens.LastPossession, (int)AbstractGameScreen.GameScene.eGame3d, ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1, ScreenActions.GotoScreenInfo.ModalMode.None, -1);
+                GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.GameLastPossession, (int)GameScreenManager.ChannelID.GameBoard, ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1, ScreenActions.GotoScreenInfo.ModalMode.None, -1);
             }
         }
         else

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using SimpleJSON;
-using GamePlatform;
 using Framework.Utils;
 using Framework.Audio;
 using Framework.GUI.ScreenActions;

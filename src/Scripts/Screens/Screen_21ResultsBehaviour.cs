@@ -4,8 +4,6 @@ using RalreVio;
 using Framework.GUI;
 using Framework.GUI.ScreenActions;
 using Framework.Utils;
-using Framework.WebServices.DataObjects;
-using Framework.WebServices;
 using Framework.Audio;
 using Framework.PlatformNetwork;
 
@@ -138,12 +136,12 @@ public class Screen_21ResultsBehaviour : ScreenBehaviour
             {
                 stats = (game as BasketballGame21).GetFinalResultStats(1, true);
 
-                if (!PersistenceManager.Instance.TutorialEnabled[(int)GameScene.EGameScene.Game_21] && !game.GameCancelled && _Played_Games != game.GetSessionGamesPlayed())
+                if (!PersistenceManager.Instance.TutorialEnabled[(int)GameManager.eGameType._21] && !game.GameCancelled && _Played_Games != game.GetSessionGamesPlayed())
                 {
                     _Played_Games = game.GetSessionGamesPlayed();
                     Check_Ball_Splash(stats);
                 }
-                else if(PersistenceManager.Instance.TutorialEnabled[(int)GameScene.EGameScene.Game_21] || game.GameCancelled)
+                else if(PersistenceManager.Instance.TutorialEnabled[(int)GameManager.eGameType._21] || game.GameCancelled)
                 {
                     _Played_Games = game.GetSessionGamesPlayed();
                 }
@@ -188,7 +186,7 @@ public class Screen_21ResultsBehaviour : ScreenBehaviour
             }
             else
             {
-                _player2Name.text = SingletonComponent<GameScreenManager>.Instance.GetScreen(GameScene.EGameScene.Screen_Training).GetComponent<Screen_21HUDBehaviour>().Player2Name;
+                _player2Name.text = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.HUD21).GetComponent<Screen_21HUDBehaviour>().Player2Name;
             }
         }
 
@@ -228,9 +226,9 @@ public class Screen_21ResultsBehaviour : ScreenBehaviour
         }
         _p2Time.text = string.Format("{0:00.00}", stats._stats[1]._fTimePlayed).Replace(".", ":");
 
-        if (PersistenceManager.Instance.TutorialEnabled[(int)GameScene.EGameScene.Game_21])
+        if (PersistenceManager.Instance.TutorialEnabled[(int)GameManager.eGameType._21])
         {
-            PersistenceManager.Instance.TutorialEnabled[(int)GameScene.EGameScene.Game_21] = false;
+            PersistenceManager.Instance.TutorialEnabled[(int)GameManager.eGameType._21] = false;
 
             Screen_PopUp.ShowPopup(string.Empty, "_RESULTS_TUTORIAL", GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, ScreenAction.ScreenActionID.Transition_Center);
 
@@ -331,7 +329,7 @@ public class Screen_21ResultsBehaviour : ScreenBehaviour
 
         if(PersistenceManager.Instance.MultiplayerResult)
         {
-            SingletonComponent<GameScreenManager>.Instance.GotoScreen(GameScene.EGameScene.Screen_MultiplayerFinished, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
+            SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.MultiPlayerResult, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
         }
         else if (PersistenceManager.Instance.Multiplayer)
         {
@@ -339,7 +337,7 @@ public class Screen_21ResultsBehaviour : ScreenBehaviour
             {
                 if (string.IsNullOrEmpty(PersistenceManager.Instance.CurrentChallenge.GameEvent))
                 {
-                    SingletonComponent<GameScreenManager>.Instance.GotoScreen(GameScene.EGameScene.Screen_Challenge, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
+                    SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.MultiPlayer, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
                 }
                 else
                 {
@@ -348,12 +346,12 @@ public class Screen_21ResultsBehaviour : ScreenBehaviour
             }
             else
             {
-                SingletonComponent<GameScreenManager>.Instance.GotoScreen(GameScene.EGameScene.Screen_MultiplayerFinished, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
+                SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.MultiPlayerResult, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
             }
         }
         else
         {
-            SingletonComponent<GameScreenManager>.Instance.GotoScreen(GameScene.EGameScene.Screen_Menu, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);
+            SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.Main, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);
         }
         
         SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(GlobalParams._sndMenuBack, GlobalParams._sndChannelMenuFX);
@@ -394,7 +392,7 @@ public class Screen_21ResultsBehaviour : ScreenBehaviour
 
         SingletonComponent<AudioManager>.Instance.StopChannel(GlobalParams._sndChannelMenuMusic);
         SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(GlobalParams._sndMenuMusicLoop01, GlobalParams._sndChannelMenuMusic, true);
-        SingletonComponent<GameScreenManager>.Instance.GetScreen(GameScene.EGameScene.Screen_Team).GetComponent<Screen_TeamBehaviour>().SetSourceScreen(this);
+        SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.SelectTeam).GetComponent<Screen_TeamBehaviour>().SetSourceScreen(this);
     }
 
     private void OnClickTryAgain(GameObject go)
@@ -406,9 +404,9 @@ public class Screen_21ResultsBehaviour : ScreenBehaviour
             Screen_TeamBehaviour.ShowDialog(GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, ScreenAction.ScreenActionID.Transition_Center);
         }
 
-        if (!SingletonComponent<GameScreenManager>.Instance.GotoScreen(GameScene.EGameScene.Screen_Training, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current)) return;
+        if (!SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.HUD21, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current)) return;
         // start game
-        SingletonComponent<GameScreenManager>.Instance.GotoScreen(GameScene.EGameScene.Screen_Game21, 2, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);
+        SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.Game21, 2, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);
 
         PersistenceManager.Instance.MultiplayerResult = false;
         PersistenceManager.Instance.Multiplayer = false;

@@ -173,7 +173,7 @@ public class GameManager {
                         break;
 
                 case "ultimaPosesion":
-                        Screen_LastPossessionTacticsBehaviour lp = SingletonComponent<GameScreenManager>.Instance.GetScreen ( ( int )GameScreensID.LastPossession ).GetComponent<Screen_LastPossessionTacticsBehaviour> ();
+                        Screen_LastPossessionTacticsBehaviour lp = SingletonComponent<GameScreenManager>.Instance.GetScreen ( ( int )GameScreenManager.ScreenID.TacticsLastPossession ).GetComponent<Screen_LastPossessionTacticsBehaviour> ();
                         if ( PersistenceManager.Instance.CurrentChallenge != null && PersistenceManager.Instance.Multiplayer ) {
                                 bool continueLP = PersistenceManager.Instance.CurrentChallenge.ChallengerResult != null;
                                 if ( continueLP ) {
@@ -205,11 +205,11 @@ public class GameManager {
                         Screen_PopUp.Instance.PopUpXPosition = 0f;
                         Screen_PopUp.Instance.PopUpYPosition = 0f;
                 } else {
-                        if ( ! SingletonComponent<GameScreenManager>.Instance.GotoScreen ( ( int )GameScreensID.Triple, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, GotoScreenInfo.ModalMode.None, -1 ) ) {
+                        if ( ! SingletonComponent<GameScreenManager>.Instance.GotoScreen ( ( int )GameScreenManager.ScreenID.HUD3P, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, GotoScreenInfo.ModalMode.None, -1 ) ) {
                                 return;
                         }
 
-                        SingletonComponent<GameScreenManager>.Instance.GotoScreen ( ( int )GameScreensID.ThreePointsTactics, 2, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1, GotoScreenInfo.ModalMode.None, -1 );
+                        SingletonComponent<GameScreenManager>.Instance.GotoScreen ( ( int )GameScreenManager.ScreenID.TripleGame, 2, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1, GotoScreenInfo.ModalMode.None, -1 );
                         if ( SingletonComponent<AudioManager>.Instance.IsAudioPlaying ( GlobalParams._sndMenuMusicLoop01, GlobalParams._sndChannelMenuMusic, false ) ) {
                                 SingletonComponent<AudioManager>.Instance.StopChannel ( GlobalParams._sndChannelMenuMusic, false );
                         }
@@ -225,11 +225,11 @@ public class GameManager {
                         Screen_PopUp.Instance.PopUpXPosition = 0f;
                         Screen_PopUp.Instance.PopUpYPosition = 0f;
                 } else {
-                        if ( !SingletonComponent<GameScreenManager>.Instance.GotoScreen ( ( int )GameScreensID.VS21, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, GotoScreenInfo.ModalMode.None, -1 ) ) {
+                        if ( !SingletonComponent<GameScreenManager>.Instance.GotoScreen ( ( int )GameScreenManager.ScreenID.HUD21, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, GotoScreenInfo.ModalMode.None, -1 ) ) {
                                 return;
                         }
 
-                        SingletonComponent<GameScreenManager>.Instance.GotoScreen ( ( int )GameScreensID.VS21Tactics, 2, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1, GotoScreenInfo.ModalMode.None, -1 );
+                        SingletonComponent<GameScreenManager>.Instance.GotoScreen ( ( int )GameScreenManager.ScreenID.Game21, 2, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1, GotoScreenInfo.ModalMode.None, -1 );
                         if ( SingletonComponent<AudioManager>.Instance.IsAudioPlaying ( GlobalParams._sndMenuMusicLoop01, GlobalParams._sndChannelMenuMusic, false ) ) {
                                 SingletonComponent<AudioManager>.Instance.StopChannel ( GlobalParams._sndChannelMenuMusic, false );
                         }
@@ -241,7 +241,7 @@ public class GameManager {
                         Screen_PopUp.ShowPopup ( string.Empty, "_3PLAYERS_TO_PLAY", GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, ScreenAction.ScreenActionID.Transition_Center );
                 } else {
                         // Contine in multiplayer or start a new one
-                        Screen_LastPossessionTacticsBehaviour lp = SingletonComponent<GameScreenManager>.Instance.GetScreen ( ( int )GameScreensID.LastPossession ).GetComponent<Screen_LastPossessionTacticsBehaviour> ();
+                        Screen_LastPossessionTacticsBehaviour lp = SingletonComponent<GameScreenManager>.Instance.GetScreen ( ( int )GameScreenManager.ScreenID.TacticsLastPossession ).GetComponent<Screen_LastPossessionTacticsBehaviour> ();
                         if ( storedActions != null ) {
                                 lp.ProcessStoredActions ( storedActions );
                                 lp.StartGame ( bMultiplayer, bContinueMultiplayer, bChallenger );
@@ -249,7 +249,7 @@ public class GameManager {
                                 lp.StartGame ( bMultiplayer, bContinueMultiplayer, bChallenger );
                         }
 
-                        SingletonComponent<GameScreenManager>.Instance.GotoScreen ( ( int )GameScreensID.LastPossession, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, 1, GotoScreenInfo.ModalMode.None, -1 );
+                        SingletonComponent<GameScreenManager>.Instance.GotoScreen ( ( int )GameScreenManager.ScreenID.TacticsLastPossession, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, 1, GotoScreenInfo.ModalMode.None, -1 );
                 }
         }
 
@@ -262,7 +262,7 @@ public class GameManager {
                         Screen_PopUp.Instance.PopUpXPosition = 0f;
                         Screen_PopUp.Instance.PopUpYPosition = 0f;
                 } else {
-                        SingletonComponent<GameScreenManager>.Instance.GotoScreen ( ( int )GameScreensID.DunkContest, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, GotoScreenInfo.ModalMode.None, -1 );
+                        SingletonComponent<GameScreenManager>.Instance.GotoScreen ( ( int )GameScreenManager.ScreenID.DunkContestSelection, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, GotoScreenInfo.ModalMode.None, -1 );
                 }
         }
 }

@@ -7,8 +7,6 @@ using HutongGames.PlayMaker;
 using SimpleJSON;
 using Framework.Audio;
 using Framework.Stats;
-using Framework.Network.Responses;
-using Framework.Platform;
 using Framework.PlatformNetwork;
 
 public class BasketballGame21 : BasketballGameShoot
@@ -313,7 +311,7 @@ public class BasketballGame21 : BasketballGameShoot
 			if (_bInGame) return;
 			
 			BasketballGame.NotifyCurrentGame(this);
-			GameStart(PersistenceManager.Instance.TutorialEnabled[(int)PersistenceManager.GameId.Game21] && !PersistenceManager.Instance.Multiplayer ? GameMode.Tutorial : GameMode.QuickGame);
+			GameStart(PersistenceManager.Instance.TutorialEnabled[(int)GameManager.eGameType._21] && !PersistenceManager.Instance.Multiplayer ? GameMode.Tutorial : GameMode.QuickGame);
 		}
 	}
 
@@ -400,7 +398,7 @@ public class BasketballGame21 : BasketballGameShoot
 		}
 		
 		// disable/enable rim cloth while tutorial popup is enabled
-		GameObject tutorialPopup = (GameObject)SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenIds.PopUpScreen);
+		GameObject tutorialPopup = (GameObject)SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.TutorialPopUp);
 		if ( tutorialPopup.activeSelf )
 		{
 			if (_fTimeScaleBeforeTutorialPopup < 0f)
@@ -529,7 +527,7 @@ public class BasketballGame21 : BasketballGameShoot
 	
 	private void UpdateSprintSetup()
 	{
-		Screen_PopUp popup = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenIds.PopUpScreen).GetComponent<Screen_PopUp>();
+		Screen_PopUp popup = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.TutorialPopUp).GetComponent<Screen_PopUp>();
 		if ( GetGameMode() != GameMode.Tutorial || ( GetGameMode() == GameMode.Tutorial && popup.Closed ) )
 		{
 			_fSprintSetupTimer += Time.deltaTime;
@@ -1529,7 +1527,7 @@ public class BasketballGame21 : BasketballGameShoot
 		
 		if ( GetGameMode() == GameMode.Tutorial )
 		{
-			GameObject tutorialScreen = (GameObject)SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenIds.PopUpScreen);
+			GameObject tutorialScreen = (GameObject)SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.TutorialPopUp);
 			if ( tutorialScreen.activeSelf )
 				SingletonComponent<GameScreenManager>.Instance.CloseScreen( tutorialScreen, 1 );
 		}
@@ -2370,7 +2368,7 @@ public class BasketballGame21 : BasketballGameShoot
 				return "Juego 21 multiplayer";
 			}
 		}
-		else if ( PersistenceManager.Instance.TutorialEnabled[ (int)PersistenceManager.GameId.Game21 ] )
+		else if ( PersistenceManager.Instance.TutorialEnabled[ (int)GameManager.eGameType._21 ] )
 		{
 			return "Juego 21 tutorial";
 		}

@@ -51,7 +51,7 @@ public class TutorialManager
 
     public static bool IsTutorialPopupVisible()
     {
-        Screen_PopUp s =  SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)GameManager.eGameScreens._PopUp ).GetComponent< Screen_PopUp > ();
+        Screen_PopUp s =  SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)GameScreenManager.ScreenID.TutorialPopUp ).GetComponent< Screen_PopUp > ();
         return s.IsActive;
     }    
 

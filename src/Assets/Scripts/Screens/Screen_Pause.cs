@@ -78,7 +78,7 @@ public class Screen_Pause : ScreenBehaviour
 	
 	public static void ShowDialog()
 	{
-		GameScreenManager.Instance.GotoScreen(GameScreenManager.ScreenID.DIALOG_PAUSE, 3, GotoScreenInfo.GotoScreenMode.PUSH_Top, (int)ScreenAction.ScreenActionID.Transition_Center);
+		GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.Pause, 3, GotoScreenInfo.GotoScreenMode.PUSH_Top, (int)ScreenAction.ScreenActionID.Transition_Center);
 	}
 
 	protected override void Back()
@@ -91,21 +91,21 @@ public class Screen_Pause : ScreenBehaviour
 	{
 		_retryButton.isEnabled = false;
 		_continueButton.isEnabled = false;
-		GameScreenManager.Instance.GotoScreen(GameScreenManager.ScreenID.LOADING_EXIT, 3, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, (int)ScreenAction.ScreenActionID.Transition_Center);
+		GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.QuitGame, 3, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, (int)ScreenAction.ScreenActionID.Transition_Center);
 		AudioManager.Instance.CreateAudioAndPlay(GlobalParams._sndMenuOK,GlobalParams._sndChannelMenuFX);
 	}
 	
 	private void OnClickOptionsButton(GameObject go)
 	{
 		AudioManager.Instance.CreateAudioAndPlay(GlobalParams._sndMenuOK,GlobalParams._sndChannelMenuFX);
-		GameScreenManager.Instance.GotoScreen(GameScreenManager.ScreenID.OPTIONS, 3, GotoScreenInfo.GotoScreenMode.PUSH_Top, (int)ScreenAction.ScreenActionID.Transition_Center);
+		GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.Options, 3, GotoScreenInfo.GotoScreenMode.PUSH_Top, (int)ScreenAction.ScreenActionID.Transition_Center);
 	}
 	
 	private void OnClickHelpButton(GameObject go)
 	{
 		AudioManager.Instance.CreateAudioAndPlay(GlobalParams._sndMenuOK,GlobalParams._sndChannelMenuFX);
 		
-		Debug.Log("help ->" + GameScreenManager.Instance.GotoScreen(GameScreenManager.ScreenID.HELP, 3, GotoScreenInfo.GotoScreenMode.PUSH_Top, (int)ScreenAction.ScreenActionID.Transition_Center));
+		Debug.Log("help ->" + GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.Help, 3, GotoScreenInfo.GotoScreenMode.PUSH_Top, (int)ScreenAction.ScreenActionID.Transition_Center));
 	}
 	
 	private void OnClickRetryButton(GameObject go)
@@ -143,15 +143,15 @@ public class Screen_Pause : ScreenBehaviour
 	{
 		if((System.Object)BasketballGame.GetCurrentGame().GetType() == typeof(BasketballGame21))	
 		{
-			GameScreenManager.Instance.GetScreen(GameScreenManager.ScreenID.GAME_HUD_21).GetComponent<Screen_21HUDBehaviour>().updateHUDInformation();
+			GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.HUD21).GetComponent<Screen_21HUDBehaviour>().updateHUDInformation();
 		}
 		else if((System.Object)BasketballGame.GetCurrentGame().GetType() == typeof(BasketballGameLastPossession))
 		{
-			GameScreenManager.Instance.GetScreen(GameScreenManager.ScreenID.GAME_HUD_LASTPOSSESSION).GetComponent<Screen_LastPossessionHUDBehaviour>().updateHUDInformation();
+			GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.HUDLastPossession).GetComponent<Screen_LastPossessionHUDBehaviour>().updateHUDInformation();
 		}
 		else if((System.Object)BasketballGame.GetCurrentGame().GetType() == typeof(BasketballGame3PShootout))
 		{
-			GameScreenManager.Instance.GetScreen(GameScreenManager.ScreenID.GAME_HUD).GetComponent<Screen_HUDBehaviour>().updateHUDInformation();
+			GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.HUD3P).GetComponent<Screen_HUDBehaviour>().updateHUDInformation();
 		}
 	}
 }

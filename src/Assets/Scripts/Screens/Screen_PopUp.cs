@@ -79,7 +79,7 @@ public class Screen_PopUp : ScreenBehaviour
 		get {
 			if(_instance == null)
 			{
-				_instance = GameScreenManager.Instance.GetScreen(GameScreenManager.ScreenID.POPUP).GetComponent<Screen_PopUp>();	
+				_instance = GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.TutorialPopUp).GetComponent<Screen_PopUp>();	
 			}
 			
 			return _instance;
@@ -88,8 +88,8 @@ public class Screen_PopUp : ScreenBehaviour
 	
 	public static void ShowPopup(string title, string message, GotoScreenInfo.GotoScreenMode gotoScreenMode, ScreenAction.ScreenActionID screenActionId)
 	{
-		GameScreenManager.Instance.GotoScreen(GameScreenManager.ScreenID.POPUP, 3, gotoScreenMode, (int)screenActionId);
-      		Screen_PopUp screenPopUp = GameScreenManager.Instance.GetScreen(GameScreenManager.ScreenID.POPUP).GetComponent<Screen_PopUp>();		
+		GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.TutorialPopUp, 3, gotoScreenMode, (int)screenActionId);
+      		Screen_PopUp screenPopUp = GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.TutorialPopUp).GetComponent<Screen_PopUp>();		
 		
 		Instance._message.text = Localization.Get(message);
 		Instance._title.text = Localization.Get(title);
@@ -122,21 +122,21 @@ public class Screen_PopUp : ScreenBehaviour
 	
 	private void OnSkipClicked(GameObject go)
 	{
-		if (GameScreenManager.Instance.GetScreen(GameScreenManager.ScreenID.LASTPOSSESSION_TUTORIAL).activeSelf)
+		if (GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.GameLastPossession).activeSelf)
 		{
-			PersistenceManager.Instance.TutorialEnabled[(int)PersistenceManager.eTutorialGame.LASTPOSSESSION] = false;
+			PersistenceManager.Instance.TutorialEnabled[(int)GameManager.eGameType._Possession] = false;
 		}
 		else if ((System.Object)BasketballGame.GetCurrentGame().GetType() == typeof(BasketballGame3PShootout))
 		{
-			PersistenceManager.Instance.TutorialEnabled[(int)PersistenceManager.eTutorialGame._3P] = false;
+			PersistenceManager.Instance.TutorialEnabled[(int)GameManager.eGameType._3PShoot] = false;
 		}
 		else if ((System.Object)BasketballGame.GetCurrentGame().GetType() == typeof(BasketballGame21))
 		{
-			PersistenceManager.Instance.TutorialEnabled[(int)PersistenceManager.eTutorialGame._21] = false;
+			PersistenceManager.Instance.TutorialEnabled[(int)GameManager.eGameType._21] = false;
 		}
 		else if((System.Object)BasketballGame.GetCurrentGame().GetType() == typeof(BasketballGameDunkContest))
 		{
-			PersistenceManager.Instance.TutorialEnabled[(int)PersistenceManager.eTutorialGame.DUNKS] = false;
+			PersistenceManager.Instance.TutorialEnabled[(int)GameManager.eGameType._SlamDunks] = false;
 		}
 		GameScreenManager.Instance.CloseScreen(gameObject);
 		Framework.Audio.AudioManager.Instance.CreateAudioAndPlay(GlobalParams._sndMenuOK,GlobalParams._sndChannelMenuFX);

@@ -334,7 +334,7 @@ public class Screen_ProfileBehaviour : ScreenBehaviour
 	private void OnClickLogOutButton(GameObject go)
 	{
 		AudioManager.Instance.CreateAudioAndPlay(GlobalParams._sndMenuOK,GlobalParams._sndChannelMenuFX);
-		GameScreenManager.Instance.GotoScreen(GameScreenManager.ScreenID.LOGOUT, 3, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, (int)ScreenAction.ScreenActionID.Transition_Center);
+		GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.LogoutConfirmation, 3, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, (int)ScreenAction.ScreenActionID.Transition_Center);
 		SingletonComponent<AppStatsManager>.Instance.NewEvent("Login usuario", "Click logout", "Total");
 	}
 

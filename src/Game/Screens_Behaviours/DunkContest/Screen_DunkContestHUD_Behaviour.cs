@@ -540,13 +540,13 @@ public class Screen_DunkContestHUDBehaviour : ScreenBehaviour
             {
                 if (stats._stats[1]._nFinalScore == -1)
                 {
-                    Screen_DunkResultsBehaviour pScreenBehaviour = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)ScreenID.DUNK_CONTEST_RESULT).GetComponent<Screen_DunkResultsBehaviour>();
+                    Screen_DunkResultsBehaviour pScreenBehaviour = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.ResultDunkContest).GetComponent<Screen_DunkResultsBehaviour>();
                     pScreenBehaviour.setStats(stats);
                 }
 
                 else
                 {
-                    Screen_DunkResultVSBehaviour pScreenBehaviour = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)ScreenID.DUNK_CONTEST_VS_RESULT).GetComponent<Screen_DunkResultVSBehaviour>();
+                    Screen_DunkResultVSBehaviour pScreenBehaviour = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.ResultDunkContestVS).GetComponent<Screen_DunkResultVSBehaviour>();
                     pScreenBehaviour.setStats(stats);
                 }
             }
@@ -554,13 +554,13 @@ public class Screen_DunkContestHUDBehaviour : ScreenBehaviour
             else if(stats == null)
             {
                 stats = pCurrentGame.GetIAOrRepetitionStats();
-                Screen_DunkResultsBehaviour pScreenBehaviour = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)ScreenID.DUNK_CONTEST_RESULT).GetComponent<Screen_DunkResultsBehaviour>();
+                Screen_DunkResultsBehaviour pScreenBehaviour = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.ResultDunkContest).GetComponent<Screen_DunkResultsBehaviour>();
                 pScreenBehaviour.setStats(stats);
             }
 
             if (stats._stats[1]._nFinalScore == -1)
             {
-                if (SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)ScreenID.DUNK_CONTEST_RESULT,
+                if (SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.ResultDunkContest,
                                                                         0,
                                                                         ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_All,
                                                                         1,
@@ -571,7 +571,7 @@ public class Screen_DunkContestHUDBehaviour : ScreenBehaviour
                 }
             }
 
-            else if (SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)ScreenID.DUNK_CONTEST_VS_RESULT,
+            else if (SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.ResultDunkContestVS,
                                                                         0,
                                                                         ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_All,
                                                                         1,
@@ -581,7 +581,7 @@ public class Screen_DunkContestHUDBehaviour : ScreenBehaviour
                 _bExit = false;
             }
             
-            SingletonComponent<GameScreenManager>.Instance.CloseScreen(SingletonComponent<GameScreenManager>.Instance.GetScreen((int)ScreenID.DUNK_CONTEST), 1);            
+            SingletonComponent<GameScreenManager>.Instance.CloseScreen(SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.GameDunkContest), 1);            
         }
     }
 

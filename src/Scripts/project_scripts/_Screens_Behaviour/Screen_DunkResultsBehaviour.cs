@@ -2,9 +2,7 @@ using UnityEngine;
 using System;
 using RalreVio;
 using Framework.GUI;
-using Framework.GUI.ControlInput;
 using Framework.GUI.ScreenActions;
-using Framework.Epic;
 using Framework.Audio;
 using Framework.Utils;
 using Framework.PlatformNetwork;
@@ -206,7 +204,7 @@ public class Screen_DunkResultsBehaviour : ScreenBehaviour
 		
         if (PersistenceManager.Instance.MultiplayerResult)
 		{
-			SingletonComponent<GameScreenManager>.Instance.GotoScreen((Int32)GameScreenManager.E_ScreenID.eSCREEN_MULTI_CHALLENGE_SELECT, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
+			SingletonComponent<GameScreenManager>.Instance.GotoScreen((Int32)GameScreenManager.ScreenID.MultiPlayerResult, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
 		}
 		else if (PersistenceManager.Instance.Multiplayer)
 		{
@@ -214,7 +212,7 @@ public class Screen_DunkResultsBehaviour : ScreenBehaviour
 			{
 				if (string.IsNullOrEmpty(PersistenceManager.Instance.CurrentChallenge.GameEvent))
 				{
-					SingletonComponent<GameScreenManager>.Instance.GotoScreen((Int32)GameScreenManager.E_ScreenID.eSCREEN_ON_TV, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
+					SingletonComponent<GameScreenManager>.Instance.GotoScreen((Int32)GameScreenManager.ScreenID.MultiPlayer, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
 				}
 				else
 				{
@@ -223,12 +221,12 @@ public class Screen_DunkResultsBehaviour : ScreenBehaviour
 			}
 			else
 			{
-				SingletonComponent<GameScreenManager>.Instance.GotoScreen((Int32)GameScreenManager.E_ScreenID.eSCREEN_MULTI_CHALLENGE_SELECT, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
+				SingletonComponent<GameScreenManager>.Instance.GotoScreen((Int32)GameScreenManager.ScreenID.MultiPlayerResult, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
 			}
 		}
 		else
 		{
-			SingletonComponent<GameScreenManager>.Instance.GotoScreen((Int32)GameScreenManager.E_ScreenID.eSCREEN_MAIN_MENU, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);
+			SingletonComponent<GameScreenManager>.Instance.GotoScreen((Int32)GameScreenManager.ScreenID.Main, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);
 		}
         SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(GlobalParams._sndMenuBack, GlobalParams._sndChannelMenuFX, false, null);
         SingletonComponent<AudioManager>.Instance.StopChannel(GlobalParams._sndChannelMenuMusic);
@@ -289,7 +287,7 @@ public class Screen_DunkResultsBehaviour : ScreenBehaviour
 		SingletonComponent<AudioManager>.Instance.StopChannel(GlobalParams._sndChannelMenuMusic);
 		SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(GlobalParams._sndMenuMusicLoop01, GlobalParams._sndChannelMenuMusic, false, null, true);
 		
-		GameObject dialog_g = SingletonComponent<GameScreenManager>.Instance.GetScreen((Int32)GameScreenManager.E_ScreenID.eSCREEN_CHOOSE_PLAYER);
+		GameObject dialog_g = SingletonComponent<GameScreenManager>.Instance.GetScreen((Int32)GameScreenManager.ScreenID.SelectTeam);
 		Screen_TeamBehaviour screen_TeamBehaviour = dialog_g.GetComponent<Screen_TeamBehaviour>() as Screen_TeamBehaviour;
 		screen_TeamBehaviour.SetSourceScreen(this);
 	}

@@ -62,7 +62,7 @@ public class Screen_ExitLPConfirmation : ScreenBehaviour
 			
 			if (string.IsNullOrEmpty(PersistenceManager.Instance.CurrentChallenge.GameEvent))
 			{
-				SingletonComponent<GameScreenManager>.Instance.GotoScreen((Int32)GameScreenManager.E_ScreenID.eSCREEN_ON_TV, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
+				SingletonComponent<GameScreenManager>.Instance.GotoScreen((Int32)GameScreenManager.ScreenID.MultiPlayer, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
 			}
 			else
 			{
@@ -73,7 +73,7 @@ public class Screen_ExitLPConfirmation : ScreenBehaviour
 		}
 		else
 		{
-			SingletonComponent<GameScreenManager>.Instance.GotoScreen((Int32)GameScreenManager.E_ScreenID.eSCREEN_MAIN_MENU, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);
+			SingletonComponent<GameScreenManager>.Instance.GotoScreen((Int32)GameScreenManager.ScreenID.Main, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);
 		}
 	}// OnClickAcceptButton
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using RalreVio;
 using Framework;
-using Framework.Controls;
 using Framework.Utils;
 
 public class LaunchSplash : MonoBehaviour

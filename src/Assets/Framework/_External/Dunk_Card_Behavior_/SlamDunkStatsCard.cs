@@ -179,7 +179,7 @@ public class SlamDunkStatsCard : MonoBehaviour
 	
 	private void _OnReviewPressed( GameObject go, bool isDown )
 	{
-		Screen_DunkContestGameBehaviour screenDunk = SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)GameManager.eGameScreens._DunkContestGame ).GetComponent< Screen_DunkContestGameBehaviour >();
+		Screen_DunkContestGameBehaviour screenDunk = SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)GameScreenManager.ScreenID.GameDunkContest ).GetComponent< Screen_DunkContestGameBehaviour >();
 		
 		if ( string.IsNullOrEmpty(_stats._stats[_player]._aDunkStats[_nDunkIndex]._strDunk) )
 		{
@@ -195,9 +195,9 @@ public class SlamDunkStatsCard : MonoBehaviour
 		SingletonComponent<Framework.Audio.AudioManager>.Instance.StopChannel(GlobalParams._sndChannelMenuMusic);
 		screenDunk.GameDunkContest.SetupRepetition ( _stats._stats[_player]._strTeamPlayer, _stats._stats[_player]._nStarsPlayer, _stats, _player, _nDunkIndex );
 		Framework.Utils.SingletonComponent<Framework.Audio.AudioManager>.Instance.CreateAudioAndPlay(RalreVio.GlobalParams._sndMenuOK, RalreVio.GlobalParams._sndChannelMenuFX);
-		if (SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameManager.eGameScreens._DunkContestBar, 0))
+		if (SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.HUDDunkContest, 0))
 		{
-			SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameManager.eGameScreens._DunkContestGame, 2, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);
+			SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.GameDunkContest, 2, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);
 		}
 		
 

@@ -1,8 +1,6 @@
 using UnityEngine;
-using Framework.Input;
 using Framework;
 using Framework.Utils;
-using Framework.Spring;
 
 /**************************************************************************/ /*
 	CScript:BasketballPlayerControllerDunkContest

@@ -1,9 +1,5 @@
 using UnityEngine;
-using Framework.AssetManagement;
-using Framework.Input;
 using Framework.Utils;
-using Framework.Spring;
-using Framework.Localize;
 
 /**************************************************************************/ /*
 	CScript: BasketballPlayerDunkContest

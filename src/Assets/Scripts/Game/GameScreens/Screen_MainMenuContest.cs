@@ -27,30 +27,30 @@ public class Screen_MainMenuContest : Framework.GUI.ScreenBehaviour
     #region [ScreeEvents]
     private void OnClickPlay(GameObject go)
     {
-        GameScreenManager.Instance.GotoScreen((int)GameScreens.Train, (int)GameScreens.None, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
-        GameScreenManager.Instance.GetScreen((int)GameScreens.Pause).GetComponent<Screen_Pause>().RetryButtonEnabled = false;
+        GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.SelectGame, 0, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
+        GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.Pause).GetComponent<Screen_Pause>().RetryButtonEnabled = false;
     }
 
     private void OnClickRanking(GameObject go)
     {
-        GameScreenManager.Instance.GotoScreen((int)GameScreens.FriendRankings, (int)GameScreens.None, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
+        GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.ContestRankings, 0, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
     }
 
     private void OnClickTraining(GameObject go)
     {
         Screen_TeamBehaviour.ShowDialog(Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, Framework.GUI.ScreenActions.ScreenAction.ScreenActionID.Transition_Center);
-        GameScreenManager.Instance.GetScreen((int)GameScreens.Pause).GetComponent<Screen_Pause>().RetryButtonEnabled = true;
-        GameScreenManager.Instance.GetScreen((int)GameScreens.TeamBehaviour).GetComponent<Screen_TeamBehaviour>().SetSourceScreen(this);
+        GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.Pause).GetComponent<Screen_Pause>().RetryButtonEnabled = true;
+        GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.SelectTeam).GetComponent<Screen_TeamBehaviour>().SetSourceScreen(this);
     }
 
     private void OnClickOptions(GameObject go)
     {
-        GameScreenManager.Instance.GotoScreen((int)GameScreens.Options, (int)GameScreens.None, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
+        GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.Options, 0, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
     }
 
     private void OnClickHelp(GameObject go)
     {
-        GameScreenManager.Instance.GotoScreen((int)GameScreens.Help_select, (int)GameScreens.None, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
+        GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.HelpContest, 0, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
     }
 
     #endregion

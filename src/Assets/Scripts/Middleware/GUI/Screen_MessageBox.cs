@@ -76,7 +76,7 @@ public class Screen_MessageBox : Framework.GUI.ScreenBehaviour
 		else
 		{
             
-      GameScreenManager.Instance.GotoScreen ( (int)GameScreens.HomeScreen,      (int)GameScreens.None, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
+      GameScreenManager.Instance.GotoScreen ( (int)GameScreenManager.ScreenID.Main,      0, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
       GameScreenManager.Instance.CloseScreen(gameObject);
 		}
         
@@ -104,11 +104,11 @@ public class Screen_MessageBox : Framework.GUI.ScreenBehaviour
     {
 		if (_email.value.Length < 1 || _pass.value.Length < 1)
 		{
-			GameScreenManager.Instance.GetScreen((int)GameScreens.GenericMessageBox).GetComponent<Screen_GenericMessageBoxBehaviour>().ShowMessage(
+			GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.GenericMessageBox).GetComponent<Screen_GenericMessageBoxBehaviour>().ShowMessage(
 				Localization.Get("_ERROR_DATA_LOGIN"));
 
-			GameScreenManager.Instance.GotoScreen((int)GameScreens.GenericMessageBox,
-				(int)GameScreens.TeamBehaviour,
+			GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.GenericMessageBox,
+				3,
 				GotoScreenInfo.GotoScreenMode.PUSH_Top, 32);
 		}
 		else if (ApplicationNetwork.Instance.IsLogged ())

@@ -218,7 +218,7 @@ public class Screen_MultiPlayerBehaviour : Framework.GUI.ScreenBehaviour
 
 	protected override void Back()
 	{
-        GameScreenManager.Instance.GotoScreen((int)GameScreens.HomeScreen, (int)GameScreens.None, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
+        GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.Main, 0, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
         // SFX
         Framework.Utils.SingletonComponent<Framework.Audio.AudioManager>.Instance.CreateAudioAndPlay(RalreVio.GlobalParams._sndMenuBack,
                                                                                                       RalreVio.GlobalParams._sndChannelMenuFX, false, null);
@@ -227,7 +227,7 @@ public class Screen_MultiPlayerBehaviour : Framework.GUI.ScreenBehaviour
 	#region [ScreeEvents]
 	private void OnClickBack (GameObject go)
 	{
-        GameScreenManager.Instance.GotoScreen((int)GameScreens.HomeScreen, (int)GameScreens.None, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
+        GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.Main, 0, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
         // SFX
         Framework.Utils.SingletonComponent<Framework.Audio.AudioManager>.Instance.CreateAudioAndPlay(RalreVio.GlobalParams._sndMenuBack,
                                                                                                       RalreVio.GlobalParams._sndChannelMenuFX, false, null);
@@ -235,7 +235,7 @@ public class Screen_MultiPlayerBehaviour : Framework.GUI.ScreenBehaviour
 
 	private void OnClickNewChallenge(GameObject go)
 	{
-		GameScreenManager.Instance.GotoScreen((int)GameScreens.PlayerSelection, (int)GameScreens.None, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
+		GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.NewChallenge, 0, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
         // SFX
         Framework.Utils.SingletonComponent<Framework.Audio.AudioManager>.Instance.CreateAudioAndPlay(RalreVio.GlobalParams._sndMenuOK,
                                                                                                        RalreVio.GlobalParams._sndChannelMenuFX, false, null);	

@@ -4,7 +4,6 @@ using Framework;
 using Framework.Utils;
 using Framework.Audio;
 using Framework.GUI;
-using Framework.GUI.Widgets;
 using Framework.GUI.ScreenActions;
 using Framework.PlatformNetwork;
 
@@ -244,7 +243,7 @@ public class MultiplayerGrid : MonoBehaviour
 		if(_thisChallenge.Result == 0)
 		{
 			
-			Screen_LastPossessionTacticsBehaviour lp = (Screen_LastPossessionTacticsBehaviour)(SingletonComponent<GameScreenManager>.Instance.GetScreen((int) GameScreenManager.EScreens.SCREEN_LastPossessionFriendly).GetComponent<Screen_LastPossessionTacticsBehaviour>());
+			Screen_LastPossessionTacticsBehaviour lp = (Screen_LastPossessionTacticsBehaviour)(SingletonComponent<GameScreenManager>.Instance.GetScreen((int) GameScreenManager.ScreenID.TacticsLastPossession).GetComponent<Screen_LastPossessionTacticsBehaviour>());
 			lp.ProcessStoredActions(_thisChallenge.ChallengerResult);
 			if(lp.GetNumStepActions() > 1)
 			{
@@ -257,7 +256,7 @@ public class MultiplayerGrid : MonoBehaviour
 	{
 		ApplicationNetwork.Instance.Cmd_DeleteChallenge(this._thisChallenge);
 		AudioManager.Instance.CreateAudioAndPlay(GlobalParams._sndMenuOK, GlobalParams._sndChannelMenuFX, false);
-		GameScreenManager.Instance.GetScreen((int) GameScreenManager.EScreens.Screen_Multiplayer).GetComponent<Screen_MultiPlayerBehaviour>().DestroyGridObject(this.gameObject);
+		GameScreenManager.Instance.GetScreen((int) GameScreenManager.ScreenID.MultiPlayer).GetComponent<Screen_MultiPlayerBehaviour>().DestroyGridObject(this.gameObject);
 		Destroy(gameObject);
 	}
 	
@@ -292,7 +291,7 @@ public class MultiplayerGrid : MonoBehaviour
 		}
 		else if(_ViewButton.activeSelf)
 		{
-			GameScreenManager.Instance.GotoScreen((int) GameScreenManager.EScreens.MultiplayerResults);
+			GameScreenManager.Instance.GotoScreen((int) GameScreenManager.ScreenID.MultiPlayerResult, 0);
 		}
 	}
 }

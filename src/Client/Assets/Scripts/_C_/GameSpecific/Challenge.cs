@@ -81,7 +81,7 @@ namespace RalreVio
 		}
 		bool getLPWinner()
 		{
-			Screen_LastPossessionTacticsBehaviour cScreenTactics = SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)GameScreenManager.ScreenIDs.GID_POSSESSION_TACTICS_SCREEN ).GetComponent<Screen_LastPossessionTacticsBehaviour>();
+			Screen_LastPossessionTacticsBehaviour cScreenTactics = SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)GameScreenManager.ScreenID.TacticsLastPossession ).GetComponent<Screen_LastPossessionTacticsBehaviour>();
 			cScreenTactics.ProcessStoredActions( ChallengerResult );
 			Screen_LastPossessionTacticsBehaviour.StepActions cStep	=  cScreenTactics.GetStepActions( cScreenTactics.GetNumStepActions()-1 );
 			bool amMain				= SingletonComponent<Framework.PlatformNetwork.ApplicationNetwork>.Instance.itsMe(Challenger);

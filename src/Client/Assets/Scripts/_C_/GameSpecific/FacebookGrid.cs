@@ -120,7 +120,7 @@ public class FacebookGrid : MonoBehaviour
 	private void OnGameSelection_Facebook( GameManager.eGameType selectedGame )
 	{
 		string gameName = GameManager.GetGameName(selectedGame);
-		Screen_NewChallenge cScreenNewChallenge = SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)GameScreenManager.ScreenIDs.GID_CREATE_CHALLENGE_SCREEN ).GetComponent<Screen_NewChallenge>();
+		Screen_NewChallenge cScreenNewChallenge = SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)GameScreenManager.ScreenID.NewChallenge ).GetComponent<Screen_NewChallenge>();
 		if ( gameName.Length > 0 && !ChallengeManager.Instance.IsRequestPending )
 		{
 			cScreenNewChallenge.LoadingNewChallengeIcon.SetActive(true);

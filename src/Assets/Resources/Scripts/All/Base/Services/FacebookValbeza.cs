@@ -2,10 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Prime31;
-using SmartLocalization;
 using Framework.GUI;
 using Framework.GUI.ScreenActions;
-using Framework.GUI.UniversalElementsActions;
 using Framework.PlatformNetwork;
 using Framework.PlatformNetwork.Listeners;
 using Framework.Utils;
@@ -41,8 +39,8 @@ namespace RalreVio
             }
             else
             {
-                GameScreenManager.Instance.GetScreen((int)GameScreens.Screen_GenericMessageBox).GetComponent<Screen_GenericMessageBoxBehaviour>().ShowMessage(Localization.Get("_FACEBOOK_POST_ERROR"));
-                GameScreenManager.Instance.GotoScreen((int)GameScreens.Screen_GenericMessageBox, (int)GotoScreenInfo.GotoScreenAnim.FADE, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, (int)GotoScreenInfo.GotoScreenTransitionInfo.IN_OUT, GotoScreenInfo.ModalMode.None, -1);
+                GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.GenericMessageBox).GetComponent<Screen_GenericMessageBoxBehaviour>().ShowMessage(Localization.Get("_FACEBOOK_POST_ERROR"));
+                GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.GenericMessageBox, 3, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, 32, GotoScreenInfo.ModalMode.None, -1);
             }
         }
              

@@ -1,4 +1,3 @@
-using SmartLocalization;
 using Prime31;
 using System.Collections;
 using System.Collections.Generic;

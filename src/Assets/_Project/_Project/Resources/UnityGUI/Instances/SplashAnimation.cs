@@ -2,7 +2,6 @@ using UnityEngine;
 using RalreVio;
 using System;
 using System.Collections;
-using PG;
 
 
 public class SplashAnimation : MonoBehaviour {

@@ -72,7 +72,7 @@ public class Screen_GamesWeekCompetitionForm : ScreenBehaviour
 
 	private void OnClickBack(GameObject go)
 	{
-		SingletonComponent<GameScreenManager>.Instance.GotoScreen(Screens.GAMES_WEEK_MAIN, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1, GotoScreenInfo.ModalMode.None, -1);
+		SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.MainMenuContest, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1, GotoScreenInfo.ModalMode.None, -1);
 		GamesWeekUserInfo.Instance.Email = string.Empty;
 		GamesWeekUserInfo.Instance.Name = string.Empty;
 		GamesWeekUserInfo.Instance.Nick = string.Empty;
@@ -121,7 +121,7 @@ public class Screen_GamesWeekCompetitionForm : ScreenBehaviour
 			this._loading.SetActive(true);
 			this._barrier.SetActive(true);
 			SingletonComponent<ApplicationNetwork>.Instance.Cmd_IsUserAllowedToPlayGame(this._email.value.ToLower(CultureInfo.CurrentCulture));
-			SingletonComponent<GameScreenManager>.Instance.GetScreen(Screens.TEAM).GetComponent<Screen_TeamBehaviour>().SetSourceScreen(this);
+			SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.SelectTeam).GetComponent<Screen_TeamBehaviour>().SetSourceScreen(this);
 		}
 	}
 
@@ -129,13 +129,13 @@ public class Screen_GamesWeekCompetitionForm : ScreenBehaviour
 	{
 		if (this._nick.value.Length < 1 || this._name.value.Length < 1 || this._surname.value.Length < 1)
 		{
-			SingletonComponent<GameScreenManager>.Instance.GetScreen(Screens.GENERIC_MESSAGEBOX).GetComponent<Screen_GenericMessageBoxBehaviour>().ShowMessage(Localization.Get("_ERROR_DATA_LOGIN"));
-			SingletonComponent<GameScreenManager>.Instance.GotoScreen(Screens.GENERIC_MESSAGEBOX, 3, GotoScreenInfo.GotoScreenMode.PUSH_Top, 32, GotoScreenInfo.ModalMode.None, -1);
+			SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.GenericMessageBox).GetComponent<Screen_GenericMessageBoxBehaviour>().ShowMessage(Localization.Get("_ERROR_DATA_LOGIN"));
+			SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.GenericMessageBox, 3, GotoScreenInfo.GotoScreenMode.PUSH_Top, 32, GotoScreenInfo.ModalMode.None, -1);
 		}
 		else if (!this._isValidEmail(this._email.value))
 		{
-			SingletonComponent<GameScreenManager>.Instance.GetScreen(Screens.GENERIC_MESSAGEBOX).GetComponent<Screen_GenericMessageBoxBehaviour>().ShowMessage(Localization.Get("_ERROR_DATA_EMAIL"));
-			SingletonComponent<GameScreenManager>.Instance.GotoScreen(Screens.GENERIC_MESSAGEBOX, 3, GotoScreenInfo.GotoScreenMode.PUSH_Top, 32, GotoScreenInfo.ModalMode.None, -1);
+			SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.GenericMessageBox).GetComponent<Screen_GenericMessageBoxBehaviour>().ShowMessage(Localization.Get("_ERROR_DATA_EMAIL"));
+			SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.GenericMessageBox, 3, GotoScreenInfo.GotoScreenMode.PUSH_Top, 32, GotoScreenInfo.ModalMode.None, -1);
 		}
 		else
 		{

@@ -173,7 +173,7 @@ public class Screen_TeamBehaviour : ScreenBehaviour
 
     static public bool ShowDialog(GotoScreenInfo.GotoScreenMode gotoScreenMode, ScreenAction.ScreenActionID screenAction, OnCloseHandler callback = null, List<string> teamFilter = null, Dictionary<string, List<int>> playerBlackListFilter = null)
     {
-        bool result = SingletonComponent<GameScreenManager>.Instance.GotoScreen(	(int)ScreenID.SCREEN_SELECT_PLAYERS, 
+        bool result = SingletonComponent<GameScreenManager>.Instance.GotoScreen(	(int)GameScreenManager.ScreenID.SelectTeam, 
                                                                                     0, 
                                                                                     gotoScreenMode, 
                                                                                     (int)screenAction, 
@@ -183,7 +183,7 @@ public class Screen_TeamBehaviour : ScreenBehaviour
 		
 		Debug.Log ("ENTRAMOS POR EL SHOW DIALOG A SELECCIONAR JUGADOR");
 		
-		Screen_TeamBehaviour screen = SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)ScreenID.SCREEN_SELECT_PLAYERS ).GetComponent<Screen_TeamBehaviour>();
+		Screen_TeamBehaviour screen = SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)GameScreenManager.ScreenID.SelectTeam ).GetComponent<Screen_TeamBehaviour>();
 
         screen._teamsFilter              = teamFilter;
         screen._playerBlackListFilter    = playerBlackListFilter;
@@ -321,7 +321,7 @@ public class Screen_TeamBehaviour : ScreenBehaviour
         if (_selectPlayerIcon.spriteName == "Icn_Accept")
         {
             // El cliente sólo podrá realizar selección de jugador en el contexto del screen de game creation.
-            if (_screenSource == null || _screenSource.ScreenID != (int)ScreenID.SCREEN_GAME_CREATION) {
+            if (_screenSource == null || _screenSource.ScreenID != (int)GameScreenManager.ScreenID.TacticsLastPossession) {
                 _DoPlayerSelection();
             }
 			
@@ -339,11 +339,11 @@ public class Screen_TeamBehaviour : ScreenBehaviour
         else if (_selectPlayerIcon.spriteName == "Icn_Unlocked")
         {
 
-            Screen_BuyConfirmationBheaviour buy_confirmation_screen = SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)ScreenID.SCREEN_BUY_CONFIRMATION ).GetComponent<Screen_BuyConfirmationBheaviour>();
+            Screen_BuyConfirmationBheaviour buy_confirmation_screen = SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)GameScreenManager.ScreenID.Buy ).GetComponent<Screen_BuyConfirmationBheaviour>();
             buy_confirmation_screen.Player = _selectedPlayerIdx;
             buy_confirmation_screen.Team   = SelectedTeam.name;
 
-            SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)ScreenID.SCREEN_BUY_CONFIRMATION, 3, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);     
+            SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.Buy, 3, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);     
         }
         else if ((_selectedPlayerIdx == 2))
         {
@@ -355,7 +355,7 @@ public class Screen_TeamBehaviour : ScreenBehaviour
         }
         else
         {
-            SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)ScreenID.SCREEN_SHOP, 3, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
+            SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.Buy, 3, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
         }
 
 		SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay( GlobalParams._sndMenuOK, GlobalParams._sndChannelMenuFX, false, null );

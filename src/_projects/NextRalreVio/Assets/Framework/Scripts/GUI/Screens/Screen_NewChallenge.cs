@@ -1,11 +1,9 @@
 using Framework.Audio;
 using Framework.GUI;
 using Framework.GUI.ScreenActions;
-using Framework.Network;
 using Framework.PlatformNetwork;
 using Framework.Utils;
 using RalreVio;
-using Network;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
