@@ -128,7 +128,7 @@ public class Screen_SelectGame : ScreenBehaviour
 		RalreVio.PersistenceManager.Instance.MultiplayerResult = false;
 		RalreVio.PersistenceManager.Instance.Multiplayer = false;
 			
-		GameManager.Instance.StartLP(false, false, true);
+		GameManager.Instance.StartLP(false, false, true, null);
 	}
 	
 	private void OnClickSlamDunkButton(GameObject go)

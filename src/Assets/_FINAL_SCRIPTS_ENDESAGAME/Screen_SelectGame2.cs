@@ -46,12 +46,12 @@ public class Screen_SelectGame2 : ScreenBehaviour
 	
 	public static void StartDialog(OnCloseDelegate _callback)
 	{
-		SingletonComponent<GameScreenManager>.Instance.GotoScreen(18, 0,
-		                                                          GotoScreenInfo.GotoScreenMode.PUSH_Top, 1,
-		                                                          GotoScreenInfo.ModalMode.None, -1);
 		Screen_SelectGame2 _screen = SingletonComponent<GameScreenManager>.Instance.GetScreen(18).GetComponent<Screen_SelectGame2>();
 		_screen.OnClose = _callback;
 		_screen.IsDialog = true;
+		SingletonComponent<GameScreenManager>.Instance.GotoScreen(18, 0,
+		                                                          GotoScreenInfo.GotoScreenMode.PUSH_Top, 1,
+		                                                          GotoScreenInfo.ModalMode.None, -1);
 	}
 
 	public override void SetupScreen()
@@ -247,7 +247,7 @@ public class Screen_SelectGame2 : ScreenBehaviour
 		RalreVio.PersistenceManager.Instance.MultiplayerResult = false;
 		RalreVio.PersistenceManager.Instance.Multiplayer = false;
 		
-		GameManager.Instance.StartLP(false, false, true);
+		GameManager.Instance.StartLP(false, false, true, null);
 	}
 	
 	private void PlaySlamdunks()

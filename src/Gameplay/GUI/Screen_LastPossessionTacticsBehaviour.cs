@@ -1285,7 +1285,7 @@ public class Screen_LastPossessionTacticsBehaviour : ScreenBehaviour
 	
     void OnClickBack( GameObject go )
 	{
-        Screen_DialogBehaviour.StartDialog("", "_EXIT_GAME_CONFIRMATION", BackConfirmed, Screen_DialogBehaviour.eDialogFlags.YES, 730, 516);
+        Screen_DialogBehaviour.StartDialog("", "_EXIT_GAME_CONFIRMATION", BackConfirmed, Screen_DialogBehaviour.eDialogFlags.ShowYes, 730, 516);
         AudioManager.Instance.CreateAudioAndPlay(GlobalParams._sndMenuOK, GlobalParams._sndChannelMenuFX, false);
 
     }

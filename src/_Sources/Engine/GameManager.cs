@@ -134,7 +134,7 @@ public class GameManager {
                         GameEventMgr.GameEvent gameEvent = GameEventMgr.Instance.FindEvent ( PersistenceManager.Instance.CurrentChallenge.GameEvent );
 
                         if ( gameEvent.TeamFilter.Count > 0 && ! gameEvent.TeamFilter.Contains ( PersistenceManager.Instance.Team ) && gameEvent.Type != "B" ) {
-                                Screen_DialogBehaviour.StartDialog ( string.Empty, "_CONTEST_NO_AVAILABLE_TEAM", _TeamFilterDlgCB, Screen_DialogBehaviour.eDialogFlags.OK_Cancel_Message, 730, 516 );
+                                Screen_DialogBehaviour.StartDialog ( string.Empty, "_CONTEST_NO_AVAILABLE_TEAM", _TeamFilterDlgCB, Screen_DialogBehaviour.eDialogFlags.ShowYes | Screen_DialogBehaviour.eDialogFlags.ShowCancel, 730, 516 );
                         } else {
                                 Start ( PersistenceManager.Instance.CurrentChallenge.Game );
                         }

@@ -70,7 +70,7 @@ public class Screen_Pause : ScreenBehaviour
 				_retryButton.isEnabled = false;
 			}
 		}
-		else if(!PersistenceManager.Instance.Multiplayer && (System.Object)game.GetType() != typeof(BasketballGameLastPossession))
+		else if(_retryEnabled && !PersistenceManager.Instance.Multiplayer && (System.Object)game.GetType() != typeof(BasketballGameLastPossession))
 		{
 			_retryButton.isEnabled = true;
 		}

@@ -74,7 +74,7 @@ public class Screen_LogoutConfirmation : Framework.GUI.ScreenBehaviour
 		PersistenceManager.Reset();
 		
 		//show mainMenuScreen
-		if(Screen_MainMenu3DBehaviour.ShowDialog(GotoScreenInfo.GotoScreenMode.PUSH_Remove_All,
+		if(!Screen_MainMenu3DBehaviour.ShowDialog(GotoScreenInfo.GotoScreenMode.PUSH_Remove_All,
 						ScreenAction.ScreenActionID.Transition_Center))
 		{
 			_exit = true;

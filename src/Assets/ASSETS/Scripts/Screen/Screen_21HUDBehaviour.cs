@@ -633,7 +633,7 @@ public class Screen_21HUDBehaviour : ScreenBehaviour
 
 	protected override void Back() 
 	{
-		Screen_Pause.ShowDialog();
+		OnTogglePauseButton();
 	}
 
 	public void OnClickCamPOVButton()

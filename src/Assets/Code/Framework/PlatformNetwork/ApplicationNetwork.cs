@@ -1004,7 +1004,7 @@ namespace Framework.PlatformNetwork
 
         void _OnDialogFBLinkQuestionCLose(Screen_DialogBehaviour.eDialogResult result)
         {
-            if (result == Screen_DialogBehaviour.eDialogResult.BUTTON_YES)
+            if (result == Screen_DialogBehaviour.eDialogResult.YES)
             {
                 Cmd_LinkFacebookUsers();
             }
@@ -1028,7 +1028,7 @@ namespace Framework.PlatformNetwork
                 {
                     if (string.IsNullOrEmpty(_loginInfo.FacebookId))
                     {
-                        Screen_DialogBehaviour.StartDialog(string.Empty, "_FACEBOOK_ASK_FOR_LINKING", new Screen_DialogBehaviour.OnCloseDelegate(_OnDialogFBLinkQuestionCLose), Screen_DialogBehaviour.eDialogFlags.IDF_YES | Screen_DialogBehaviour.eDialogFlags.IDF_NO | Screen_DialogBehaviour.eDialogFlags.IDF_FORCE_ALIGN_VERTICAL, 730, 516);
+                        Screen_DialogBehaviour.StartDialog(string.Empty, "_FACEBOOK_ASK_FOR_LINKING", new Screen_DialogBehaviour.OnCloseDelegate(_OnDialogFBLinkQuestionCLose), Screen_DialogBehaviour.eDialogFlags.ShowYes | Screen_DialogBehaviour.eDialogFlags.ShowNo | Screen_DialogBehaviour.eDialogFlags.AlignVertical, 730, 516);
                     }
                     else if (FacebookValbeza.Instance.UserData != null && !string.IsNullOrEmpty(FacebookValbeza.Instance.UserData.id) &&
                              FacebookValbeza.Instance.UserData.id == _loginInfo.FacebookId && IsLoggedInRalreVio())

@@ -186,7 +186,7 @@ public class SlamDunkStatsCard : MonoBehaviour
 			Screen_DialogBehaviour.StartDialog( string.Empty,
 												Localization.Get("_NO_DUNK_REPLAY_DATA"),
 												null,
-												Screen_DialogBehaviour.eDialogFlags._ok | Screen_DialogBehaviour.eDialogFlags._modal | Screen_DialogBehaviour.eDialogFlags._pop,
+												Screen_DialogBehaviour.eDialogFlags.ShowYes | Screen_DialogBehaviour.eDialogFlags.IsPopUp,
 												730,
 												516 ); 
 			return;

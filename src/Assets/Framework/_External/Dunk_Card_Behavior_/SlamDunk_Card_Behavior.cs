@@ -126,7 +126,7 @@ public class SlamDunk_Card_Behavior : MonoBehaviour
             Screen_DialogBehaviour.StartDialog(string.Empty,
                                                "_BUY_DUNK_CONFIRMAION",
                                                new Screen_DialogBehaviour.OnCloseDelegate(OnDialogClose),
-                                               Screen_DialogBehaviour.eDialogFlags._ok | Screen_DialogBehaviour.eDialogFlags._cancel | Screen_DialogBehaviour.eDialogFlags._modal,
+                                               Screen_DialogBehaviour.eDialogFlags.ShowYes | Screen_DialogBehaviour.eDialogFlags.ShowCancel | Screen_DialogBehaviour.eDialogFlags.IsPopUp,
                                                730,
                                                516);
         }
@@ -134,7 +134,7 @@ public class SlamDunk_Card_Behavior : MonoBehaviour
 
     void OnDialogClose(Screen_DialogBehaviour.eDialogResult result)
     {
-        if (result == Screen_DialogBehaviour.eDialogResult._ok)
+        if (result == Screen_DialogBehaviour.eDialogResult.YES)
         {
             PersistenceManager.Instance.buyDunk(_dunkDef);
             refresh();

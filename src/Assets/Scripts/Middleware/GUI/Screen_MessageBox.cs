@@ -49,7 +49,7 @@ public class Screen_MessageBox : Framework.GUI.ScreenBehaviour
         base.Update();
         if (Enable && !ApplicationNetwork.Instance.HaveNetworkConnection())
         {
-            Screen_DialogBehaviour.StartDialog(string.Empty, "_NO_INTERNET_PROGRESS", _OnDialogCLose, Screen_DialogBehaviour.eDialogFlags.YES, 730, 516);
+            Screen_DialogBehaviour.StartDialog(string.Empty, "_NO_INTERNET_PROGRESS", _OnDialogCLose, Screen_DialogBehaviour.eDialogFlags.ShowYes, 730, 516);
         }
     }
 
@@ -114,7 +114,7 @@ public class Screen_MessageBox : Framework.GUI.ScreenBehaviour
 		else if (ApplicationNetwork.Instance.IsLogged ())
 		{
 			// input to lower
-			this.name = this.name.ToLower(CultureInfo.CurrentCulture);
+			_email.value = _email.value.ToLower(CultureInfo.CurrentCulture);
 
 			ApplicationNetwork.Instance.setLoginInfo(_email.value.ToLower(CultureInfo.CurrentCulture), _pass.value);
 			ApplicationNetwork.Instance.Cmd_UpdateCredentials();

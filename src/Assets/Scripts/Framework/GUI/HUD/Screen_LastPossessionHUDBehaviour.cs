@@ -733,7 +733,7 @@ public class Screen_LastPossessionHUDBehaviour : Framework.GUI.ScreenBehaviour {
 	
 	protected override void Back ()
 	{
-		Screen_Pause.ShowDialog();
+		OnTogglePauseButton();
 	}
 
 	//Button Events

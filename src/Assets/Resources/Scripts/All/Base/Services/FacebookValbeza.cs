@@ -215,6 +215,11 @@ namespace RalreVio
         {
             PerformFacebookAction(OnSharePlayerBuy);
         }
+
+        public void ShareMessage(string strMessage, string strImageURL)
+        {
+            PerformFacebookAction(delegate { PostFacebookMessage(strMessage, strImageURL); });
+        }
        
         private void OnFacebookLoginSuccess()
         {

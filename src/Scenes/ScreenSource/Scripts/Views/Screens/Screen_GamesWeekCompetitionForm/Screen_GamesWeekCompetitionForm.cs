@@ -116,7 +116,7 @@ public class Screen_GamesWeekCompetitionForm : ScreenBehaviour
 
 	private void OnLegalAdviseDlgConfirmation(Screen_DialogBehaviour.eDialogResult result)
 	{
-		if (result == Screen_DialogBehaviour.eDialogResult.AFFIRM_PRESSED && SingletonComponent<ApplicationNetwork>.Instance.IsLogged())
+		if (result == Screen_DialogBehaviour.eDialogResult.YES && SingletonComponent<ApplicationNetwork>.Instance.IsLogged())
 		{
 			this._loading.SetActive(true);
 			this._barrier.SetActive(true);
@@ -139,7 +139,7 @@ public class Screen_GamesWeekCompetitionForm : ScreenBehaviour
 		}
 		else
 		{
-			Screen_DialogBehaviour.StartDialog(string.Empty, "_PRIVACY_POLICY", new Screen_DialogBehaviour.OnCloseDelegate(this.OnLegalAdviseDlgConfirmation), Screen_DialogBehaviour.eDialogFlags.AF_OP__BUTTONS_NEG_POS_FLAGS, 730, 970);
+			Screen_DialogBehaviour.StartDialog(string.Empty, "_PRIVACY_POLICY", new Screen_DialogBehaviour.OnCloseDelegate(this.OnLegalAdviseDlgConfirmation), Screen_DialogBehaviour.eDialogFlags.ShowYes | Screen_DialogBehaviour.eDialogFlags.ShowNo, 730, 970);
 		}
 	}
 }

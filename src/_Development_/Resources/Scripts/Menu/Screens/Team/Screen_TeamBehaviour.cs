@@ -127,6 +127,10 @@ public class Screen_TeamBehaviour : ScreenBehaviour
 		} else {
 			SingletonComponent<GameScreenManager>.Instance.CloseScreen(this.gameObject, (int)ScreenAction.ScreenActionID.Transition_Left);
 		}
+
+		if (_callback != null) {
+			_callback(false);
+		}
     }
 
     public override void Awake()
@@ -326,10 +330,12 @@ public class Screen_TeamBehaviour : ScreenBehaviour
             }
 			
 			_selectedPlayerDesc = TeamsData.Instance.getTeam( SelectedTeam.name ).Players[ _selectedPlayerIdx ];
+			OnCloseHandler callback = _callback;
+			_callback = null;
 			Back();
 
-			if (_callback != null) {
-				_callback(true);
+			if (callback != null) {
+				callback(true);
 			}
 
             _ChangeTeamShoot.gameObject.SetActive(false);
@@ -450,10 +456,6 @@ public class Screen_TeamBehaviour : ScreenBehaviour
     {
 		Back();
 		_selectedPlayerDesc = null;
-		
-		if (_callback != null) {
-			_callback(false);
-		}
     }
 	
     void setupDataScreen()
