@@ -1,0 +1,211 @@
+// Stands in for the Unity engine: components, behaviours and the MonoBehaviour life cycle, coroutines and Invoke.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        internal GameObject _gameObject;
+
+        public GameObject gameObject { get { return _gameObject; } }
+        public Transform transform { get { return _gameObject == null ? null : _gameObject.transform; } }
+        public override string name { get { return _gameObject == null ? base.name : _gameObject.name; } set { if (_gameObject != null) _gameObject.name = value; } }
+        public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
+
+        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
+        public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
+        public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
+        public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
+        public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
+        public Component GetComponentInChildren(Type type) { return _gameObject.GetComponentInChildren(type); }
+        public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return _gameObject.GetComponentsInChildren(type, includeInactive); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
+        public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(false); }
+
+        public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
+        public void SendMessage(string methodName, SendMessageOptions options) { _gameObject.SendMessage(methodName, options); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _gameObject.SendMessage(methodName, value, options); }
+        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _gameObject.SendMessageUpwards(methodName, value, options); }
+        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _gameObject.BroadcastMessage(methodName, value, options); }
+
+        internal override void DestroyNow()
+        {
+            if (_destroyed || this is Transform) return;
+            Detach(_gameObject.activeInHierarchy);
+        }
+
+        internal virtual void Detach(bool wasActive)
+        {
+            Behaviour b = this as Behaviour;
+            if (b != null && b._awoken)
+            {
+                if (wasActive && b.enabled) b.Deactivate();
+                if (this is MonoBehaviour) Messages.Call(this, "OnDestroy");
+            }
+            _gameObject._components.Remove(this);
+            _destroyed = true;
+        }
+    }
+
+    public class Behaviour : Component
+    {
+        [SerializeField] private bool m_Enabled = true;
+        [NonSerialized] internal bool _awoken;
+
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set
+            {
+                if (value == m_Enabled) return;
+                m_Enabled = value;
+                if (!_awoken || _gameObject == null || !_gameObject.activeInHierarchy) return;
+                if (value) Enable(); else Deactivate();
+            }
+        }
+
+        public bool isActiveAndEnabled { get { return m_Enabled && _gameObject != null && _gameObject.activeInHierarchy; } }
+
+        internal void Activate()
+        {
+            if (!_awoken)
+            {
+                _awoken = true;
+                if (this is MonoBehaviour) Messages.Call(this, "Awake");
+                if (_destroyed || !_gameObject.activeInHierarchy) return;
+            }
+            if (m_Enabled) Enable();
+        }
+
+        internal virtual void Enable() { if (this is MonoBehaviour) Messages.Call(this, "OnEnable"); }
+        internal virtual void Deactivate()
+        {
+            if (!(this is MonoBehaviour)) return;
+            Messages.Call(this, "OnDisable");
+            if (!_gameObject.activeInHierarchy) EngineHost.StopCoroutines((MonoBehaviour)this, null);
+        }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        [NonSerialized] internal bool _started;
+
+        public static void print(object message) { Debug.Log(message); }
+
+        public Coroutine StartCoroutine(IEnumerator routine) { return Begin(routine, null); }
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            object result;
+            Messages.Call(this, methodName, value, out result);
+            return result is IEnumerator ? Begin((IEnumerator)result, methodName) : null;
+        }
+
+        Coroutine Begin(IEnumerator routine, string methodName)
+        {
+            if (!_gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
+            var c = new Coroutine(this, routine, methodName);
+            EngineHost.AddCoroutine(c);
+            c.Step();
+            return c;
+        }
+
+        public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, methodName); }
+        public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutine(this, routine); }
+        public void StopCoroutine(Coroutine routine) { if (routine != null) routine._done = true; }
+        public void StopAllCoroutines() { EngineHost.StopCoroutines(this, null); }
+
+        public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time, -1f); }
+        public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.AddInvoke(this, methodName, time, repeatRate); }
+        public void CancelInvoke() { EngineHost.CancelInvoke(this, null); }
+        public void CancelInvoke(string methodName) { EngineHost.CancelInvoke(this, methodName); }
+        public bool IsInvoking(string methodName) { return EngineHost.IsInvoking(this, methodName); }
+    }
+
+    public class YieldInstruction
+    {
+        internal virtual bool keepWaiting { get { return false; } }
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float _seconds;
+        public WaitForSeconds(float seconds) { _seconds = seconds; }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool isDone { get; internal set; }
+        public float progress { get { return isDone ? 1f : 0f; } }
+        public int priority { get; set; }
+        public bool allowSceneActivation { get; set; }
+        internal override bool keepWaiting { get { return !isDone; } }
+    }
+
+    // A running coroutine: a stack of enumerators (a yielded IEnumerator runs nested) and what the top one waits for.
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal readonly MonoBehaviour _owner;
+        internal readonly string _methodName;
+        internal readonly IEnumerator _routine;
+        readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
+        object _wait;
+        int _yieldFrame = -1;
+        float _resumeAt;
+        internal bool _done;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        {
+            _owner = owner;
+            _routine = routine;
+            _methodName = methodName;
+            _stack.Push(routine);
+        }
+
+        internal override bool keepWaiting { get { return !_done; } }
+
+        internal void Step()
+        {
+            if (_done) return;
+            if (_yieldFrame >= 0)
+            {
+                if (Time.frameCount <= _yieldFrame || Time.time < _resumeAt) return;
+                YieldInstruction y = _wait as YieldInstruction;
+                if (y != null && y.keepWaiting) return;
+            }
+            _wait = null;
+            _resumeAt = 0f;
+            while (true)
+            {
+                IEnumerator top = _stack.Peek();
+                bool more;
+                try { more = top.MoveNext(); }
+                catch (Exception e) { Debug.LogException(e); _done = true; return; }
+                if (_done) return;
+                if (!more)
+                {
+                    _stack.Pop();
+                    if (_stack.Count == 0) { _done = true; return; }
+                    continue;
+                }
+                object current = top.Current;
+                if (current is IEnumerator) { _stack.Push((IEnumerator)current); continue; }
+                _yieldFrame = Time.frameCount;
+                WaitForSeconds seconds = current as WaitForSeconds;
+                if (seconds != null) _resumeAt = Time.time + seconds._seconds;
+                else _wait = current;
+                return;
+            }
+        }
+    }
+}

@@ -1,0 +1,94 @@
+// Stands in for the Unity engine: assets loaded by path. Text data comes from the Resources folders copied beside the
+// program; art that isn't here (prefabs, materials, textures, sounds, animations) comes back as a blank placeholder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        internal byte[] _bytes = new byte[0];
+        public string text { get { return System.Text.Encoding.UTF8.GetString(_bytes); } }
+        public byte[] bytes { get { return _bytes; } }
+        public override string ToString() { return text; }
+    }
+
+    public static class Resources
+    {
+        static readonly string[] TextExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv" };
+        static readonly Dictionary<string, Object> _loaded = new Dictionary<string, Object>();
+
+        static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
+
+        public static Object Load(string path) { return Load(path, null); }
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            string key = path + "|" + (systemTypeInstance == null ? "" : systemTypeInstance.Name);
+            Object found;
+            if (_loaded.TryGetValue(key, out found)) return found;
+            string file = TextFile(path);
+            if (file != null && (systemTypeInstance == null || systemTypeInstance.IsAssignableFrom(typeof(TextAsset))))
+                found = ReadText(file);
+            else if (systemTypeInstance != typeof(TextAsset))
+                found = Placeholder(path, systemTypeInstance);
+            _loaded[key] = found;
+            return found;
+        }
+
+        public static Object[] LoadAll(string path)
+        {
+            string dir = Path.Combine(Root, path);
+            var all = new List<Object>();
+            if (Directory.Exists(dir))
+            {
+                var files = new List<string>(Directory.GetFiles(dir, "*", SearchOption.AllDirectories));
+                files.Sort(StringComparer.Ordinal);
+                foreach (string f in files)
+                    if (Array.IndexOf(TextExtensions, Path.GetExtension(f).ToLowerInvariant()) >= 0) all.Add(ReadText(f));
+            }
+            return all.ToArray();
+        }
+
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
+
+        internal static void Clear() { _loaded.Clear(); }
+
+        static string TextFile(string path)
+        {
+            foreach (string ext in TextExtensions)
+            {
+                string f = Path.Combine(Root, path + ext);
+                if (File.Exists(f)) return f;
+            }
+            return null;
+        }
+
+        static TextAsset ReadText(string file)
+        {
+            return new TextAsset { name = Path.GetFileNameWithoutExtension(file), _bytes = File.ReadAllBytes(file) };
+        }
+
+        // A blank asset of the asked type, or of the kind the folder names; a prefab is an empty GameObject outside the scene.
+        static Object Placeholder(string path, Type type)
+        {
+            string name = Path.GetFileName(path);
+            if (type == null) type = Guess(path.ToLowerInvariant());
+            if (type == typeof(GameObject) || type == typeof(Object)) return new GameObject(name, false);
+            if (typeof(Component).IsAssignableFrom(type)) return new GameObject(name, false).AddComponent(type);
+            var asset = (Object)Activator.CreateInstance(type, true);
+            asset.name = name;
+            return asset;
+        }
+
+        static Type Guess(string path)
+        {
+            foreach (KeyValuePair<string, Type> kind in Kinds) if (path.Contains(kind.Key)) return kind.Value;
+            return typeof(GameObject);
+        }
+
+        static readonly KeyValuePair<string, Type>[] Kinds = { };
+    }
+}

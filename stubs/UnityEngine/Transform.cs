@@ -1,0 +1,130 @@
+// Stands in for the Unity engine: the transform hierarchy with world and local position, rotation and scale.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Transform : Component, IEnumerable
+    {
+        internal readonly List<Transform> _children = new List<Transform>();
+        private Transform _parent;
+
+        public Vector3 localPosition = Vector3.zero;
+        public Quaternion localRotation = Quaternion.identity;
+        public Vector3 localScale = Vector3.one;
+
+        public Transform parent
+        {
+            get { return _parent; }
+            set { SetParent(value, true); }
+        }
+
+        public void SetParent(Transform parent) { SetParent(parent, true); }
+        public void SetParent(Transform parent, bool worldPositionStays)
+        {
+            Vector3 p = position;
+            Quaternion r = rotation;
+            bool was = gameObject.activeInHierarchy;
+            SetParentRaw(parent);
+            if (worldPositionStays) { position = p; rotation = r; }
+            if (was != gameObject.activeInHierarchy) GameObject.Propagate(gameObject, !was);
+        }
+
+        internal void SetParentRaw(Transform parent)
+        {
+            if (_parent != null) _parent._children.Remove(this);
+            _parent = parent;
+            if (parent != null) parent._children.Add(this);
+        }
+
+        public Transform root { get { return _parent == null ? this : _parent.root; } }
+        public int childCount { get { return _children.Count; } }
+        public Transform GetChild(int index) { return _children[index]; }
+        public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
+        public bool IsChildOf(Transform parent) { for (Transform t = this; t != null; t = t._parent) if (t == parent) return true; return false; }
+        public void DetachChildren() { foreach (Transform c in _children.ToArray()) c.parent = null; }
+
+        public Transform Find(string name)
+        {
+            Transform t = this;
+            foreach (string part in name.Split('/'))
+            {
+                Transform next = null;
+                foreach (Transform c in t._children) if (c.name == part) { next = c; break; }
+                if (next == null) return null;
+                t = next;
+            }
+            return t;
+        }
+        public Transform FindChild(string name) { return Find(name); }
+
+        public Vector3 position
+        {
+            get { return _parent == null ? localPosition : _parent.TransformPoint(localPosition); }
+            set { localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
+        }
+
+        public Quaternion rotation
+        {
+            get { return _parent == null ? localRotation : _parent.rotation * localRotation; }
+            set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
+        }
+
+        public Vector3 lossyScale { get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); } }
+
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+
+        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
+        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+
+        public Vector3 TransformPoint(Vector3 point)
+        {
+            Vector3 p = localPosition + localRotation * Vector3.Scale(localScale, point);
+            return _parent == null ? p : _parent.TransformPoint(p);
+        }
+        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
+
+        public Vector3 InverseTransformPoint(Vector3 point)
+        {
+            Vector3 p = _parent == null ? point : _parent.InverseTransformPoint(point);
+            p = Quaternion.Inverse(localRotation) * (p - localPosition);
+            return new Vector3(Div(p.x, localScale.x), Div(p.y, localScale.y), Div(p.z, localScale.z));
+        }
+
+        static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
+
+        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
+        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
+
+        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
+        public void Translate(Vector3 translation, Space relativeTo)
+        {
+            position += relativeTo == Space.World ? translation : TransformDirection(translation);
+        }
+
+        public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
+        public void Rotate(Vector3 eulerAngles, Space relativeTo)
+        {
+            Quaternion q = Quaternion.Euler(eulerAngles);
+            if (relativeTo == Space.Self) localRotation = localRotation * q;
+            else rotation = q * rotation;
+        }
+        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) { Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo); }
+        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
+        {
+            if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
+            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+        }
+
+        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
+        public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
+        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
+            Vector3 direction = worldPosition - position;
+            if (direction.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(direction, worldUp);
+        }
+    }
+}
