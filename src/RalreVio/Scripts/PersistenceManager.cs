@@ -529,8 +529,8 @@ namespace RalreVio
 			
 			json.Add("Coins",Convert.ToString(Coins));
 			json.Add("Camera",Convert.ToString(Camera));
-			json.Add("Tutorial3P",Convert.ToString(tuto1));
-			json.Add("Tutorial21",Convert.ToString(tuto0));
+			json.Add("Tutorial3P",Convert.ToString(tuto0));
+			json.Add("Tutorial21",Convert.ToString(tuto1));
 			json.Add("TutorialLastPossession",Convert.ToString(tuto2));
 			json.Add("TutorialDunkContest",Convert.ToString(tuto3));
 			json.Add("Tutorial3PLanderex",Convert.ToString(tuto4));
@@ -628,7 +628,7 @@ namespace RalreVio
 			}
 			
 			string language=(string)json["Language"];
-			Localization.language="Localization/"+language;
+			Localization.language=language;
 			
 			if (string.IsNullOrEmpty(Localization.language)) {
 				Localization.language="Localization/"+Localization.knownLanguages[0];

@@ -1125,7 +1125,7 @@ namespace Framework.PlatformNetwork
                 _loginInfo.Credentials = jsonclass[k_Attrib_ValbezaUser].AsInt;
       
 
-                if (_loginInfo.Credentials > 0 && jsonclass[k_Attrib_UserName].Equals(_loginInfo.PlatformUser) == false)
+                if (_loginInfo.Credentials > 0 && jsonclass[k_Attrib_UserName].Value.Equals(_loginInfo.PlatformUser) == false)
                 {
                     var tempfbId = _loginInfo.FacebookId;
                     _loginInfo.PlatformUser = (string) jsonclass[k_Attrib_UserName];
@@ -1269,7 +1269,7 @@ namespace Framework.PlatformNetwork
             if (success == 0)
             {
                 _loginInfo.FacebookId = FacebookValbeza.Instance.UserData.id;
-                JSONSerializer.SaveJSONObjectToFile("Network/UserGuestData.json", _loginInfo);
+                JSONSerializer.SaveJSONObjectToFile("UserGuestData.json", _loginInfo);
 
                 if (OnLoginFacebookEvent != null)
                 {

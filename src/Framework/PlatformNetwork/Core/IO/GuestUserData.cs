@@ -54,7 +54,7 @@ namespace Framework.PlatformNetwork
                 Password = string.Empty;
             }
 
-            FacebookId = (string)json["facebookId"];
+            FacebookId = (string)json["FacebookId"];
             if( FacebookId == null )
             {
                 FacebookId = string.Empty;
@@ -83,7 +83,7 @@ namespace Framework.PlatformNetwork
                 ValbezaPass = string.Empty;
             }
 
-            FacebookId = (string)json["facebookId"];
+            FacebookId = (string)json["FacebookId"];
             if( FacebookId == null )
             {
                 FacebookId = string.Empty;
