@@ -14,6 +14,13 @@ namespace UnityEngine
         public override string name { get { return _gameObject == null ? base.name : _gameObject.name; } set { if (_gameObject != null) _gameObject.name = value; } }
         public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
 
+        public Renderer renderer { get { return _gameObject.renderer; } }
+        public Rigidbody rigidbody { get { return _gameObject.rigidbody; } }
+        public Collider collider { get { return _gameObject.collider; } }
+        public Camera camera { get { return _gameObject.camera; } }
+        public Animation animation { get { return _gameObject.animation; } }
+        public ParticleSystem particleSystem { get { return _gameObject.particleSystem; } }
+
         public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
         public Component GetComponent(string type) { return _gameObject.GetComponent(type); }

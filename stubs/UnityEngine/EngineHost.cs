@@ -29,6 +29,7 @@ namespace UnityEngine
         static float _fixedAccumulator;
 
         public static float DeltaTime = 1f / 30f;
+        public static float FloorHeight;
         public static bool QuitRequested;
         public static bool NetworkAvailable = Environment.GetEnvironmentVariable("NO_NETWORK") == null;
 
@@ -90,6 +91,7 @@ namespace UnityEngine
                 Time.fixedTime += Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
                 Broadcast("FixedUpdate");
+                Physics.Simulate(Time.fixedDeltaTime);
                 Time.deltaTime = dt;
             }
             RunStarts();

@@ -35,6 +35,13 @@ namespace UnityEngine
         public Transform transform { get { return _transform; } }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return _activeSelf; } }
+
+        public Renderer renderer { get { return GetComponent<Renderer>(); } }
+        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+        public Collider collider { get { return GetComponent<Collider>(); } }
+        public Camera camera { get { return GetComponent<Camera>(); } }
+        public Animation animation { get { return GetComponent<Animation>(); } }
+        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
         public bool activeInHierarchy { get { return _inScene && ActiveChain; } }
         internal bool ActiveChain { get { return _activeSelf && (_transform.parent == null || _transform.parent.gameObject.ActiveChain); } }
 

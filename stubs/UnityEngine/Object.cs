@@ -80,7 +80,7 @@ namespace UnityEngine
             GameObject source = original as GameObject ?? (original is Component ? ((Component)original).gameObject : null);
             if (source == null)
             {
-                Object asset = (Object)original.MemberwiseClone();
+                Object asset = original is Material ? new Material((Material)original) : (Object)original.MemberwiseClone();
                 asset.name = original.name + "(Clone)";
                 return asset;
             }

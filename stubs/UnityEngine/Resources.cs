@@ -89,6 +89,10 @@ namespace UnityEngine
             return typeof(GameObject);
         }
 
-        static readonly KeyValuePair<string, Type>[] Kinds = { };
+        static readonly KeyValuePair<string, Type>[] Kinds =
+        {
+            new KeyValuePair<string, Type>("material", typeof(Material)),
+            new KeyValuePair<string, Type>("texture", typeof(Texture2D)),
+        };
     }
 }

@@ -1,0 +1,71 @@
+// Stands in for the Unity engine: web requests, and the Android bridge, which answers defaults as there is no Android here.
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    // A request that runs in the background and is done on a later frame; with EngineHost.NetworkAvailable off, http fails.
+    public sealed class WWW : YieldInstruction, IDisposable
+    {
+        static readonly HttpClient _http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        readonly Task<byte[]> _task;
+        readonly int _startFrame;
+
+        public string url { get; private set; }
+
+        public WWW(string url)
+        {
+            this.url = url;
+            _startFrame = Time.frameCount;
+            _task = Fetch(url);
+        }
+
+        static Task<byte[]> Fetch(string url)
+        {
+            if (url.StartsWith("file://")) return Task.Run(() => File.ReadAllBytes(new Uri(url).LocalPath));
+            if (!EngineHost.NetworkAvailable) return Task.FromException<byte[]>(new IOException("Could not resolve host: network unreachable"));
+            return _http.GetByteArrayAsync(url);
+        }
+
+        public bool isDone { get { return _task.IsCompleted && Time.frameCount > _startFrame; } }
+        public float progress { get { return isDone ? 1f : 0f; } }
+        internal override bool keepWaiting { get { return !isDone; } }
+
+        public string error
+        {
+            get
+            {
+                if (!isDone || !_task.IsFaulted) return null;
+                Exception e = _task.Exception.GetBaseException();
+                return e.Message;
+            }
+        }
+        public byte[] bytes { get { return isDone && _task.Status == TaskStatus.RanToCompletion ? _task.Result : new byte[0]; } }
+        public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
+        public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
+        public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
+        public void Dispose() { }
+
+        public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
+    }
+
+    public class AndroidJavaObject : IDisposable
+    {
+        public AndroidJavaObject(string className, params object[] args) { }
+        public void Call(string methodName, params object[] args) { }
+        public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
+        public void CallStatic(string methodName, params object[] args) { }
+        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
+        public FieldType Get<FieldType>(string fieldName) { return default(FieldType); }
+        public void Set<FieldType>(string fieldName, FieldType val) { }
+        public FieldType GetStatic<FieldType>(string fieldName) { return default(FieldType); }
+        public void Dispose() { }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+}
