@@ -239,6 +239,7 @@ public class GameScreenManager : Framework.Utils.SingletonComponent<GameScreenMa
 	}
 	private void	Start()
     {
+		GotoScreen((int)ScreenID.Main, (int)ChannelID.Screens);
 	}
 	
 	// Update is called once per frame

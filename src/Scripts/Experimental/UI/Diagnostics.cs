@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 
-namespace Framework.Debug
+namespace Framework.Debugging
 {
 	public class Diagnostics
 	{

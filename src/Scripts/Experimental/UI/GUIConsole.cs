@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace Framework.Debug
+namespace Framework.Debugging
 {
 	public class GUIConsole : MonoBehaviour
 	{

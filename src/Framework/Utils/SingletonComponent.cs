@@ -1,0 +1,20 @@
+using UnityEngine;
+
+namespace Framework.Utils
+{
+	public class SingletonComponent<T> : MonoBehaviour where T : MonoBehaviour
+	{
+		// The one component of this type in the scene, registered on Awake
+		public static T _Instance = null;
+
+		public static T Instance
+		{
+			get { return _Instance; }
+		}
+
+		protected virtual void Awake()
+		{
+			_Instance = this as T;
+		}
+	}
+}
