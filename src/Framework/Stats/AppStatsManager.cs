@@ -1,5 +1,4 @@
 using Framework.Utils;
-using Framework.Resources;
 using UnityEngine;
 
 namespace Framework.Stats
@@ -56,7 +55,7 @@ namespace Framework.Stats
             }
         }
         
-        public void NewEvent(string category, string eventName, string label, int value)
+        public void NewEvent(string category, string eventName, string label, int value = 1)
         {
             foreach( IAppStatsProvider statsProvider in _providers )
             {

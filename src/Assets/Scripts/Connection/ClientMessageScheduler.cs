@@ -314,7 +314,7 @@ namespace RalreVio
 						string strCommand = (string)message.JSONData["Command"];
 						bool bDoIt = true;
 	
-						if (queue.Delivery == ClientMessageQueue.MessageDelivery.Synchronous)
+						if (queue.Delivery == ClientMessageQueue.MessageDelivery.OneByOne)
 						{
 							// If queue is in sync mode
 							// and

@@ -272,7 +272,7 @@ namespace Framework.PlatformNetwork
                     }
                 }
 
-                TwitterValbeza.Instance.Init(OnSocialMediaFeedbackMessage);
+                Twitter.Instance.Init();
                 FacebookValbeza.Instance.Init(OnSocialMediaFeedbackMessage);
             }
         }

@@ -1,4 +1,3 @@
-using SmartLocalization;
 using Prime31;
 using System.Collections;
 using System.Collections.Generic;
@@ -128,7 +127,7 @@ namespace RalreVio
 
         private void OnShareMultipayerResult()
         {
-            StartCoroutine(PostTwitterMessage("Tri... tri... ¡TRIIIPLE! El reto de los 3 puntos es mío. #AllStarsRalreVio", "Twitter/twitter_3p_multiplayerchallenge"));
+            StartCoroutine(PostTwitterMessage("Tri... tri... ¡TRIIIPLE! El reto de los 3 puntos es mío. #AllStarsRalreVio", "Twitter/twitter_3p_multiplayerchallenge.png"));
         }
 
         private void OnShareIndividualRank()

@@ -1,0 +1,14 @@
+namespace Framework.PlatformNetwork
+{
+    public interface IPlatformNetworkSocial
+    {
+    }
+
+    public interface IPlatformNetworkFriends
+    {
+    }
+
+    public interface IPlatformNetworkScore
+    {
+    }
+}

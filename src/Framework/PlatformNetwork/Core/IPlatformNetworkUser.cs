@@ -1,0 +1,6 @@
+namespace Framework.PlatformNetwork
+{
+    public interface IPlatformNetworkUser
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Framework.PlatformNetwork.Listeners
+{
+    public interface IPlatformNetworkGameListener
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Framework.PlatformNetwork.Listeners
+{
+    public interface IPlatformNetworkSocialListener
+    {
+        void OnGetFriendsSuccess(List<FacebookFriend> friends);
+    }
+}
