@@ -17,7 +17,7 @@ namespace com.shephertz.app42.paas.sdk.csharp
         {
             public string UserName, Password, ProfileName, Email = "", FacebookId = "", Team = "", Player = "0", BoughtDunks = "", DeviceId = "", Phone = "", PushService = "True";
             public int Credentials, Coins = StartingCoins;
-            public JSONNode Stats = new JSONClass(), PlayersBought = new JSONClass();
+            public JObject Stats = new JSONClass(), PlayersBought = new JSONClass();
             public Dictionary<string, string[]> GameEvents = new Dictionary<string, string[]>();
         }
 
@@ -26,7 +26,7 @@ namespace com.shephertz.app42.paas.sdk.csharp
             public int Id;
             public Account Challenger, Challenged;
             public string Game, GameEvent, TeamChallenger, TeamChallenged, PlayerChallenger, PlayerChallenged;
-            public Dictionary<string, JSONNode> Results = new Dictionary<string, JSONNode>();
+            public Dictionary<string, JObject> Results = new Dictionary<string, JObject>();
         }
 
         // Server settings: the version clients must run (null: the one the game ships) and the maintenance switch.
@@ -36,7 +36,7 @@ namespace com.shephertz.app42.paas.sdk.csharp
         private static List<Account> _accounts = new List<Account>();
         private static List<Challenge> _challenges = new List<Challenge>();
         private static Dictionary<string, KeyValuePair<string, int>> _league = new Dictionary<string, KeyValuePair<string, int>>();
-        private static List<JSONNode> _gameEvents = new List<JSONNode>();
+        private static List<JObject> _gameEvents = new List<JObject>();
         private static HashSet<string> _gamesWeekEmails = new HashSet<string>();
         private static int _lastId;
         private static Random _random = new Random(42);
@@ -70,7 +70,7 @@ namespace com.shephertz.app42.paas.sdk.csharp
             return Find(a => a.FacebookId == facebookId) != null;
         }
 
-        internal static JSONNode Run(JSONClass request)
+        internal static JObject Run(JSONClass request)
         {
             JSONClass answer = new JSONClass();
             answer.Add("Command", request["Command"].Value);
@@ -294,7 +294,7 @@ namespace com.shephertz.app42.paas.sdk.csharp
                         JSONClass j = Describe(c);
                         j.Add("Pending", IsPending(c) ? "1" : "0");
                         JSONClass results = new JSONClass();
-                        foreach (KeyValuePair<string, JSONNode> result in c.Results)
+                        foreach (KeyValuePair<string, JObject> result in c.Results)
                             results.Add(result.Key, result.Value);
                         j.Add("Result", results);
                         list.Add(j);
@@ -335,7 +335,7 @@ namespace com.shephertz.app42.paas.sdk.csharp
                 case "GetGameEvents":
                 {
                     JArray list = new JArray();
-                    foreach (JSONNode gameEvent in _gameEvents)
+                    foreach (JObject gameEvent in _gameEvents)
                     {
                         string id = gameEvent["Game"].Value, game = gameEvent["TargetGame"].Value;
                         JSONClass ranking = new JSONClass();
