@@ -55,7 +55,7 @@ namespace Framework.Stats
             }
         }
         
-        public void NewEvent(string category, string eventName, string label, int value)
+        public void NewEvent(string category, string eventName, string label, int value = 1)
         {
             foreach( IAppStatsProvider statsProvider in _providers )
             {
