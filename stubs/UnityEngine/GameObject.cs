@@ -212,26 +212,29 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, MethodInfo> _cache = new Dictionary<string, MethodInfo>();
 
-        internal static MethodInfo Find(Type type, string name)
+        // The most derived method of that name; of its overloads, the one taking an argument when one is given.
+        internal static MethodInfo Find(Type type, string name, bool withArgument = false)
         {
-            string key = type.FullName + ":" + name;
+            string key = type.FullName + ":" + name + ":" + withArgument;
             MethodInfo found;
             if (_cache.TryGetValue(key, out found)) return found;
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition) { found = m; break; }
+                {
+                    int count = m.GetParameters().Length;
+                    if (m.Name != name || count > 1 || m.IsGenericMethodDefinition) continue;
+                    if (found == null || (count == 1) == withArgument) found = m;
+                }
             _cache[key] = found;
             return found;
         }
-
-        internal static bool Has(object target, string name) { return Find(target.GetType(), name) != null; }
 
         internal static bool Call(object target, string name, object value = null) { object result; return Call(target, name, value, out result); }
 
         internal static bool Call(object target, string name, object value, out object result)
         {
             result = null;
-            MethodInfo m = Find(target.GetType(), name);
+            MethodInfo m = Find(target.GetType(), name, value != null);
             if (m == null) return false;
             ParameterInfo[] ps = m.GetParameters();
             object[] args = ps.Length == 0 ? null : new[] { value ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };

@@ -179,7 +179,10 @@ namespace UnityEngine
         public void SetPixels32(Color32[] colors) { _pixels = (Color32[])colors.Clone(); }
         public void Apply() { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
-        public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
+        // The image file isn't decoded: the texture keeps its bytes and hands them back when encoded.
+        byte[] _image = new byte[0];
+        public bool LoadImage(byte[] data) { _image = data ?? new byte[0]; return _image.Length > 0; }
+        public byte[] EncodeToPNG() { return _image; }
     }
 
     public class RenderTexture : Texture
