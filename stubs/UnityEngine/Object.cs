@@ -65,16 +65,12 @@ namespace UnityEngine
             return all.Length > 0 ? all[0] : null;
         }
 
-        public static Object Instantiate(Object original) { return Clone(original); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object copy = Clone(original);
-            Transform t = copy is GameObject ? ((GameObject)copy).transform : copy is Component ? ((Component)copy).transform : null;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return copy;
-        }
+        public static Object Instantiate(Object original) { return Clone(original, null, null); }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation); }
 
-        static Object Clone(Object original)
+        // A copy of the whole object (its children, components and their serialized fields, references inside it pointing
+        // at the copy), placed and then woken as a new scene object; any other asset is copied as it is.
+        static Object Clone(Object original, Vector3? position, Quaternion? rotation)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original is Component ? ((Component)original).gameObject : null);
@@ -89,8 +85,8 @@ namespace UnityEngine
             foreach (KeyValuePair<Object, Object> pair in map)
                 if (pair.Key is Component && !(pair.Key is Transform)) CopyFields((Component)pair.Key, (Component)pair.Value, map);
             copy.name = source.name + "(Clone)";
-            copy.transform.localPosition = source.transform.position;
-            copy.transform.localRotation = source.transform.rotation;
+            copy.transform.localPosition = position ?? source.transform.position;
+            copy.transform.localRotation = rotation ?? source.transform.rotation;
             EngineHost.AddToScene(copy);
             copy.WakeUp();
             return original is GameObject ? copy : map[original];
