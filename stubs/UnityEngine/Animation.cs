@@ -1,6 +1,5 @@
 // Stands in for the Unity engine: Mecanim's Animator and the legacy Animation with their clocks, and AnimationCurve.
 // No pose is computed: the animator keeps its parameters and its current state, whose normalized time runs with the clock.
-using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 
@@ -10,14 +9,12 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal int _fullHash, _shortHash;
+        internal int _fullHash;
         internal float _normalizedTime, _length;
 
         public int nameHash { get { return _fullHash; } }
         public float normalizedTime { get { return _normalizedTime; } }
         public float length { get { return _length; } }
-        public bool loop { get { return false; } }
-        public bool IsName(string name) { int h = Animator.StringToHash(name); return h == _fullHash || h == _shortHash; }
     }
 
     public enum AvatarTarget { Root, Body, LeftFoot, RightFoot, LeftHand, RightHand }
@@ -26,9 +23,7 @@ namespace UnityEngine
 
     public struct MatchTargetWeightMask
     {
-        public Vector3 positionXYZWeight;
-        public float rotationWeight;
-        public MatchTargetWeightMask(Vector3 positionXYZWeight, float rotationWeight) { this.positionXYZWeight = positionXYZWeight; this.rotationWeight = rotationWeight; }
+        public MatchTargetWeightMask(Vector3 positionXYZWeight, float rotationWeight) { }
     }
 
     public class Animator : Behaviour
@@ -36,19 +31,15 @@ namespace UnityEngine
         const float StateLength = 1f;
         [System.NonSerialized] readonly Dictionary<int, float> _floats = new Dictionary<int, float>();
         [System.NonSerialized] readonly Dictionary<int, bool> _bools = new Dictionary<int, bool>();
-        [System.NonSerialized] readonly Dictionary<int, int> _ints = new Dictionary<int, int>();
         [System.NonSerialized] readonly Dictionary<int, AnimatorStateInfo> _states = new Dictionary<int, AnimatorStateInfo>();
         [System.NonSerialized] readonly Dictionary<int, float> _stateStart = new Dictionary<int, float>();
 
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
-        public bool applyRootMotion = true;
 
         public Vector3 rootPosition { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rootRotation { get { return transform.rotation; } set { transform.rotation = value; } }
         public Vector3 deltaPosition { get { return Vector3.zero; } }
-        public Quaternion deltaRotation { get { return Quaternion.identity; } }
-        public bool isHuman { get { return true; } }
 
         // Unity's hash of a state or parameter name: CRC-32 of its UTF-8 bytes.
         public static int StringToHash(string name)
@@ -64,18 +55,12 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) { _floats[StringToHash(name)] = value; }
         public void SetFloat(int id, float value) { _floats[id] = value; }
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(name, value); }
-        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-        public float GetFloat(int id) { float v; return _floats.TryGetValue(id, out v) ? v : 0f; }
         public void SetBool(string name, bool value) { _bools[StringToHash(name)] = value; }
         public void SetBool(int id, bool value) { _bools[id] = value; }
         public bool GetBool(string name) { return GetBool(StringToHash(name)); }
         public bool GetBool(int id) { bool v; return _bools.TryGetValue(id, out v) && v; }
-        public void SetInteger(string name, int value) { _ints[StringToHash(name)] = value; }
-        public int GetInteger(string name) { int v; return _ints.TryGetValue(StringToHash(name), out v) ? v : 0; }
         public void SetTrigger(string name) { _bools[StringToHash(name)] = true; }
         public void SetTrigger(int id) { _bools[id] = true; }
-        public void ResetTrigger(string name) { _bools[StringToHash(name)] = false; }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Enter(stateName, 0, layer, normalizedTime); }
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) { Enter(null, stateNameHash, layer, normalizedTime); }
@@ -86,13 +71,7 @@ namespace UnityEngine
         {
             if (layer < 0) layer = 0;
             var info = new AnimatorStateInfo { _length = StateLength };
-            if (stateName != null)
-            {
-                string full = stateName.Contains(".") ? stateName : "Base Layer." + stateName;
-                info._fullHash = StringToHash(full);
-                info._shortHash = StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1));
-            }
-            else info._fullHash = info._shortHash = hash;
+            info._fullHash = stateName == null ? hash : StringToHash(stateName.Contains(".") ? stateName : "Base Layer." + stateName);
             AnimatorStateInfo current;
             bool same = _states.TryGetValue(layer, out current) && current._fullHash == info._fullHash;
             _states[layer] = info;
@@ -112,29 +91,17 @@ namespace UnityEngine
             info._normalizedTime = (Time.time - start) * speed / StateLength;
             return info;
         }
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
         public bool IsInTransition(int layerIndex) { return false; }
 
         public void MatchTarget(Vector3 matchPosition, Quaternion matchRotation, AvatarTarget targetBodyPart, MatchTargetWeightMask weightMask, float startNormalizedTime, float targetNormalizedTime = 1f) { }
         public void SetIKPositionWeight(AvatarIKGoal goal, float value) { }
         public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { }
-        public void SetIKRotationWeight(AvatarIKGoal goal, float value) { }
-        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { }
-        public void SetLookAtWeight(float weight) { }
-        public void SetLookAtPosition(Vector3 lookAtPosition) { }
 
         // Without the rig, every bone stands at the body's root.
         public Transform GetBoneTransform(HumanBodyBones humanBoneId) { return transform; }
     }
 
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-
-    public class AnimationClip : Object
-    {
-        public float length = 1f;
-        public WrapMode wrapMode;
-    }
 
     public class AnimationState
     {
@@ -142,19 +109,11 @@ namespace UnityEngine
         internal bool _playing;
         internal float _start;
 
-        public string name { get; internal set; }
         public float speed = 1f;
         public float length = 1f;
-        public float weight = 1f;
-        public bool enabled { get { return _playing; } set { _playing = value; } }
         public WrapMode wrapMode;
-        public AnimationClip clip;
 
-        public float time
-        {
-            get { return _playing ? (Time.time - _start) * speed : 0f; }
-            set { _start = Time.time - value / (speed == 0f ? 1e-6f : speed); }
-        }
+        float time { get { return _playing ? (Time.time - _start) * speed : 0f; } set { _start = Time.time - value / (speed == 0f ? 1e-6f : speed); } }
         public float normalizedTime { get { return time / length; } set { time = value * length; } }
 
         internal bool Running
@@ -168,11 +127,9 @@ namespace UnityEngine
     }
 
     // Legacy animation: named clips that play for their length.
-    public class Animation : Behaviour, IEnumerable
+    public class Animation : Behaviour
     {
         [System.NonSerialized] readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
-        public AnimationClip clip;
-        public bool playAutomatically = true;
         public WrapMode wrapMode;
 
         public AnimationState this[string name]
@@ -180,21 +137,17 @@ namespace UnityEngine
             get
             {
                 AnimationState s;
-                if (!_states.TryGetValue(name, out s)) _states[name] = s = new AnimationState { _owner = this, name = name };
+                if (!_states.TryGetValue(name, out s)) _states[name] = s = new AnimationState { _owner = this };
                 return s;
             }
         }
 
-        public IEnumerator GetEnumerator() { return new List<AnimationState>(_states.Values).GetEnumerator(); }
-        public int GetClipCount() { return _states.Count; }
-        public void AddClip(AnimationClip clip, string newName) { this[newName].clip = clip; this[newName].length = clip.length; }
-
         public bool isPlaying { get { foreach (AnimationState s in _states.Values) if (s.Running) return true; return false; } }
         public bool IsPlaying(string name) { AnimationState s; return _states.TryGetValue(name, out s) && s.Running; }
 
-        public bool Play() { return Play(clip != null ? clip.name : "Default"); }
-        public bool Play(PlayMode mode) { return Play(); }
-        public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
+        // The default clip is the art's: it plays under its own name here.
+        public bool Play() { return Play("Default"); }
+        public bool Play(string animation)
         {
             foreach (AnimationState other in _states.Values) other._playing = false;
             AnimationState s = this[animation];
@@ -202,10 +155,6 @@ namespace UnityEngine
             s._start = Time.time;
             return true;
         }
-        public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) { Play(animation, mode); }
-        public void Stop() { foreach (AnimationState s in _states.Values) s._playing = false; }
-        public void Stop(string name) { this[name]._playing = false; }
-        public void Sample() { }
     }
 
     public struct Keyframe
@@ -220,19 +169,6 @@ namespace UnityEngine
         public Keyframe[] keys;
 
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
-
-        public int length { get { return keys.Length; } }
-        public Keyframe this[int index] { get { return keys[index]; } }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        }
 
         // Cubic Hermite between the keys around the time, held flat outside them.
         public float Evaluate(float time)

@@ -25,24 +25,15 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Write(LogType.Log, message); }
-        public static void Log(object message, Object context) { Write(LogType.Log, message); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
         public static void LogError(object message) { Write(LogType.Error, message); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
-        public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
         public static void Break() { }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
 
         static void Write(LogType type, object message)
         {
             string text = message == null ? "Null" : message.ToString();
             if (type == LogType.Log) Console.Out.WriteLine(text); else Console.Error.WriteLine(type + ": " + text);
-            Application.Logged(text, type);
         }
     }
 
@@ -52,15 +43,9 @@ namespace UnityEngine
 
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-        static LogCallback _logCallback;
-
         public static string persistentDataPath { get; internal set; } = Path.GetTempPath();
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static SystemLanguage systemLanguage
         {
             get
@@ -78,38 +63,12 @@ namespace UnityEngine
         {
             get { return EngineHost.NetworkAvailable ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; }
         }
-        public static string loadedLevelName { get; internal set; } = "";
-        public static int targetFrameRate { get; set; }
-        public static bool runInBackground { get; set; }
 
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
         public static void Quit() { EngineHost.QuitRequested = true; }
 
-        public static void RegisterLogCallback(LogCallback handler) { _logCallback = handler; }
-        internal static void Logged(string text, LogType type) { if (_logCallback != null) _logCallback(text, "", type); }
-        internal static void ResetLogCallback() { _logCallback = null; }
-
         public static void LoadLevel(string name) { EngineHost.LoadScene(name, false); }
-        public static void LoadLevelAdditive(string name) { EngineHost.LoadScene(name, true); }
-        public static AsyncOperation LoadLevelAsync(string name) { return EngineHost.LoadSceneAsync(name, false); }
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return EngineHost.LoadSceneAsync(name, true); }
-    }
-
-    // Saved preferences, kept in memory for the run.
-    public static class PlayerPrefs
-    {
-        internal static readonly Dictionary<string, object> _values = new Dictionary<string, object>();
-
-        public static bool HasKey(string key) { return _values.ContainsKey(key); }
-        public static void DeleteKey(string key) { _values.Remove(key); }
-        public static void DeleteAll() { _values.Clear(); }
-        public static void Save() { }
-        public static void SetInt(string key, int value) { _values[key] = value; }
-        public static void SetFloat(string key, float value) { _values[key] = value; }
-        public static void SetString(string key, string value) { _values[key] = value; }
-        public static int GetInt(string key, int defaultValue = 0) { object v; return _values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { object v; return _values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
-        public static string GetString(string key, string defaultValue = "") { object v; return _values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
     }
 
     public static class Random
@@ -125,11 +84,6 @@ namespace UnityEngine
         {
             get { float a = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); }
         }
-        public static Vector3 onUnitSphere
-        {
-            get { float z = Range(-1f, 1f), a = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(1f - z * z); return new Vector3(r * Mathf.Cos(a), r * Mathf.Sin(a), z); }
-        }
-        public static Vector3 insideUnitSphere { get { return onUnitSphere * Mathf.Pow(value, 1f / 3f); } }
         public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
     }
 
@@ -143,12 +97,10 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1280;
-        public static int height { get; private set; } = 720;
-        public static float dpi { get { return 96f; } }
+        public static int width { get { return 1280; } }
+        public static int height { get { return 720; } }
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }

@@ -1,10 +1,10 @@
 // The host's part of the Unity engine stand-in, not Unity's API: what Unity's player does around the scripts.
 // The start program and the tests drive the game through it:
-// - EngineHost.Reset(): destroys every object, clears the scene, resets Time (time 0, timeScale 1), Input, PlayerPrefs
-//   (kept in memory), the Random seed, and points Application.persistentDataPath at a fresh temp folder unless the
-//   environment variable PERSISTENT_DATA_PATH is set.
+// - EngineHost.Reset(): destroys every object, clears the scene, resets Time (time 0, timeScale 1), Input and the Random
+//   seed, and points Application.persistentDataPath at a fresh temp folder unless the environment variable
+//   PERSISTENT_DATA_PATH is set.
 // - EngineHost.RegisterScene(name, build): Application.LoadLevel(name) and LoadLevelAdditiveAsync(name) run the builder
-//   (LoadLevel first destroys the objects not marked DontDestroyOnLoad); the async load runs at the start of the next frame.
+//   (LoadLevel first destroys the scene's objects); the async load runs at the start of the next frame.
 // - EngineHost.Frame(): one frame on the fixed step EngineHost.DeltaTime (1/30 s): pending Awake/OnEnable/Start,
 //   FixedUpdate (every Time.fixedDeltaTime of game time) and the physics step, Update, coroutines, Invokes, LateUpdate,
 //   then the destroys. EngineHost.Frames(n) and EngineHost.RunFor(seconds) stop early once Application.Quit() set QuitRequested.
@@ -23,13 +23,12 @@ namespace UnityEngine
         static readonly List<GameObject> _scene = new List<GameObject>();
         static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         static readonly List<Invocation> _invokes = new List<Invocation>();
-        static readonly List<KeyValuePair<Object, float>> _destroys = new List<KeyValuePair<Object, float>>();
+        static readonly List<Object> _destroys = new List<Object>();
         static readonly List<Pending> _loads = new List<Pending>();
         static readonly Dictionary<string, Action> _scenes = new Dictionary<string, Action>();
         static float _fixedAccumulator;
 
         public static float DeltaTime = 1f / 30f;
-        public static float FloorHeight;
         public static bool QuitRequested;
         public static bool NetworkAvailable = Environment.GetEnvironmentVariable("NO_NETWORK") == null;
 
@@ -50,11 +49,8 @@ namespace UnityEngine
             Time.timeScale = 1f;
             Time.fixedDeltaTime = 0.02f;
             Input.Reset();
-            PlayerPrefs.DeleteAll();
             Random.seed = 0;
             Resources.Clear();
-            Application.ResetLogCallback();
-            Application.loadedLevelName = "";
             Application.persistentDataPath = NewDataPath();
         }
 
@@ -103,12 +99,12 @@ namespace UnityEngine
             {
                 if (i.Owner._destroyed) { _invokes.Remove(i); continue; }
                 if (i.Time > Time.time) continue;
-                if (i.Rate > 0f) i.Time += i.Rate; else _invokes.Remove(i);
+                i.Time += i.Rate;
                 Messages.Call(i.Owner, i.Method);
             }
             Broadcast("LateUpdate");
-            foreach (KeyValuePair<Object, float> d in _destroys.ToArray())
-                if (d.Value <= Time.time) { _destroys.Remove(d); Object.DestroyImmediate(d.Key); }
+            foreach (Object d in _destroys.ToArray()) Object.DestroyImmediate(d);
+            _destroys.Clear();
         }
 
         public static void Frames(int n) { for (int i = 0; i < n && !QuitRequested; i++) Frame(); }
@@ -168,10 +164,9 @@ namespace UnityEngine
             if (!additive)
             {
                 foreach (GameObject go in SceneObjects())
-                    if (go.transform.parent == null && !go._keepOnLoad) go.DestroyNow();
+                    if (go.transform.parent == null) go.DestroyNow();
                 Time._levelLoadTime = Time.time;
             }
-            Application.loadedLevelName = name;
             build();
         }
 
@@ -192,7 +187,7 @@ namespace UnityEngine
         }
         internal static void RemoveFromScene(GameObject go) { _scene.Remove(go); }
 
-        internal static void ScheduleDestroy(Object obj, float time) { _destroys.Add(new KeyValuePair<Object, float>(obj, time)); }
+        internal static void ScheduleDestroy(Object obj) { _destroys.Add(obj); }
 
         internal static void AddCoroutine(Coroutine c) { _coroutines.Add(c); }
         internal static void StopCoroutines(MonoBehaviour owner, string methodName)
@@ -200,22 +195,10 @@ namespace UnityEngine
             foreach (Coroutine c in _coroutines)
                 if (c._owner == owner && (methodName == null || c._methodName == methodName)) c._done = true;
         }
-        internal static void StopCoroutine(MonoBehaviour owner, System.Collections.IEnumerator routine)
-        {
-            foreach (Coroutine c in _coroutines) if (c._owner == owner && c._routine == routine) c._done = true;
-        }
 
         internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate)
         {
             _invokes.Add(new Invocation { Owner = owner, Method = method, Time = Time.time + time, Rate = rate });
-        }
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            _invokes.RemoveAll(i => i.Owner == owner && (method == null || i.Method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return _invokes.Exists(i => i.Owner == owner && (method == null || i.Method == method));
         }
     }
 }

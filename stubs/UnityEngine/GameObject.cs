@@ -9,19 +9,13 @@ namespace UnityEngine
     {
         internal readonly List<Component> _components = new List<Component>();
         internal bool _activeSelf = true;
-        internal bool _keepOnLoad;
         internal bool _inScene;
         private readonly Transform _transform;
 
         public int layer;
-        public string tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, bool inScene)
         {
@@ -41,7 +35,7 @@ namespace UnityEngine
         public Collider collider { get { return GetComponent<Collider>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
-        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+
         public bool activeInHierarchy { get { return _inScene && ActiveChain; } }
         internal bool ActiveChain { get { return _activeSelf && (_transform.parent == null || _transform.parent.gameObject.ActiveChain); } }
 
@@ -94,24 +88,14 @@ namespace UnityEngine
             return null;
         }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in _components) if (!c._destroyed && c.GetType().Name == type) return c;
-            return null;
-        }
-
-        public Component[] GetComponents(Type type) { return ToArray<Component>(Collect(type, false, false)); }
         public T[] GetComponents<T>() { return ToArray<T>(Collect(typeof(T), false, false)); }
 
-        public Component GetComponentInChildren(Type type)
+        public T GetComponentInChildren<T>()
         {
-            List<Component> all = Collect(type, true, false);
-            return all.Count > 0 ? all[0] : null;
+            List<Component> all = Collect(typeof(T), true, false);
+            return all.Count > 0 ? (T)(object)all[0] : default(T);
         }
-        public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return ToArray<Component>(Collect(type, true, includeInactive)); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return ToArray<T>(Collect(typeof(T), true, includeInactive)); }
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
         List<Component> Collect(Type type, bool children, bool includeInactive)
         {
@@ -153,8 +137,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }

@@ -7,28 +7,23 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Backspace = 8, Return = 13, Escape = 27,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        KeypadMinus = 269, KeypadPlus = 270, KeypadEnter = 271,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
+        A = 97, B, C,
+        KeypadMinus = 269, KeypadPlus = 270,
         Mouse0 = 323, Mouse1, Mouse2
     }
 
     public sealed class Gyroscope
     {
         public bool enabled { get; set; }
-        public Quaternion attitude { get { return Quaternion.identity; } }
     }
 
     public static class Input
@@ -39,18 +34,14 @@ namespace UnityEngine
         static readonly Gyroscope _gyro = new Gyroscope();
 
         public static Vector3 mousePosition { get; private set; }
-        public static bool multiTouchEnabled { get; set; }
         public static Gyroscope gyro { get { return _gyro; } }
 
-        public static bool GetKey(KeyCode key) { return _held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return _down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return _up.Contains(key); }
-        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButton(int button) { return _held.Contains(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonDown(int button) { return _down.Contains(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonUp(int button) { return _up.Contains(KeyCode.Mouse0 + button); }
 
         public static int touchCount { get { return _touches.Length; } }
-        public static Touch[] touches { get { return (Touch[])_touches.Clone(); } }
         public static Touch GetTouch(int index) { return _touches[index]; }
 
         // The host's: a key (or mouse button, KeyCode.Mouse0...) held or released from now on.

@@ -29,21 +29,11 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) { return !(a == b); }
         public static implicit operator bool(Object o) { return !IsNull(o); }
 
-        public static void Destroy(Object obj) { Destroy(obj, 0f); }
-        public static void Destroy(Object obj, float t)
-        {
-            if (IsNull(obj)) return;
-            EngineHost.ScheduleDestroy(obj, Time.time + t);
-        }
+        // Destroyed at the end of the frame.
+        public static void Destroy(Object obj) { if (!IsNull(obj)) EngineHost.ScheduleDestroy(obj); }
         public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) obj.DestroyNow(); }
 
         internal virtual void DestroyNow() { _destroyed = true; }
-
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
-            if (go != null) go.transform.root.gameObject._keepOnLoad = true;
-        }
 
         public static Object[] FindObjectsOfType(Type type)
         {
@@ -97,7 +87,6 @@ namespace UnityEngine
             var copy = new GameObject(source.name, false);
             copy._activeSelf = source._activeSelf;
             copy.layer = source.layer;
-            copy.tag = source.tag;
             map[source] = copy;
             map[source.transform] = copy.transform;
             copy.transform.SetParentRaw(parent);
@@ -149,5 +138,4 @@ namespace UnityEngine
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
     public enum Space { World, Self }
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 }

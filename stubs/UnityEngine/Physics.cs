@@ -1,5 +1,5 @@
 // Stands in for the Unity engine's physics, without a physics engine: rigidbodies fall under gravity onto the floor
-// (y = EngineHost.FloorHeight), and ray and sphere casts test the enabled colliders' world bounds. Also the geometry values.
+// (y = 0), and ray and sphere casts test the enabled colliders' world bounds. Also the geometry values.
 using System;
 using System.Collections.Generic;
 
@@ -21,12 +21,10 @@ namespace UnityEngine
         public float distance;
 
         public Plane(Vector3 inNormal, Vector3 inPoint) { normal = inNormal.normalized; distance = -Vector3.Dot(normal, inPoint); }
-        public Plane(Vector3 inNormal, float d) { normal = inNormal.normalized; distance = d; }
         public Plane(Vector3 a, Vector3 b, Vector3 c) : this(Vector3.Cross(b - a, c - a), a) { }
 
         public float GetDistanceToPoint(Vector3 inPt) { return Vector3.Dot(normal, inPt) + distance; }
         public bool GetSide(Vector3 inPt) { return GetDistanceToPoint(inPt) > 0f; }
-        public bool SameSide(Vector3 a, Vector3 b) { return GetSide(a) == GetSide(b); }
 
         public bool Raycast(Ray ray, out float enter)
         {
@@ -55,13 +53,11 @@ namespace UnityEngine
             return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
         }
         public void Expand(float amount) { extents += new Vector3(amount, amount, amount) * 0.5f; }
-        public void Expand(Vector3 amount) { extents += amount * 0.5f; }
-        public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
-        public void Encapsulate(Bounds bounds) { Encapsulate(bounds.min); Encapsulate(bounds.max); }
-        public void SetMinMax(Vector3 min, Vector3 max) { extents = (max - min) * 0.5f; center = min + extents; }
-        public bool Intersects(Bounds other)
+        internal void Encapsulate(Vector3 point)
         {
-            return min.x <= other.max.x && max.x >= other.min.x && min.y <= other.max.y && max.y >= other.min.y && min.z <= other.max.z && max.z >= other.min.z;
+            Vector3 lo = Vector3.Min(min, point), hi = Vector3.Max(max, point);
+            extents = (hi - lo) * 0.5f;
+            center = lo + extents;
         }
 
         // Slab test of a ray against the box: the distance and the normal of the face it enters by.
@@ -88,8 +84,6 @@ namespace UnityEngine
             enter = tMin;
             return true;
         }
-        public bool IntersectRay(Ray ray) { float d; Vector3 n; return Cast(ray, out d, out n); }
-        public bool IntersectRay(Ray ray, out float distance) { Vector3 n; return Cast(ray, out distance, out n); }
 
         public override string ToString() { return "Center: " + center + ", Extents: " + extents; }
     }
@@ -100,17 +94,11 @@ namespace UnityEngine
         public Vector3 normal;
         public float distance;
         public Collider collider { get; internal set; }
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
-        public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
     }
 
     public class Collision
     {
         public Vector3 relativeVelocity { get; internal set; }
-        public Collider collider { get; internal set; }
-        public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
-        public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
     public struct LayerMask
@@ -123,57 +111,25 @@ namespace UnityEngine
         public static implicit operator LayerMask(int intVal) { return new LayerMask { value = intVal }; }
 
         public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(Names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < Names.Length ? Names[layer] : ""; }
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
-            return mask;
-        }
     }
 
     public class PhysicMaterial : Object
     {
         public float bounciness;
         public float dynamicFriction = 0.6f;
-        public float staticFriction = 0.6f;
     }
 
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
-        public PhysicMaterial sharedMaterial;
+        private PhysicMaterial _material;
 
-        public PhysicMaterial material
-        {
-            get { return sharedMaterial ?? (sharedMaterial = new PhysicMaterial()); }
-            set { sharedMaterial = value; }
-        }
-
-        public Rigidbody attachedRigidbody
-        {
-            get { for (Transform t = transform; t != null; t = t.parent) { var r = t.GetComponent<Rigidbody>(); if (r != null) return r; } return null; }
-        }
+        public PhysicMaterial material { get { return _material ?? (_material = new PhysicMaterial()); } set { _material = value; } }
 
         // A unit box at the object, scaled with it.
         public virtual Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
-        {
-            hitInfo = new RaycastHit();
-            float enter;
-            Vector3 normal;
-            if (!bounds.Cast(ray, out enter, out normal) || enter > distance) return false;
-            hitInfo = new RaycastHit { point = ray.GetPoint(enter), normal = normal, distance = enter, collider = this };
-            return true;
-        }
 
-        public Vector3 ClosestPointOnBounds(Vector3 position)
-        {
-            Bounds b = bounds;
-            return Vector3.Min(Vector3.Max(position, b.min), b.max);
-        }
 
         // The world box around a local box of this object (center and size in its own space).
         internal Bounds WorldBox(Vector3 localCenter, Vector3 localSize)
@@ -210,52 +166,20 @@ namespace UnityEngine
         }
     }
 
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center = Vector3.zero;
-        public float radius = 0.5f;
-        public float height = 2f;
-        public override Bounds bounds { get { return WorldBox(center, new Vector3(radius * 2f, height, radius * 2f)); } }
-    }
-
-    public class MeshCollider : Collider
-    {
-        public Mesh sharedMesh;
-    }
-
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2 }
 
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public Vector3 angularVelocity;
         public bool isKinematic;
-        public bool useGravity = true;
-        public float mass = 1f;
-        public float drag;
-        public float angularDrag = 0.05f;
         [NonSerialized] internal bool _onFloor;
 
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-
+        // A unit mass: a force acts over one fixed step.
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
-            if (isKinematic) return;
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force / mass * Time.fixedDeltaTime; break;
-                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: velocity += force / mass; break;
-                default: velocity += force; break;
-            }
+            if (!isKinematic) velocity += mode == ForceMode.VelocityChange || mode == ForceMode.Impulse ? force : force * Time.fixedDeltaTime;
         }
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
-        public void MovePosition(Vector3 position) { transform.position = position; }
-        public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
         public void WakeUp() { _onFloor = false; }
-        public void Sleep() { velocity = Vector3.zero; }
-        public bool IsSleeping() { return _onFloor && velocity.sqrMagnitude < 1e-4f; }
 
         float HalfHeight
         {
@@ -268,13 +192,12 @@ namespace UnityEngine
             }
         }
 
-        // One fixed step: gravity, drag, then the floor, which bounces the body back by its material's bounciness.
+        // One fixed step: gravity, then the floor, which bounces the body back by its material's bounciness.
         internal void Step(float dt)
         {
-            if (useGravity) velocity += Physics.gravity * dt;
-            if (drag > 0f) velocity *= Mathf.Max(0f, 1f - drag * dt);
+            velocity += Physics.gravity * dt;
             Vector3 p = transform.position + velocity * dt;
-            float floor = EngineHost.FloorHeight + HalfHeight;
+            float floor = HalfHeight;
             if (p.y <= floor && velocity.y <= 0f)
             {
                 p.y = floor;
@@ -301,7 +224,6 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~4;
-        public const int IgnoreRaycastLayer = 4;
 
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
@@ -312,38 +234,16 @@ namespace UnityEngine
                 if (!body.isKinematic) body.Step(dt);
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit hit;
-            return Raycast(new Ray(origin, direction), out hit, distance, layerMask);
-        }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
-            return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask);
-        }
-        public static bool Raycast(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit hit;
-            return Raycast(ray, out hit, distance, layerMask);
-        }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit[] hits = Cast(ray, 0f, distance, layerMask);
+            RaycastHit[] hits = Cast(new Ray(origin, direction), 0f, distance, layerMask);
             hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
             return hits.Length > 0;
         }
         public static RaycastHit[] RaycastAll(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return Cast(ray, 0f, distance, layerMask); }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Cast(new Ray(origin, direction), 0f, distance, layerMask);
-        }
         public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
             return Cast(new Ray(origin, direction), radius, distance, layerMask);
-        }
-        public static RaycastHit[] SphereCastAll(Ray ray, float radius, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Cast(ray, radius, distance, layerMask);
         }
 
         // The enabled colliders on the mask whose bounds, grown by the radius, the ray meets within the distance, nearest first.
@@ -371,20 +271,9 @@ namespace UnityEngine
         public bool enabled = true;
         public Mesh mesh;
         public float thickness = 0.2f;
-        public float friction = 0.5f;
-        public float density = 1f;
-        public float pressure;
-        public float collisionResponse;
-        public float attachmentResponse = 0.2f;
-        public float tearFactor;
-        public Vector3 externalAcceleration;
-        public Vector3 randomAcceleration;
         public void AttachToCollider(Collider collider, bool tearable = false, bool twoWayInteraction = false) { }
         public void AddForceAtPosition(Vector3 force, Vector3 position, float radius, ForceMode mode = ForceMode.Force) { }
     }
 
-    public class ClothRenderer : Renderer
-    {
-        public bool pauseWhenNotVisible;
-    }
+    public class ClothRenderer : Renderer { }
 }

@@ -7,17 +7,14 @@ using System.Threading.Tasks;
 namespace UnityEngine
 {
     // A request that runs in the background and is done on a later frame; with EngineHost.NetworkAvailable off, http fails.
-    public sealed class WWW : YieldInstruction, IDisposable
+    public sealed class WWW : YieldInstruction
     {
         static readonly HttpClient _http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         readonly Task<byte[]> _task;
         readonly int _startFrame;
 
-        public string url { get; private set; }
-
         public WWW(string url)
         {
-            this.url = url;
             _startFrame = Time.frameCount;
             _task = Fetch(url);
         }
@@ -30,7 +27,6 @@ namespace UnityEngine
         }
 
         public bool isDone { get { return _task.IsCompleted && Time.frameCount > _startFrame; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
         internal override bool keepWaiting { get { return !isDone; } }
 
         public string error
@@ -42,13 +38,10 @@ namespace UnityEngine
                 return e.Message;
             }
         }
-        public byte[] bytes { get { return isDone && _task.Status == TaskStatus.RanToCompletion ? _task.Result : new byte[0]; } }
+        byte[] bytes { get { return isDone && _task.Status == TaskStatus.RanToCompletion ? _task.Result : new byte[0]; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
-        public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
-        public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
-        public void Dispose() { }
-
-        public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
+        public Texture2D texture { get { return new Texture2D(2, 2) { _image = bytes }; } }
+        public void LoadImageIntoTexture(Texture2D tex) { tex._image = bytes; }
     }
 
     public class AndroidJavaObject : IDisposable
@@ -56,10 +49,7 @@ namespace UnityEngine
         public AndroidJavaObject(string className, params object[] args) { }
         public void Call(string methodName, params object[] args) { }
         public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
-        public void CallStatic(string methodName, params object[] args) { }
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
-        public FieldType Get<FieldType>(string fieldName) { return default(FieldType); }
-        public void Set<FieldType>(string fieldName, FieldType val) { }
         public FieldType GetStatic<FieldType>(string fieldName) { return default(FieldType); }
         public void Dispose() { }
     }

@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         internal byte[] _bytes = new byte[0];
         public string text { get { return System.Text.Encoding.UTF8.GetString(_bytes); } }
-        public byte[] bytes { get { return _bytes; } }
         public override string ToString() { return text; }
     }
 
@@ -24,7 +23,7 @@ namespace UnityEngine
         public static Object Load(string path) { return Load(path, null); }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
-        public static Object Load(string path, Type systemTypeInstance)
+        static Object Load(string path, Type systemTypeInstance)
         {
             string key = path + "|" + (systemTypeInstance == null ? "" : systemTypeInstance.Name);
             Object found;
