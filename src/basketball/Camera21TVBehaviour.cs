@@ -1,5 +1,4 @@
 using UnityEngine;
-using Events;
 using Framework.Utils;
 
 public class Camera21TVBehaviour : CameraBehaviour

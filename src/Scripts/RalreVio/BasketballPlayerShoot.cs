@@ -1,10 +1,8 @@
 using UnityEngine;
-using AppWarp;
 using System;
 using System.Linq;
 
-using RalreVio.MultiplayerCommon;
-using RalreVio.Framework.Utils;
+using Framework.Utils;
 
 namespace RalreVio {
 public abstract class BasketballPlayerShoot : BasketballPlayer

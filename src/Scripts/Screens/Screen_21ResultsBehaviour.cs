@@ -4,8 +4,6 @@ using RalreVio;
 using Framework.GUI;
 using Framework.GUI.ScreenActions;
 using Framework.Utils;
-using Framework.WebServices.DataObjects;
-using Framework.WebServices;
 using Framework.Audio;
 using Framework.PlatformNetwork;
 
@@ -136,7 +134,7 @@ public class Screen_21ResultsBehaviour : ScreenBehaviour
 
             if (game.GetType() == typeof(BasketballGame21))
             {
-                stats = (game as BasketballGame21).GetFinalResultStats(1, true);
+                stats = (game as BasketballGame21).GetFinalResultStats(1, true, false);
 
                 if (!PersistenceManager.Instance.TutorialEnabled[(int)GameScene.EGameScene.Game_21] && !game.GameCancelled && _Played_Games != game.GetSessionGamesPlayed())
                 {
@@ -251,7 +249,7 @@ public class Screen_21ResultsBehaviour : ScreenBehaviour
             stat._shotsDone += stats._stats[0]._nShotsAttempted;
             stat._shotsSuccess += stats._stats[0]._nShotsSuccess;
             stat._shotsClean += stats._stats[0]._nShotsClean;
-            if (stats._stats[0]._nFinalScore == 21)
+            if (stats._stats[0]._nPoints == 21)
             {
                 stat._times21++;
             }

@@ -7,8 +7,6 @@ using HutongGames.PlayMaker;
 using SimpleJSON;
 using Framework.Audio;
 using Framework.Stats;
-using Framework.Network.Responses;
-using Framework.Platform;
 using Framework.PlatformNetwork;
 
 public class BasketballGame21 : BasketballGameShoot
@@ -313,7 +311,7 @@ public class BasketballGame21 : BasketballGameShoot
 			if (_bInGame) return;
 			
 			BasketballGame.NotifyCurrentGame(this);
-			GameStart(PersistenceManager.Instance.TutorialEnabled[(int)PersistenceManager.GameId.Game21] && !PersistenceManager.Instance.Multiplayer ? GameMode.Tutorial : GameMode.QuickGame);
+			GameStart(PersistenceManager.Instance.TutorialEnabled[(int)GameManager.eGameType._21] && !PersistenceManager.Instance.Multiplayer ? GameMode.Tutorial : GameMode.Game);
 		}
 	}
 
@@ -400,7 +398,7 @@ public class BasketballGame21 : BasketballGameShoot
 		}
 		
 		// disable/enable rim cloth while tutorial popup is enabled
-		GameObject tutorialPopup = (GameObject)SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenIds.PopUpScreen);
+		GameObject tutorialPopup = (GameObject)SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.TutorialPopUp);
 		if ( tutorialPopup.activeSelf )
 		{
 			if (_fTimeScaleBeforeTutorialPopup < 0f)
@@ -529,7 +527,7 @@ public class BasketballGame21 : BasketballGameShoot
 	
 	private void UpdateSprintSetup()
 	{
-		Screen_PopUp popup = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenIds.PopUpScreen).GetComponent<Screen_PopUp>();
+		Screen_PopUp popup = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.TutorialPopUp).GetComponent<Screen_PopUp>();
 		if ( GetGameMode() != GameMode.Tutorial || ( GetGameMode() == GameMode.Tutorial && popup.Closed ) )
 		{
 			_fSprintSetupTimer += Time.deltaTime;
@@ -864,7 +862,7 @@ public class BasketballGame21 : BasketballGameShoot
 		_fsmGame.FsmVariables.GetFsmGameObject(PLAYMAKER_VAR_GAMEOBJECT_IA).Value = goIA;
 		
 		// create IA instance and initialize the player controller
-		_player21IA = new BasketballPlayer21( goIA, iaController, playerDesc, this, BasketballTeamSide.Own );
+		_player21IA = new BasketballPlayer21( goIA, iaController, iaDesc, this, BasketballTeamSide.Other );
 		_player21IA.SetShotAnimationStateName( AnimShootStateName );
 		_player21IA.SetAnimShotPrepareArmsDuration( PrepareArmsAnimLength );
 		_player21IA.OnPlayerStart();
@@ -1015,7 +1013,7 @@ public class BasketballGame21 : BasketballGameShoot
 	
 	public override BasketballGame.GameMode GetGameMode()
 	{
-		return _fsmGame.FsmVariables.GetFsmBool(PLAYMAKER_VAR_BOOL_TUTORIALMODE).Value ? GameMode.Tutorial : GameMode.QuickGame;
+		return _fsmGame.FsmVariables.GetFsmBool(PLAYMAKER_VAR_BOOL_TUTORIALMODE).Value ? GameMode.Tutorial : GameMode.Game;
 	}
 	
 	public override int GetSessionGamesPlayed()
@@ -1169,7 +1167,7 @@ public class BasketballGame21 : BasketballGameShoot
 				_queuePointsFeedbackMessages.Enqueue( 
 					new PointsFeedbackMessage(PointsFeedbackMessage.Type.Points, nBoardPoints, Localization.Get("_FEEDBACK_SHOT"), nComboLevel, Screen_21HUDBehaviour.FeedbackSpriteImage.ConsecutiveBalls1) );
 			}
-			else if ( shotResult._shotType == BallBehaviour.ShotType.Success_Net )
+			else if ( shotResult._shotType == BallBehaviour.ShotType.Success_Clean )
 			{
 				// count consecutive clean shots
 				if ( GetActivePlayer21() == _player21 )
@@ -1191,31 +1189,31 @@ public class BasketballGame21 : BasketballGameShoot
 				_queuePointsFeedbackMessages.Enqueue( 
 					new PointsFeedbackMessage(PointsFeedbackMessage.Type.Bonus, nCenturyPoints, Localization.Get("_SPELL") + ": " + nCurrentConsec + " " + Localization.Get("_BALLS") + "!", nComboLevel, Screen_21HUDBehaviour.FeedbackSpriteImage.ConsecutiveBalls3 ));
 			}
-			else if ( _nConsecutiveSuccessBalls == 5)
+			else if ( nCurrentConsec == 5)
 			{
 				nCenturyPoints += (nCleanInCurrentConsecutive > 0) ? 5500 : 2750;
 				_queuePointsFeedbackMessages.Enqueue( 
-					new PointsFeedbackMessage(PointsFeedbackMessage.Type.Bonus, nCenturyPoints, Localization.Get("_SPELL") + ": " + _nConsecutiveSuccessBalls + " " + Localization.Get("_BALLS") + "!", nComboLevel, Screen_21HUDBehaviour.FeedbackSpriteImage.ConsecutiveBalls5 ));
+					new PointsFeedbackMessage(PointsFeedbackMessage.Type.Bonus, nCenturyPoints, Localization.Get("_SPELL") + ": " + nCurrentConsec + " " + Localization.Get("_BALLS") + "!", nComboLevel, Screen_21HUDBehaviour.FeedbackSpriteImage.ConsecutiveBalls5 ));
 			}
-			else if ( _nConsecutiveSuccessBalls == 7 )
+			else if ( nCurrentConsec == 7 )
 			{
 				nCenturyPoints += (nCleanInCurrentConsecutive > 0) ? 11000 : 5750;
 				_queuePointsFeedbackMessages.Enqueue( 
-					new PointsFeedbackMessage(PointsFeedbackMessage.Type.Bonus, nCenturyPoints, Localization.Get("_SPELL") + ": " + _nConsecutiveSuccessBalls + " " + Localization.Get("_BALLS") + "!", nComboLevel, Screen_21HUDBehaviour.FeedbackSpriteImage.ConsecutiveBalls7 ));
+					new PointsFeedbackMessage(PointsFeedbackMessage.Type.Bonus, nCenturyPoints, Localization.Get("_SPELL") + ": " + nCurrentConsec + " " + Localization.Get("_BALLS") + "!", nComboLevel, Screen_21HUDBehaviour.FeedbackSpriteImage.ConsecutiveBalls7 ));
 				Spectators.StartWave( SpectatorsWaveEventDuration );
 			}
-			else if ( _nConsecutiveSuccessBalls == 9 )
+			else if ( nCurrentConsec == 9 )
 			{
-				nCenturyPoints += (_nCleanShotsInCurrentConsecutive > 0) ? 22000 : 12000;
+				nCenturyPoints += (nCleanInCurrentConsecutive > 0) ? 22000 : 12000;
 				_queuePointsFeedbackMessages.Enqueue( 
-					new PointsFeedbackMessage(PointsFeedbackMessage.Type.Bonus, nCenturyPoints, Localization.Get("_SPELL") + ": " + _nConsecutiveSuccessBalls + " " + Localization.Get("_BALLS") + "!", nComboLevel, Screen_21HUDBehaviour.FeedbackSpriteImage.ConsecutiveBalls9 ));
+					new PointsFeedbackMessage(PointsFeedbackMessage.Type.Bonus, nCenturyPoints, Localization.Get("_SPELL") + ": " + nCurrentConsec + " " + Localization.Get("_BALLS") + "!", nComboLevel, Screen_21HUDBehaviour.FeedbackSpriteImage.ConsecutiveBalls9 ));
 			}
 
 			Spectators.StartExcitement(2.0f, 3.0f, 2.0f);
 			
 
 			// shot easyness decrease
-			float fPerc = Mathf.Max( LowestEasyness, InitialShotEasyness - _nConsecutiveSuccessBalls * EasynessShotDecrease ); 
+			float fPerc = Mathf.Max( LowestEasyness, InitialShotEasyness - nCurrentConsec * EasynessShotDecrease ); 
 			_currentDifficulty = ShotDifficulty.Default * fPerc;
 
 			int nPlayerIndex = ( GetActivePlayer21() == _player21 ) ? 0 : 1;
@@ -1228,7 +1226,7 @@ public class BasketballGame21 : BasketballGameShoot
 			_resultStats._stats[ nPlayerIndex ]._nMaxConsecutive = Mathf.Max( nCurrentConsecutive, _resultStats._stats[ nPlayerIndex ]._nMaxConsecutive );
 			_resultStats._stats[ nPlayerIndex ]._nShotsAttempted++;
 			_resultStats._stats[ nPlayerIndex ]._nShotsSuccess++;
-			_resultStats._stats[ nPlayerIndex ]._nShotsClean += shotResult._shotType == BallBehaviour.ShotType.Success_Net ? 1 : 0;
+			_resultStats._stats[ nPlayerIndex ]._nShotsClean += shotResult._shotType == BallBehaviour.ShotType.Success_Clean ? 1 : 0;
 			
 			// fire effect
 			if ( GetComboLevel( nCurrentConsecutive-1 ) == COMBO_LEVEL_FIRE )
@@ -1328,7 +1326,7 @@ public class BasketballGame21 : BasketballGameShoot
 			_currentDifficulty = ShotDifficulty.Default * InitialShotEasyness;			
 			
 			// record score
-			int nPlayerIndex = ( GetActivePlayer21() == _player21 ) ? 0 : 1;
+			int nPlayerIndex = ( player == _player21 ) ? 0 : 1;
 			_resultStats._stats[ nPlayerIndex ]._nShotsAttempted++;
 			
 			// turn off player collider on spectacular shot
@@ -1529,7 +1527,7 @@ public class BasketballGame21 : BasketballGameShoot
 		
 		if ( GetGameMode() == GameMode.Tutorial )
 		{
-			GameObject tutorialScreen = (GameObject)SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenIds.PopUpScreen);
+			GameObject tutorialScreen = (GameObject)SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.TutorialPopUp);
 			if ( tutorialScreen.activeSelf )
 				SingletonComponent<GameScreenManager>.Instance.CloseScreen( tutorialScreen, 1 );
 		}
@@ -2370,7 +2368,7 @@ public class BasketballGame21 : BasketballGameShoot
 				return "Juego 21 multiplayer";
 			}
 		}
-		else if ( PersistenceManager.Instance.TutorialEnabled[ (int)PersistenceManager.GameId.Game21 ] )
+		else if ( PersistenceManager.Instance.TutorialEnabled[ (int)GameManager.eGameType._21 ] )
 		{
 			return "Juego 21 tutorial";
 		}

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Framework.GUI;
 using Framework.GUI.ScreenActions;
-using Framework.Platform;
 using RalreVio;
 
 public class Screen_21HUDBehaviour : ScreenBehaviour

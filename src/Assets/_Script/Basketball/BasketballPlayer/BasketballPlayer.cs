@@ -39,7 +39,7 @@ namespace RalreVio
             Material[] materials = player.GetComponentsInChildren<SkinnedMeshRenderer>()[0].materials;
 
             materials[0] = team.Material;
-            materials[1] = team.Players[0].Face;
+            materials[1] = playerDesc.Face;
             player.GetComponentsInChildren<SkinnedMeshRenderer>()[0].materials = materials;
             return player;
         }

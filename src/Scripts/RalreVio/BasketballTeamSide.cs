@@ -1,0 +1,9 @@
+namespace RalreVio
+{
+public enum BasketballTeamSide
+{
+	Own,
+	Other,
+}
+
+}

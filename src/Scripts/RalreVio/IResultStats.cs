@@ -1,0 +1,11 @@
+using SimpleJSON;
+
+namespace RalreVio
+{
+public interface IResultStats
+{
+	JSONClass serialize();
+	void deserialize(JSONClass obj);
+}
+
+}
