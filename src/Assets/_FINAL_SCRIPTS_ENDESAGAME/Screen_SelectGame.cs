@@ -1,12 +1,7 @@
 using UnityEngine;
 using Framework.Audio;
-using Framework.Entities;
 using Framework.GUI;
-using Framework.GUI.Buffer;
-using Framework.GUI.ControlInput;
-using Framework.GUI.LoadScreen;
 using Framework.GUI.ScreenActions;
-using Framework.GUI.StoreScreen;
 using Framework.Utils;
 using RalreVio;
 
@@ -133,7 +128,7 @@ public class Screen_SelectGame : ScreenBehaviour
 		RalreVio.PersistenceManager.Instance.MultiplayerResult = false;
 		RalreVio.PersistenceManager.Instance.Multiplayer = false;
 			
-		GameManager.Instance.StartLP(false, false, true);
+		GameManager.Instance.StartLP(false, false, true, null);
 	}
 	
 	private void OnClickSlamDunkButton(GameObject go)

@@ -127,6 +127,10 @@ public class Screen_TeamBehaviour : ScreenBehaviour
 		} else {
 			SingletonComponent<GameScreenManager>.Instance.CloseScreen(this.gameObject, (int)ScreenAction.ScreenActionID.Transition_Left);
 		}
+
+		if (_callback != null) {
+			_callback(false);
+		}
     }
 
     public override void Awake()
@@ -173,7 +177,7 @@ public class Screen_TeamBehaviour : ScreenBehaviour
 
     static public bool ShowDialog(GotoScreenInfo.GotoScreenMode gotoScreenMode, ScreenAction.ScreenActionID screenAction, OnCloseHandler callback = null, List<string> teamFilter = null, Dictionary<string, List<int>> playerBlackListFilter = null)
     {
-        bool result = SingletonComponent<GameScreenManager>.Instance.GotoScreen(	(int)ScreenID.SCREEN_SELECT_PLAYERS, 
+        bool result = SingletonComponent<GameScreenManager>.Instance.GotoScreen(	(int)GameScreenManager.ScreenID.SelectTeam, 
                                                                                     0, 
                                                                                     gotoScreenMode, 
                                                                                     (int)screenAction, 
@@ -183,7 +187,7 @@ public class Screen_TeamBehaviour : ScreenBehaviour
 		
 		Debug.Log ("ENTRAMOS POR EL SHOW DIALOG A SELECCIONAR JUGADOR");
 		
-		Screen_TeamBehaviour screen = SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)ScreenID.SCREEN_SELECT_PLAYERS ).GetComponent<Screen_TeamBehaviour>();
+		Screen_TeamBehaviour screen = SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)GameScreenManager.ScreenID.SelectTeam ).GetComponent<Screen_TeamBehaviour>();
 
         screen._teamsFilter              = teamFilter;
         screen._playerBlackListFilter    = playerBlackListFilter;
@@ -321,15 +325,17 @@ public class Screen_TeamBehaviour : ScreenBehaviour
         if (_selectPlayerIcon.spriteName == "Icn_Accept")
         {
             // El cliente sólo podrá realizar selección de jugador en el contexto del screen de game creation.
-            if (_screenSource == null || _screenSource.ScreenID != (int)ScreenID.SCREEN_GAME_CREATION) {
+            if (_screenSource == null || _screenSource.ScreenID != (int)GameScreenManager.ScreenID.TacticsLastPossession) {
                 _DoPlayerSelection();
             }
 			
 			_selectedPlayerDesc = TeamsData.Instance.getTeam( SelectedTeam.name ).Players[ _selectedPlayerIdx ];
+			OnCloseHandler callback = _callback;
+			_callback = null;
 			Back();
 
-			if (_callback != null) {
-				_callback(true);
+			if (callback != null) {
+				callback(true);
 			}
 
             _ChangeTeamShoot.gameObject.SetActive(false);
@@ -339,11 +345,11 @@ public class Screen_TeamBehaviour : ScreenBehaviour
         else if (_selectPlayerIcon.spriteName == "Icn_Unlocked")
         {
 
-            Screen_BuyConfirmationBheaviour buy_confirmation_screen = SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)ScreenID.SCREEN_BUY_CONFIRMATION ).GetComponent<Screen_BuyConfirmationBheaviour>();
+            Screen_BuyConfirmationBheaviour buy_confirmation_screen = SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)GameScreenManager.ScreenID.Buy ).GetComponent<Screen_BuyConfirmationBheaviour>();
             buy_confirmation_screen.Player = _selectedPlayerIdx;
             buy_confirmation_screen.Team   = SelectedTeam.name;
 
-            SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)ScreenID.SCREEN_BUY_CONFIRMATION, 3, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);     
+            SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.Buy, 3, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);     
         }
         else if ((_selectedPlayerIdx == 2))
         {
@@ -355,7 +361,7 @@ public class Screen_TeamBehaviour : ScreenBehaviour
         }
         else
         {
-            SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)ScreenID.SCREEN_SHOP, 3, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
+            SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.Buy, 3, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
         }
 
 		SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay( GlobalParams._sndMenuOK, GlobalParams._sndChannelMenuFX, false, null );
@@ -450,10 +456,6 @@ public class Screen_TeamBehaviour : ScreenBehaviour
     {
 		Back();
 		_selectedPlayerDesc = null;
-		
-		if (_callback != null) {
-			_callback(false);
-		}
     }
 	
     void setupDataScreen()
