@@ -80,7 +80,7 @@ namespace UnityEngine
         {
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                    if (t != null && !t.IsAssignableFrom(componentType) && GetComponent(t) == null) AddComponent(t);
             Component c = AttachNew(componentType);
             Behaviour b = c as Behaviour;
             if (b != null && activeInHierarchy) b.Activate();
