@@ -216,7 +216,7 @@ public class BasketballGameDunkContest : BasketballGame
 		if(SingletonComponent<GameScreenManager>.Instance != null && SingletonComponent<GameScreenManager>.Instance.IsInitialized() && !_bInGame)
 		{
 			NotifyCurrentGame(this);
-			GameStart(PersistenceManager.Instance.TutorialEnabled[3] && !PersistenceManager.Instance.Multiplayer ? BasketballGame.GameMode.Tutorial : BasketballGame.GameMode.Normal);
+			GameStart(PersistenceManager.Instance.TutorialEnabled[3] && !PersistenceManager.Instance.Multiplayer ? BasketballGame.GameMode.Tutorial : BasketballGame.GameMode.Game);
 		}
 	}
 	
@@ -787,7 +787,7 @@ public class BasketballGameDunkContest : BasketballGame
 	
 	public override GameMode GetGameMode()
 	{
-		return _fsmGame.FsmVariables.GetFsmBool(PLAYMAKER_VAR_BOOL_TUTORIALMODE).Value ? BasketballGame.GameMode.Tutorial : BasketballGame.GameMode.Normal;
+		return _fsmGame.FsmVariables.GetFsmBool(PLAYMAKER_VAR_BOOL_TUTORIALMODE).Value ? BasketballGame.GameMode.Tutorial : BasketballGame.GameMode.Game;
 	}
 	
 	public override int GetSessionGamesPlayed()

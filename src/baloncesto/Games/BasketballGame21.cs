@@ -1299,7 +1299,7 @@ public class BasketballGame21 : BasketballGameShoot
 			// stop trail on last shot
 			if ( _ball != null )
 			{
-				BallEffect[] ballEffects = _ball.GetComponents<BallEffect>();
+				ballEffects = _ball.GetComponents<BallEffect>();
 				foreach (BallEffect effect in ballEffects)
 				{
 					if (effect.IsEffectEnabled()) effect.StopEffect();

@@ -35,7 +35,7 @@ public class BasketballGameLastPossession : BasketballGameShoot
 			if(!_bInGame)
 			{
 				NotifyCurrentGame(this);
-				GameStart(PersistenceManager.Instance.TutorialEnabled[2] && !PersistenceManager.Instance.Multiplayer ? GameMode.Tutorial : GameMode.Free);
+				GameStart(PersistenceManager.Instance.TutorialEnabled[2] && !PersistenceManager.Instance.Multiplayer ? GameMode.Tutorial : GameMode.Game);
 			}
 		}
 	}
@@ -784,7 +784,7 @@ public class BasketballGameLastPossession : BasketballGameShoot
 	/********************************************************************************/
 	public override GameMode GetGameMode()
 	{
-		return _fsmGame.FsmVariables.GetFsmBool(PLAYMAKER_VAR_BOOL_TUTORIALMODE).Value ? GameMode.Tutorial : GameMode.Free;
+		return _fsmGame.FsmVariables.GetFsmBool(PLAYMAKER_VAR_BOOL_TUTORIALMODE).Value ? GameMode.Tutorial : GameMode.Game;
 	}
 
 	/********************************************************************************/
