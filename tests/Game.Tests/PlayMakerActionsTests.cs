@@ -228,5 +228,30 @@ namespace Game.Tests
             Assert.True(Vector3.Distance(new Vector3(6f, 0f, -4f), player.transform.position) < 0.11f);
             Assert.Equal(0f, animator.GetFloat("Run"));
         }
+
+        // The animator stand-in has no root motion (deltaPosition is zero): the walk is pinned to the start of the path
+        [Fact]
+        public void MoveThroughCatmullPathPinsTheCharacterToThePath()
+        {
+            GameObject game = NewScene();
+            var player = new GameObject("Player");
+            Animator animator = player.AddComponent<Animator>();
+            player.transform.position = new Vector3(5f, 0f, 5f);
+            CatmullPath path = new GameObject("Run Up").AddComponent<CatmullPath>();
+            path.ControlPoints = new Transform[3];
+            for (int i = 0; i < 3; i++)
+            {
+                path.ControlPoints[i] = new GameObject("Point").transform;
+                path.ControlPoints[i].position = new Vector3(i * i, 0f, 2f + 4f * i);
+            }
+            path.Regenerate();
+            AddFsm(game, State("Run Up", new ActionMoveThroughCatmullPath { Character = new FsmGameObject { Value = player }, SpeedName = "Run", ObjectCatmullPath = new FsmGameObject { Value = path.gameObject } }));
+
+            EngineHost.Frames(2);
+
+            Assert.True(Vector3.Distance(new Vector3(0f, 0f, 2f), player.transform.position) < 0.001f);
+            Assert.True(Vector3.Distance(new Vector3(1f, 0f, 4f).normalized, player.transform.forward) < 0.001f);
+            Assert.Equal(1f, animator.GetFloat("Run"));
+        }
     }
 }
