@@ -1,0 +1,34 @@
+// Stand-in for NGUI's UIButton: a button is enabled while its collider is, so that touches reach it; its normal sprite is shown on its UISprite.
+using UnityEngine;
+
+public class UIButton : MonoBehaviour
+{
+	private string _normalSprite;
+
+	public bool isEnabled
+	{
+		get
+		{
+			Collider col = GetComponent<Collider>();
+			return enabled && col != null && col.enabled;
+		}
+		set
+		{
+			Collider col = GetComponent<Collider>();
+			if (col != null)
+				col.enabled = value;
+		}
+	}
+
+	public string normalSprite
+	{
+		get { return _normalSprite; }
+		set
+		{
+			_normalSprite = value;
+			UISprite sprite = GetComponentInChildren<UISprite>();
+			if (sprite != null)
+				sprite.spriteName = value;
+		}
+	}
+}
