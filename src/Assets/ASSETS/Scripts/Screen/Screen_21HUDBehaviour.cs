@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Framework.GUI;
 using Framework.GUI.ScreenActions;
-using Framework.Platform;
 using RalreVio;
 
 public class Screen_21HUDBehaviour : ScreenBehaviour
@@ -634,7 +633,7 @@ public class Screen_21HUDBehaviour : ScreenBehaviour
 
 	protected override void Back() 
 	{
-		Screen_Pause.ShowDialog();
+		OnTogglePauseButton();
 	}
 
 	public void OnClickCamPOVButton()

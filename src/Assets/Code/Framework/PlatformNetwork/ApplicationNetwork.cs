@@ -272,7 +272,7 @@ namespace Framework.PlatformNetwork
                     }
                 }
 
-                TwitterValbeza.Instance.Init(OnSocialMediaFeedbackMessage);
+                Twitter.Instance.Init();
                 FacebookValbeza.Instance.Init(OnSocialMediaFeedbackMessage);
             }
         }
@@ -1004,7 +1004,7 @@ namespace Framework.PlatformNetwork
 
         void _OnDialogFBLinkQuestionCLose(Screen_DialogBehaviour.eDialogResult result)
         {
-            if (result == Screen_DialogBehaviour.eDialogResult.BUTTON_YES)
+            if (result == Screen_DialogBehaviour.eDialogResult.YES)
             {
                 Cmd_LinkFacebookUsers();
             }
@@ -1028,7 +1028,7 @@ namespace Framework.PlatformNetwork
                 {
                     if (string.IsNullOrEmpty(_loginInfo.FacebookId))
                     {
-                        Screen_DialogBehaviour.StartDialog(string.Empty, "_FACEBOOK_ASK_FOR_LINKING", new Screen_DialogBehaviour.OnCloseDelegate(_OnDialogFBLinkQuestionCLose), Screen_DialogBehaviour.eDialogFlags.IDF_YES | Screen_DialogBehaviour.eDialogFlags.IDF_NO | Screen_DialogBehaviour.eDialogFlags.IDF_FORCE_ALIGN_VERTICAL, 730, 516);
+                        Screen_DialogBehaviour.StartDialog(string.Empty, "_FACEBOOK_ASK_FOR_LINKING", new Screen_DialogBehaviour.OnCloseDelegate(_OnDialogFBLinkQuestionCLose), Screen_DialogBehaviour.eDialogFlags.ShowYes | Screen_DialogBehaviour.eDialogFlags.ShowNo | Screen_DialogBehaviour.eDialogFlags.AlignVertical, 730, 516);
                     }
                     else if (FacebookValbeza.Instance.UserData != null && !string.IsNullOrEmpty(FacebookValbeza.Instance.UserData.id) &&
                              FacebookValbeza.Instance.UserData.id == _loginInfo.FacebookId && IsLoggedInRalreVio())
@@ -1125,7 +1125,7 @@ namespace Framework.PlatformNetwork
                 _loginInfo.Credentials = jsonclass[k_Attrib_ValbezaUser].AsInt;
       
 
-                if (_loginInfo.Credentials > 0 && jsonclass[k_Attrib_UserName].Equals(_loginInfo.PlatformUser) == false)
+                if (_loginInfo.Credentials > 0 && jsonclass[k_Attrib_UserName].Value.Equals(_loginInfo.PlatformUser) == false)
                 {
                     var tempfbId = _loginInfo.FacebookId;
                     _loginInfo.PlatformUser = (string) jsonclass[k_Attrib_UserName];
@@ -1269,7 +1269,7 @@ namespace Framework.PlatformNetwork
             if (success == 0)
             {
                 _loginInfo.FacebookId = FacebookValbeza.Instance.UserData.id;
-                JSONSerializer.SaveJSONObjectToFile("Network/UserGuestData.json", _loginInfo);
+                JSONSerializer.SaveJSONObjectToFile("UserGuestData.json", _loginInfo);
 
                 if (OnLoginFacebookEvent != null)
                 {

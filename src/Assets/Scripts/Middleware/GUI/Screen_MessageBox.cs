@@ -49,7 +49,7 @@ public class Screen_MessageBox : Framework.GUI.ScreenBehaviour
         base.Update();
         if (Enable && !ApplicationNetwork.Instance.HaveNetworkConnection())
         {
-            Screen_DialogBehaviour.StartDialog(string.Empty, "_NO_INTERNET_PROGRESS", _OnDialogCLose, Screen_DialogBehaviour.eDialogFlags.YES, 730, 516);
+            Screen_DialogBehaviour.StartDialog(string.Empty, "_NO_INTERNET_PROGRESS", _OnDialogCLose, Screen_DialogBehaviour.eDialogFlags.ShowYes, 730, 516);
         }
     }
 
@@ -76,7 +76,7 @@ public class Screen_MessageBox : Framework.GUI.ScreenBehaviour
 		else
 		{
             
-      GameScreenManager.Instance.GotoScreen ( (int)GameScreens.HomeScreen,      (int)GameScreens.None, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
+      GameScreenManager.Instance.GotoScreen ( (int)GameScreenManager.ScreenID.Main,      0, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Top, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
       GameScreenManager.Instance.CloseScreen(gameObject);
 		}
         
@@ -104,17 +104,17 @@ public class Screen_MessageBox : Framework.GUI.ScreenBehaviour
     {
 		if (_email.value.Length < 1 || _pass.value.Length < 1)
 		{
-			GameScreenManager.Instance.GetScreen((int)GameScreens.GenericMessageBox).GetComponent<Screen_GenericMessageBoxBehaviour>().ShowMessage(
+			GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.GenericMessageBox).GetComponent<Screen_GenericMessageBoxBehaviour>().ShowMessage(
 				Localization.Get("_ERROR_DATA_LOGIN"));
 
-			GameScreenManager.Instance.GotoScreen((int)GameScreens.GenericMessageBox,
-				(int)GameScreens.TeamBehaviour,
+			GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.GenericMessageBox,
+				3,
 				GotoScreenInfo.GotoScreenMode.PUSH_Top, 32);
 		}
 		else if (ApplicationNetwork.Instance.IsLogged ())
 		{
 			// input to lower
-			this.name = this.name.ToLower(CultureInfo.CurrentCulture);
+			_email.value = _email.value.ToLower(CultureInfo.CurrentCulture);
 
 			ApplicationNetwork.Instance.setLoginInfo(_email.value.ToLower(CultureInfo.CurrentCulture), _pass.value);
 			ApplicationNetwork.Instance.Cmd_UpdateCredentials();
