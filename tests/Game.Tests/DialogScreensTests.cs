@@ -100,6 +100,7 @@ namespace Game.Tests
         GameScreenManager Start()
         {
             EngineHost.Reset();
+            PersistenceManager.Instance.Multiplayer = false;
             new GameObject("AudioManager").AddComponent<AudioManager>();
             _root = new GameObject("Root");
 
@@ -333,7 +334,6 @@ namespace Game.Tests
         public void ExitLastPossessionConfirmationGoesBackToTheMainMenu()
         {
             var manager = Start();
-            PersistenceManager.Instance.Multiplayer = false;
             manager.GotoScreen((int)GameScreenManager.ScreenID.GameLastPossession, 0);
             manager.GotoScreen((int)GameScreenManager.ScreenID.ExitLPConfirmation, 3);
             Assert.False(_main.activeSelf);
