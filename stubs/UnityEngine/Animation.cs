@@ -55,6 +55,7 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) { _floats[StringToHash(name)] = value; }
         public void SetFloat(int id, float value) { _floats[id] = value; }
+        public float GetFloat(string name) { float v; return _floats.TryGetValue(StringToHash(name), out v) ? v : 0f; }
         public void SetBool(string name, bool value) { _bools[StringToHash(name)] = value; }
         public void SetBool(int id, bool value) { _bools[id] = value; }
         public bool GetBool(string name) { return GetBool(StringToHash(name)); }
