@@ -222,6 +222,7 @@ namespace UnityEngine
             object[] args = ps.Length == 0 ? null : new[] { value ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
             try { result = m.Invoke(target, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+            catch (ArgumentException) { Debug.LogError("Failed to call function " + name + " of class " + target.GetType().Name + " with " + value); }
             return true;
         }
     }
