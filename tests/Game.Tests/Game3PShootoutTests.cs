@@ -1,0 +1,224 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Framework.Audio;
+using Framework.PlatformNetwork;
+using Framework.Stats;
+using RalreVio;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The 3-point shootout started as the game choice starts it: its HUD on the screens channel, the game screen on the game board
+    public class Game3PShootoutTests
+    {
+        const float RoundDuration = 60f;
+
+        GameObject _game, _results;
+        BasketballGame3PShootout _game3P;
+
+        static GameObject Child(GameObject parent, string name)
+        {
+            var go = new GameObject(name);
+            if (parent != null) go.transform.parent = parent.transform;
+            return go;
+        }
+
+        // The inspector's part: every object field of a behaviour left empty gets its own object with that component
+        static void Fill(MonoBehaviour behaviour)
+        {
+            for (Type t = behaviour.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.GetValue(behaviour) != null) continue;
+                    if (f.FieldType == typeof(GameObject)) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name));
+                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name).AddComponent(f.FieldType));
+                    else if (f.FieldType == typeof(string)) f.SetValue(behaviour, f.Name);
+                }
+        }
+
+        static T[] Many<T>(GameObject parent, int count) where T : Component
+        {
+            var items = new T[count];
+            for (int i = 0; i < count; i++) items[i] = Child(parent, typeof(T).Name + i).AddComponent<T>();
+            return items;
+        }
+
+        static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        }
+
+        static T Get<T>(object target, string field)
+        {
+            return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+        }
+
+        static GameObject Ball(GameObject parent, string name)
+        {
+            GameObject ball = Child(parent, name);
+            ball.AddComponent<BallBehaviour>();
+            ball.AddComponent<Rigidbody>();
+            ball.AddComponent<SphereCollider>().material = new PhysicMaterial { bounciness = 0.6f };
+            ball.AddComponent<MeshRenderer>();
+            ball.transform.localScale = Vector3.one * 0.24f;
+            return ball;
+        }
+
+        BasketballGame3PShootout Start3P()
+        {
+            EngineHost.Reset();
+            PersistenceManager pm = PersistenceManager.Instance;
+            PersistenceManager.Reset();
+            pm = PersistenceManager.Instance;
+            pm.TutorialEnabled[(int)GameManager.eGameType._3PShoot] = false;
+            pm.Team = TeamsData.Instance.Teams[0].TeamName;
+            pm.PlayerDesc = TeamsData.Instance.Teams[0].Players[0];
+
+            // the player's prefab is art: the placeholder gets what the game looks up on a player
+            var prefab = (GameObject)Resources.Load("Prefabs/" + pm.PlayerDesc.PrefabName);
+            if (prefab.GetComponent<Animator>() == null)
+            {
+                prefab.AddComponent<Animator>();
+                Child(prefab, "Body").AddComponent<SkinnedMeshRenderer>().materials = new Material[2];
+                Child(prefab, "Dummy Ball").transform.localPosition = new Vector3(0f, 2.2f, 0.3f);
+            }
+
+            var managers = new GameObject("Managers");
+            managers.AddComponent<AudioManager>();
+            Set(managers.AddComponent<AppStatsManager>(), "_providers", new IAppStatsProvider[0]);
+            managers.AddComponent<ApplicationNetwork>().enabled = false;
+            var root = new GameObject("Root");
+
+            GameObject hudScreen = Child(root, "SCR_3PHUD");
+            hudScreen.SetActive(false);
+            var hud = hudScreen.AddComponent<Screen_HUDBehaviour>();
+            Set(hud, "_ballUISprites", Many<UISprite>(hudScreen, 25));
+            Fill(hud);
+
+            _results = Child(root, "SCR_3PMatchResult");
+            _results.SetActive(false);
+            var results = _results.AddComponent<Screen_ResultsBehaviour>();
+            Set(results, "_cartPoints", Many<UILabel>(_results, 5));
+            Set(results, "_ballSprites", Many<UISprite>(_results, 25));
+            Fill(results);
+
+            // the court: the basket at 3.05 m facing the court (+z), the five carts on the 6.75 m arc from corner to corner
+            _game = Child(root, "SCR_3PGame");
+            _game.SetActive(false);
+            _game.AddComponent<Screen_3PGameBehaviour>();
+            _game3P = _game.AddComponent<BasketballGame3PShootout>();
+            _game3P.Rim = Child(_game, "Rim").AddComponent<RimBehaviour>();
+            _game3P.Rim.transform.position = new Vector3(0f, 3.05f, 0f);
+            _game3P.InputShootControl = Child(_game, "Input").AddComponent<InputShootController>();
+            _game3P.Carts = new Cart3PShootoutBehaviour[5];
+            _game3P.CartShotPositions = new Transform[5];
+            for (int i = 0; i < 5; i++)
+            {
+                float angle = Mathf.PI * i / 4f;
+                Vector3 spot = new Vector3(6.75f * Mathf.Cos(angle), 0f, 6.75f * Mathf.Sin(angle));
+                Cart3PShootoutBehaviour cart = Child(_game, "Cart" + (i + 1)).AddComponent<Cart3PShootoutBehaviour>();
+                cart.CartID = i + 1;
+                cart.PrefabBallNormal = Ball(cart.gameObject, "Ball Normal");
+                cart.PrefabBallDouble = Ball(cart.gameObject, "Ball Double");
+                cart.BallPositions = new List<GameObject>();
+                for (int j = 0; j < 5; j++)
+                {
+                    GameObject position = Child(cart.gameObject, "Position" + j);
+                    position.transform.position = spot * 1.1f + new Vector3(0f, 0.8f, 0.25f * j);
+                    cart.BallPositions.Add(position);
+                }
+                cart.BallRepositioningDuration = 0.5f;
+                _game3P.Carts[i] = cart;
+                _game3P.CartShotPositions[i] = Child(_game, "Spot" + (i + 1)).transform;
+                _game3P.CartShotPositions[i].position = spot;
+            }
+            _game3P.HudBehaviour = hud;
+            _game3P.PlayerDummyBallHelperName = "Dummy Ball";
+            _game3P.AnimShootStateName = "Base Layer.Shoot";
+            _game3P.PrepareArmsAnimLength = 0.3f;
+            _game3P.RoundDuration = RoundDuration;
+            _game3P.ShotEasyness = 1f;
+            Fill(_game3P);
+
+            new GameObject("GameScreenManager").AddComponent<GameScreenManager>();
+            EngineHost.Frame();
+            GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.HUD3P, 0);
+            GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.TripleGame, 2);
+            EngineHost.Frame();
+            return _game3P;
+        }
+
+        BasketballPlayerShoot Player { get { return Get<BasketballPlayerShoot>(_game3P, "_player"); } }
+
+        BasketballGame3PShootout.ResultStats Stats { get { return _game3P.GetFinalResultStats(1, true, false); } }
+
+        // The player shoots the ball in hand with that input, and the ball flies until its result is in
+        void Shoot(Vector2 input)
+        {
+            Player.GetController<BasketballPlayerControllerShoot>().AutomaticShot(input);
+            int nShots = Stats._nShotsAttempted;
+            for (int i = 0; i < 300 && (Stats._nShotsAttempted == nShots || !Player.HasBallAttachedToHand()); i++) EngineHost.Frame();
+            Assert.Equal(nShots + 1, Stats._nShotsAttempted);
+        }
+
+        // Half-way between the rim's and the board's limits of the game's current difficulty: a bank shot that goes in
+        Vector2 BankShot { get { ShotDifficulty d = _game3P.GetShotDifficulty(Player); return new Vector2(0f, (d._fMaxInputNearFarRimSuccess + d._fMaxInputFarBoardSuccess) * 0.5f); } }
+
+        [Fact]
+        public void ShotsFromACartScoreOneABallAndTwoTheMoneyBall()
+        {
+            Start3P();
+            Assert.True(Player.HasBallAttachedToHand());
+            for (int i = 0; i < 4; i++) Shoot(Vector2.zero);
+            Assert.Equal(4, Stats._nFinalPoints);
+            Shoot(new Vector2(0f, -0.7f));
+            Shoot(Vector2.zero);
+
+            // the missed money ball of cart 1 broke the streak; cart 2's first ball went in
+            Assert.Equal(BasketballGame.ShotResult.SuccessNormalClean, Stats._listCartResults[0][0]);
+            Assert.Equal(BasketballGame.ShotResult.Fail, Stats._listCartResults[0][4]);
+            Assert.Equal(BasketballGame.ShotResult.SuccessNormalClean, Stats._listCartResults[1][0]);
+            for (int i = 0; i < 3; i++) Shoot(Vector2.zero);
+            Shoot(Vector2.zero);
+            Assert.Equal(BasketballGame.ShotResult.SuccessSpecialClean, Stats._listCartResults[1][4]);
+            Assert.Equal(4 + 4 + 2, Stats._nFinalPoints);
+            Assert.Equal(5, Stats._nMaxConsecutive);
+            Assert.Equal(0f, Vector3.Distance(_game3P.CartShotPositions[2].position, Player.Position), 3);
+        }
+
+        [Fact]
+        public void TheCornerCartsCantBank()
+        {
+            Start3P();
+            Shoot(BankShot);
+            Assert.Equal(BallBehaviour.ShotType.Miss_Air, Player.CurrentShotResult._shotType);
+            Assert.Equal(BasketballGame.ShotResult.Fail, Stats._listCartResults[0][0]);
+
+            for (int i = 0; i < 4; i++) Shoot(Vector2.zero);
+            Shoot(BankShot);
+            Assert.Equal(BallBehaviour.ShotType.Success_Board, Player.CurrentShotResult._shotType);
+            Assert.Equal(BasketballGame.ShotResult.SuccessNormal, Stats._listCartResults[1][0]);
+        }
+
+        [Fact]
+        public void TheRoundEndsWhenTimeRunsOutAndTheResultsShowIt()
+        {
+            Start3P();
+            int nCoins = PersistenceManager.Instance.Coins;
+            for (int i = 0; i < 3; i++) Shoot(Vector2.zero);
+            EngineHost.RunFor(RoundDuration + 1f);
+
+            Assert.True(_results.activeSelf);
+            Assert.False(_game.activeSelf);
+            Assert.Equal(BasketballGame.ShotResult.Empty, Stats._listCartResults[0][3]);
+            Assert.Equal(RoundDuration, Stats._fTimePlayed, 2);
+            Assert.Equal(3000, Stats._nFinalScore);
+            Assert.Equal("3", Get<UILabel>(_results.GetComponent<Screen_ResultsBehaviour>(), "_points").text);
+            Assert.Equal("3", Get<UILabel[]>(_results.GetComponent<Screen_ResultsBehaviour>(), "_cartPoints")[0].text);
+            Assert.Equal(nCoins + 3000 / 195, PersistenceManager.Instance.Coins);
+            Assert.Equal(1, PersistenceManager.Instance.GameStatsDic["triples"].TrainingStats._games);
+        }
+    }
+}
