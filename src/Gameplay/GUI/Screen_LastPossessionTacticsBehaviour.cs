@@ -3,6 +3,7 @@ using SimpleJSON;
 using UnityEngine;
 using Framework.Utils;
 using Framework.GUI;
+using ScreenActions = Framework.GUI.ScreenActions;
 using Framework.Audio;
 using Framework.PlatformNetwork;
 using RalreVio;
@@ -232,6 +233,7 @@ public class Screen_LastPossessionTacticsBehaviour : ScreenBehaviour
             result.Add ( "ShotLeftRight", _fShotLeftRight.ToString() );
             result.Add ( "ShotStrength", _fShotStrength.ToString() );
             result.Add ( "SourceChallenger", (_bSourceIsChallenger == true ? 1 : 0).ToString() );
+            result.Add ( "LastStep", (_bIsLastStep == true ? 1 : 0).ToString() );
             
             return result;
         }
@@ -492,7 +494,7 @@ public class Screen_LastPossessionTacticsBehaviour : ScreenBehaviour
                             _DoSelectFieldPosition(slot._defenseSlotIdx);
                             _DoSelectPlayerSlot(i);
                             _DoSelectDefensiveAction(slot._defenseSlotIdx, slot._defenseType);
-                            _aDefenseButtons[(slot._defenseSlotIdx * 3) + (int)slot._defenseType].value = true;
+                            if (slot._defenseType != BasketballGameLastPossession.eDefensiveSelect.NONE) _aDefenseButtons[(slot._defenseSlotIdx * 3) + (int)slot._defenseType].value = true;
                         }
 
                     }
@@ -770,9 +772,9 @@ public class Screen_LastPossessionTacticsBehaviour : ScreenBehaviour
 		{
 			stepActions._listDefensiveSelections = new List<BasketballGameLastPossession.eDefensiveSelect>();
 			
-			stepActions._listDefensiveSelections.Add((BasketballGameLastPossession.eDefensiveSelect)Random.Range(0,2));
-			stepActions._listDefensiveSelections.Add((BasketballGameLastPossession.eDefensiveSelect)Random.Range(0,2));
-			stepActions._listDefensiveSelections.Add((BasketballGameLastPossession.eDefensiveSelect)Random.Range(0,2));
+			stepActions._listDefensiveSelections.Add((BasketballGameLastPossession.eDefensiveSelect)Random.Range(0,3));
+			stepActions._listDefensiveSelections.Add((BasketballGameLastPossession.eDefensiveSelect)Random.Range(0,3));
+			stepActions._listDefensiveSelections.Add((BasketballGameLastPossession.eDefensiveSelect)Random.Range(0,3));
 		}
 	}
 	
@@ -1425,6 +1427,7 @@ public class Screen_LastPossessionTacticsBehaviour : ScreenBehaviour
 					}
 				}
 				
+				_selectedFieldPos = -1;
 				HilightAttackLine(PlayerPosition.LineNone);
 			}
 		}
@@ -2132,7 +2135,7 @@ public class Screen_LastPossessionTacticsBehaviour : ScreenBehaviour
 
         Screen_PopUp.Instance.PopUpXPosition = 0;
         Screen_PopUp.Instance.PopUpYPosition = 0;
-        Screen_PopUp.Instance.PopUpWidth = TUTORIALPOPUP_HEIGHT;
+        Screen_PopUp.Instance.PopUpWidth = TUTORIALPOPUP_WIDTH;
         Screen_PopUp.Instance.PopUpHeight = 400;
     }
 	

@@ -562,7 +562,7 @@ public class BasketballGameLastPossession : BasketballGameShoot
 
 		for(int nPlayerIdx = 0; nPlayerIdx < 3; ++nPlayerIdx)
 		{
-			BasketballPlayerDesc playerDesc = PersistenceManager.Instance.PlayerDesc;
+			BasketballPlayerDesc playerDesc = TeamsData.Instance.getTeam(teamNames[playerIndices[nPlayerIdx]]).Players[teamStars[playerIndices[nPlayerIdx]] - 1];
 
 			// Create Controller -----------------------------------------------------
 			BasketballPlayerControllerLastPossession controller = new BasketballPlayerControllerLastPossession();
@@ -606,7 +606,7 @@ public class BasketballGameLastPossession : BasketballGameShoot
 		
 		for(int nPlayerIdx = 0; nPlayerIdx < 3; ++nPlayerIdx)
 		{
-			BasketballPlayerDesc playerDesc = PersistenceManager.Instance.PlayerDesc;
+			BasketballPlayerDesc playerDesc = TeamsData.Instance.getTeam(teamNames[playerIndices[nPlayerIdx]]).Players[teamStars[playerIndices[nPlayerIdx]] - 1];
 			
 			// Create Controller -----------------------------------------------------
 			BasketballPlayerControllerLastPossession controller = new BasketballPlayerControllerLastPossession();
@@ -627,7 +627,7 @@ public class BasketballGameLastPossession : BasketballGameShoot
 
 			_fsmGame.FsmVariables.GetFsmGameObject(_screenTactics.GetSelectedMode() == Screen_LastPossessionTacticsBehaviour.Mode.Attack ? PLAYMAKER_VAR_GAMEOBJECT_PLAYERDEFENSE : PLAYMAKER_VAR_GAMEOBJECT_PLAYERATTACK).Value = playerGo;
 
-			_aPlayersIA[nPlayerIdx] = new BasketballPlayerLastPossession(playerGo, controller, playerDesc, this, BasketballTeamSide.Own, nPlayerIdx);
+			_aPlayersIA[nPlayerIdx] = new BasketballPlayerLastPossession(playerGo, controller, playerDesc, this, BasketballTeamSide.Other, nPlayerIdx);
 			_aPlayersIA[nPlayerIdx].SetShotAnimationStateName(AnimShootStateName);
 			_aPlayersIA[nPlayerIdx].SetAnimShotPrepareArmsDuration(PrepareArmsAnimLength);
 			_aPlayersIA[nPlayerIdx].OnPlayerStart();
@@ -1043,7 +1043,7 @@ public class BasketballGameLastPossession : BasketballGameShoot
 
 		if(SingletonComponent<CameraManager>.Instance != null)
 		{
-			SingletonComponent<CameraManager>.Instance.SetGUIMode(_bGamePaused ? CameraManager.GUIMode.Pause : CameraManager.GUIMode.Game);
+			SingletonComponent<CameraManager>.Instance.SetGUIMode(_bGamePaused ? CameraManager.GUIMode.Paused : CameraManager.GUIMode.Game);
 		}
 	}
 

@@ -225,7 +225,7 @@ public class DribblingMinigame : MonoBehaviour
 		{
 			fSpeedStepFactor+=0.35f;
 		}
-		else if(DifficultyDefAction ==  BasketballGameLastPossession.eDefensiveSelect.PASS_BLOCK)
+		else if(DifficultyDefAction ==  BasketballGameLastPossession.eDefensiveSelect.INTERCEPT)
 		{
 			fSpeedStepFactor+=0.2f;
 		}
@@ -242,7 +242,7 @@ public class DribblingMinigame : MonoBehaviour
         {
             fCenterPercent += 0.35f;
         }
-        else if (DifficultyDefAction == BasketballGameLastPossession.eDefensiveSelect.PASS_BLOCK)
+        else if (DifficultyDefAction == BasketballGameLastPossession.eDefensiveSelect.INTERCEPT)
         {
             fCenterPercent += 0.2f;
         }

@@ -172,7 +172,7 @@ public class PassMinigame : MonoBehaviour
 		{
 			fWidthPercent+=0.40f;
         }
-		else if (DifficultyDefAction == BasketballGameLastPossession.eDefensiveSelect.PASS_BLOCK)
+		else if (DifficultyDefAction == BasketballGameLastPossession.eDefensiveSelect.INTERCEPT)
 		{
 			fWidthPercent-=0.30f;
         } 

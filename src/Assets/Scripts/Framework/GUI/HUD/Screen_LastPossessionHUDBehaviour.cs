@@ -784,7 +784,7 @@ public class Screen_LastPossessionHUDBehaviour : Framework.GUI.ScreenBehaviour {
 		BasketballPlayerDesc pDef = playerDef.GetPlayerDesc (); 
 		
 		_dribblingMinigame.DifficultyBase = (int)(pAtk.Speed - pDef.Defense);
-		_dribblingMinigame.DifficultyDefAction = game.GetPreviousStepActions()._listDefensiveSelections[game.GetOppositePlayerIndex(playerAtk)];
+		_dribblingMinigame.DifficultyDefAction = game.GetPreviousStepActions()._listDefensiveSelections[game.GetActivePlayerIdx()];
 		_dribblingMinigame.DifficultyDefenseModifier = (int)pDef.Defense;
 
 		_dribblingMinigame.transform.gameObject.SetActive(true);
@@ -817,7 +817,7 @@ public class Screen_LastPossessionHUDBehaviour : Framework.GUI.ScreenBehaviour {
 		BasketballPlayerDesc pAtk = playerAtk.GetPlayerDesc (); 
 		BasketballPlayerDesc pDef = playerDef.GetPlayerDesc ();
 
-		int defIndex = game.GetOppositePlayerIndex (playerAtk);
+		int defIndex = game.GetActivePlayerIdx ();
 
 		_passMinigame.DifficultyBase = (int)(pAtk.Shoot - (pDef.Speed + pDef.Defense) / 2.0f);
 		_passMinigame.DifficultyDefAction = game.GetPreviousStepActions()._listDefensiveSelections[defIndex];
