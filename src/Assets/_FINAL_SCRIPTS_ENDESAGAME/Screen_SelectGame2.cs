@@ -110,7 +110,13 @@ public class Screen_SelectGame2 : ScreenBehaviour
 		_SelectGame(GameManager.eGameType._3PShoot);
 	}
 
+	// The back key cancels, as Btn_Back does
 	protected override void Back()
+	{
+		OnClickExit(null);
+	}
+
+	private void Close()
 	{
 		SingletonComponent<GameScreenManager>.Instance.CloseScreen(base.gameObject, 1);
 		
@@ -264,7 +270,7 @@ public class Screen_SelectGame2 : ScreenBehaviour
 	{
 		_selectedGame = GameManager.eGameType._None;
 		
-		Back();
+		Close();
 	}
 	
 	
@@ -272,7 +278,7 @@ public class Screen_SelectGame2 : ScreenBehaviour
 	{
 		if(IsDialog)
 		{
-			Back();
+			Close();
 			return;
 		}
 		

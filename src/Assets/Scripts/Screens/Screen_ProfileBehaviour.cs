@@ -129,6 +129,7 @@ public class Screen_ProfileBehaviour : ScreenBehaviour
 			return;
 		}
 		
+		SingletonComponent<ApplicationNetwork>.Instance.OnProfileNameEvent -=OnProfileNameChanged;
 		SingletonComponent<ApplicationNetwork>.Instance.OnProfileNameEvent +=OnProfileNameChanged;
 		SingletonComponent<ApplicationNetwork>.Instance.Cmd_SetProfileName(_profileName.text);
 	}

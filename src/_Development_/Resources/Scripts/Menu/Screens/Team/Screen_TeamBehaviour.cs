@@ -177,14 +177,6 @@ public class Screen_TeamBehaviour : ScreenBehaviour
 
     static public bool ShowDialog(GotoScreenInfo.GotoScreenMode gotoScreenMode, ScreenAction.ScreenActionID screenAction, OnCloseHandler callback = null, List<string> teamFilter = null, Dictionary<string, List<int>> playerBlackListFilter = null)
     {
-        bool result = SingletonComponent<GameScreenManager>.Instance.GotoScreen(	(int)GameScreenManager.ScreenID.SelectTeam, 
-                                                                                    0, 
-                                                                                    gotoScreenMode, 
-                                                                                    (int)screenAction, 
-                                                                                    GotoScreenInfo.ModalMode.None,
-                                                                                    -1);
-
-		
 		Debug.Log ("ENTRAMOS POR EL SHOW DIALOG A SELECCIONAR JUGADOR");
 		
 		Screen_TeamBehaviour screen = SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)GameScreenManager.ScreenID.SelectTeam ).GetComponent<Screen_TeamBehaviour>();
@@ -195,6 +187,13 @@ public class Screen_TeamBehaviour : ScreenBehaviour
         screen._fixAvailable = GameObjectUtils.SearchForChildByGameObject(screen.gameObject, "_AVAILABLE");
 
         screen._fixAvailable.SetActive(false);
+
+        bool result = SingletonComponent<GameScreenManager>.Instance.GotoScreen(	(int)GameScreenManager.ScreenID.SelectTeam, 
+                                                                                    0, 
+                                                                                    gotoScreenMode, 
+                                                                                    (int)screenAction, 
+                                                                                    GotoScreenInfo.ModalMode.None,
+                                                                                    -1);
 		
 		return result;
     }
@@ -646,7 +645,7 @@ public class Screen_TeamBehaviour : ScreenBehaviour
     //Metodo que cambia el equipo de los 3D
     private void _SetTeam(string teamName)
     {
-        if (teamName != SelectedTeam.name)
+        if (teamName != _currTeam.TeamName)
         {
             _ChangeTeamShoot.gameObject.SetActive(false);
             _ChangeTeamShoot.gameObject.SetActive(true);
