@@ -150,7 +150,16 @@ namespace com.shephertz.app42.paas.sdk.csharp
             List<KeyValuePair<int, Action>> due = _pending.FindAll(p => p.Key < _frame - 1);
             _pending.RemoveAll(p => p.Key < _frame - 1);
             foreach (KeyValuePair<int, Action> p in due)
-                p.Value();
+            {
+                try
+                {
+                    p.Value();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
         }
     }
 
