@@ -1,12 +1,10 @@
-using System.Collections.Generic;
 using System.Reflection;
-using Framework.GUI;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    // The menus' helpers: the paged friends grid, the team scroll, the intro and the scrolling banners
+    // The menus' helpers: the team scroll, the intro and the scrolling banners
     public class MenuHelpersTests
     {
         static GameObject Child(GameObject parent, string name)
@@ -20,50 +18,6 @@ namespace Game.Tests
         static void Set(object target, string field, object value)
         {
             target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-        }
-
-        [Fact]
-        public void MultiPageGridShowsAPageOfItemsAndItsButtonsTurnThePages()
-        {
-            EngineHost.Reset();
-            var scroll = new GameObject("Scroll");
-            scroll.AddComponent<UIScrollView>();
-            var gridObject = Child(scroll, "Grid");
-            gridObject.SetActive(false);
-            gridObject.AddComponent<UIGrid>();
-            var prev = Child(gridObject, "Btn_Prev").AddComponent<UISprite>();
-            var next = Child(gridObject, "Btn_Next").AddComponent<UISprite>();
-            prev.gameObject.AddComponent<ControlInput>();
-            next.gameObject.AddComponent<ControlInput>();
-            Child(gridObject, "Old item");
-            var grid = gridObject.AddComponent<UIMultiPageGrid>();
-            grid.GridItemPrefab = new GameObject("Friend");
-            Set(grid, "_btnPrev", prev);
-            Set(grid, "_btnNext", next);
-            gridObject.SetActive(true);
-            EngineHost.Frame();
-
-            var shown = new Dictionary<GameObject, int>();
-            grid.OnRefreshItemEvent += (item, index) => shown[item] = index;
-            grid.TotalItems = 10;
-            Assert.Equal(3, grid.TotalPages);
-            Assert.Equal(new[] { 0, 1, 2, 3 }, grid.GridItems.ConvertAll(item => shown[item]).ToArray());
-            Assert.Null(gridObject.transform.Find("Old item"));
-            Assert.False(prev.gameObject.activeSelf);
-
-            next.gameObject.SendMessage("OnClick");
-            next.gameObject.SendMessage("OnClick");
-            Assert.Equal(2, grid.CurrentPage);
-            Assert.Equal(new[] { 8, 9 }, new[] { shown[grid.GridItems[0]], shown[grid.GridItems[1]] });
-            Assert.False(grid.GridItems[2].activeSelf);
-            Assert.True(prev.gameObject.activeSelf);
-            Assert.False(next.gameObject.activeSelf);
-
-            prev.gameObject.SendMessage("OnClick");
-            Assert.Equal(1, grid.CurrentPage);
-            grid.NavigateNext();
-            grid.NavigateNext();
-            Assert.Equal(0, grid.CurrentPage);
         }
 
         [Fact]

@@ -175,7 +175,7 @@ public class Screen_TeamBehaviour : ScreenBehaviour
         _refreshTeamList();
     }
 
-    static public bool ShowDialog(GotoScreenInfo.GotoScreenMode gotoScreenMode, ScreenAction.ScreenActionID screenAction, OnCloseHandler callback = null, List<string> teamFilter = null, Dictionary<string, List<int>> playerBlackListFilter = null)
+    static public bool ShowDialog(GotoScreenInfo.GotoScreenMode gotoScreenMode, ScreenAction.ScreenActionID screenAction = ScreenAction.ScreenActionID.Transition_Center, OnCloseHandler callback = null, List<string> teamFilter = null, Dictionary<string, List<int>> playerBlackListFilter = null)
     {
 		Debug.Log ("ENTRAMOS POR EL SHOW DIALOG A SELECCIONAR JUGADOR");
 		

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
+using Prime31;
 
 public class Screen_NewChallenge : ScreenBehaviour
 {
