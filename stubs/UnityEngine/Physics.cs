@@ -255,6 +255,7 @@ namespace UnityEngine
                 if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 Bounds b = c.bounds;
                 b.Expand(radius * 2f);
+                if (b.Contains(ray.origin)) continue;   // as Unity: a cast doesn't see the colliders it starts in
                 float enter;
                 Vector3 normal;
                 if (!b.Cast(ray, out enter, out normal) || enter > distance) continue;
