@@ -26,12 +26,12 @@ namespace Game.Tests
         }
 
         // The inspector's part: every object field of a behaviour left empty gets its own object with that component
-        static void Fill(MonoBehaviour behaviour)
+        static void Fill(MonoBehaviour behaviour, string skip = null)
         {
             for (Type t = behaviour.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.GetValue(behaviour) != null) continue;
+                    if (f.GetValue(behaviour) != null || f.Name == skip) continue;
                     if (f.FieldType == typeof(GameObject)) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name));
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name).AddComponent(f.FieldType));
                     else if (f.FieldType == typeof(string)) f.SetValue(behaviour, f.Name);
@@ -45,15 +45,17 @@ namespace Game.Tests
             return items;
         }
 
-        static void Set(object target, string field, object value)
+        static FieldInfo Field(object target, string field)
         {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+            FieldInfo info = null;
+            for (Type t = target.GetType(); info == null; t = t.BaseType)
+                info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            return info;
         }
 
-        static T Get<T>(object target, string field)
-        {
-            return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-        }
+        static void Set(object target, string field, object value) { Field(target, field).SetValue(target, value); }
+
+        static T Get<T>(object target, string field) { return (T)Field(target, field).GetValue(target); }
 
         static GameObject Ball(GameObject parent, string name)
         {
@@ -66,7 +68,7 @@ namespace Game.Tests
             return ball;
         }
 
-        BasketballGame3PShootout Start3P()
+        BasketballGame3PShootout Start3P(bool bLanderex = false)
         {
             EngineHost.Reset();
             PersistenceManager pm = PersistenceManager.Instance;
@@ -76,14 +78,16 @@ namespace Game.Tests
             pm.Team = TeamsData.Instance.Teams[0].TeamName;
             pm.PlayerDesc = TeamsData.Instance.Teams[0].Players[0];
 
-            // the player's prefab is art: the placeholder gets what the game looks up on a player
-            var prefab = (GameObject)Resources.Load("Prefabs/" + pm.PlayerDesc.PrefabName);
-            if (prefab.GetComponent<Animator>() == null)
-            {
-                prefab.AddComponent<Animator>();
-                Child(prefab, "Body").AddComponent<SkinnedMeshRenderer>().materials = new Material[2];
-                Child(prefab, "Dummy Ball").transform.localPosition = new Vector3(0f, 2.2f, 0.3f);
-            }
+            // the players' prefabs are art: the placeholder gets what the game looks up on a player
+            foreach (Team team in TeamsData.Instance.Teams)
+                foreach (BasketballPlayerDesc desc in team.Players)
+                {
+                    var prefab = (GameObject)Resources.Load("Prefabs/" + desc.PrefabName);
+                    if (prefab.GetComponent<Animator>() != null) continue;
+                    prefab.AddComponent<Animator>();
+                    Child(prefab, "Body").AddComponent<SkinnedMeshRenderer>().materials = new Material[2];
+                    Child(prefab, "Dummy Ball").transform.localPosition = new Vector3(0f, 2.2f, 0.3f);
+                }
 
             var managers = new GameObject("Managers");
             managers.AddComponent<AudioManager>();
@@ -105,10 +109,19 @@ namespace Game.Tests
             Fill(results);
 
             // the court: the basket at 3.05 m facing the court (+z), the five carts on the 6.75 m arc from corner to corner
-            _game = Child(root, "SCR_3PGame");
+            _game = Child(root, bLanderex ? "SCR_3PGame_Landerex" : "SCR_3PGame");
             _game.SetActive(false);
-            _game.AddComponent<Screen_3PGameBehaviour>();
-            _game3P = _game.AddComponent<BasketballGame3PShootout>();
+            if (bLanderex)
+            {
+                _game.AddComponent<LanderexScreen_3PGameBehaviour>();
+                _game3P = _game.AddComponent<BasketballGame3PShootoutLanderex>();
+            }
+            else
+            {
+                _game.AddComponent<Screen_3PGameBehaviour>();
+                _game3P = _game.AddComponent<BasketballGame3PShootout>();
+                _game3P.HudBehaviour = hud;
+            }
             _game3P.Rim = Child(_game, "Rim").AddComponent<RimBehaviour>();
             _game3P.Rim.transform.position = new Vector3(0f, 3.05f, 0f);
             _game3P.InputShootControl = Child(_game, "Input").AddComponent<InputShootController>();
@@ -134,20 +147,69 @@ namespace Game.Tests
                 _game3P.CartShotPositions[i] = Child(_game, "Spot" + (i + 1)).transform;
                 _game3P.CartShotPositions[i].position = spot;
             }
-            _game3P.HudBehaviour = hud;
             _game3P.PlayerDummyBallHelperName = "Dummy Ball";
             _game3P.AnimShootStateName = "Base Layer.Shoot";
             _game3P.PrepareArmsAnimLength = 0.3f;
             _game3P.RoundDuration = RoundDuration;
             _game3P.ShotEasyness = 1f;
-            Fill(_game3P);
+            Fill(_game3P, "HudBehaviour");
+            if (bLanderex) LanderexScreens(root);
 
             new GameObject("GameScreenManager").AddComponent<GameScreenManager>();
             EngineHost.Frame();
-            GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.HUD3P, 0);
-            GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.TripleGame, 2);
+            if (bLanderex)
+            {
+                // as the Landerex team screen launches the game
+                GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.ScreenLanderex_3PGame, 2);
+                _game.GetComponent<LanderexScreen_3PGameBehaviour>().SetPlayer(TeamsData.Instance.Teams[1], 2);
+                GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.ScreenLanderex_3PGame_HUD, 0);
+            }
+            else
+            {
+                GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.HUD3P, 0);
+                GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.TripleGame, 2);
+            }
             EngineHost.Frame();
             return _game3P;
+        }
+
+        GameObject _resultsLanderex;
+
+        // The head-tracked screens: the HUD, a plain head-tracked screen, and the results, that show the player in front of the camera
+        void LanderexScreens(GameObject root)
+        {
+            var results = _results.GetComponent<Screen_ResultsBehaviour>();
+            results.ShotsPerfect = 25;
+            results.PointsForMessage1 = 5000;
+            results.PointsForMessage2 = 15000;
+            GameObject hud = Child(root, "SCR_3PGame_Landerex_HUD");
+            hud.SetActive(false);
+            Fill(hud.AddComponent<LanderexScreenBehaviour>());
+            _resultsLanderex = Child(root, "SCR_3PGame_Landerex_Results");
+            _resultsLanderex.SetActive(false);
+            var screen = _resultsLanderex.AddComponent<LanderexScreen_3PResultsBehaviour>();
+            var carts = Get<Array>(screen, "_cartObjects");
+            for (int i = 0; i < carts.Length; i++)
+            {
+                object cart = Activator.CreateInstance(carts.GetType().GetElementType());
+                UISprite[] sprites = Many<UISprite>(_resultsLanderex, 5);
+                foreach (UISprite sprite in sprites) Child(sprite.gameObject, "Clean");
+                Set(cart, "_ballSprites", sprites);
+                Set(cart, "_cartScore", Child(_resultsLanderex, "CartScore" + i).AddComponent<UILabel>());
+                carts.SetValue(cart, i);
+            }
+            Fill(screen);
+            var splash = Get<Results_BallBehaviour>(screen, "_resultBallBehaviour");
+            splash.gameObject.SetActive(false);
+            Set(splash, "_Flash_Times", new float[4]);
+            Set(splash, "_Flash_Fracciones", new float[4]);
+            Set(splash, "_Text_Colors", new Color[4]);
+            Set(splash, "_resultsScreens", new[] { _resultsLanderex });
+            Fill(splash);
+            Get<GameObject>(splash, "_Results_Text").AddComponent<UILabel>();
+            Get<GameObject>(splash, "_Results_Text").AddComponent<UILocalize>();
+            Get<GameObject>(splash, "_Results_Text").AddComponent<Animation>();
+            Get<GameObject>(splash, "_Ball_Results").AddComponent<Animation>();
         }
 
         BasketballPlayerShoot Player { get { return Get<BasketballPlayerShoot>(_game3P, "_player"); } }
@@ -219,6 +281,30 @@ namespace Game.Tests
             Assert.Equal("3", Get<UILabel[]>(_results.GetComponent<Screen_ResultsBehaviour>(), "_cartPoints")[0].text);
             Assert.Equal(nCoins + 3000 / 195, PersistenceManager.Instance.Coins);
             Assert.Equal(1, PersistenceManager.Instance.GameStatsDic["triples"].TrainingStats._games);
+        }
+        [Fact]
+        public void AHeadTrackedRoundPlaysTheChosenPlayerAndEndsOnItsResultsWhereARetryStartsAnother()
+        {
+            Start3P(true);
+            Assert.Same(TeamsData.Instance.Teams[1].Players[2], Player.GetPlayerDesc());
+            Shoot(Vector2.zero);
+            GameObject goPlayer = Player.GetPlayerGameObject();
+            EngineHost.RunFor(RoundDuration + 1f);
+
+            // the court stays behind the results, the player stands where they show him
+            Assert.True(_resultsLanderex.activeSelf);
+            Assert.True(_game.activeSelf);
+            var screen = _resultsLanderex.GetComponent<LanderexScreen_3PResultsBehaviour>();
+            Assert.Same(Get<Transform>(screen, "_playerPosition"), goPlayer.transform.parent);
+            Assert.Equal("1000", Get<UILabel>(screen, "_totalScoreLabel").text);
+            Assert.Equal(BasketballPlayerShoot.AnimationState.Fail, ((BasketballGame3PShootoutLanderex)_game3P).GetAnimationStateByScore());
+
+            screen.GetType().GetMethod("LaunchRetryGame", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(screen, null);
+            EngineHost.Frame();
+            Assert.False(_resultsLanderex.activeSelf);
+            Assert.NotSame(goPlayer, Player.GetPlayerGameObject());
+            Assert.Equal(0, Stats._nShotsAttempted);
+            Assert.True(Player.HasBallAttachedToHand());
         }
     }
 }

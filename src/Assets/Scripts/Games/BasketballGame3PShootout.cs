@@ -60,7 +60,7 @@ public class BasketballGame3PShootout : BasketballGameShoot
 	private ResultStats						_resultStats;
 	private GameMode						_eGameMode;
 	private bool							_bInGame;
-	private bool							_bStartPending;		// the round starts on the first update after the screen is shown
+	protected bool							_bStartPending;		// the round starts on an update once the screen is shown
 	private bool							_bGamePaused;
 	private bool							_bGameFinished;		// no more balls are shot
 	private bool							_bGameExited;
@@ -101,9 +101,11 @@ public class BasketballGame3PShootout : BasketballGameShoot
 
 	void Update()
 	{
-		if ( _bStartPending )
+		if ( _bStartPending && IsReadyToStart() )
 		{
 			_bStartPending = false;
+			if ( _bInGame )
+				GameEnd();
 			GameStart(PersistenceManager.Instance.TutorialEnabled[(int)GameManager.eGameType._3PShoot] && !PersistenceManager.Instance.Multiplayer ? GameMode.Tutorial : GameMode.Game);
 		}
 
@@ -406,6 +408,11 @@ public class BasketballGame3PShootout : BasketballGameShoot
 	/*
 	 * What the head-tracked shootout does its own way
 	 */
+	protected virtual bool IsReadyToStart()
+	{
+		return true;
+	}
+
 	protected virtual BasketballPlayerDesc GetPlayerDesc()
 	{
 		return PersistenceManager.Instance.GetSelectedPlayerDesc();

@@ -27,6 +27,12 @@ namespace RalreVio
             return BasketballPlayerShoot.AnimationState.VictoryMid;
         }
 
+        // A round starts when its HUD shows: after the team screen, or on a retry from the results
+        protected override bool IsReadyToStart()
+        {
+            return SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.ScreenLanderex_3PGame_HUD).activeSelf;
+        }
+
         protected override BasketballPlayerDesc GetPlayerDesc()
         {
             LanderexScreen_3PGameBehaviour screenGame = GetComponent<LanderexScreen_3PGameBehaviour>();
@@ -45,10 +51,11 @@ namespace RalreVio
             return playerLanderex;
         }
 
-        // The court stays behind the results, where the player is shown
+        // The court stays behind the results, where the player is shown, and the next round waits for the HUD
         protected override void GotoResults(bool bCancelled)
         {
             SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.ScreenLanderex_3PResult, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
+            _bStartPending = true;
         }
     }
 }
