@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The menus' helpers: the team scroll, the intro and the scrolling banners
+    // The menus' helpers: the team scroll, the intro, the splash and the scrolling banners
     public class MenuHelpersTests
     {
         static GameObject Child(GameObject parent, string name)
@@ -66,6 +66,23 @@ namespace Game.Tests
             EngineHost.Frames(2);
             Assert.True(loaded);
             Assert.Null(GameObject.Find("SCR_SceneIntro"));
+        }
+
+        [Fact]
+        public void SplashLoadsTheMenusSceneAndThenRemovesItself()
+        {
+            EngineHost.Reset();
+            bool loaded = false;
+            EngineHost.RegisterScene("Game3PShootout con menus", () => loaded = true);
+            new GameObject("Camera_2D");
+            new GameObject("SCR_Splash").AddComponent<SplashAnimation>();
+            EngineHost.Frame();
+            Assert.NotNull(GameObject.Find("SCR_Splash"));
+
+            EngineHost.Frames(2);
+            Assert.True(loaded);
+            Assert.Null(GameObject.Find("SCR_Splash"));
+            Assert.Null(GameObject.Find("Camera_2D"));
         }
 
         [Fact]
