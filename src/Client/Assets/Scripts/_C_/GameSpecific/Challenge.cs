@@ -32,6 +32,11 @@ namespace RalreVio
 		public string ChallengerTeam { get; set; }
 		public int ID { get; set; }
 		public int Result { get; set; }
+		// Result is how many of the two results the server still waits for: Pending while neither side has played
+		public static class ChallengeState
+		{
+			public const int Pending = 2;
+		}
 		public bool Viewed { get; set; }
 
 		public bool imWinner()
