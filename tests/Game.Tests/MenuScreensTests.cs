@@ -273,6 +273,7 @@ namespace Game.Tests
             Wire(team);
             Get<GameObject>(team, "_PlayerCamera").AddComponent<Camera>();
             Get<UISprite>(team, "_backgroundButton").gameObject.AddComponent<UIButton>();
+            Get<ParticleSystem>(team, "_ChangeTeamShoot").playOnAwake = false;
             return team;
         }
 
@@ -432,15 +433,20 @@ namespace Game.Tests
             });
             PersistenceManager.Instance.buyPlayer("Lobos", 0);
             var answers = new List<bool>();
-            Screen_TeamBehaviour.ShowDialog(GotoScreenInfo.GotoScreenMode.PUSH_Top, ScreenAction.ScreenActionID.Transition_Center, answers.Add);
+            Screen_TeamBehaviour.ShowDialog(GotoScreenInfo.GotoScreenMode.PUSH_Top, ScreenAction.ScreenActionID.Transition_Center, answers.Add,
+                new List<string> { "Toros", "Lobos", "Halcones" });
             EngineHost.Frame();
             Transform grid = team.transform.Find("Panel/TeamScroll/Panel_TeamScroll/Grid");
-            Assert.Equal(new[] { "Halcones", "Lobos", "Delfines", "Toros" }, new[] { grid.GetChild(0).name, grid.GetChild(1).name, grid.GetChild(2).name, grid.GetChild(3).name });
+            Assert.Equal(new[] { "Halcones", "Lobos", "Toros" }, new[] { grid.GetChild(0).name, grid.GetChild(1).name, grid.GetChild(2).name });
+            Assert.Equal(3, grid.childCount);
             Assert.Equal("Halcones del Norte", Get<UILabel>(team, "_currentTeamName").text);
+            var changeTeam = Get<ParticleSystem>(team, "_ChangeTeamShoot");
+            Assert.False(changeTeam.isPlaying);
 
             Click(team, "Btn_ArrowUp");
             EngineHost.Frame();
             Assert.Equal("Lobos de la Sierra", Get<UILabel>(team, "_currentTeamName").text);
+            Assert.True(changeTeam.isPlaying);
             Click(team, "Star_1");
             Assert.Equal("P. Duran", Get<UILabel>(team, "_currentPlayerName").text);
             Click(team, "Btn_Choose");

@@ -60,7 +60,7 @@ public class GameManager {
         }
 
         public void StartChallenge ( string challenged, eGameType selectedGame, string gameEvent, ChallengeManager.eChallengeType challengeType ) {
-                StartChallenge( challenged, GetGameName ( selectedGame ), gameEvent, challengeType );
+                StartChallenge( challenged, k_GameNames [ ( int )selectedGame ], gameEvent, challengeType );
         }
 
         private void OnPlayerSelected ( bool wasChoosen ) {
