@@ -306,5 +306,40 @@ namespace Game.Tests
             Assert.Equal(0, Stats._nShotsAttempted);
             Assert.True(Player.HasBallAttachedToHand());
         }
+        static SimpleJSON.JSONClass Result(int nPoints, float fTimePlayed)
+        {
+            var stats = new BasketballGame3PShootout.ResultStats();
+            stats._nFinalPoints = nPoints;
+            stats._fTimePlayed = fTimePlayed;
+            return stats.serialize();
+        }
+
+        [Fact]
+        public void AChallengeIsWonWithMorePointsOrOnATieWithLessTime()
+        {
+            // signed in as "me": the session the App42 user service holds after the sign-in
+            EngineHost.Reset();
+            var network = new GameObject("Network");
+            var provider = network.AddComponent<Framework.PlatformNetwork.App42.App42Provider>();
+            provider.Init("", "secret", "api");
+            Get<com.shephertz.app42.paas.sdk.csharp.user.UserService>(provider, "_userService").SetSessionId("session");
+            Set(network.AddComponent<PlatformNetworkManager>(), "_provider", provider);
+            var application = network.AddComponent<ApplicationNetwork>();
+            application.enabled = false;
+            Set(application, "_loginInfo", new GuestUserData { PlatformUser = "me", ProfileName = "Me" });
+
+            var challenge = new Challenge { Game = "triples", Challenger = "me", Challenged = "you" };
+            challenge.ChallengerResult = Result(12, 60f);
+            challenge.ChallengedResult = Result(10, 40f);
+            Assert.True(challenge.imWinner());
+            challenge.ChallengedResult = Result(12, 50f);
+            Assert.False(challenge.imWinner());
+            challenge.ChallengerResult = Result(12, 45f);
+            Assert.True(challenge.imWinner());
+
+            challenge.Challenger = "you";
+            challenge.Challenged = "me";
+            Assert.False(challenge.imWinner());
+        }
     }
 }
