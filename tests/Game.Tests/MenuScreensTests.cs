@@ -230,7 +230,10 @@ namespace Game.Tests
 
         Screen_SelectGame2 SelectGame()
         {
-            return Other<Screen_SelectGame2>("SCR_SelectGame", "Btn_3PShoot", "Btn_21", "Btn_Posesion", "Btn_SlamDunk", "Btn_Back", "Btn_Play", "3D_Activated", "Btn_Info");
+            var select = Other<Screen_SelectGame2>("SCR_SelectGame", "Btn_3PShoot", "Btn_21", "Btn_Posesion", "Btn_SlamDunk", "Btn_Back", "Btn_Play", "3D_Activated", "Btn_Info");
+            foreach (string image in new[] { "_3PImg", "_21Img", "_PossessionImg", "_SlamdunkImg" })
+                Get<GameObject>(select, image).AddComponent<UITexture>();
+            return select;
         }
 
         void GameScreens()
@@ -395,6 +398,29 @@ namespace Game.Tests
             EngineHost.Frame();
             Assert.Equal(new[] { GameManager.eGameType._SlamDunks, GameManager.eGameType._None }, answers.ToArray());
             Assert.False(select.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ThreeDButtonAsksThenOpensTheHeadTrackedTeamChoice()
+        {
+            NewInstall();
+            Screen_SelectGame2 select = null;
+            StartGame(() =>
+            {
+                MainMenu();
+                select = SelectGame();
+                Other<LanderexScreen_SelectTeamBehaviour>("SCR_SelectTeam_Landerex");
+                new GameObject("LanderexCamera").AddComponent<LanderexCameraManager>();
+            });
+            GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.SelectGame, 0);
+            Click(select, "3D_Activated");
+            var dialog = Shown((int)GameScreenManager.ScreenID.DialogYesNoCancel).GetComponent<ScreenBehaviour>();
+            Assert.Equal("_LANDEREX_MSG_LAUNCH_MODE", Get<UILabel>(dialog, "_text").text);
+            Click(dialog, "Btn_Yes");
+            EngineHost.RunFor(1f);
+            Assert.True(IsShown(GameScreenManager.ScreenID.ScreenLanderex_SelectTeam));
+            Assert.False(select.gameObject.activeSelf);
+            Assert.Equal(ScreenOrientation.LandscapeLeft, UnityEngine.Screen.orientation);
         }
 
         [Fact]
@@ -731,7 +757,12 @@ namespace Game.Tests
                 var friends = Child(challenge.gameObject, "_fbFriendsGrid");
                 friends.SetActive(false);
                 friends.AddComponent<UIGrid>();
-                friends.AddComponent<UIMultiPageGrid>().GridItemPrefab = new GameObject("Friend");
+                var prefabs = new GameObject("Prefabs");
+                prefabs.SetActive(false);
+                Child(prefabs, "Friend").AddComponent<UISprite>();
+                var friend = prefabs.transform.Find("Friend").gameObject.AddComponent<FacebookGrid>();
+                Wire(friend);
+                friends.AddComponent<UIMultiPageGrid>().GridItemPrefab = friend.gameObject;
                 friends.AddComponent<UICenterOnChild>();
                 Set(challenge, "_fbFriendsGrid", friends.GetComponent<UIGrid>());
                 Wire(challenge);
