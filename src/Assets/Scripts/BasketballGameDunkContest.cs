@@ -866,7 +866,7 @@ public class BasketballGameDunkContest : BasketballGame
 		
 		if(SingletonComponent<CameraManager>.Instance != null)
 		{
-			SingletonComponent<CameraManager>.Instance.SetGUIMode(_bGamePaused ? CameraManager.GUIMode.Pause : CameraManager.GUIMode.Game);
+			SingletonComponent<CameraManager>.Instance.SetGUIMode(_bGamePaused ? CameraManager.GUIMode.Paused : CameraManager.GUIMode.Game);
 		}
 	}
 	

@@ -3,6 +3,7 @@ using System;
 using Framework.GUI;
 using Framework.Utils;
 using RalreVio;
+using ScreenActions = Framework.GUI.ScreenActions;
 
 public class Screen_DunkContestHUDBehaviour : ScreenBehaviour
 {
