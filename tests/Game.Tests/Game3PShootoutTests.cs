@@ -306,6 +306,39 @@ namespace Game.Tests
             Assert.Equal(0, Stats._nShotsAttempted);
             Assert.True(Player.HasBallAttachedToHand());
         }
+        [Fact]
+        public void APauseStopsTheClockARetryStartsANewRoundAndAnExitGivesNoCoins()
+        {
+            Start3P();
+            var pause = Child(GameObject.Find("Root"), "SCR_Pause");
+            pause.SetActive(false);
+            foreach (string button in new[] { "Btn_MainMenu", "Btn_Retry", "Btn_Options", "Btn_Help" })
+                Child(pause, button).AddComponent<BoxCollider>();
+            Fill(pause.AddComponent<Screen_Pause>());
+            GameScreenManager.Instance.RegisterScreen("SCR_Pause");
+            Shoot(Vector2.zero);
+
+            _game3P.HudBehaviour.OnTogglePauseButton();
+            Assert.True(pause.activeSelf);
+            float fTimePlayed = Stats._fTimePlayed;
+            EngineHost.RunFor(5f);
+            Assert.Equal(fTimePlayed, Stats._fTimePlayed);
+
+            pause.transform.Find("Btn_Retry").gameObject.SendMessage("OnClick");
+            EngineHost.Frame();
+            Assert.False(_game3P.IsGamePaused());
+            Assert.Equal(0, Stats._nShotsAttempted);
+            Assert.True(Player.HasBallAttachedToHand());
+
+            int nCoins = PersistenceManager.Instance.Coins;
+            Shoot(Vector2.zero);
+            _game3P.ExitGame(true);
+            EngineHost.Frame();
+            Assert.True(_results.activeSelf);
+            Assert.Equal(0, Stats._nFinalCredits);
+            Assert.Equal(nCoins, PersistenceManager.Instance.Coins);
+        }
+
         static SimpleJSON.JSONClass Result(int nPoints, float fTimePlayed)
         {
             var stats = new BasketballGame3PShootout.ResultStats();
