@@ -160,12 +160,14 @@ namespace com.shephertz.app42.paas.sdk.csharp
             return j;
         }
 
-        // Last Possession is played in turns on one shared state, sent as the challenger's, until its last step.
-        private static bool IsPending(Challenge c)
+        // How many results the challenge still waits for (0: resolved). Last Possession is played in turns on one
+        // shared state, sent as the challenger's, until its last step.
+        private static int Pending(Challenge c)
         {
+            bool challengerPlayed = c.Results.ContainsKey(c.Challenger.UserName);
             if (c.Game == "ultimaPosesion")
-                return !c.Results.ContainsKey(c.Challenger.UserName) || c.Results[c.Challenger.UserName]["LastStep"].Value != "1";
-            return !c.Results.ContainsKey(c.Challenger.UserName) || !c.Results.ContainsKey(c.Challenged.UserName);
+                return !challengerPlayed ? 2 : c.Results[c.Challenger.UserName]["LastStep"].Value == "1" ? 0 : 1;
+            return (challengerPlayed ? 0 : 1) + (c.Results.ContainsKey(c.Challenged.UserName) ? 0 : 1);
         }
 
         private static int Handle(string command, JSONClass q, JSONClass a)
@@ -292,7 +294,7 @@ namespace com.shephertz.app42.paas.sdk.csharp
                     foreach (Challenge c in _challenges.FindAll(x => x.Challenger == me || x.Challenged == me))
                     {
                         JSONClass j = Describe(c);
-                        j.Add("Pending", IsPending(c) ? "1" : "0");
+                        j.Add("Pending", Pending(c).ToString());
                         JSONClass results = new JSONClass();
                         foreach (KeyValuePair<string, JObject> result in c.Results)
                             results.Add(result.Key, result.Value);
