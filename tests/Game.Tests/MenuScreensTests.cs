@@ -302,6 +302,11 @@ namespace Game.Tests
             Assert.Equal("Icn_Star_Mini2", Get<UISprite>(menu, "_Stars").spriteName);
             Assert.True(Find(menu, "Player_2Star").activeSelf);
             Assert.False(Get<GameObject>(menu, "_playerEmptyButton").activeSelf);
+
+            Assert.True(Get<GameObject>(menu, "_RateBtn").activeSelf);
+            Click(menu, "Btn_Rate");
+            Assert.True(PersistenceManager.Instance.HasRateApp);
+            Assert.False(Get<GameObject>(menu, "_RateBtn").activeSelf);
         }
         [Fact]
         public void OnlineScreensOpenOnlyWithCredentialsAMatchingServerVersionAndNoMaintenance()
