@@ -249,6 +249,10 @@ namespace Game.Tests
             Assert.Equal(2, Stats._stats[0]._nFreethrows);
             Assert.Equal(1, Stats._stats[0]._nShots3P);
             Assert.Equal(4, Stats._stats[0]._nShotsSuccess);
+
+            // the HUD shows the score each frame
+            EngineHost.Frame();
+            Assert.Equal("8", Get<UILabel>(_hud.GetComponent<Screen_21HUDBehaviour>(), "_P1Score").text);
         }
 
         [Fact]
