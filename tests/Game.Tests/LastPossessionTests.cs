@@ -109,7 +109,10 @@ namespace Game.Tests
         {
             _tacticsGo = Child(root, "SCR_LastPossessionTactics");
             _tacticsGo.SetActive(false);
-            foreach (string b in new[] { "Btn_Back", "Btn_Log", "Btn_Play", "Btn_LogClose" }) Button(_tacticsGo, b);
+            foreach (string b in new[] { "Btn_Back", "Btn_Log", "Btn_Play" }) Button(_tacticsGo, b);
+            var log = Add<UIPanel>(_tacticsGo, "Panel_Log");
+            Button(log.gameObject, "Btn_LogClose");
+            for (int i = 1; i <= 8; i++) Button(log.gameObject, "Btn_Step" + i);
             var slots = new GameObject[5];
             var boxes = new UISprite[5];
             for (int i = 0; i < 5; i++)
@@ -166,6 +169,7 @@ namespace Game.Tests
             Set(_tactics, "_panelDefense", defense);
             Set(_tactics, "_root3DAttack", field3DAttack);
             Set(_tactics, "_root3DDefense", field3DDefense);
+            Set(_tactics, "_panelLog", log);
             Set(_tactics, "PlayerLayerName", "Default");
             Fill(_tactics);
         }
@@ -527,6 +531,39 @@ namespace Game.Tests
             Assert.Equal(BasketballGameLastPossession.ACTION_DEFENSE_STEAL_RIGHT_SUCCESS, _game.GetStepActions()._listActionsDefPlayers[0][0]);
             Assert.Equal(0, Stats._stats[0]._nDribblings);
             Assert.Equal(1, Stats._stats[1]._nSteals);
+        }
+
+        [Fact]
+        public void AStepPickedFromTheLogReplaysItsActionsAndLeavesTheMatchAsItWas()
+        {
+            PlayAttackStep(Steal, Intercept, Intercept);
+            StartRound(1);
+            Dribble();
+            ResolveRound(0.7f);
+            EndStep();
+            Click(_resultsGo, "Btn_Accept");
+            EngineHost.Frames(2);
+            Assert.True(_tacticsGo.activeSelf);
+            Assert.Equal(Screen_LastPossessionTacticsBehaviour.Mode.Defense, _tactics.GetCurrentMode());
+
+            Click(_tacticsGo, "Btn_Log");
+            Click(_tacticsGo, "Btn_Step2");
+            EngineHost.Frame();
+            Assert.True(_game.IsRepetition());
+            StartRound(1);
+            Assert.True(Find(_hudGo, "Btn_SkipTutorial").activeSelf);
+            Assert.False(Find(_hudGo, "Btn_Dribble").activeSelf);
+
+            // the stored round plays again: the dribble and the steal that took the ball
+            ResolveRound(0f);
+            Assert.Equal("Perform Player Actions", _fsm.ActiveStateName);
+            Assert.Equal(1, Stats._stats[1]._nSteals);
+
+            Click(_hudGo, "Btn_SkipTutorial");
+            EngineHost.Frames(3);
+            Assert.True(_tacticsGo.activeSelf);
+            Assert.False(_resultsGo.activeSelf);
+            Assert.Single(_tactics.GetStepActions(2)._listActionsAttackPlayers);
         }
 
         [Fact]
