@@ -170,6 +170,7 @@ namespace Game.Tests
             Set(_tactics, "_root3DAttack", field3DAttack);
             Set(_tactics, "_root3DDefense", field3DDefense);
             Set(_tactics, "_panelLog", log);
+            Set(_tactics, "_Reflexion", Add<PlanarReflection>(_tacticsGo, "Floor Reflection").gameObject);
             Set(_tactics, "PlayerLayerName", "Default");
             Fill(_tactics);
         }
@@ -431,6 +432,7 @@ namespace Game.Tests
             EngineHost.Frames(2);
             Assert.True(_tacticsGo.activeSelf);
             Assert.Equal(Screen_LastPossessionTacticsBehaviour.Mode.Defense, _tactics.GetCurrentMode());
+            Assert.Equal(Get<Camera>(_tactics, "_TacticsCam"), Find(_tacticsGo, "Floor Reflection").GetComponent<PlanarReflection>().MainCamera);
 
             // the third defender has no action yet: the play button only warns
             Click(_tacticsGo, "Btn_Play");
