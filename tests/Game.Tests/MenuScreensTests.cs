@@ -161,7 +161,10 @@ namespace Game.Tests
         {
             var managers = new GameObject("Managers");
             managers.AddComponent<AudioManager>();
-            Set(managers.AddComponent<AppStatsManager>(), "_providers", new IAppStatsProvider[0]);
+            var stats = managers.AddComponent<AppStatsManager>();
+            Set(stats, "_pageBlackListUser", new string[0]);
+            Set(stats, "_providers", new IAppStatsProvider[] { managers.AddComponent<AppStatsGameAnalytics>() });
+            GA.API.Design.Events.Clear();
             var network = new GameObject("Network");
             network.SetActive(false);
             var provider = network.AddComponent<App42Provider>();
@@ -607,6 +610,12 @@ namespace Game.Tests
             input.value = "Triplista";
             EngineHost.RunFor(1f);
             Assert.Equal("Triplista", ApplicationNetwork.Instance.GetProfileName());
+            Predicate<KeyValuePair<string, float>> renamed = e => e.Key == "Login usuario:Cambio nombre:OK";
+            int renames = GA.API.Design.Events.FindAll(renamed).Count;
+            input.value = "Pivot";
+            EngineHost.RunFor(1f);
+            Assert.Equal("Pivot", ApplicationNetwork.Instance.GetProfileName());
+            Assert.Equal(renames + 1, GA.API.Design.Events.FindAll(renamed).Count);
         }
 
         [Fact]
