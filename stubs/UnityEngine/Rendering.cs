@@ -9,13 +9,16 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
+        public bool orthographic;
+        public float orthographicSize = 5f;
 
-        // Screen pixels and a distance along the view axis to world space, through the perspective frustum.
+        // Screen pixels and a distance along the view axis to world space, through the perspective frustum (or the orthographic box).
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
             float tan = (float)System.Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
             float nx = position.x / Screen.width * 2f - 1f, ny = position.y / Screen.height * 2f - 1f;
-            var view = new Vector3(nx * tan * Screen.width / Screen.height * position.z, ny * tan * position.z, position.z);
+            float half = orthographic ? orthographicSize : tan * position.z;
+            var view = new Vector3(nx * half * Screen.width / Screen.height, ny * half, position.z);
             return transform.position + transform.rotation * view;
         }
 

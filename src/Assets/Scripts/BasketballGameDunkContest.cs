@@ -330,7 +330,7 @@ public class BasketballGameDunkContest : BasketballGame
 		else
 		{
 			_nCurrentCamera = Mathf.Clamp(_nCurrentCamera, 0, _aCameraTransformsIA.Length-1);	
-			if(_nCurrentCamera >= 0 && _nCurrentCamera < _aCameraTransformsIA.Length && _aCameraTransforms[_nCurrentCamera] != null)
+			if(_nCurrentCamera >= 0 && _nCurrentCamera < _aCameraTransformsIA.Length && _aCameraTransformsIA[_nCurrentCamera] != null)
 			{
 				MainCamera.transform.position = _aCameraTransformsIA[_nCurrentCamera].position;
 				MainCamera.transform.rotation = _aCameraTransformsIA[_nCurrentCamera].rotation;
@@ -1553,7 +1553,7 @@ public class BasketballGameDunkContest : BasketballGame
 		{		
 			if(!_bIsRepetition)
 			{
-				_resultStats._stats[1]._nFinalScore += _resultStats._stats[1]._aDunkStats[_nCurrentDunk]._nScorePhase3;
+				_resultStats._stats[1]._nFinalScore += _resultStatsIA._stats[0]._aDunkStats[_nCurrentDunk]._nScorePhase3;
 			}
 			if(_resultStatsIA._stats[0]._aDunkStats[_nCurrentDunk]._resultPhase3 != ResultStats.DunkStats.PhaseResult.Fail)
 			{
@@ -1656,7 +1656,7 @@ public class BasketballGameDunkContest : BasketballGame
 				_resultStats._stats[0]._aDunkStats[_nCurrentDunk]._nMaxConsecutiveGestures = _resultStats._stats[0]._aDunkStats[_nCurrentDunk]._nConsecutiveGestures;
 			}
 			
-			int chainBonus = _listDunkDefs[_nCurrentDunk].GestureChainBonus[_resultStats._stats[0]._aDunkStats[_nCurrentDunk]._nConsecutiveGestures];
+			int chainBonus = _listDunkDefs[_nCurrentDunk].GestureChainBonus[Mathf.Min(_resultStats._stats[0]._aDunkStats[_nCurrentDunk]._nConsecutiveGestures, _listDunkDefs[_nCurrentDunk].GestureChainBonus.Count - 1)];
 			_resultStats._stats[0]._nFinalScore += chainBonus;
 			_resultStats._stats[0]._aDunkStats[_nCurrentDunk]._nScorePhase2 += chainBonus;
 		}
@@ -1679,7 +1679,7 @@ public class BasketballGameDunkContest : BasketballGame
 			{
 				int timeBonus = Mathf.RoundToInt(_listDunkDefs[_nCurrentDunk].GestureTimeBonus*timeBonusSeconds);
 				_resultStats._stats[0]._nFinalScore += timeBonus;
-				_resultStats._stats[0]._aDunkStats[_nCurrentDunk]._nScorePhase2 += timeBonus;
+				_resultStats._stats[0]._aDunkStats[_nCurrentDunk]._nScorePhase3 += timeBonus;
 			}
 		}
 	}

@@ -364,18 +364,18 @@ public class Screen_MultiPlayerResultsBehaviour : ScreenBehaviour
         int dunkSuccess = 0;
         for (int i = 0; i < 3; ++i)
         {
-            if (myStats._stats[0]._aDunkStats[i]._resultPhase1 != BasketballGameDunkContest.eSubPhaseResult.FAIL &&
-                myStats._stats[0]._aDunkStats[i]._resultPhase2 != BasketballGameDunkContest.eSubPhaseResult.FAIL &&
-                myStats._stats[0]._aDunkStats[i]._resultPhase3 != BasketballGameDunkContest.eSubPhaseResult.FAIL)
+            if (myStats._stats[0]._aDunkStats[i]._resultPhase1 != BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.Fail &&
+                myStats._stats[0]._aDunkStats[i]._resultPhase2 != BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.Fail &&
+                myStats._stats[0]._aDunkStats[i]._resultPhase3 != BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.Fail)
                 ++dunkSuccess;
         }
 
         int dunkSuccessOther = 0;
         for (int i = 0; i < 3; ++i)
         {
-            if (theirStats._stats[0]._aDunkStats[i]._resultPhase1 != BasketballGameDunkContest.eSubPhaseResult.FAIL &&
-                theirStats._stats[0]._aDunkStats[i]._resultPhase2 != BasketballGameDunkContest.eSubPhaseResult.FAIL &&
-                theirStats._stats[0]._aDunkStats[i]._resultPhase3 != BasketballGameDunkContest.eSubPhaseResult.FAIL)
+            if (theirStats._stats[0]._aDunkStats[i]._resultPhase1 != BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.Fail &&
+                theirStats._stats[0]._aDunkStats[i]._resultPhase2 != BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.Fail &&
+                theirStats._stats[0]._aDunkStats[i]._resultPhase3 != BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.Fail)
                 ++dunkSuccessOther;
         }
 

@@ -1,0 +1,330 @@
+using System;
+using System.Reflection;
+using Framework.Audio;
+using Framework.GUI;
+using Framework.PlatformNetwork;
+using Framework.Stats;
+using Framework.Utils;
+using HutongGames.PlayMaker;
+using RalreVio;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The Slam Dunk contest as the game choice starts it: the dunk choice, then the HUD on the screens channel and the
+    // game on the game board. The state machine graph and the dunk animations (with their events) are scene assets:
+    // the tests play their part, sending the game and the player the messages they send.
+    public class DunkContestTests
+    {
+        class PlainScreen : ScreenBehaviour
+        {
+            public override void SetupScreen() { gameObject.SetActive(true); }
+        }
+
+        GameObject _dialogGo, _selectGo, _hudGo, _gameGo, _resultsGo, _vsGo;
+        Screen_SelectDunk _select;
+        Screen_DunkContestHUDBehaviour _hud;
+        BasketballGameDunkContest _game;
+        PlayMakerFSM _fsm;
+
+        static GameObject Child(GameObject parent, string name)
+        {
+            var go = new GameObject(name);
+            if (parent != null) go.transform.parent = parent.transform;
+            return go;
+        }
+
+        static T Add<T>(GameObject parent, string name) where T : Component
+        {
+            return Child(parent, name).AddComponent<T>();
+        }
+
+        // The inspector's part: every object field of a behaviour left empty gets its own object with that component
+        static void Fill(MonoBehaviour behaviour)
+        {
+            for (Type t = behaviour.GetType(); t != typeof(MonoBehaviour) && t != typeof(ScreenBehaviour); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.GetValue(behaviour) != null || !f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
+                    if (f.FieldType == typeof(GameObject)) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name));
+                    else if (f.FieldType == typeof(Transform)) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name).transform);
+                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name).AddComponent(f.FieldType));
+                    else if (f.FieldType.IsArray && (typeof(UIWidget).IsAssignableFrom(f.FieldType.GetElementType()) || f.FieldType.GetElementType() == typeof(SlamDunkStatsCard)))
+                    {
+                        var items = Array.CreateInstance(f.FieldType.GetElementType(), 3);
+                        for (int i = 0; i < 3; i++) items.SetValue(Child(behaviour.gameObject, f.Name + i).AddComponent(f.FieldType.GetElementType()), i);
+                        f.SetValue(behaviour, items);
+                    }
+                    else if (f.FieldType.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType.GetElementType())) f.SetValue(behaviour, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    else if (f.FieldType == typeof(Color[])) f.SetValue(behaviour, new Color[4]);
+                    else if (f.FieldType == typeof(string)) f.SetValue(behaviour, f.Name);
+                    else if (f.FieldType == typeof(string[])) f.SetValue(behaviour, new string[0]);
+                }
+        }
+
+        static void Set(object target, string field, object value)
+        {
+            FieldInfo info = null;
+            for (Type t = target.GetType(); info == null; t = t.BaseType)
+                info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            info.SetValue(target, value);
+        }
+
+        static T Get<T>(object target, string field)
+        {
+            FieldInfo info = null;
+            for (Type t = target.GetType(); info == null; t = t.BaseType)
+                info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            return (T)info.GetValue(target);
+        }
+
+        static GameObject Find(GameObject root, string name)
+        {
+            return GameObjectUtils.SearchForChildByGameObject(root, name);
+        }
+
+        static void Click(GameObject root, string name)
+        {
+            Find(root, name).SendMessage("OnClick");
+        }
+
+        // The players' prefab is art: the placeholder gets what the game looks up on a player
+        static void PlayerPrefab(string name)
+        {
+            var prefab = (GameObject)Resources.Load("Prefabs/" + name);
+            if (prefab.GetComponent<Animator>() != null) return;
+            prefab.AddComponent<Animator>();
+            Child(prefab, "Body").AddComponent<SkinnedMeshRenderer>().materials = new Material[2];
+            Child(prefab, "Dummy Ball").AddComponent<MeshRenderer>();
+        }
+
+        // A gesture's prefab is art: the placeholder gets its curve, meshes and particles; its path runs left to right,
+        // 10 m in front of the 2D camera
+        static void GesturePrefab(string id)
+        {
+            var prefab = (GameObject)Resources.Load("Prefabs/Gestures/Gesture" + id);
+            if (prefab.GetComponent<Gesture>() != null) return;
+            prefab.layer = LayerMask.NameToLayer("Gestures");
+            var gesture = prefab.AddComponent<Gesture>();
+            gesture.Spline = Add<CatmullPath>(prefab, "Spline");
+            gesture.Spline.ControlPoints = new Transform[4];
+            for (int i = 0; i < 4; i++)
+            {
+                gesture.Spline.ControlPoints[i] = Child(gesture.Spline.gameObject, "Point" + i).transform;
+                gesture.Spline.ControlPoints[i].position = new Vector3(-3f + 2f * i, 0f, 10f);
+            }
+            gesture.Spline.Regenerate();
+            gesture.CurveObject = Child(prefab, "Curve");
+            gesture.CurveMeshObject = Add<MeshFilter>(gesture.CurveObject, "Object");
+            gesture.CurveMeshObject.gameObject.AddComponent<MeshRenderer>();
+            gesture.CurveMeshFrame = Add<MeshFilter>(gesture.CurveObject, "Frame");
+            gesture.PrefabParticlesOK = Add<ParticleSystem>(null, "OK").gameObject;
+            gesture.PrefabParticlesFail = Add<ParticleSystem>(null, "Fail").gameObject;
+            gesture.PrefabParticlesPerfect = Add<ParticleSystem>(null, "Perfect").gameObject;
+        }
+
+        void Hud(GameObject root)
+        {
+            _hudGo = Child(root, "SCR_DunkContestHUD");
+            _hudGo.SetActive(false);
+            Child(_hudGo, "Btn_SkipRepetition");
+            _hud = _hudGo.AddComponent<Screen_DunkContestHUDBehaviour>();
+            Fill(_hud);
+            Get<GameObject>(_hud, "DunkPerfectCheckBox").SetActive(false);
+            Get<GameObject>(_hud, "DunkRealtimeCheckBox").SetActive(false);
+            Get<UILabel>(_hud, "_GlobalScore").gameObject.AddComponent<Animation>();
+            Get<GameObject>(_hud, "_animationScore").AddComponent<Animation>();
+            Get<GameObject>(_hud, "_animationScore").AddComponent<UILabel>();
+            Get<UISprite>(_hud, "_ChronometerFill").gameObject.AddComponent<TweenScale>();
+            Get<GameObject>(_hud, "_GesturePreviewObject").AddComponent<MeshFilter>();
+            Get<GameObject>(_hud, "_GesturePreviewFrame").AddComponent<MeshFilter>();
+            _hud.InputRunBar.gameObject.AddComponent<BoxCollider>();
+            var bar = Get<Slamdunk_PercentBar>(_hud, "_DifficultyBar");
+            Fill(bar);
+            Add<UISprite>(bar.gameObject, "Background_Brd");
+            Child(bar.gameObject, "MIN_Pt");
+            Child(bar.gameObject, "MAX_Pt");
+            var runBar = Get<Slamdunk_RunBar>(_hud, "_RunBar");
+            Fill(runBar);
+            Child(runBar.gameObject, "MIN_run");
+            Child(runBar.gameObject, "MAX_run");
+            _hud.InputGestures.gameObject.AddComponent<BoxCollider>();
+        }
+
+        void Game(GameObject root)
+        {
+            _gameGo = Child(root, "SCR_DunkContestGame");
+            _gameGo.SetActive(false);
+            _fsm = _gameGo.AddComponent<PlayMakerFSM>();
+            foreach (string state in new[] { "Intro + Setup", "Walk In", "Dunk", "Exit Game Dunk Contest" })
+            {
+                _fsm.Fsm.States.Add(new FsmState(state));
+                _fsm.Fsm.GlobalTransitions[state] = state;
+            }
+            foreach (string ending in new[] { "Dunk End", "Dunk End With Opponent", "Repetition End" }) _fsm.Fsm.GlobalTransitions[ending] = "Dunk";
+            _game = _gameGo.AddComponent<BasketballGameDunkContest>();
+            Set(_gameGo.AddComponent<Screen_DunkContestGameBehaviour>(), "_gameDunkContest", _game);
+            _game.Ball = Add<BallBehaviour>(_gameGo, "Ball");
+            _game.Ball.gameObject.AddComponent<Rigidbody>();
+            _game.Ball.gameObject.AddComponent<SphereCollider>();
+            _game.Ball.gameObject.AddComponent<MeshRenderer>();
+            _game.GestureCamera = Add<Camera>(_gameGo, "Camera 2D");
+            _game.GestureCamera.orthographic = true;
+            _game.DunkSegment1StateName = "Idle";
+            _game.DunkSegment2StateName = "Palmando";
+            _game.DunkSegment3StateName = "Mate";
+            _game.PlayerLayerName = "Player";
+            _game.PlayerDummyBallHelperName = "Dummy Ball";
+            _game.DunkControllers = new RuntimeAnimatorController[13];
+            for (int i = 0; i < 13; i++) _game.DunkControllers[i] = new RuntimeAnimatorController();
+            _game.HudBehaviour = _hud;
+            Fill(_game);
+            Fill(_game.Spectators);
+            Fill(_game.ChangePhaseshoot);
+            _game.BasketDynamic.AddComponent<Animation>();
+            _game.DunkCage.AddComponent<Animation>();
+            _game.Fade.gameObject.AddComponent<Animation>();
+            Fill(Add<GestureParticleEnd>(_game.GesturesParent.gameObject, "GestureFeedbackParticles"));
+        }
+
+        // The three result cards and the totals of a results screen
+        static void Results(GameObject go, params string[] cards)
+        {
+            foreach (string b in new[] { "Btn_Back", "Btn_TryAgain", "Btn_ChangePlayer", "Btn_Twitter", "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept" }) Child(go, b);
+            var screen = (MonoBehaviour)go.GetComponents<ScreenBehaviour>()[0];
+            Fill(screen);
+            foreach (string field in cards)
+                foreach (SlamDunkStatsCard card in Get<SlamDunkStatsCard[]>(screen, field)) Fill(card);
+        }
+
+        void Start()
+        {
+            EngineHost.Reset();
+            PersistenceManager.Instance.Coins = 0;
+            PersistenceManager.Reset();
+            PersistenceManager pm = PersistenceManager.Instance;
+            pm.TutorialEnabled[(int)GameManager.eGameType._SlamDunks] = false;
+            pm.Team = TeamsData.Instance.Teams[0].TeamName;
+            pm.PlayerDesc = TeamsData.Instance.Teams[0].Players[0];
+            foreach (Team team in TeamsData.Instance.Teams)
+                foreach (BasketballPlayerDesc desc in team.Players) PlayerPrefab(desc.PrefabName);
+            for (int i = 0; i < 3; i++) GesturePrefab(i.ToString());
+
+            var managers = new GameObject("Managers");
+            managers.AddComponent<AudioManager>();
+            managers.AddComponent(typeof(GameScreenManager).Assembly.GetType("CameraManager"));
+            Set(managers.AddComponent<AppStatsManager>(), "_providers", new IAppStatsProvider[0]);
+            var network = managers.AddComponent<ApplicationNetwork>();
+            network.enabled = false;
+            Set(network, "_loginInfo", new GuestUserData());      // a guest not signed in yet: the updates wait for the sign-in
+
+            var root = new GameObject("Root");
+            Child(root, "SCR_MainMenu").AddComponent<PlainScreen>();
+            var popUp = Child(root, "SCR_TutorialPopUp");
+            popUp.SetActive(false);
+            Fill(popUp.AddComponent<Screen_PopUp>());
+            _dialogGo = Child(root, "SCR_DialogYesNoCancel");
+            _dialogGo.SetActive(false);
+            foreach (string b in new[] { "Btn_Yes", "Btn_No", "Btn_Cancel" }) Child(_dialogGo, b);
+            Fill(_dialogGo.AddComponent<Screen_DialogBehaviour>());
+
+            _selectGo = Child(root, "SCR_DunkContestSelection");
+            _selectGo.SetActive(false);
+            foreach (string b in new[] { "Btn_Back", "Btn_Play", "Btn_Slot_01", "Btn_Slot_02", "Btn_Slot_03" }) Child(_selectGo, b);
+            var card = Child(null, "Card");
+            card.SetActive(false);
+            card.AddComponent<UISprite>();
+            card.AddComponent<TweenHeight>();
+            var cardBehaviour = card.AddComponent<SlamDunk_Card_Behavior>();
+            card.AddComponent<ControlInput>();
+            Fill(cardBehaviour);
+            Get<UIButton>(cardBehaviour, "_btnSelect").gameObject.AddComponent<ControlInput>();
+            Get<UILabel>(cardBehaviour, "_DunkDescript").transform.parent = Child(card, "Description").transform;
+            Get<UILabel>(cardBehaviour, "_DunkDescript").transform.parent.gameObject.AddComponent<TweenAlpha>();
+            Get<UILabel>(cardBehaviour, "_Price").transform.parent = Child(card, "Price").transform;
+            _select = _selectGo.AddComponent<Screen_SelectDunk>();
+            Set(_select, "_cardPrefab", cardBehaviour);
+            Fill(_select);
+
+            Hud(root);
+            Game(root);
+            _resultsGo = Child(root, "SCR_DunkContestMatchResult");
+            _resultsGo.SetActive(false);
+            _resultsGo.AddComponent<Screen_DunkResultsBehaviour>();
+            Results(_resultsGo, "_slamDunkStatsCard");
+            _vsGo = Child(root, "SCR_DunkContestMatchResultVS");
+            _vsGo.SetActive(false);
+            _vsGo.AddComponent<Screen_DunkResultVSBehaviour>();
+            Results(_vsGo, "_slamDunkStatsCardP1", "_slamDunkStatsCardP2");
+
+            new GameObject("GameScreenManager").AddComponent<GameScreenManager>();
+            EngineHost.Frame();
+        }
+
+        SlamDunk_Card_Behavior Card(int dunk)
+        {
+            return Get<System.Collections.Generic.List<SlamDunk_Card_Behavior>>(_select, "_cards")[dunk];
+        }
+
+        void PressSelect(int dunk)
+        {
+            Get<UIButton>(Card(dunk), "_btnSelect").gameObject.SendMessage("OnPress", true);
+        }
+
+        // The dunk choice opened from the game choice, three free dunks picked and the contest started against the computer
+        void StartContest()
+        {
+            Start();
+            GameManager.Instance.StartDunkContest();
+            EngineHost.Frame();
+            for (int i = 0; i < 3; i++) PressSelect(i);
+            Click(_selectGo, "Btn_Play");
+            EngineHost.Frame();
+        }
+
+        [Fact]
+        public void ThreeDunksAreChosenALockedOneBoughtWithCoinsAndTheContestStartsAgainstTheComputer()
+        {
+            Start();
+            GameManager.Instance.StartDunkContest();
+            EngineHost.Frame();
+            Assert.True(_selectGo.activeSelf);
+            Assert.Equal(13, Get<System.Collections.Generic.List<SlamDunk_Card_Behavior>>(_select, "_cards").Count);
+            Assert.Equal(new[] { "0", "1", "2" }, PersistenceManager.Instance.BoughtDunks.ToArray());
+
+            // A locked dunk asks to be bought: without the coins it stays locked
+            PersistenceManager.Instance.Coins = 100;
+            PressSelect(3);
+            Assert.True(_dialogGo.activeSelf);
+            Click(_dialogGo, "Btn_Yes");
+            Assert.False(PersistenceManager.Instance.isDunkBought("3"));
+
+            PersistenceManager.Instance.Coins = 1000;
+            PressSelect(3);
+            Click(_dialogGo, "Btn_Yes");
+            Assert.True(PersistenceManager.Instance.isDunkBought("3"));
+            Assert.Equal(700, PersistenceManager.Instance.Coins);
+
+            PressSelect(3);
+            PressSelect(0);
+            Click(_selectGo, "Btn_Play");
+            Assert.True(_selectGo.activeSelf);      // two dunks are not enough
+            PressSelect(1);
+            PressSelect(2);                         // all three slots are taken
+            Assert.Equal(new[] { "3", "0", "1" }, PersistenceManager.Instance.SelectedDunks.ToArray());
+            Click(_selectGo, "Btn_Slot_02");
+            PressSelect(2);
+            Assert.Equal(new[] { "3", "2", "1" }, PersistenceManager.Instance.SelectedDunks.ToArray());
+
+            Click(_selectGo, "Btn_Play");
+            Assert.True(_select.IsInputLocked());
+            EngineHost.Frame();
+            Assert.True(_hudGo.activeSelf);
+            Assert.True(_gameGo.activeSelf);
+            Assert.True(_game.IsGameRunning());
+            BasketballGameDunkContest.ResultStats opponent = _game.GetIAOrRepetitionStats();
+            Assert.Equal(3, System.Linq.Enumerable.Count(System.Linq.Enumerable.Distinct(System.Linq.Enumerable.Select(opponent._stats[0]._aDunkStats, d => d._strDunk))));
+        }
+    }
+}
