@@ -842,5 +842,37 @@ namespace Game.Tests
             PersistenceManager.Instance.Multiplayer = true;
             Assert.False(TutorialManager.Instance.ShowTutorialPopup("_TUTORIAL", "_TUTORIAL_21_PASS", GameManager.eGameType._21));
         }
+
+        [Fact]
+        public void LogoutConfirmationSignsOutToANewGuestAndShowsTheMainMenu()
+        {
+            NewInstall();
+            Screen_MainMenu3DBehaviour menu = null;
+            Screen_ProfileBehaviour profile = null;
+            Screen_LogoutConfirmation logout = null;
+            StartGame(() =>
+            {
+                menu = MainMenu();
+                profile = Profile();
+                logout = Other<Screen_LogoutConfirmation>("SCR_LogoutConfirmation", "Btn_Button", "Btn_Back");
+            });
+            SignIn("fan@league.example", 1);
+            ChoosePlayer("Delfines", 0);
+            Click(menu, "Btn_Profile");
+            Click(profile, "Btn_Logout");
+            Assert.True(logout.gameObject.activeSelf);
+            Click(logout, "Btn_Back");
+            Assert.False(logout.gameObject.activeSelf);
+            Assert.Equal(1, ApplicationNetwork.Instance.GetCredentials());
+
+            Click(profile, "Btn_Logout");
+            Click(logout, "Btn_Button");
+            Assert.False(logout.gameObject.activeSelf);
+            Assert.False(profile.gameObject.activeSelf);
+            Assert.True(menu.gameObject.activeSelf);
+            Assert.Null(PersistenceManager.Instance.PlayerDesc);
+            Assert.True(RunUntil(() => ApplicationNetwork.Instance.IsLogged()));
+            Assert.Equal(0, ApplicationNetwork.Instance.GetCredentials());
+        }
     }
 }
