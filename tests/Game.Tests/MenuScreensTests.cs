@@ -883,5 +883,50 @@ namespace Game.Tests
             Assert.True(RunUntil(() => ApplicationNetwork.Instance.IsLogged()));
             Assert.Equal(0, ApplicationNetwork.Instance.GetCredentials());
         }
+
+        [Fact]
+        public void ARankingIsPublishedOnFacebookAndTwitterOnceConfirmed()
+        {
+            NewInstall();
+            Screen_ShareRanking share = null;
+            ScreenBehaviour facebook = null, twitter = null;
+            StartGame(() =>
+            {
+                MainMenu();
+                share = Other<Screen_ShareRanking>("SCR_Share", "Btn_Back", "Btn_Facebook", "Btn_Twitter");
+                facebook = Other<Screen_PublishFacebookConfirmationBehaviour>("SCR_PublishFacebookConfirmation", "Btn_Button", "Btn_Back");
+                twitter = Other<Screen_PublishTwitterConfirmationBehaviour>("SCR_PublishTwitterConfirmation", "Btn_Button", "Btn_Back");
+            });
+            App42Cloud.AddFacebookAccount("fb-fan", "Fan");
+            Prime31.FacebookCombo.deviceAccountId = "fb-fan";
+            Prime31.TwitterCombo.deviceAccount = "fan";
+            FacebookValbeza.Instance.Login();
+            EngineHost.RunFor(1f);
+            int dialogs = Prime31.FacebookCombo.shownDialogs.Count, posts = Prime31.TwitterCombo.posts.Count;
+
+            GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.ShareRanking, 3);
+            share.Message = "estoy el #3 en el ranking de RalreVio!";
+            share.PîctureURL = "http://www.studio.example/league/facebook/logos/logo100.png";
+            Click(share, "Btn_Facebook");
+            Assert.False(share.gameObject.activeSelf);
+            Assert.True(facebook.gameObject.activeSelf);
+            Click(facebook, "Btn_Back");
+            Assert.False(facebook.gameObject.activeSelf);
+            Assert.Equal(dialogs, Prime31.FacebookCombo.shownDialogs.Count);
+
+            GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.ShareRanking, 3);
+            Click(share, "Btn_Facebook");
+            Click(facebook, "Btn_Button");
+            Assert.False(facebook.gameObject.activeSelf);
+            Assert.Equal(share.Message, Prime31.FacebookCombo.shownDialogs[dialogs]["caption"]);
+            Assert.Equal(share.PîctureURL, Prime31.FacebookCombo.shownDialogs[dialogs]["picture"]);
+
+            GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.ShareRanking, 3);
+            Click(share, "Btn_Twitter");
+            Click(twitter, "Btn_Button");
+            Assert.False(twitter.gameObject.activeSelf);
+            Assert.Equal(posts + 1, Prime31.TwitterCombo.posts.Count);
+            Assert.StartsWith("¡Voy escalando puestos", Prime31.TwitterCombo.posts[posts]);
+        }
     }
 }
