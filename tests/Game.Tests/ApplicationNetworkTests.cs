@@ -1,9 +1,12 @@
 using System;
 using System.IO;
+using System.Reflection;
 using com.shephertz.app42.paas.sdk.csharp;
 using Framework.PlatformNetwork;
+using Framework.Audio;
 using Framework.PlatformNetwork.App42;
 using Framework.Stats;
+using Prime31;
 using RalreVio;
 using UnityEngine;
 using Xunit;
@@ -23,6 +26,9 @@ namespace Game.Tests
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", null);
+            EngineHost.NetworkAvailable = true;
+            FacebookCombo.logout();
+            FacebookCombo.deviceAccountId = null;
         }
 
         private static bool RunUntil(Func<bool> done)
@@ -39,6 +45,9 @@ namespace Game.Tests
             EngineHost.Reset();
             if (PersistenceManager.Instance != null)
                 PersistenceManager.Reset();
+            // A new launch: the plug-ins' events start with no listener
+            foreach (FieldInfo field in typeof(FacebookManager).GetFields())
+                field.SetValue(null, null);
             GameObject go = new GameObject("Network");
             App42Provider provider = go.AddComponent<App42Provider>();
             AppStatsManagerTests.Set(provider, "_apiKey", "api-key");
@@ -170,6 +179,124 @@ namespace Game.Tests
 
             Assert.Empty(pending);
             Assert.True(Assert.Single(resolved).imWinner());
+
+            ana.Cmd_DeleteChallenge(resolved[0]);
+            EngineHost.Frames(10);
+            resolved = null;
+            ana.Cmd_GetChallenges();
+            Assert.True(RunUntil(() => resolved != null));
+            Assert.Empty(resolved);
+        }
+
+        [Fact]
+        public void LeagueCredentialsSignInOnlyToAnAccountTheLeagueHolds()
+        {
+            RalreVioNetworkAPI.AddLeagueAccount("ana@league.example", "secret", 1);
+            ApplicationNetwork phone = StartDevice("phone");
+            PopUpScreen();
+            string account = phone.GetUserName();
+            int? result = null;
+            bool newUser = false;
+            phone.OnUpdateCredentialsEvent += (isNew, code) => { newUser = isNew; result = code; };
+            phone.setLoginInfo("ana@league.example", "guess");
+            phone.Cmd_UpdateCredentials();
+            Assert.True(RunUntil(() => result != null));
+            Assert.NotEqual(0, result);
+            Assert.False(phone.IsLoggedInRalreVio());
+
+            result = null;
+            phone.setLoginInfo("ana@league.example", "secret");
+            phone.Cmd_UpdateCredentials();
+            Assert.True(RunUntil(() => result != null));
+            Assert.True(newUser);
+            Assert.True(phone.IsLoggedInRalreVio());
+            Assert.Equal(1, PersistenceManager.Instance.getNumPlayersBought());
+
+            ApplicationNetwork tablet = StartDevice("tablet");
+            result = null;
+            tablet.OnUpdateCredentialsEvent += (isNew, code) => { newUser = isNew; result = code; };
+            tablet.setLoginInfo("ana@league.example", "secret");
+            tablet.Cmd_UpdateCredentials();
+            Assert.True(RunUntil(() => result != null));
+            Assert.False(newUser);
+            Assert.Equal(account, tablet.GetUserName());
+
+            tablet.LogOut();
+            Assert.True(RunUntil(tablet.IsLogged));
+            Assert.NotEqual(account, tablet.GetUserName());
+            Assert.False(tablet.IsLoggedInRalreVio());
+        }
+
+        [Fact]
+        public void FacebookLoginLinksTheAccountAndListsTheFriends()
+        {
+            App42Cloud.AddFacebookAccount("100", "Bob");
+            App42Cloud.AddFacebookAccount("200", "Ana", "100");
+            FacebookCombo.deviceAccountId = "200";
+            ApplicationNetwork network = StartDevice("facebook");
+            bool? friends = null;
+            FacebookValbeza.Instance.OnFacebookFriendsReceived = success => friends = success;
+
+            FacebookValbeza.Instance.Login();
+
+            Assert.True(RunUntil(() => friends == true && network.GetFacebookId() == "200"));
+            FacebookFriend bob = Assert.Single(FacebookValbeza.Instance.GetFriends());
+            Assert.Equal("Bob", bob.name);
+            Assert.False(bob.installed);
+        }
+
+        [Fact]
+        public void GeneralRankingGivesThePlayersPositionInEachGame()
+        {
+            ApplicationNetwork network = StartDevice("ranking");
+            int? answer = null;
+            network.OnGetGeneralRankinEvent += (code, table) => answer = code;
+
+            network.Cmd_GetGeneralRanking();
+
+            Assert.True(RunUntil(() => answer != null));
+            Assert.Equal(1, PersistenceManager.Instance.RankingPosition[(int)GameManager.eGameType._21]);
+        }
+
+        [Fact]
+        public void GameEventsAreListedAndAGamesWeekEmailRegistersOnce()
+        {
+            RalreVioNetworkAPI.AddGameEvent("{\"Type\":\"A\",\"Title\":\"Summer Cup\",\"Game\":\"cup1\",\"TargetGame\":\"21\",\"StartDate\":\"01/06/2026 00:00\",\"EndDate\":\"30/06/2026 23:59\",\"TeamFilter\":\"\"}");
+            ApplicationNetwork network = StartDevice("events");
+            bool listed = false;
+            GameEventMgr.Instance.RequestUpdate(() => listed = true);
+            Assert.True(RunUntil(() => listed));
+            Assert.Equal("Summer Cup", GameEventMgr.Instance.FindEventByGame("21").Title);
+
+            ApplicationNetwork.eNetworkResultCode? allowed = null;
+            network.OnUserAllowedToPlayGameEvent += code => allowed = code;
+            network.Cmd_IsUserAllowedToPlayGame("ana@mail.example");
+            Assert.True(RunUntil(() => allowed != null));
+            Assert.Equal(ApplicationNetwork.eNetworkResultCode.SUCCESS, allowed);
+            GamesWeekUserInfo.Instance.Email = "ana@mail.example";
+            network.Cmd_RegisterGWUserWithScore("21");
+            EngineHost.Frames(10);
+            allowed = null;
+            network.Cmd_IsUserAllowedToPlayGame("ana@mail.example");
+            Assert.True(RunUntil(() => allowed != null));
+            Assert.Equal(ApplicationNetwork.eNetworkResultCode.ERROR_USER_ALREADY_REGISTERED, allowed);
+        }
+
+        [Fact]
+        public void LostConnectionIsShownUntilTheStudioSiteAnswersAgain()
+        {
+            ApplicationNetwork network = StartDevice("offline");
+            UILabel message = PopUpScreen();
+            new GameObject("AudioManager").AddComponent<AudioManager>();
+            EngineHost.NetworkAvailable = false;
+
+            network.StartNetworkCheckCoroutine();
+
+            Assert.True(RunUntil(() => !network.HaveNetworkConnection()));
+            EngineHost.Frame();
+            Assert.Equal(Localization.Get("_NO_INTERNET_PROGRESS"), message.text);
+            EngineHost.NetworkAvailable = true;
+            Assert.True(RunUntil(network.HaveNetworkConnection));
         }
 
         [Fact]
