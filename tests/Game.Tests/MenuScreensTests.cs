@@ -805,21 +805,31 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ActiveEventsShowsTheAskedEventAndPlaysItsGameAgainstARandomOpponent()
+        public void ANewEventIsPresentedOnceAndTheEventsScreenPlaysTheAskedOneAgainstARandomOpponent()
         {
             NewInstall();
             Screen_ActiveEventsBehaviour events = null;
+            Screen_DialogContestBehaviour contest = null;
+            Screen_MainMenu3DBehaviour menu = null;
             StartGame(() =>
             {
-                MainMenu();
+                menu = MainMenu();
                 events = Other<Screen_ActiveEventsBehaviour>("SCR_ActiveEvents", "Btn_Back", "Btn_ArrowBack", "Btn_ArrowNext", "Btn_Info", "Btn_Play");
+                contest = Other<Screen_DialogContestBehaviour>("SCR_DialogContest", "Btn_Button", "Btn_Legal");
                 GameScreens();
             });
             RalreVioNetworkAPI.AddGameEvent("{\"Game\":\"copa\",\"TargetGame\":\"21\",\"Title\":\"Copa\",\"ShortDesc\":\"Play 21\",\"StartDate\":\"01/12/2026 10:00\",\"EndDate\":\"31/12/2026 22:00\"}");
             RalreVioNetworkAPI.AddGameEvent("{\"Game\":\"liga\",\"TargetGame\":\"triples\",\"Title\":\"Liga\",\"ShortDesc\":\"Shoot threes\",\"StartDate\":\"01/12/2026 10:00\",\"EndDate\":\"31/12/2026 22:00\"}");
             SignIn("fan@league.example", 1);
             ChoosePlayer("Lobos", 0);
-            Assert.True(RunUntil(() => GameEventMgr.Instance.GameEvents.Count == 2));
+            Assert.True(RunUntil(() => PersistenceManager.Instance.GameEvents_IsPopupWasDisplayed("liga")));
+            Assert.True(PersistenceManager.Instance.GameEvents_IsPopupWasDisplayed("copa"));
+            Assert.True(contest.gameObject.activeSelf);
+            Click(contest, "Btn_Button");
+            GameEventMgr.Instance.RequestUpdate(menu.OnGameEventsReceived);
+            EngineHost.RunFor(1f);
+            Assert.False(contest.gameObject.activeSelf);
+            Assert.Equal(2, GameEventMgr.Instance.GameEvents.Count);
 
             Screen_ActiveEventsBehaviour.ShowScreen("liga");
             Assert.True(events.gameObject.activeSelf);
