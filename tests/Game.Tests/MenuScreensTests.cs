@@ -805,21 +805,31 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ActiveEventsShowsTheAskedEventAndPlaysItsGameAgainstARandomOpponent()
+        public void ANewEventIsPresentedOnceAndTheEventsScreenPlaysTheAskedOneAgainstARandomOpponent()
         {
             NewInstall();
             Screen_ActiveEventsBehaviour events = null;
+            Screen_DialogContestBehaviour contest = null;
+            Screen_MainMenu3DBehaviour menu = null;
             StartGame(() =>
             {
-                MainMenu();
+                menu = MainMenu();
                 events = Other<Screen_ActiveEventsBehaviour>("SCR_ActiveEvents", "Btn_Back", "Btn_ArrowBack", "Btn_ArrowNext", "Btn_Info", "Btn_Play");
+                contest = Other<Screen_DialogContestBehaviour>("SCR_DialogContest", "Btn_Button", "Btn_Legal");
                 GameScreens();
             });
             RalreVioNetworkAPI.AddGameEvent("{\"Game\":\"copa\",\"TargetGame\":\"21\",\"Title\":\"Copa\",\"ShortDesc\":\"Play 21\",\"StartDate\":\"01/12/2026 10:00\",\"EndDate\":\"31/12/2026 22:00\"}");
             RalreVioNetworkAPI.AddGameEvent("{\"Game\":\"liga\",\"TargetGame\":\"triples\",\"Title\":\"Liga\",\"ShortDesc\":\"Shoot threes\",\"StartDate\":\"01/12/2026 10:00\",\"EndDate\":\"31/12/2026 22:00\"}");
             SignIn("fan@league.example", 1);
             ChoosePlayer("Lobos", 0);
-            Assert.True(RunUntil(() => GameEventMgr.Instance.GameEvents.Count == 2));
+            Assert.True(RunUntil(() => PersistenceManager.Instance.GameEvents_IsPopupWasDisplayed("liga")));
+            Assert.True(PersistenceManager.Instance.GameEvents_IsPopupWasDisplayed("copa"));
+            Assert.True(contest.gameObject.activeSelf);
+            Click(contest, "Btn_Button");
+            GameEventMgr.Instance.RequestUpdate(menu.OnGameEventsReceived);
+            EngineHost.RunFor(1f);
+            Assert.False(contest.gameObject.activeSelf);
+            Assert.Equal(2, GameEventMgr.Instance.GameEvents.Count);
 
             Screen_ActiveEventsBehaviour.ShowScreen("liga");
             Assert.True(events.gameObject.activeSelf);
@@ -850,6 +860,38 @@ namespace Game.Tests
 
             PersistenceManager.Instance.Multiplayer = true;
             Assert.False(TutorialManager.Instance.ShowTutorialPopup("_TUTORIAL", "_TUTORIAL_21_PASS", GameManager.eGameType._21));
+        }
+
+        [Fact]
+        public void LogoutConfirmationSignsOutToANewGuestAndShowsTheMainMenu()
+        {
+            NewInstall();
+            Screen_MainMenu3DBehaviour menu = null;
+            Screen_ProfileBehaviour profile = null;
+            Screen_LogoutConfirmation logout = null;
+            StartGame(() =>
+            {
+                menu = MainMenu();
+                profile = Profile();
+                logout = Other<Screen_LogoutConfirmation>("SCR_LogoutConfirmation", "Btn_Button", "Btn_Back");
+            });
+            SignIn("fan@league.example", 1);
+            ChoosePlayer("Delfines", 0);
+            Click(menu, "Btn_Profile");
+            Click(profile, "Btn_Logout");
+            Assert.True(logout.gameObject.activeSelf);
+            Click(logout, "Btn_Back");
+            Assert.False(logout.gameObject.activeSelf);
+            Assert.Equal(1, ApplicationNetwork.Instance.GetCredentials());
+
+            Click(profile, "Btn_Logout");
+            Click(logout, "Btn_Button");
+            Assert.False(logout.gameObject.activeSelf);
+            Assert.False(profile.gameObject.activeSelf);
+            Assert.True(menu.gameObject.activeSelf);
+            Assert.Null(PersistenceManager.Instance.PlayerDesc);
+            Assert.True(RunUntil(() => ApplicationNetwork.Instance.IsLogged()));
+            Assert.Equal(0, ApplicationNetwork.Instance.GetCredentials());
         }
     }
 }
