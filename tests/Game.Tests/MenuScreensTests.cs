@@ -898,6 +898,10 @@ namespace Game.Tests
         public void ARankingIsPublishedOnFacebookAndTwitterOnceConfirmed()
         {
             NewInstall();
+            // The plug-ins' events outlive the scene: only this scene's listeners hear them
+            foreach (Type type in new[] { typeof(Prime31.FacebookManager), typeof(Prime31.TwitterManager) })
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Static))
+                    f.SetValue(null, null);
             Screen_ShareRanking share = null;
             ScreenBehaviour facebook = null, twitter = null;
             StartGame(() =>
@@ -937,6 +941,8 @@ namespace Game.Tests
             Assert.False(twitter.gameObject.activeSelf);
             Assert.Equal(posts + 1, Prime31.TwitterCombo.posts.Count);
             Assert.StartsWith("¡Voy escalando puestos", Prime31.TwitterCombo.posts[posts]);
+            Prime31.FacebookCombo.logout();
+            Prime31.TwitterCombo.logout();
         }
     }
 }
