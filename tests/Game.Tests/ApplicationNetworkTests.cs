@@ -29,6 +29,8 @@ namespace Game.Tests
             EngineHost.NetworkAvailable = true;
             FacebookCombo.logout();
             FacebookCombo.deviceAccountId = null;
+            TwitterCombo.logout();
+            TwitterCombo.deviceAccount = null;
         }
 
         private static bool RunUntil(Func<bool> done)
@@ -47,6 +49,8 @@ namespace Game.Tests
                 PersistenceManager.Reset();
             // A new launch: the plug-ins' events start with no listener
             foreach (FieldInfo field in typeof(FacebookManager).GetFields())
+                field.SetValue(null, null);
+            foreach (FieldInfo field in typeof(TwitterManager).GetFields())
                 field.SetValue(null, null);
             GameObject go = new GameObject("Network");
             App42Provider provider = go.AddComponent<App42Provider>();
@@ -76,23 +80,35 @@ namespace Game.Tests
             EngineHost.Frames(10);
         }
 
-        // The popup screen as the scene holds it, under the screen manager; gives its message label.
-        private static UILabel PopUpScreen()
+        private static UILabel Label(GameObject screen, string name)
         {
+            UILabel label = new GameObject(name).AddComponent<UILabel>();
+            label.transform.parent = screen.transform;
+            return label;
+        }
+
+        // The popup and the message box as the scene holds them, under the screen manager; gives their message labels.
+        private static UILabel[] Screens()
+        {
+            GameObject root = new GameObject("Root");
             GameObject screen = new GameObject("SCR_TutorialPopUp");
-            screen.transform.parent = new GameObject("Root").transform;
+            screen.transform.parent = root.transform;
             screen.SetActive(false);
             Screen_PopUp popUp = screen.AddComponent<Screen_PopUp>();
-            UILabel message = new GameObject("Lbl_Message").AddComponent<UILabel>();
-            message.transform.parent = screen.transform;
+            UILabel message = Label(screen, "Lbl_Message");
             AppStatsManagerTests.Set(popUp, "_message", message);
-            AppStatsManagerTests.Set(popUp, "_title", new GameObject("Lbl_Title").AddComponent<UILabel>());
+            AppStatsManagerTests.Set(popUp, "_title", Label(screen, "Lbl_Title"));
             AppStatsManagerTests.Set(popUp, "_background", new GameObject("Bkg_PopUp").AddComponent<UISprite>());
             AppStatsManagerTests.Set(popUp, "_btnAnchor", new GameObject("Anchor").AddComponent<UIAnchor>());
             AppStatsManagerTests.Set(popUp, "_tutorialButton", new GameObject("Btn_SkipTutorials"));
+            GameObject box = new GameObject("SCR_GenericMessageBox");
+            box.transform.parent = root.transform;
+            box.SetActive(false);
+            UILabel feedback = Label(box, "Lbl_Message");
+            AppStatsManagerTests.Set(box.AddComponent<Screen_GenericMessageBoxBehaviour>(), "_label", feedback);
             new GameObject("GameScreenManager").AddComponent<GameScreenManager>();
             EngineHost.Frame();
-            return message;
+            return new UILabel[] { message, feedback };
         }
 
         private static SimpleJSON.JSONClass Result21(int points, int opponentPoints)
@@ -193,7 +209,7 @@ namespace Game.Tests
         {
             RalreVioNetworkAPI.AddLeagueAccount("ana@league.example", "secret", 1);
             ApplicationNetwork phone = StartDevice("phone");
-            PopUpScreen();
+            Screens();
             string account = phone.GetUserName();
             int? result = null;
             bool newUser = false;
@@ -246,6 +262,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SharesArePostedOnFacebookAndTwitter()
+        {
+            App42Cloud.AddFacebookAccount("200", "Ana");
+            FacebookCombo.deviceAccountId = "200";
+            TwitterCombo.deviceAccount = "ana";
+            StartDevice("share");
+            UILabel feedback = Screens()[1];
+            FacebookValbeza.Instance.Login();
+
+            FacebookValbeza.Instance.SharePlayerBuy();
+            Twitter.Instance.SharePlayerBuy();
+
+            Assert.Equal("http://www.studio.example/league/facebook/banners/facebook_playerbuy.png", FacebookCombo.shownDialogs[FacebookCombo.shownDialogs.Count - 1]["picture"]);
+            Assert.Equal(Localization.Get("_FACEBOOK_POST_OK"), feedback.text);
+            Assert.EndsWith("twitter_playerbuy.png]", TwitterCombo.posts[TwitterCombo.posts.Count - 1]);
+        }
+
+        [Fact]
         public void GeneralRankingGivesThePlayersPositionInEachGame()
         {
             ApplicationNetwork network = StartDevice("ranking");
@@ -286,7 +320,7 @@ namespace Game.Tests
         public void LostConnectionIsShownUntilTheStudioSiteAnswersAgain()
         {
             ApplicationNetwork network = StartDevice("offline");
-            UILabel message = PopUpScreen();
+            UILabel message = Screens()[0];
             new GameObject("AudioManager").AddComponent<AudioManager>();
             EngineHost.NetworkAvailable = false;
 
@@ -304,7 +338,7 @@ namespace Game.Tests
         {
             ApplicationNetwork network = StartDevice("mail");
             ChooseTeam(network, 0);
-            UILabel message = PopUpScreen();
+            UILabel message = Screens()[0];
 
             GameManager.Instance.StartChallenge("friend@mail.example", "21", string.Empty, ChallengeManager.eChallengeType.Email);
 
