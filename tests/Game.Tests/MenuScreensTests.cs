@@ -528,7 +528,8 @@ namespace Game.Tests
             Click(newPlayer, "Btn_Button");
             Assert.False(newPlayer.gameObject.activeSelf);
 
-            Click(team, "Btn_Back");
+            Input.SetKey(KeyCode.Escape, true);
+            EngineHost.Frame();
             Assert.Equal(new[] { false }, answers.ToArray());
         }
 
