@@ -17,6 +17,7 @@ namespace Game.Tests
     public class ApplicationNetworkTests : IDisposable
     {
         private readonly string _run = Guid.NewGuid().ToString("N");
+        private UILabel _popUpMessage, _messageBoxText;
 
         public ApplicationNetworkTests()
         {
@@ -67,6 +68,7 @@ namespace Game.Tests
             go.AddComponent<Twitter>();
             ApplicationNetwork network = go.AddComponent<ApplicationNetwork>();
             go.AddComponent<ConnectionManager>();
+            Screens();
             Assert.True(RunUntil(network.IsLogged));
             return network;
         }
@@ -87,8 +89,8 @@ namespace Game.Tests
             return label;
         }
 
-        // The popup and the message box as the scene holds them, under the screen manager; gives their message labels.
-        private static UILabel[] Screens()
+        // The popup and the message box as the scene holds them, under the screen manager.
+        private void Screens()
         {
             GameObject root = new GameObject("Root");
             GameObject screen = new GameObject("SCR_TutorialPopUp");
@@ -108,7 +110,8 @@ namespace Game.Tests
             AppStatsManagerTests.Set(box.AddComponent<Screen_GenericMessageBoxBehaviour>(), "_label", feedback);
             new GameObject("GameScreenManager").AddComponent<GameScreenManager>();
             EngineHost.Frame();
-            return new UILabel[] { message, feedback };
+            _popUpMessage = message;
+            _messageBoxText = feedback;
         }
 
         private static SimpleJSON.JSONClass Result21(int points, int opponentPoints)
@@ -128,6 +131,19 @@ namespace Game.Tests
             Assert.True(network.IsGuestUser());
             Assert.False(network.IsLoggedInRalreVio());
             Assert.False(string.IsNullOrEmpty(network.GetProfileName()));
+        }
+
+        [Fact]
+        public void DeviceWhoseAccountTheServerLostBecomesANewGuest()
+        {
+            StartDevice("lost").Cmd_SetProfileName("Lost");
+            EngineHost.Frames(10);
+            App42Cloud.Reset();
+
+            ApplicationNetwork network = StartDevice("lost");
+
+            Assert.NotNull(App42Cloud.FindUser(network.GetUserName()));
+            Assert.NotEqual("Lost", network.GetProfileName());
         }
 
         [Fact]
@@ -209,7 +225,6 @@ namespace Game.Tests
         {
             RalreVioNetworkAPI.AddLeagueAccount("ana@league.example", "secret", 1);
             ApplicationNetwork phone = StartDevice("phone");
-            Screens();
             string account = phone.GetUserName();
             int? result = null;
             bool newUser = false;
@@ -268,14 +283,13 @@ namespace Game.Tests
             FacebookCombo.deviceAccountId = "200";
             TwitterCombo.deviceAccount = "ana";
             StartDevice("share");
-            UILabel feedback = Screens()[1];
             FacebookValbeza.Instance.Login();
 
             FacebookValbeza.Instance.SharePlayerBuy();
             Twitter.Instance.SharePlayerBuy();
 
             Assert.Equal("http://www.studio.example/league/facebook/banners/facebook_playerbuy.png", FacebookCombo.shownDialogs[FacebookCombo.shownDialogs.Count - 1]["picture"]);
-            Assert.Equal(Localization.Get("_FACEBOOK_POST_OK"), feedback.text);
+            Assert.Equal(Localization.Get("_FACEBOOK_POST_OK"), _messageBoxText.text);
             Assert.EndsWith("twitter_playerbuy.png]", TwitterCombo.posts[TwitterCombo.posts.Count - 1]);
         }
 
@@ -320,7 +334,6 @@ namespace Game.Tests
         public void LostConnectionIsShownUntilTheStudioSiteAnswersAgain()
         {
             ApplicationNetwork network = StartDevice("offline");
-            UILabel message = Screens()[0];
             new GameObject("AudioManager").AddComponent<AudioManager>();
             EngineHost.NetworkAvailable = false;
 
@@ -328,7 +341,7 @@ namespace Game.Tests
 
             Assert.True(RunUntil(() => !network.HaveNetworkConnection()));
             EngineHost.Frame();
-            Assert.Equal(Localization.Get("_NO_INTERNET_PROGRESS"), message.text);
+            Assert.Equal(Localization.Get("_NO_INTERNET_PROGRESS"), _popUpMessage.text);
             EngineHost.NetworkAvailable = true;
             Assert.True(RunUntil(network.HaveNetworkConnection));
         }
@@ -338,13 +351,12 @@ namespace Game.Tests
         {
             ApplicationNetwork network = StartDevice("mail");
             ChooseTeam(network, 0);
-            UILabel message = Screens()[0];
 
             GameManager.Instance.StartChallenge("friend@mail.example", "21", string.Empty, ChallengeManager.eChallengeType.Email);
 
             Assert.True(RunUntil(() => !ChallengeManager.Instance.IsRequestPending));
-            Assert.True(message.transform.parent.gameObject.activeSelf);
-            Assert.Equal(Localization.Get("_EMAIL_INVITATION_MSG"), message.text);
+            Assert.True(_popUpMessage.transform.parent.gameObject.activeSelf);
+            Assert.Equal(Localization.Get("_EMAIL_INVITATION_MSG"), _popUpMessage.text);
         }
 
         [Fact]
