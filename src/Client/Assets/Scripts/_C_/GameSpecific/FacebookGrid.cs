@@ -124,15 +124,7 @@ public class FacebookGrid : MonoBehaviour
 		if ( gameName.Length > 0 && !ChallengeManager.Instance.IsRequestPending )
 		{
 			cScreenNewChallenge.LoadingNewChallengeIcon.SetActive(true);
-			if (cScreenNewChallenge.CurrentChallenge == "ultimaPosesion" && RalreVio.PersistenceManager.Instance.getNumPlayersBought() < 3)
-			{
-				Screen_PopUp.ShowPopup( string.Empty, "_3PLAYERS_TO_PLAY", Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, Framework.GUI.ScreenActions.ScreenAction.ScreenActionID.Transition_Center );
-				GameManager.Instance.OnNewChallenge( false, -1 );
-				return;
-			}
-			
-			ChallengeManager.Instance.RequestChallenge( this._id, gameName, string.Empty, ChallengeManager.eChallengeType.Facebook, 
-                    new Framework.PlatformNetwork.ApplicationNetwork.NewChallengeHandler( GameManager.Instance.OnNewChallenge ) );
+			GameManager.Instance.StartChallenge( this._id, gameName, string.Empty, ChallengeManager.eChallengeType.Facebook );
 		}
 	}
 	
