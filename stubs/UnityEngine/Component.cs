@@ -142,7 +142,6 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour _owner;
         internal readonly string _methodName;
-        internal readonly IEnumerator _routine;
         readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
         object _wait;
         int _yieldFrame = -1;
@@ -152,7 +151,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
             _owner = owner;
-            _routine = routine;
             _methodName = methodName;
             _stack.Push(routine);
         }

@@ -110,16 +110,6 @@ namespace UnityEngine
         public static void Frames(int n) { for (int i = 0; i < n && !QuitRequested; i++) Frame(); }
         public static void RunFor(float seconds) { Frames((int)Math.Ceiling(seconds / DeltaTime - 1e-4)); }
 
-        // The host's: the application losing (true) or regaining (false) the foreground.
-        public static void Pause(bool paused)
-        {
-            foreach (MonoBehaviour b in Behaviours(false))
-            {
-                Messages.Call(b, "OnApplicationPause", paused);
-                Messages.Call(b, "OnApplicationFocus", !paused);
-            }
-        }
-
         static void RunStarts()
         {
             foreach (MonoBehaviour b in Behaviours(false))
