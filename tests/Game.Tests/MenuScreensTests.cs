@@ -670,6 +670,8 @@ namespace Game.Tests
             EngineHost.RunFor(2f);
             Assert.Equal(2, ApplicationNetwork.Instance.GetCredentials());
             Assert.Equal("fan@league.example", ApplicationNetwork.Instance.getEmail());
+            Assert.Equal("fan@league.example", Get<UIInput>(login, "_email").value);
+            Assert.Equal("SCR_MessageBox", login.name);
             Assert.False(login.gameObject.activeSelf);
             Assert.True(menu.gameObject.activeSelf);
         }
@@ -886,7 +888,7 @@ namespace Game.Tests
             Assert.Equal(1, ApplicationNetwork.Instance.GetCredentials());
 
             Click(profile, "Btn_Logout");
-            Click(logout, "Btn_Button");
+            Find(logout, "Btn_Button").SendMessage("OnClick");
             Assert.False(logout.gameObject.activeSelf);
             Assert.False(profile.gameObject.activeSelf);
             Assert.True(menu.gameObject.activeSelf);
