@@ -250,6 +250,7 @@ namespace SimpleJSON
                         node.Add(From(i));
                     return node;
                 case JsonValueKind.String:
+                case JsonValueKind.Null:
                     return new JSONData(e.GetString());
                 default:
                     return new JSONData(e.GetRawText());

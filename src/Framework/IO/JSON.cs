@@ -202,6 +202,7 @@ namespace Framework.IO
                         array.Add(FromElement(i));
                     return array;
                 case JsonValueKind.String:
+                case JsonValueKind.Null:
                     return new JSONData(e.GetString());
                 default:
                     return new JSONData(e.GetRawText());

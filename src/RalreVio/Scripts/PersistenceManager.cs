@@ -628,7 +628,7 @@ namespace RalreVio
 			}
 			
 			string language=(string)json["Language"];
-			Localization.language=language;
+			Localization.language="Localization/"+language;
 			
 			if (string.IsNullOrEmpty(Localization.language)) {
 				Localization.language="Localization/"+Localization.knownLanguages[0];
