@@ -2,8 +2,8 @@ using System;
 using System.IO;
 using System.Reflection;
 using com.shephertz.app42.paas.sdk.csharp;
-using Framework.PlatformNetwork;
 using Framework.Audio;
+using Framework.PlatformNetwork;
 using Framework.PlatformNetwork.App42;
 using Framework.Stats;
 using Prime31;
@@ -27,6 +27,8 @@ namespace Game.Tests
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", null);
+            if (Directory.Exists(Path.Combine(Path.GetTempPath(), "network-" + _run)))
+                Directory.Delete(Path.Combine(Path.GetTempPath(), "network-" + _run), true);
             EngineHost.NetworkAvailable = true;
             FacebookCombo.logout();
             FacebookCombo.deviceAccountId = null;
@@ -97,8 +99,8 @@ namespace Game.Tests
             screen.transform.parent = root.transform;
             screen.SetActive(false);
             Screen_PopUp popUp = screen.AddComponent<Screen_PopUp>();
-            UILabel message = Label(screen, "Lbl_Message");
-            AppStatsManagerTests.Set(popUp, "_message", message);
+            _popUpMessage = Label(screen, "Lbl_Message");
+            AppStatsManagerTests.Set(popUp, "_message", _popUpMessage);
             AppStatsManagerTests.Set(popUp, "_title", Label(screen, "Lbl_Title"));
             AppStatsManagerTests.Set(popUp, "_background", new GameObject("Bkg_PopUp").AddComponent<UISprite>());
             AppStatsManagerTests.Set(popUp, "_btnAnchor", new GameObject("Anchor").AddComponent<UIAnchor>());
@@ -106,12 +108,10 @@ namespace Game.Tests
             GameObject box = new GameObject("SCR_GenericMessageBox");
             box.transform.parent = root.transform;
             box.SetActive(false);
-            UILabel feedback = Label(box, "Lbl_Message");
-            AppStatsManagerTests.Set(box.AddComponent<Screen_GenericMessageBoxBehaviour>(), "_label", feedback);
+            _messageBoxText = Label(box, "Lbl_Message");
+            AppStatsManagerTests.Set(box.AddComponent<Screen_GenericMessageBoxBehaviour>(), "_label", _messageBoxText);
             new GameObject("GameScreenManager").AddComponent<GameScreenManager>();
             EngineHost.Frame();
-            _popUpMessage = message;
-            _messageBoxText = feedback;
         }
 
         private static SimpleJSON.JSONClass Result21(int points, int opponentPoints)
