@@ -43,7 +43,7 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static string persistentDataPath { get; internal set; } = Path.GetTempPath();
+        public static string persistentDataPath { get; internal set; } = EngineHost.NewDataPath();
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static SystemLanguage systemLanguage

@@ -8,7 +8,8 @@
 // - EngineHost.Frame(): one frame on the fixed step EngineHost.DeltaTime (1/30 s): pending Awake/OnEnable/Start,
 //   FixedUpdate (every Time.fixedDeltaTime of game time) and the physics step, Update, coroutines, Invokes, LateUpdate,
 //   then the destroys. EngineHost.Frames(n) and EngineHost.RunFor(seconds) stop early once Application.Quit() set QuitRequested.
-// - Input is set through Input.SetKey, Input.SetMouse and Input.SetTouches; EngineHost.NetworkAvailable switches WWW off.
+// - Input is set through Input.SetKey, Input.SetMouse and Input.SetTouches; EngineHost.NetworkAvailable switches WWW off
+//   (off from the start when the environment variable NO_NETWORK is set).
 using System;
 using System.Collections.Generic;
 using System.IO;
