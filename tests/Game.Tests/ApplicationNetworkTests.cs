@@ -17,6 +17,7 @@ namespace Game.Tests
     public class ApplicationNetworkTests : IDisposable
     {
         private readonly string _run = Guid.NewGuid().ToString("N");
+        private UILabel _popUpMessage, _messageBoxText;
 
         public ApplicationNetworkTests()
         {
@@ -29,6 +30,8 @@ namespace Game.Tests
             EngineHost.NetworkAvailable = true;
             FacebookCombo.logout();
             FacebookCombo.deviceAccountId = null;
+            TwitterCombo.logout();
+            TwitterCombo.deviceAccount = null;
         }
 
         private static bool RunUntil(Func<bool> done)
@@ -48,6 +51,8 @@ namespace Game.Tests
             // A new launch: the plug-ins' events start with no listener
             foreach (FieldInfo field in typeof(FacebookManager).GetFields())
                 field.SetValue(null, null);
+            foreach (FieldInfo field in typeof(TwitterManager).GetFields())
+                field.SetValue(null, null);
             GameObject go = new GameObject("Network");
             App42Provider provider = go.AddComponent<App42Provider>();
             AppStatsManagerTests.Set(provider, "_apiKey", "api-key");
@@ -63,6 +68,7 @@ namespace Game.Tests
             go.AddComponent<Twitter>();
             ApplicationNetwork network = go.AddComponent<ApplicationNetwork>();
             go.AddComponent<ConnectionManager>();
+            Screens();
             Assert.True(RunUntil(network.IsLogged));
             return network;
         }
@@ -76,23 +82,36 @@ namespace Game.Tests
             EngineHost.Frames(10);
         }
 
-        // The popup screen as the scene holds it, under the screen manager; gives its message label.
-        private static UILabel PopUpScreen()
+        private static UILabel Label(GameObject screen, string name)
         {
+            UILabel label = new GameObject(name).AddComponent<UILabel>();
+            label.transform.parent = screen.transform;
+            return label;
+        }
+
+        // The popup and the message box as the scene holds them, under the screen manager.
+        private void Screens()
+        {
+            GameObject root = new GameObject("Root");
             GameObject screen = new GameObject("SCR_TutorialPopUp");
-            screen.transform.parent = new GameObject("Root").transform;
+            screen.transform.parent = root.transform;
             screen.SetActive(false);
             Screen_PopUp popUp = screen.AddComponent<Screen_PopUp>();
-            UILabel message = new GameObject("Lbl_Message").AddComponent<UILabel>();
-            message.transform.parent = screen.transform;
+            UILabel message = Label(screen, "Lbl_Message");
             AppStatsManagerTests.Set(popUp, "_message", message);
-            AppStatsManagerTests.Set(popUp, "_title", new GameObject("Lbl_Title").AddComponent<UILabel>());
+            AppStatsManagerTests.Set(popUp, "_title", Label(screen, "Lbl_Title"));
             AppStatsManagerTests.Set(popUp, "_background", new GameObject("Bkg_PopUp").AddComponent<UISprite>());
             AppStatsManagerTests.Set(popUp, "_btnAnchor", new GameObject("Anchor").AddComponent<UIAnchor>());
             AppStatsManagerTests.Set(popUp, "_tutorialButton", new GameObject("Btn_SkipTutorials"));
+            GameObject box = new GameObject("SCR_GenericMessageBox");
+            box.transform.parent = root.transform;
+            box.SetActive(false);
+            UILabel feedback = Label(box, "Lbl_Message");
+            AppStatsManagerTests.Set(box.AddComponent<Screen_GenericMessageBoxBehaviour>(), "_label", feedback);
             new GameObject("GameScreenManager").AddComponent<GameScreenManager>();
             EngineHost.Frame();
-            return message;
+            _popUpMessage = message;
+            _messageBoxText = feedback;
         }
 
         private static SimpleJSON.JSONClass Result21(int points, int opponentPoints)
@@ -112,6 +131,19 @@ namespace Game.Tests
             Assert.True(network.IsGuestUser());
             Assert.False(network.IsLoggedInRalreVio());
             Assert.False(string.IsNullOrEmpty(network.GetProfileName()));
+        }
+
+        [Fact]
+        public void DeviceWhoseAccountTheServerLostBecomesANewGuest()
+        {
+            StartDevice("lost").Cmd_SetProfileName("Lost");
+            EngineHost.Frames(10);
+            App42Cloud.Reset();
+
+            ApplicationNetwork network = StartDevice("lost");
+
+            Assert.NotNull(App42Cloud.FindUser(network.GetUserName()));
+            Assert.NotEqual("Lost", network.GetProfileName());
         }
 
         [Fact]
@@ -193,7 +225,6 @@ namespace Game.Tests
         {
             RalreVioNetworkAPI.AddLeagueAccount("ana@league.example", "secret", 1);
             ApplicationNetwork phone = StartDevice("phone");
-            PopUpScreen();
             string account = phone.GetUserName();
             int? result = null;
             bool newUser = false;
@@ -246,6 +277,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SharesArePostedOnFacebookAndTwitter()
+        {
+            App42Cloud.AddFacebookAccount("200", "Ana");
+            FacebookCombo.deviceAccountId = "200";
+            TwitterCombo.deviceAccount = "ana";
+            StartDevice("share");
+            FacebookValbeza.Instance.Login();
+
+            FacebookValbeza.Instance.SharePlayerBuy();
+            Twitter.Instance.SharePlayerBuy();
+
+            Assert.Equal("http://www.studio.example/league/facebook/banners/facebook_playerbuy.png", FacebookCombo.shownDialogs[FacebookCombo.shownDialogs.Count - 1]["picture"]);
+            Assert.Equal(Localization.Get("_FACEBOOK_POST_OK"), _messageBoxText.text);
+            Assert.EndsWith("twitter_playerbuy.png]", TwitterCombo.posts[TwitterCombo.posts.Count - 1]);
+        }
+
+        [Fact]
         public void GeneralRankingGivesThePlayersPositionInEachGame()
         {
             ApplicationNetwork network = StartDevice("ranking");
@@ -286,7 +334,6 @@ namespace Game.Tests
         public void LostConnectionIsShownUntilTheStudioSiteAnswersAgain()
         {
             ApplicationNetwork network = StartDevice("offline");
-            UILabel message = PopUpScreen();
             new GameObject("AudioManager").AddComponent<AudioManager>();
             EngineHost.NetworkAvailable = false;
 
@@ -294,7 +341,7 @@ namespace Game.Tests
 
             Assert.True(RunUntil(() => !network.HaveNetworkConnection()));
             EngineHost.Frame();
-            Assert.Equal(Localization.Get("_NO_INTERNET_PROGRESS"), message.text);
+            Assert.Equal(Localization.Get("_NO_INTERNET_PROGRESS"), _popUpMessage.text);
             EngineHost.NetworkAvailable = true;
             Assert.True(RunUntil(network.HaveNetworkConnection));
         }
@@ -304,13 +351,12 @@ namespace Game.Tests
         {
             ApplicationNetwork network = StartDevice("mail");
             ChooseTeam(network, 0);
-            UILabel message = PopUpScreen();
 
             GameManager.Instance.StartChallenge("friend@mail.example", "21", string.Empty, ChallengeManager.eChallengeType.Email);
 
             Assert.True(RunUntil(() => !ChallengeManager.Instance.IsRequestPending));
-            Assert.True(message.transform.parent.gameObject.activeSelf);
-            Assert.Equal(Localization.Get("_EMAIL_INVITATION_MSG"), message.text);
+            Assert.True(_popUpMessage.transform.parent.gameObject.activeSelf);
+            Assert.Equal(Localization.Get("_EMAIL_INVITATION_MSG"), _popUpMessage.text);
         }
 
         [Fact]
