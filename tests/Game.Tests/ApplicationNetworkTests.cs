@@ -1,9 +1,12 @@
 using System;
 using System.IO;
+using System.Reflection;
 using com.shephertz.app42.paas.sdk.csharp;
+using Framework.Audio;
 using Framework.PlatformNetwork;
 using Framework.PlatformNetwork.App42;
 using Framework.Stats;
+using Prime31;
 using RalreVio;
 using UnityEngine;
 using Xunit;
@@ -14,6 +17,7 @@ namespace Game.Tests
     public class ApplicationNetworkTests : IDisposable
     {
         private readonly string _run = Guid.NewGuid().ToString("N");
+        private UILabel _popUpMessage, _messageBoxText;
 
         public ApplicationNetworkTests()
         {
@@ -23,6 +27,13 @@ namespace Game.Tests
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", null);
+            if (Directory.Exists(Path.Combine(Path.GetTempPath(), "network-" + _run)))
+                Directory.Delete(Path.Combine(Path.GetTempPath(), "network-" + _run), true);
+            EngineHost.NetworkAvailable = true;
+            FacebookCombo.logout();
+            FacebookCombo.deviceAccountId = null;
+            TwitterCombo.logout();
+            TwitterCombo.deviceAccount = null;
         }
 
         private static bool RunUntil(Func<bool> done)
@@ -39,6 +50,11 @@ namespace Game.Tests
             EngineHost.Reset();
             if (PersistenceManager.Instance != null)
                 PersistenceManager.Reset();
+            // A new launch: the plug-ins' events start with no listener
+            foreach (FieldInfo field in typeof(FacebookManager).GetFields())
+                field.SetValue(null, null);
+            foreach (FieldInfo field in typeof(TwitterManager).GetFields())
+                field.SetValue(null, null);
             GameObject go = new GameObject("Network");
             App42Provider provider = go.AddComponent<App42Provider>();
             AppStatsManagerTests.Set(provider, "_apiKey", "api-key");
@@ -54,6 +70,7 @@ namespace Game.Tests
             go.AddComponent<Twitter>();
             ApplicationNetwork network = go.AddComponent<ApplicationNetwork>();
             go.AddComponent<ConnectionManager>();
+            Screens();
             Assert.True(RunUntil(network.IsLogged));
             return network;
         }
@@ -67,23 +84,34 @@ namespace Game.Tests
             EngineHost.Frames(10);
         }
 
-        // The popup screen as the scene holds it, under the screen manager; gives its message label.
-        private static UILabel PopUpScreen()
+        private static UILabel Label(GameObject screen, string name)
         {
+            UILabel label = new GameObject(name).AddComponent<UILabel>();
+            label.transform.parent = screen.transform;
+            return label;
+        }
+
+        // The popup and the message box as the scene holds them, under the screen manager.
+        private void Screens()
+        {
+            GameObject root = new GameObject("Root");
             GameObject screen = new GameObject("SCR_TutorialPopUp");
-            screen.transform.parent = new GameObject("Root").transform;
+            screen.transform.parent = root.transform;
             screen.SetActive(false);
             Screen_PopUp popUp = screen.AddComponent<Screen_PopUp>();
-            UILabel message = new GameObject("Lbl_Message").AddComponent<UILabel>();
-            message.transform.parent = screen.transform;
-            AppStatsManagerTests.Set(popUp, "_message", message);
-            AppStatsManagerTests.Set(popUp, "_title", new GameObject("Lbl_Title").AddComponent<UILabel>());
+            _popUpMessage = Label(screen, "Lbl_Message");
+            AppStatsManagerTests.Set(popUp, "_message", _popUpMessage);
+            AppStatsManagerTests.Set(popUp, "_title", Label(screen, "Lbl_Title"));
             AppStatsManagerTests.Set(popUp, "_background", new GameObject("Bkg_PopUp").AddComponent<UISprite>());
             AppStatsManagerTests.Set(popUp, "_btnAnchor", new GameObject("Anchor").AddComponent<UIAnchor>());
             AppStatsManagerTests.Set(popUp, "_tutorialButton", new GameObject("Btn_SkipTutorials"));
+            GameObject box = new GameObject("SCR_GenericMessageBox");
+            box.transform.parent = root.transform;
+            box.SetActive(false);
+            _messageBoxText = Label(box, "Lbl_Message");
+            AppStatsManagerTests.Set(box.AddComponent<Screen_GenericMessageBoxBehaviour>(), "_label", _messageBoxText);
             new GameObject("GameScreenManager").AddComponent<GameScreenManager>();
             EngineHost.Frame();
-            return message;
         }
 
         private static SimpleJSON.JSONClass Result21(int points, int opponentPoints)
@@ -103,6 +131,19 @@ namespace Game.Tests
             Assert.True(network.IsGuestUser());
             Assert.False(network.IsLoggedInRalreVio());
             Assert.False(string.IsNullOrEmpty(network.GetProfileName()));
+        }
+
+        [Fact]
+        public void DeviceWhoseAccountTheServerLostBecomesANewGuest()
+        {
+            StartDevice("lost").Cmd_SetProfileName("Lost");
+            EngineHost.Frames(10);
+            App42Cloud.Reset();
+
+            ApplicationNetwork network = StartDevice("lost");
+
+            Assert.NotNull(App42Cloud.FindUser(network.GetUserName()));
+            Assert.NotEqual("Lost", network.GetProfileName());
         }
 
         [Fact]
@@ -170,6 +211,139 @@ namespace Game.Tests
 
             Assert.Empty(pending);
             Assert.True(Assert.Single(resolved).imWinner());
+
+            ana.Cmd_DeleteChallenge(resolved[0]);
+            EngineHost.Frames(10);
+            resolved = null;
+            ana.Cmd_GetChallenges();
+            Assert.True(RunUntil(() => resolved != null));
+            Assert.Empty(resolved);
+        }
+
+        [Fact]
+        public void LeagueCredentialsSignInOnlyToAnAccountTheLeagueHolds()
+        {
+            RalreVioNetworkAPI.AddLeagueAccount("ana@league.example", "secret", 1);
+            ApplicationNetwork phone = StartDevice("phone");
+            string account = phone.GetUserName();
+            int? result = null;
+            bool newUser = false;
+            phone.OnUpdateCredentialsEvent += (isNew, code) => { newUser = isNew; result = code; };
+            phone.setLoginInfo("ana@league.example", "guess");
+            phone.Cmd_UpdateCredentials();
+            Assert.True(RunUntil(() => result != null));
+            Assert.NotEqual(0, result);
+            Assert.False(phone.IsLoggedInRalreVio());
+
+            result = null;
+            phone.setLoginInfo("ana@league.example", "secret");
+            phone.Cmd_UpdateCredentials();
+            Assert.True(RunUntil(() => result != null));
+            Assert.True(newUser);
+            Assert.True(phone.IsLoggedInRalreVio());
+            Assert.Equal(1, PersistenceManager.Instance.getNumPlayersBought());
+
+            ApplicationNetwork tablet = StartDevice("tablet");
+            result = null;
+            tablet.OnUpdateCredentialsEvent += (isNew, code) => { newUser = isNew; result = code; };
+            tablet.setLoginInfo("ana@league.example", "secret");
+            tablet.Cmd_UpdateCredentials();
+            Assert.True(RunUntil(() => result != null));
+            Assert.False(newUser);
+            Assert.Equal(account, tablet.GetUserName());
+
+            tablet.LogOut();
+            Assert.True(RunUntil(tablet.IsLogged));
+            Assert.NotEqual(account, tablet.GetUserName());
+            Assert.False(tablet.IsLoggedInRalreVio());
+        }
+
+        [Fact]
+        public void FacebookLoginLinksTheAccountAndListsTheFriends()
+        {
+            App42Cloud.AddFacebookAccount("100", "Bob");
+            App42Cloud.AddFacebookAccount("200", "Ana", "100");
+            FacebookCombo.deviceAccountId = "200";
+            ApplicationNetwork network = StartDevice("facebook");
+            bool? friends = null;
+            FacebookValbeza.Instance.OnFacebookFriendsReceived = success => friends = success;
+
+            FacebookValbeza.Instance.Login();
+
+            Assert.True(RunUntil(() => friends == true && network.GetFacebookId() == "200"));
+            FacebookFriend bob = Assert.Single(FacebookValbeza.Instance.GetFriends());
+            Assert.Equal("Bob", bob.name);
+            Assert.False(bob.installed);
+        }
+
+        [Fact]
+        public void SharesArePostedOnFacebookAndTwitter()
+        {
+            App42Cloud.AddFacebookAccount("200", "Ana");
+            FacebookCombo.deviceAccountId = "200";
+            TwitterCombo.deviceAccount = "ana";
+            StartDevice("share");
+            FacebookValbeza.Instance.Login();
+
+            FacebookValbeza.Instance.SharePlayerBuy();
+            Twitter.Instance.SharePlayerBuy();
+
+            Assert.Equal("http://www.studio.example/league/facebook/banners/facebook_playerbuy.png", FacebookCombo.shownDialogs[FacebookCombo.shownDialogs.Count - 1]["picture"]);
+            Assert.Equal(Localization.Get("_FACEBOOK_POST_OK"), _messageBoxText.text);
+            Assert.EndsWith("twitter_playerbuy.png]", TwitterCombo.posts[TwitterCombo.posts.Count - 1]);
+        }
+
+        [Fact]
+        public void GeneralRankingGivesThePlayersPositionInEachGame()
+        {
+            ApplicationNetwork network = StartDevice("ranking");
+            int? answer = null;
+            network.OnGetGeneralRankinEvent += (code, table) => answer = code;
+
+            network.Cmd_GetGeneralRanking();
+
+            Assert.True(RunUntil(() => answer != null));
+            Assert.Equal(1, PersistenceManager.Instance.RankingPosition[(int)GameManager.eGameType._21]);
+        }
+
+        [Fact]
+        public void GameEventsAreListedAndAGamesWeekEmailRegistersOnce()
+        {
+            RalreVioNetworkAPI.AddGameEvent("{\"Type\":\"A\",\"Title\":\"Summer Cup\",\"Game\":\"cup1\",\"TargetGame\":\"21\",\"StartDate\":\"01/06/2026 00:00\",\"EndDate\":\"30/06/2026 23:59\",\"TeamFilter\":\"\"}");
+            ApplicationNetwork network = StartDevice("events");
+            bool listed = false;
+            GameEventMgr.Instance.RequestUpdate(() => listed = true);
+            Assert.True(RunUntil(() => listed));
+            Assert.Equal("Summer Cup", GameEventMgr.Instance.FindEventByGame("21").Title);
+
+            ApplicationNetwork.eNetworkResultCode? allowed = null;
+            network.OnUserAllowedToPlayGameEvent += code => allowed = code;
+            network.Cmd_IsUserAllowedToPlayGame("ana@mail.example");
+            Assert.True(RunUntil(() => allowed != null));
+            Assert.Equal(ApplicationNetwork.eNetworkResultCode.SUCCESS, allowed);
+            GamesWeekUserInfo.Instance.Email = "ana@mail.example";
+            network.Cmd_RegisterGWUserWithScore("21");
+            EngineHost.Frames(10);
+            allowed = null;
+            network.Cmd_IsUserAllowedToPlayGame("ana@mail.example");
+            Assert.True(RunUntil(() => allowed != null));
+            Assert.Equal(ApplicationNetwork.eNetworkResultCode.ERROR_USER_ALREADY_REGISTERED, allowed);
+        }
+
+        [Fact]
+        public void LostConnectionIsShownUntilTheStudioSiteAnswersAgain()
+        {
+            ApplicationNetwork network = StartDevice("offline");
+            new GameObject("AudioManager").AddComponent<AudioManager>();
+            EngineHost.NetworkAvailable = false;
+
+            network.StartNetworkCheckCoroutine();
+
+            Assert.True(RunUntil(() => !network.HaveNetworkConnection()));
+            EngineHost.Frame();
+            Assert.Equal(Localization.Get("_NO_INTERNET_PROGRESS"), _popUpMessage.text);
+            EngineHost.NetworkAvailable = true;
+            Assert.True(RunUntil(network.HaveNetworkConnection));
         }
 
         [Fact]
@@ -177,13 +351,12 @@ namespace Game.Tests
         {
             ApplicationNetwork network = StartDevice("mail");
             ChooseTeam(network, 0);
-            UILabel message = PopUpScreen();
 
             GameManager.Instance.StartChallenge("friend@mail.example", "21", string.Empty, ChallengeManager.eChallengeType.Email);
 
             Assert.True(RunUntil(() => !ChallengeManager.Instance.IsRequestPending));
-            Assert.True(message.transform.parent.gameObject.activeSelf);
-            Assert.Equal(Localization.Get("_EMAIL_INVITATION_MSG"), message.text);
+            Assert.True(_popUpMessage.transform.parent.gameObject.activeSelf);
+            Assert.Equal(Localization.Get("_EMAIL_INVITATION_MSG"), _popUpMessage.text);
         }
 
         [Fact]

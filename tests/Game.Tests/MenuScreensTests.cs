@@ -528,7 +528,8 @@ namespace Game.Tests
             Click(newPlayer, "Btn_Button");
             Assert.False(newPlayer.gameObject.activeSelf);
 
-            Click(team, "Btn_Back");
+            Input.SetKey(KeyCode.Escape, true);
+            EngineHost.Frame();
             Assert.Equal(new[] { false }, answers.ToArray());
         }
 
@@ -669,6 +670,8 @@ namespace Game.Tests
             EngineHost.RunFor(2f);
             Assert.Equal(2, ApplicationNetwork.Instance.GetCredentials());
             Assert.Equal("fan@league.example", ApplicationNetwork.Instance.getEmail());
+            Assert.Equal("fan@league.example", Get<UIInput>(login, "_email").value);
+            Assert.Equal("SCR_MessageBox", login.name);
             Assert.False(login.gameObject.activeSelf);
             Assert.True(menu.gameObject.activeSelf);
         }
@@ -805,21 +808,31 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ActiveEventsShowsTheAskedEventAndPlaysItsGameAgainstARandomOpponent()
+        public void ANewEventIsPresentedOnceAndTheEventsScreenPlaysTheAskedOneAgainstARandomOpponent()
         {
             NewInstall();
             Screen_ActiveEventsBehaviour events = null;
+            Screen_DialogContestBehaviour contest = null;
+            Screen_MainMenu3DBehaviour menu = null;
             StartGame(() =>
             {
-                MainMenu();
+                menu = MainMenu();
                 events = Other<Screen_ActiveEventsBehaviour>("SCR_ActiveEvents", "Btn_Back", "Btn_ArrowBack", "Btn_ArrowNext", "Btn_Info", "Btn_Play");
+                contest = Other<Screen_DialogContestBehaviour>("SCR_DialogContest", "Btn_Button", "Btn_Legal");
                 GameScreens();
             });
             RalreVioNetworkAPI.AddGameEvent("{\"Game\":\"copa\",\"TargetGame\":\"21\",\"Title\":\"Copa\",\"ShortDesc\":\"Play 21\",\"StartDate\":\"01/12/2026 10:00\",\"EndDate\":\"31/12/2026 22:00\"}");
             RalreVioNetworkAPI.AddGameEvent("{\"Game\":\"liga\",\"TargetGame\":\"triples\",\"Title\":\"Liga\",\"ShortDesc\":\"Shoot threes\",\"StartDate\":\"01/12/2026 10:00\",\"EndDate\":\"31/12/2026 22:00\"}");
             SignIn("fan@league.example", 1);
             ChoosePlayer("Lobos", 0);
-            Assert.True(RunUntil(() => GameEventMgr.Instance.GameEvents.Count == 2));
+            Assert.True(RunUntil(() => PersistenceManager.Instance.GameEvents_IsPopupWasDisplayed("liga")));
+            Assert.True(PersistenceManager.Instance.GameEvents_IsPopupWasDisplayed("copa"));
+            Assert.True(contest.gameObject.activeSelf);
+            Click(contest, "Btn_Button");
+            GameEventMgr.Instance.RequestUpdate(menu.OnGameEventsReceived);
+            EngineHost.RunFor(1f);
+            Assert.False(contest.gameObject.activeSelf);
+            Assert.Equal(2, GameEventMgr.Instance.GameEvents.Count);
 
             Screen_ActiveEventsBehaviour.ShowScreen("liga");
             Assert.True(events.gameObject.activeSelf);
@@ -850,6 +863,89 @@ namespace Game.Tests
 
             PersistenceManager.Instance.Multiplayer = true;
             Assert.False(TutorialManager.Instance.ShowTutorialPopup("_TUTORIAL", "_TUTORIAL_21_PASS", GameManager.eGameType._21));
+        }
+
+        [Fact]
+        public void LogoutConfirmationSignsOutToANewGuestAndShowsTheMainMenu()
+        {
+            NewInstall();
+            Screen_MainMenu3DBehaviour menu = null;
+            Screen_ProfileBehaviour profile = null;
+            Screen_LogoutConfirmation logout = null;
+            StartGame(() =>
+            {
+                menu = MainMenu();
+                profile = Profile();
+                logout = Other<Screen_LogoutConfirmation>("SCR_LogoutConfirmation", "Btn_Button", "Btn_Back");
+            });
+            SignIn("fan@league.example", 1);
+            ChoosePlayer("Delfines", 0);
+            Click(menu, "Btn_Profile");
+            Click(profile, "Btn_Logout");
+            Assert.True(logout.gameObject.activeSelf);
+            Click(logout, "Btn_Back");
+            Assert.False(logout.gameObject.activeSelf);
+            Assert.Equal(1, ApplicationNetwork.Instance.GetCredentials());
+
+            Click(profile, "Btn_Logout");
+            Find(logout, "Btn_Button").SendMessage("OnClick");
+            Assert.False(logout.gameObject.activeSelf);
+            Assert.False(profile.gameObject.activeSelf);
+            Assert.True(menu.gameObject.activeSelf);
+            Assert.Null(PersistenceManager.Instance.PlayerDesc);
+            Assert.True(RunUntil(() => ApplicationNetwork.Instance.IsLogged()));
+            Assert.Equal(0, ApplicationNetwork.Instance.GetCredentials());
+        }
+
+        [Fact]
+        public void ARankingIsPublishedOnFacebookAndTwitterOnceConfirmed()
+        {
+            NewInstall();
+            // The plug-ins' events outlive the scene: only this scene's listeners hear them
+            foreach (Type type in new[] { typeof(Prime31.FacebookManager), typeof(Prime31.TwitterManager) })
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Static))
+                    f.SetValue(null, null);
+            Screen_ShareRanking share = null;
+            ScreenBehaviour facebook = null, twitter = null;
+            StartGame(() =>
+            {
+                MainMenu();
+                share = Other<Screen_ShareRanking>("SCR_Share", "Btn_Back", "Btn_Facebook", "Btn_Twitter");
+                facebook = Other<Screen_PublishFacebookConfirmationBehaviour>("SCR_PublishFacebookConfirmation", "Btn_Button", "Btn_Back");
+                twitter = Other<Screen_PublishTwitterConfirmationBehaviour>("SCR_PublishTwitterConfirmation", "Btn_Button", "Btn_Back");
+            });
+            App42Cloud.AddFacebookAccount("fb-fan", "Fan");
+            Prime31.FacebookCombo.deviceAccountId = "fb-fan";
+            Prime31.TwitterCombo.deviceAccount = "fan";
+            FacebookValbeza.Instance.Login();
+            EngineHost.RunFor(1f);
+            int dialogs = Prime31.FacebookCombo.shownDialogs.Count, posts = Prime31.TwitterCombo.posts.Count;
+
+            GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.ShareRanking, 3);
+            share.Message = "estoy el #3 en el ranking de RalreVio!";
+            share.PîctureURL = "http://www.studio.example/league/facebook/logos/logo100.png";
+            Click(share, "Btn_Facebook");
+            Assert.False(share.gameObject.activeSelf);
+            Assert.True(facebook.gameObject.activeSelf);
+            Click(facebook, "Btn_Back");
+            Assert.False(facebook.gameObject.activeSelf);
+            Assert.Equal(dialogs, Prime31.FacebookCombo.shownDialogs.Count);
+
+            GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.ShareRanking, 3);
+            Click(share, "Btn_Facebook");
+            Click(facebook, "Btn_Button");
+            Assert.False(facebook.gameObject.activeSelf);
+            Assert.Equal(share.Message, Prime31.FacebookCombo.shownDialogs[dialogs]["caption"]);
+            Assert.Equal(share.PîctureURL, Prime31.FacebookCombo.shownDialogs[dialogs]["picture"]);
+
+            GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.ShareRanking, 3);
+            Click(share, "Btn_Twitter");
+            Click(twitter, "Btn_Button");
+            Assert.False(twitter.gameObject.activeSelf);
+            Assert.Equal(posts + 1, Prime31.TwitterCombo.posts.Count);
+            Assert.StartsWith("¡Voy escalando puestos", Prime31.TwitterCombo.posts[posts]);
+            Prime31.FacebookCombo.logout();
+            Prime31.TwitterCombo.logout();
         }
     }
 }
