@@ -22,13 +22,11 @@ namespace SimpleJSON
         public virtual JObject this[int aIndex]
         {
             get { return new JSONLazyCreator(this, null); }
-            set { }
         }
 
         public virtual string Value
         {
             get { return string.Empty; }
-            set { }
         }
 
         public virtual int Count
@@ -113,7 +111,6 @@ namespace SimpleJSON
         public override string Value
         {
             get { return _value; }
-            set { _value = value; }
         }
 
         public override string ToString()
@@ -135,11 +132,6 @@ namespace SimpleJSON
         public override int Count
         {
             get { return _dict.Count; }
-        }
-
-        public override IEnumerable<JObject> Childs
-        {
-            get { return _dict.Values; }
         }
 
         // A second Add of a key replaces its value.
@@ -167,7 +159,6 @@ namespace SimpleJSON
         public override JObject this[int aIndex]
         {
             get { return aIndex >= 0 && aIndex < _list.Count ? _list[aIndex] : new JSONLazyCreator(this, null); }
-            set { _list[aIndex] = value; }
         }
 
         public override int Count
