@@ -192,12 +192,12 @@ namespace UnityEngine
     // Finds and calls a script's message methods by name, private ones included.
     internal static class Messages
     {
-        static readonly Dictionary<string, MethodInfo> _cache = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, bool), MethodInfo> _cache = new Dictionary<(Type, string, bool), MethodInfo>();
 
         // The most derived method of that name; of its overloads, the one taking an argument when one is given.
         internal static MethodInfo Find(Type type, string name, bool withArgument = false)
         {
-            string key = type.FullName + ":" + name + ":" + withArgument;
+            var key = (type, name, withArgument);
             MethodInfo found;
             if (_cache.TryGetValue(key, out found)) return found;
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
