@@ -23,7 +23,7 @@ namespace UnityEngine
         {
             if (url.StartsWith("file://")) return Task.Run(() => File.ReadAllBytes(new Uri(url).LocalPath));
             if (!EngineHost.NetworkAvailable) return Task.FromException<byte[]>(new IOException("Could not resolve host: network unreachable"));
-            byte[] page = StudioWebSite.Get(url);
+            byte[] page = WebSites.Get(url);
             if (page != null) return Task.FromResult(page);
             return _http.GetByteArrayAsync(url);
         }
