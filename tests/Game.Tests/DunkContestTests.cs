@@ -182,10 +182,14 @@ namespace Game.Tests
             Fill(_game);
             Fill(_game.Spectators);
             Fill(_game.ChangePhaseshoot);
+            _game.ChangePhaseshoot.gameObject.AddComponent<UILabel>();
             _game.BasketDynamic.AddComponent<Animation>();
             _game.DunkCage.AddComponent<Animation>();
             _game.Fade.gameObject.AddComponent<Animation>();
-            Fill(Add<GestureParticleEnd>(_game.GesturesParent.gameObject, "GestureFeedbackParticles"));
+            var glows = Add<GestureParticleEnd>(_game.GesturesParent.gameObject, "GestureFeedbackParticles");
+            Fill(glows);
+            foreach (string particles in new[] { "_particleGood", "_particleBad", "_particlePerfect" }) Get<GameObject>(glows, particles).AddComponent<ParticleSystem>();
+            Get<GameObject>(glows, "_feedbackText").AddComponent<UILabel>();
         }
 
         // The three result cards and the totals of a results screen
@@ -283,6 +287,74 @@ namespace Game.Tests
             EngineHost.Frame();
         }
 
+        BasketballGameDunkContest.ResultStats Stats { get { return _game.GetFinalResultStats(1f, true, false); } }
+
+        BasketballGameDunkContest.ResultStats.DunkStats MyDunk(int dunk) { return Stats._stats[0]._aDunkStats[dunk]; }
+
+        // An animation event of the dunk being played
+        void Event(string name)
+        {
+            _game.GetActivePlayerDunkContest().GetPlayerGameObject().SendMessage(name);
+        }
+
+        // The graph's dunk state: the player's dunk or the opponent's, then the dunk animation starts
+        void StartDunk(int dunk, bool opponent)
+        {
+            _fsm.FsmVariables.GetFsmBool("Is Opponent Turn Dunk").Value = opponent;
+            _fsm.FsmVariables.GetFsmInt("Dunk Index").Value = dunk;
+            _gameGo.SendMessage("StartDunk", dunk);
+            Event("InicioMate");
+        }
+
+        // The run-up: taps on the run bar at its start, then when its time is nearly out
+        void RunUp(int earlyTaps, int lateTaps)
+        {
+            Event("RunStart");
+            for (int i = 0; i < earlyTaps; i++) _hud.InputRunBar.gameObject.SendMessage("OnPress", true);
+            for (int n = 0; n < 200 && !Get<bool>(_game, "_bRunFinished") && Get<float>(_game, "_fRunGameTimer") < 2.8f; n++) EngineHost.Frame();
+            for (int i = 0; i < lateTaps; i++) _hud.InputRunBar.gameObject.SendMessage("OnPress", true);
+            for (int n = 0; n < 200 && !Get<bool>(_game, "_bRunFinished"); n++) EngineHost.Frame();
+        }
+
+        // A finger on the gesture window traced along the gesture's path, left to right or the wrong way; then the end effect
+        void Trace(bool rightWay)
+        {
+            _hud.InputGestures.gameObject.SendMessage("OnPress", true);
+            for (float x = -3.2f; x < 3.3f; x += 0.4f)
+            {
+                Input.SetMouse(new Vector3(640f + (rightWay ? x : -x) * 72f, 360f, 0f), true);     // 72 pixels a metre through the 2D camera
+                EngineHost.Frame();
+            }
+            Input.SetMouse(Input.mousePosition, false);
+            _hud.InputGestures.gameObject.SendMessage("OnPress", false);
+            EngineHost.RunFor(1f);
+        }
+
+        // The player's dunk: the run-up to its end, each gesture traced, then the dunk lands
+        void PlayDunk(int dunk, params bool[] gestures)
+        {
+            StartDunk(dunk, false);
+            RunUp(10, 0);
+            Event("FinA");
+            foreach (bool rightWay in gestures) Trace(rightWay);
+            Event("FinB");
+            if (MyDunk(dunk)._resultPhase2 != BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.Fail) Event("Mate01");
+            Event("DunkEnd");
+            EngineHost.RunFor(2.6f);
+        }
+
+        // The opponent's dunk, played from its results as its animation would
+        void OpponentDunk(int dunk)
+        {
+            BasketballGameDunkContest.ResultStats.DunkStats stats = _game.GetIAOrRepetitionStats()._stats[0]._aDunkStats[dunk];
+            StartDunk(dunk, true);
+            Event("FinA");
+            if (stats._resultPhase1 != BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.Fail) Event("FinB");
+            if (stats._resultPhase2 != BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.Fail) Event("Mate01");
+            Event("DunkEnd");
+            EngineHost.RunFor(2.6f);
+        }
+
         [Fact]
         public void ThreeDunksAreChosenALockedOneBoughtWithCoinsAndTheContestStartsAgainstTheComputer()
         {
@@ -325,6 +397,71 @@ namespace Game.Tests
             Assert.True(_game.IsGameRunning());
             BasketballGameDunkContest.ResultStats opponent = _game.GetIAOrRepetitionStats();
             Assert.Equal(3, System.Linq.Enumerable.Count(System.Linq.Enumerable.Distinct(System.Linq.Enumerable.Select(opponent._stats[0]._aDunkStats, d => d._strDunk))));
+        }
+        [Theory]
+        [InlineData(0, 3, BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.Fail)]
+        [InlineData(0, 7, BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.OK)]
+        [InlineData(10, 0, BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.Perfect)]
+        public void RunUpTapsGiveFailOkOrPerfectAndTheirPoints(int earlyTaps, int lateTaps, BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult result)
+        {
+            StartContest();
+            StartDunk(0, false);
+            RunUp(earlyTaps, lateTaps);
+
+            DunkDef def = DunkData.Instance.GetDunkDef("0");
+            Assert.Equal(result, MyDunk(0)._resultPhase1);
+            Assert.Equal(1f, Time.timeScale);
+            if (result == BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.Perfect)
+            {
+                // The bar filled before the time was out: full points and a bonus for each second left
+                Assert.Equal(100f, _hud.RunPercent);
+                int bonus = Mathf.RoundToInt(def.RunTimeBonus * (def.RunGameDuration - Get<float>(_game, "_fRunGameTimer")));
+                Assert.True(bonus > 250);
+                Assert.Equal(def.RunPerfectPoints + bonus, MyDunk(0)._nScorePhase1);
+            }
+            else
+            {
+                Assert.InRange(_hud.RunPercent, lateTaps * 10f - 10f, lateTaps * 10f);
+                Assert.Equal(Mathf.RoundToInt(_hud.RunPercent / 100f * def.RunSuccessPoints), MyDunk(0)._nScorePhase1);
+            }
+            Assert.Equal(MyDunk(0)._nScorePhase1, Stats._stats[0]._nFinalScore);
+
+            // A failed run-up skips the gestures
+            Event("FinA");
+            Assert.Equal(result != BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.Fail, _hud.GesturePreviewWindowRoot.activeSelf);
+        }
+
+        [Fact]
+        public void AGestureTracedThroughItsCollidersInOrderScoresAndOneTracedTheWrongWayFails()
+        {
+            StartContest();
+            StartDunk(0, false);
+            RunUp(10, 0);
+            int runPoints = Stats._stats[0]._nFinalScore;
+            Event("FinA");
+            Assert.Equal(0.1f, Time.timeScale, 3);
+
+            var gestures = Get<System.Collections.Generic.List<System.Collections.Generic.List<Gesture>>>(_game, "_listlistDunkGestures")[0];
+            Assert.Equal(2, gestures.Count);
+            Assert.True(gestures[0].gameObject.activeSelf);
+            Trace(true);
+            DunkDef def = DunkData.Instance.GetDunkDef("0");
+            int perfect = gestures[0].Def.PerfectScore + def.GestureChainBonus[1];
+            Assert.Equal(perfect, MyDunk(0)._nScorePhase2);
+            Assert.Equal(50f, _hud.GameBarPercent);
+            Assert.False(gestures[0].gameObject.activeSelf);
+            Assert.True(gestures[1].gameObject.activeSelf);
+
+            Trace(false);
+            int wrong = Mathf.RoundToInt(gestures[1].Def.MaxScore / 16f);     // only the first of its 16 colliders hit counts
+            Assert.Equal(perfect + wrong, MyDunk(0)._nScorePhase2);
+            Assert.Equal(1, MyDunk(0)._nMaxConsecutiveGestures);
+
+            // Both gestures done before their time: the seconds left are the dunk's bonus
+            Assert.True(MyDunk(0)._nScorePhase3 > 0);
+            Assert.Equal(runPoints + MyDunk(0)._nScorePhase2 + MyDunk(0)._nScorePhase3, Stats._stats[0]._nFinalScore);
+            Event("FinB");
+            Assert.Equal(BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.OK, MyDunk(0)._resultPhase2);
         }
     }
 }
