@@ -1,8 +1,8 @@
 // The start: the Unity player's part for the game's scripts, on the engine stand-in. It registers the builders of the
 // game's two scenes (the intro, then "Game3PShootout con menus"), holding the game's own classes with the field values
 // the scene assets would hold, loads the intro and runs the frames. It prints what the player sees (the screens shown,
-// their labels, the log) and reads each line of standard input as a touch on the button of that name; an empty line
-// waits. It ends at the end of the input or when the game quits.
+// their labels and sprites, the log) and reads each line of standard input as a touch on the button of that name ("Back"
+// is the device's back key, an empty line waits). It ends at the end of the input or when the game quits.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,7 +20,7 @@ static class Program
     const string IntroScene = "Intro";
     const string MenusScene = "Game3PShootout con menus";
 
-    static GameObject _root;
+    static GameObject _root, _floor;
     static string _shown = "", _view = "";
 
     static void Main()
@@ -35,7 +35,8 @@ static class Program
         string line;
         while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
         {
-            if (line.Trim().Length > 0) Touch(line.Trim());
+            if (line.Trim() == "Back") BackKey();
+            else if (line.Trim().Length > 0) Touch(line.Trim());
             Wait(2f);
         }
         Console.WriteLine(EngineHost.QuitRequested ? "The game quit." : "End of input.");
@@ -72,9 +73,21 @@ static class Program
             view.AppendLine("[" + screen.name + "]");
             foreach (UILabel label in screen.GetComponentsInChildren<UILabel>())
                 if (!string.IsNullOrEmpty(label.text)) view.AppendLine("  " + label.name + ": " + label.text);
+            var sprites = screen.GetComponentsInChildren<UISprite>().Select(sprite => sprite.spriteName).Where(name => !string.IsNullOrEmpty(name));
+            var shown = sprites.GroupBy(name => name).Select(g => g.Count() > 1 ? g.Key + " x" + g.Count() : g.Key).ToArray();
+            if (shown.Length > 0) view.AppendLine("  sprites: " + string.Join(", ", shown));
         }
         if (view.ToString() != _view) Console.Write(view);
         _view = view.ToString();
+    }
+
+    // The device's back key, held for a frame
+    static void BackKey()
+    {
+        Console.WriteLine("> Back");
+        Input.SetKey(KeyCode.Escape, true);
+        EngineHost.Frame();
+        Input.SetKey(KeyCode.Escape, false);
     }
 
     // A touch on the button of that name: NGUI sends the press, the release and the click to the collider it hits
@@ -141,6 +154,11 @@ static class Program
         network.AddComponent<RalreVio.Twitter>();
         network.AddComponent<ConnectionManager>();
 
+        // the court's floor, mirroring what the menu's camera sees
+        _floor = new GameObject("Floor");
+        _floor.AddComponent<PlanarReflection>();
+
+        PlayerModels();
         _root = new GameObject("Root");
         Screen_PopUp popUp = Screen<Screen_PopUp>("SCR_TutorialPopUp", "Btn_SkipTutorials");
         Set(popUp, "_background", Button(popUp.gameObject, "Bkg_CrystalBackground").AddComponent<UISprite>());
@@ -154,11 +172,129 @@ static class Program
             "Btn_Rankings", "Btn_Events", "Btn_Profile", "Btn_Teams", "Btn_Enjoy", "Btn_Help", "Btn_Rate", "Btn_Start", "Btn_VS",
             "Btn_Options", "Btn_Facebook", "Btn_Twitter", "Btn_Web", "Btn_LoginFB");
         Set(menu, "_Player", Players(menu.gameObject, "_Player"));
-        Part<PlanarReflection>(menu, "_Reflexion");
+        Set(menu, "_Reflexion", _floor);
         Part<Animation>(menu, "_Logo");
+        Screen_SelectGame2 select = Screen<Screen_SelectGame2>("SCR_SelectGame", "Btn_3PShoot", "Btn_21", "Btn_Posesion",
+            "Btn_SlamDunk", "Btn_Back", "Btn_Play", "3D_Activated", "Btn_Info");
+        foreach (string image in new[] { "_3PImg", "_21Img", "_PossessionImg", "_SlamdunkImg" }) Part<UITexture>(select, image);
+        TeamDialog();
+        Screen<Screen_BuyConfirmationBheaviour>("SCR_BuyConfirmation", "Btn_Button", "Btn_Back");
+        Screen<Screen_NewPlayer>("SCR_NewPlayer", "Btn_Button", "Btn_Facebook", "Btn_Twitter");
+        Screen<Screen_Pause>("SCR_Pause", "Btn_MainMenu", "Btn_Retry", "Btn_Options", "Btn_Help", "Btn_Continue");
+        Screen<Screen_ExitGameConfirmationBheaviour>("SCR_ExitGameConfirmation", "Btn_Button", "Btn_Back");
+        Shootout();
         foreach (Component screen in _root.GetComponentsInChildren<ScreenBehaviour>(true)) Wire(screen);
 
         new GameObject("GameScreenManager").AddComponent<GameScreenManager>();
+    }
+
+    // The team and player choice: the teams' grid in a scroll view centred on the team shown, the team's three players
+    static void TeamDialog()
+    {
+        Screen_TeamBehaviour team = Screen<Screen_TeamBehaviour>("SCR_SelectTeam", "Btn_Choose", "Btn_Back", "Btn_ArrowUp",
+            "Btn_ArrowDown", "Star_1", "Star_2", "Star_3", "Tab_YourPlayers", "Tab_AllPlayers", "_AVAILABLE");
+        Players(team.gameObject, "Players");
+        GameObject scroll = Child(Child(Child(team.gameObject, "Panel"), "TeamScroll"), "Panel_TeamScroll");
+        scroll.AddComponent<UIPanel>();
+        GameObject grid = Child(scroll, "Grid");
+        grid.AddComponent<UIGrid>();
+        ScrollPlayerTeamManager teamScroll = Part<ScrollPlayerTeamManager>(team, "_teamScroll");
+        Set(teamScroll, "_scrollViewTeam", scroll.AddComponent<UIScrollView>());
+        Set(teamScroll, "_centerOnChildTeam", grid.AddComponent<UICenterOnChild>());
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        GameObject item = Child(prefabs, "TeamGridItem");
+        item.AddComponent<UISprite>();
+        item.AddComponent<TeamGrid>().StarSprites = new[] { Child(item, "Star1"), Child(item, "Star2"), Child(item, "Star3") };
+        Set(team, "_teamGridPrefab", item);
+        Part<Camera>(team, "_PlayerCamera");
+        Set(team, "_Reflexion", _floor);
+        Part<UISprite>(team, "_backgroundButton").gameObject.AddComponent<UIButton>();
+        Part<ParticleSystem>(team, "_ChangeTeamShoot").playOnAwake = false;
+    }
+
+    // The 3-point shootout: its HUD, its results, and the court with the basket and the five carts on the arc
+    static void Shootout()
+    {
+        Screen_HUDBehaviour hud = Screen<Screen_HUDBehaviour>("SCR_3PHUD");
+        Set(hud, "_ballUISprites", Many<UISprite>(hud.gameObject, "Ball", 25));
+        Screen_ResultsBehaviour results = Screen<Screen_ResultsBehaviour>("SCR_3PMatchResult", "Btn_Back", "Btn_TryAgain",
+            "Btn_Twitter", "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept");
+        Set(results, "_cartPoints", Many<UILabel>(results.gameObject, "CartPoints", 5));
+        Set(results, "_ballSprites", Many<UISprite>(results.gameObject, "Ball", 25));
+
+        Screen_3PGameBehaviour screen = Screen<Screen_3PGameBehaviour>("SCR_3PGame");
+        BasketballGame3PShootout game = screen.gameObject.AddComponent<BasketballGame3PShootout>();
+        game.HudBehaviour = hud;
+        game.Rim = Child(screen.gameObject, "Rim").AddComponent<RimBehaviour>();
+        game.Rim.transform.position = new Vector3(0f, 3.05f, 0f);
+        game.Carts = new Cart3PShootoutBehaviour[5];
+        game.CartShotPositions = new Transform[5];
+        for (int i = 0; i < 5; i++)
+        {
+            float angle = Mathf.PI * i / 4f;
+            Vector3 spot = new Vector3(6.75f * Mathf.Cos(angle), 0f, 6.75f * Mathf.Sin(angle));
+            Cart3PShootoutBehaviour cart = Child(screen.gameObject, "Cart" + (i + 1)).AddComponent<Cart3PShootoutBehaviour>();
+            cart.CartID = i + 1;
+            cart.PrefabBallNormal = Ball(cart.gameObject, "Ball Normal");
+            cart.PrefabBallDouble = Ball(cart.gameObject, "Ball Double");
+            cart.BallPositions = new List<GameObject>();
+            for (int j = 0; j < 5; j++)
+            {
+                GameObject position = Child(cart.gameObject, "Position" + j);
+                position.transform.position = spot * 1.1f + new Vector3(0f, 0.8f, 0.25f * j);
+                cart.BallPositions.Add(position);
+            }
+            cart.BallRepositioningDuration = 0.5f;
+            game.Carts[i] = cart;
+            game.CartShotPositions[i] = Child(screen.gameObject, "Spot" + (i + 1)).transform;
+            game.CartShotPositions[i].position = spot;
+        }
+        game.PlayerLayerName = "Player";
+        game.PlayerDummyBallHelperName = "Dummy Ball";
+        game.AnimShootStateName = "Base Layer.Shoot";
+        game.PrepareArmsAnimLength = 0.3f;
+        game.PickBallAnimSpeed = 1f;
+        game.RoundDuration = 60f;
+        game.ShotEasyness = 1f;
+        Wire(game);
+    }
+
+    // The players' prefabs are art, a blank placeholder here: each gets the parts the games look up on a player
+    // (the animator, the body wearing the team's kit and the face, the ball's place in the hand, the foot)
+    static void PlayerModels()
+    {
+        foreach (Team team in TeamsData.Instance.Teams)
+            foreach (BasketballPlayerDesc desc in team.Players)
+            {
+                GameObject prefab = (GameObject)Resources.Load("Prefabs/" + desc.PrefabName);
+                if (prefab.GetComponent<Animator>() != null) continue;
+                prefab.AddComponent<Animator>();
+                prefab.AddComponent<BoxCollider>();
+                Child(prefab, "Body").AddComponent<SkinnedMeshRenderer>().materials = new Material[2];
+                GameObject hand = Child(prefab, "Dummy Ball");
+                hand.transform.localPosition = new Vector3(0f, 2.2f, 0.3f);
+                hand.AddComponent<MeshRenderer>();
+                Child(prefab, "Foot");
+            }
+    }
+
+    static GameObject Ball(GameObject parent, string name)
+    {
+        GameObject ball = Child(parent, name);
+        ball.AddComponent<BallBehaviour>();
+        ball.AddComponent<Rigidbody>();
+        ball.AddComponent<SphereCollider>().material = new PhysicMaterial { bounciness = 0.6f };
+        ball.AddComponent<MeshRenderer>();
+        ball.transform.localScale = Vector3.one * 0.24f;
+        return ball;
+    }
+
+    static T[] Many<T>(GameObject parent, string name, int count) where T : Component
+    {
+        T[] items = new T[count];
+        for (int i = 0; i < count; i++) items[i] = Child(parent, name + i).AddComponent<T>();
+        return items;
     }
 
     static GameObject Child(GameObject parent, string name)
