@@ -38,7 +38,7 @@ namespace com.shephertz.app42.paas.sdk.csharp
         private static Dictionary<string, KeyValuePair<string, int>> _league = new Dictionary<string, KeyValuePair<string, int>>();
         private static List<JObject> _gameEvents = new List<JObject>();
         private static HashSet<string> _gamesWeekEmails = new HashSet<string>();
-        private static int _lastId;
+        private static int _lastGuest, _lastChallenge;
         private static Random _random = new Random(42);
 
         internal static void Reset()
@@ -48,7 +48,7 @@ namespace com.shephertz.app42.paas.sdk.csharp
             _league.Clear();
             _gameEvents.Clear();
             _gamesWeekEmails.Clear();
-            _lastId = 0;
+            _lastGuest = _lastChallenge = 0;
             Version = null;
             Maintenance = false;
         }
@@ -183,9 +183,9 @@ namespace com.shephertz.app42.paas.sdk.csharp
                     return 0;
                 case "NewGuestUser":
                     me = new Account();
-                    me.UserName = "guest" + (++_lastId);
+                    me.UserName = "guest" + (++_lastGuest);
                     me.Password = Guid.NewGuid().ToString("N").Substring(0, 12);
-                    me.ProfileName = "Guest" + _lastId;
+                    me.ProfileName = "Guest" + _lastGuest;
                     App42Cloud.CreateUser(me.UserName, me.Password, string.Empty);
                     _accounts.Add(me);
                     a.Add("UserName", me.UserName);
@@ -266,7 +266,7 @@ namespace com.shephertz.app42.paas.sdk.csharp
                     if (challenged == null)
                         return -1;
                     Challenge c = new Challenge();
-                    c.Id = ++_lastId;
+                    c.Id = ++_lastChallenge;
                     c.Challenger = me;
                     c.Challenged = challenged;
                     c.Game = q["Game"].Value;
