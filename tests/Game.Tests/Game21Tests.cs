@@ -110,6 +110,10 @@ namespace Game.Tests
             popUp.SetActive(false);
             Fill(popUp.AddComponent<Screen_PopUp>());
 
+            var pause = Child(_root, "SCR_Pause");
+            pause.SetActive(false);
+            Fill(pause.AddComponent<Screen_Pause>());
+
             _results = Child(_root, "SCR_21MatchResult");
             _results.SetActive(false);
             foreach (string button in new[] { "Btn_Back", "Btn_TryAgain", "Btn_ChangePlayer", "Btn_Twitter", "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept" })
@@ -304,6 +308,21 @@ namespace Game.Tests
             Assert.Equal(1, stored._games);
             Assert.Equal(1, stored._times21);
             Assert.Equal(7, stored._shotsSuccess);
+        }
+
+        [Fact]
+        public void TheBackKeyPausesTheGameUnderThePauseScreenAndContinueResumesIt()
+        {
+            Start21();
+            Input.SetKey(KeyCode.Escape, true);
+            EngineHost.Frame();
+            var pause = GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.Pause);
+            Assert.True(pause.activeSelf);
+            Assert.True(_game21.IsGamePaused());
+
+            pause.GetComponent<Screen_Pause>().OnClickContinue();
+            Assert.False(pause.activeSelf);
+            Assert.False(_game21.IsGamePaused());
         }
     }
 }
