@@ -12,6 +12,8 @@ using Framework.GUI;
 using Framework.PlatformNetwork;
 using Framework.PlatformNetwork.App42;
 using Framework.Stats;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
 using RalreVio;
 using UnityEngine;
 
@@ -183,6 +185,7 @@ static class Program
         Screen<Screen_Pause>("SCR_Pause", "Btn_MainMenu", "Btn_Retry", "Btn_Options", "Btn_Help", "Btn_Continue");
         Screen<Screen_ExitGameConfirmationBheaviour>("SCR_ExitGameConfirmation", "Btn_Button", "Btn_Back");
         Shootout();
+        Game21();
         foreach (Component screen in _root.GetComponentsInChildren<ScreenBehaviour>(true)) Wire(screen);
 
         new GameObject("GameScreenManager").AddComponent<GameScreenManager>();
@@ -277,6 +280,69 @@ static class Program
                 hand.AddComponent<MeshRenderer>();
                 Child(prefab, "Foot");
             }
+    }
+
+    // "21" against the computer: its HUD, its results, the court, and the game's state machine, whose graph is a scene
+    // asset: here only its start, the intro, then the 3-2-1 before the sprint to the ball, then the sprint
+    static void Game21()
+    {
+        Screen_21HUDBehaviour hud = Screen<Screen_21HUDBehaviour>("SCR_21HUD");
+        Part<UIWidget>(hud, "_normalArrow");
+        Part<UILabel>(hud, "_animationScore").gameObject.AddComponent<Animation>();
+        Part<UILabel>(hud, "_score").gameObject.AddComponent<Animation>();
+        Screen<Screen_21ResultsBehaviour>("SCR_21MatchResult", "Btn_Back", "Btn_TryAgain", "Btn_ChangePlayer", "Btn_Twitter",
+            "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept");
+
+        Screen_21GameBehaviour screen = Screen<Screen_21GameBehaviour>("SCR_21Game");
+        BasketballGame21 game = screen.gameObject.AddComponent<BasketballGame21>();
+        PlayMakerFSM fsm = screen.gameObject.AddComponent<PlayMakerFSM>();
+        FsmState intro = new FsmState("Intro + Setup");
+        intro.Actions.Add(new Wait { time = 1f });
+        intro.Transitions["FINISHED"] = "Sprint Setup";
+        fsm.Fsm.States.Add(intro);
+        fsm.Fsm.States.Add(Sends("Sprint Setup", "OnPrepareGame", "OnSprintSetup"));
+        fsm.Fsm.States[1].Transitions["Sprint Setup Finished"] = "Sprint";
+        fsm.Fsm.States.Add(Sends("Sprint", "OnSprintStart"));
+        game.HudBehaviour = hud;
+        game.Rim = Child(screen.gameObject, "Rim").AddComponent<RimBehaviour>();
+        game.Rim.transform.position = new Vector3(0f, 3.05f, 0f);
+        game.Ball = Ball(screen.gameObject, "Ball").GetComponent<BallBehaviour>();
+        game.InputShootControl = Button(screen.gameObject, "Input").AddComponent<InputShootController>();
+        game.HalfCourtCollider = Child(screen.gameObject, "HalfCourt").AddComponent<BoxCollider>();
+        game.HalfCourtCollider.size = new Vector3(15f, 10f, 14f);
+        game.HalfCourtCollider.center = new Vector3(0f, 5f, 6f);
+        game.CollidersThreePoint = Child(screen.gameObject, "ThreePoint");
+        game.CollidersThreePoint.AddComponent<SphereCollider>().radius = 6.75f;
+        Child(screen.gameObject, "FX_BasketFire");
+        Child(screen.gameObject, "FX_BasketFireBlue");
+        game.FreethrowLine = Child(screen.gameObject, "Freethrow").transform;
+        game.FreethrowLine.position = new Vector3(0f, 0f, 4.6f);
+        game.MainCamera = Child(screen.gameObject, "Main Camera").AddComponent<Camera>();
+        Camera21Behaviour near = game.MainCamera.gameObject.AddComponent<Camera21Behaviour>();
+        near.CameraBehaviourName = "Near Camera";
+        near.GameObjectLogic = game;
+        game.NearCameraBehaviourName = near.CameraBehaviourName;
+        game.CameraBehaviourNames = new[] { near.CameraBehaviourName };
+        game.FloorReflection = _floor.GetComponent<PlanarReflection>();
+        game.PlayerLayerName = "Player";
+        game.PlayerDummyBallHelperName = "Dummy Ball";
+        game.Player3PointFootHelperName = "Foot";
+        game.AnimShootStateName = "Base Layer.Shoot";
+        game.PrepareArmsAnimLength = 0.3f;
+        game.InitialShotEasyness = 1f;
+        game.EasynessShotDecrease = 0.05f;
+        game.LowestEasyness = 0.5f;
+        Wire(game);
+    }
+
+    // A state of the game's graph that sends the game these messages
+    static FsmState Sends(string name, params string[] messages)
+    {
+        FsmState state = new FsmState(name);
+        foreach (string message in messages)
+            state.Actions.Add(new ActionSendMessageEx { Target = new FsmOwnerDefault(), EveryFrame = new FsmBool(),
+                functionCall = new FunctionCall { FunctionName = message } });
+        return state;
     }
 
     static GameObject Ball(GameObject parent, string name)
