@@ -11,7 +11,7 @@ namespace com.shephertz.app42.paas.sdk.csharp
     {
         public const string Name = "RalreVioNetworkAPI";
         public const int StartingCoins = 1100;
-        public static readonly string[] GameNames = { "triples", "21", "ultimaPosesion", "mates", "tripleslanderex" };
+        private static readonly string[] GameNames = { "triples", "21", "ultimaPosesion", "mates", "tripleslanderex" };
 
         private class Account
         {
