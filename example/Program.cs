@@ -162,13 +162,13 @@ static class Program
 
         PlayerModels();
         _root = new GameObject("Root");
-        Screen_PopUp popUp = Screen<Screen_PopUp>("SCR_TutorialPopUp", "Btn_SkipTutorials");
-        Set(popUp, "_background", Button(popUp.gameObject, "Bkg_CrystalBackground").AddComponent<UISprite>());
-        Set(popUp, "_tutorialButton", popUp.transform.Find("Btn_SkipTutorials").gameObject);
+        Screen_PopUp popUp = Screen<Screen_PopUp>("SCR_TutorialPopUp", "Bkg_CrystalBackground", "Btn_SkipTutorials");
+        Part<UISprite>(popUp, "_background", "Bkg_CrystalBackground");
+        Bind(popUp, "_tutorialButton", "Btn_SkipTutorials");
         Screen_DialogBehaviour dialog = Screen<Screen_DialogBehaviour>("SCR_DialogYesNoCancel", "Btn_Yes", "Btn_No", "Btn_Cancel");
-        Set(dialog, "_yesButton", dialog.transform.Find("Btn_Yes").gameObject);
-        Set(dialog, "_noButton", dialog.transform.Find("Btn_No").gameObject);
-        Set(dialog, "_cancelButton", dialog.transform.Find("Btn_Cancel").gameObject);
+        Bind(dialog, "_yesButton", "Btn_Yes");
+        Bind(dialog, "_noButton", "Btn_No");
+        Bind(dialog, "_cancelButton", "Btn_Cancel");
         Screen<Screen_GenericMessageBoxBehaviour>("SCR_GenericMessageBox", "Btn_Button");
         Screen_MainMenu3DBehaviour menu = Screen<Screen_MainMenu3DBehaviour>("SCR_MainMenu", "Btn_Training", "Btn_Multiplayer",
             "Btn_Rankings", "Btn_Events", "Btn_Profile", "Btn_Teams", "Btn_Enjoy", "Btn_Help", "Btn_Rate", "Btn_Start", "Btn_VS",
@@ -176,12 +176,28 @@ static class Program
         Set(menu, "_Player", Players(menu.gameObject, "_Player"));
         Set(menu, "_Reflexion", _floor);
         Part<Animation>(menu, "_Logo");
+        foreach (string[] button in new[] { new[] { "_multiButton", "Btn_Multiplayer" }, new[] { "_btnRankings", "Btn_Rankings" },
+            new[] { "_btnProfile", "Btn_Profile" }, new[] { "_btnEvents", "Btn_Events" }, new[] { "_btnFacebookLogin", "Btn_LoginFB" },
+            new[] { "_trainingButton", "Btn_Training" }, new[] { "_teamsButton", "Btn_Teams" }, new[] { "_playerEmptyButton", "Btn_Start" },
+            new[] { "_RateBtn", "Btn_Rate" }, new[] { "_EnterBtn", "Btn_Enjoy" } })
+            Bind(menu, button[0], button[1]);
         Screen_SelectGame2 select = Screen<Screen_SelectGame2>("SCR_SelectGame", "Btn_3PShoot", "Btn_21", "Btn_Posesion",
             "Btn_SlamDunk", "Btn_Back", "Btn_Play", "3D_Activated", "Btn_Info");
         foreach (string image in new[] { "_3PImg", "_21Img", "_PossessionImg", "_SlamdunkImg" }) Part<UITexture>(select, image);
         TeamDialog();
         Screen<Screen_BuyConfirmationBheaviour>("SCR_BuyConfirmation", "Btn_Button", "Btn_Back");
         Screen<Screen_NewPlayer>("SCR_NewPlayer", "Btn_Button", "Btn_Facebook", "Btn_Twitter");
+        Screen<Screen_ExitAppConfirmationBheaviour>("SCR_ExitAppConfirmation", "Btn_Button", "Btn_Back");
+        Screen<Screen_MenuHelpBehaviour>("SCR_Help", "Btn_Back", "Btn_Register", "Btn_ArrowBack", "Btn_ArrowNext");
+        Screen<Screen_MessageBox>("SCR_MessageBox", "Btn_Back", "Btn_Register", "Btn_Login");
+        Screen<Screen_LogoutConfirmation>("SCR_LogoutConfirmation", "Btn_Button", "Btn_Back");
+        Screen<Screen_ShareRanking>("SCR_Share", "Btn_Back", "Btn_Facebook", "Btn_Twitter");
+        Screen<Screen_PublishFacebookConfirmationBehaviour>("SCR_PublishFacebookConfirmation", "Btn_Button", "Btn_Back");
+        Screen<Screen_PublishTwitterConfirmationBehaviour>("SCR_PublishTwitterConfirmation", "Btn_Button", "Btn_Back");
+        Screen<Screen_VersionMessageBox>("SCR_VersionMessageBox", "Btn_Button", "Btn_Back");
+        Screen<Screen_ActiveEventsBehaviour>("SCR_ActiveEvents", "Btn_Back", "Btn_ArrowBack", "Btn_ArrowNext", "Btn_Info", "Btn_Play");
+        Screen<Screen_DialogContestBehaviour>("SCR_DialogContest", "Btn_Button", "Btn_Legal");
+        Profile();
         Screen<Screen_Pause>("SCR_Pause", "Btn_MainMenu", "Btn_Retry", "Btn_Options", "Btn_Help", "Btn_Continue");
         Screen<Screen_ExitGameConfirmationBheaviour>("SCR_ExitGameConfirmation", "Btn_Button", "Btn_Back");
         Shootout();
@@ -189,6 +205,19 @@ static class Program
         foreach (Component screen in _root.GetComponentsInChildren<ScreenBehaviour>(true)) Wire(screen);
 
         new GameObject("GameScreenManager").AddComponent<GameScreenManager>();
+    }
+
+    // The profile: the player's stats of each game, in training and in multiplayer, on tabs
+    static void Profile()
+    {
+        Screen_ProfileBehaviour profile = Screen<Screen_ProfileBehaviour>("SCR_Profile", "Btn_Register", "Btn_Back", "Btn_Logout",
+            "Btn_ArrowBack", "Btn_ArrowNext", "Btn_Multiplayer", "Btn_Training");
+        GameObject indicators = Child(profile.gameObject, "Indicators");
+        Child(indicators, "0").AddComponent<UISprite>();
+        Set(profile, "_uiGridInd", indicators.AddComponent<UIGrid>());
+        Set(profile, "_rankingPos", Child(Child(profile.gameObject, "Ranking"), "Lbl_Position").AddComponent<UILabel>());
+        Bind(profile, "_TrainingStatsBtn", "Btn_Training");
+        Bind(profile, "_MultiStatsBtn", "Btn_Multiplayer");
     }
 
     // The team and player choice: the teams' grid in a scroll view centred on the team shown, the team's three players
@@ -212,7 +241,7 @@ static class Program
         Set(team, "_teamGridPrefab", item);
         Part<Camera>(team, "_PlayerCamera");
         Set(team, "_Reflexion", _floor);
-        Part<UISprite>(team, "_backgroundButton").gameObject.AddComponent<UIButton>();
+        Part<UIButton>(team, "_backgroundButton");
         Part<ParticleSystem>(team, "_ChangeTeamShoot").playOnAwake = false;
     }
 
@@ -289,7 +318,7 @@ static class Program
         Screen_21HUDBehaviour hud = Screen<Screen_21HUDBehaviour>("SCR_21HUD");
         Part<UIWidget>(hud, "_normalArrow");
         Part<UILabel>(hud, "_animationScore").gameObject.AddComponent<Animation>();
-        Part<UILabel>(hud, "_score").gameObject.AddComponent<Animation>();
+        Part<Animation>(hud, "_score");
         Screen<Screen_21ResultsBehaviour>("SCR_21MatchResult", "Btn_Back", "Btn_TryAgain", "Btn_ChangePlayer", "Btn_Twitter",
             "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept");
 
@@ -413,13 +442,22 @@ static class Program
 
     static void Set(object target, string field, object value) { Field(target.GetType(), field).SetValue(target, value); }
 
-    // A field's object holding the component the scene gives it
-    static T Part<T>(Component owner, string field) where T : Component
+    // A field's object in the scene: the child of that name (the field's own name if none is given, made if missing),
+    // holding what the field asks for
+    static GameObject Bind(Component owner, string field, string name = null)
     {
-        T part = Child(owner.gameObject, field).AddComponent<T>();
         FieldInfo f = Field(owner.GetType(), field);
-        f.SetValue(owner, f.FieldType == typeof(GameObject) ? (object)part.gameObject : part);
-        return part;
+        Transform child = owner.transform.Find(name ?? field);
+        GameObject go = child != null ? child.gameObject : Child(owner.gameObject, name ?? field);
+        f.SetValue(owner, f.FieldType == typeof(GameObject) ? go : (object)(go.GetComponent(f.FieldType) ?? go.AddComponent(f.FieldType)));
+        return go;
+    }
+
+    // The same, with a component the scene gives that object
+    static T Part<T>(Component owner, string field, string name = null) where T : Component
+    {
+        GameObject go = Bind(owner, field, name);
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
     // The rest of what the scene holds for a behaviour: each object reference left empty gets a child named after its field
