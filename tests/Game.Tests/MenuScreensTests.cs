@@ -947,5 +947,34 @@ namespace Game.Tests
             Prime31.FacebookCombo.logout();
             Prime31.TwitterCombo.logout();
         }
+
+        [Fact]
+        public void TheHeadTrackedModeOpensOnItsGlassesMessageOnceItsDialogIsAccepted()
+        {
+            NewInstall();
+            Screen_SelectGame2 select = null;
+            LanderexScreen_SelectTeamBehaviour landerex = null;
+            StartGame(() =>
+            {
+                MainMenu();
+                select = SelectGame();
+                landerex = Other<LanderexScreen_SelectTeamBehaviour>("SCR_SelectTeam_Landerex");
+                Child(Get<GameObject>(landerex, "_popUpObject"), "Lbl_Message").AddComponent<UILabel>();
+                new GameObject("LanderexCamera").AddComponent<LanderexCameraManager>();
+            });
+            // a second visit too, after the mode was left
+            for (int visit = 0; visit < 2; visit++)
+            {
+                GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.SelectGame, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);
+                Click(select, "3D_Activated");
+                Click(Shown((int)GameScreenManager.ScreenID.DialogYesNoCancel).GetComponent<ScreenBehaviour>(), "Btn_Yes");
+                EngineHost.RunFor(1f);
+
+                Assert.True(landerex.gameObject.activeSelf);
+                Assert.False(select.gameObject.activeSelf);
+                Assert.Equal("_LANDEREX_MSG_PUSH_GLASSES", Get<GameObject>(landerex, "_popUpObject").GetComponentInChildren<UILabel>().text);
+                Assert.Equal("_CONTINUE", Get<UILabel>(landerex, "_Button_R").text);
+            }
+        }
     }
 }

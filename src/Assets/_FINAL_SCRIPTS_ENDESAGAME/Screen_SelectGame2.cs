@@ -148,9 +148,9 @@ public class Screen_SelectGame2 : ScreenBehaviour
 		switch(result)
 		{
 		case Screen_DialogBehaviour.eDialogResult.YES:
+			SingletonComponent<GameScreenManager>.Instance.GetScreen(42).GetComponent<LanderexScreen_SelectTeamBehaviour>().ShowLanderexGlassesPopUp();
 			SingletonComponent<GameScreenManager>.Instance.GotoScreen(42, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, 4,
 			                                                          GotoScreenInfo.ModalMode.None, -1);
-			SingletonComponent<GameScreenManager>.Instance.GetScreen(42).GetComponent<LanderexScreen_SelectTeamBehaviour>().ShowLanderexGlassesPopUp();
 			
 			SingletonComponent<LanderexCameraManager>.Instance.Enable();
 			break;
