@@ -128,7 +128,6 @@ static class Program
         splash._Fade = Child(intro, "Fade").AddComponent<UISprite>();
         splash._Fade.color = Color.black;
         splash.Loading = Child(intro, "Loading");
-        Child(splash.Loading, "Lbl_Loading").AddComponent<UILabel>().text = "Loading";
     }
 
     // The menus scene: the managers, the network over the App42 cloud, and Root holding the screens
@@ -198,6 +197,8 @@ static class Program
         Screen<Screen_ActiveEventsBehaviour>("SCR_ActiveEvents", "Btn_Back", "Btn_ArrowBack", "Btn_ArrowNext", "Btn_Info", "Btn_Play");
         Screen<Screen_DialogContestBehaviour>("SCR_DialogContest", "Btn_Button", "Btn_Legal");
         Profile();
+        Screen<LanderexScreen_SelectTeamBehaviour>("SCR_SelectTeam_Landerex");
+        new GameObject("LanderexCamera").AddComponent<LanderexCameraManager>();
         Screen<Screen_Pause>("SCR_Pause", "Btn_MainMenu", "Btn_Retry", "Btn_Options", "Btn_Help", "Btn_Continue");
         Screen<Screen_ExitGameConfirmationBheaviour>("SCR_ExitGameConfirmation", "Btn_Button", "Btn_Back");
         Shootout();
