@@ -66,7 +66,7 @@ static class Program
             if (t.gameObject.activeSelf) yield return t.gameObject;
     }
 
-    // The screens shown and their labels
+    // The screens shown, their labels, their sprites and the buttons a touch reaches
     static void Print()
     {
         var view = new System.Text.StringBuilder();
@@ -78,6 +78,8 @@ static class Program
             var sprites = screen.GetComponentsInChildren<UISprite>().Select(sprite => sprite.spriteName).Where(name => !string.IsNullOrEmpty(name));
             var shown = sprites.GroupBy(name => name).Select(g => g.Count() > 1 ? g.Key + " x" + g.Count() : g.Key).ToArray();
             if (shown.Length > 0) view.AppendLine("  sprites: " + string.Join(", ", shown));
+            var buttons = screen.GetComponentsInChildren<ControlInput>().Where(Touchable).Select(button => button.name).ToArray();
+            if (buttons.Length > 0) view.AppendLine("  buttons: " + string.Join(", ", buttons));
         }
         if (view.ToString() != _view) Console.Write(view);
         _view = view.ToString();
@@ -98,7 +100,7 @@ static class Program
         Console.WriteLine("> " + name);
         foreach (GameObject screen in Screens().OrderBy(Front))
             foreach (Collider collider in screen.GetComponentsInChildren<Collider>())
-                if (collider.name == name && collider.enabled)
+                if (collider.name == name && Touchable(collider))
                 {
                     collider.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
                     collider.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
@@ -106,6 +108,12 @@ static class Program
                     return;
                 }
         Console.WriteLine("  (no button " + name + " to touch)");
+    }
+
+    static bool Touchable(Component button)
+    {
+        Collider collider = button.GetComponent<Collider>();
+        return collider != null && collider.enabled;
     }
 
     // The popups lie in front of the screens, the screens in front of the game board
