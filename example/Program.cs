@@ -1,8 +1,9 @@
 // The start: the Unity player's part for the game's scripts, on the engine stand-in. It registers the builders of the
 // game's two scenes (the intro, then "Game3PShootout con menus"), holding the game's own classes with the field values
 // the scene assets would hold, loads the intro and runs the frames. It prints what the player sees (the screens shown,
-// their labels and sprites, the log) and reads each line of standard input as a touch on the button of that name ("Back"
-// is the device's back key, an empty line waits). It ends at the end of the input or when the game quits.
+// their labels, sprites and buttons, the log) and reads each line of standard input as a touch on the button of that name
+// ("Input 240" flicks the object named Input 240 pixels up the screen, a shot; "Back" is the device's back key; an empty
+// line waits). It ends at the end of the input or when the game quits.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,8 +38,11 @@ static class Program
         string line;
         while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
         {
-            if (line.Trim() == "Back") BackKey();
-            else if (line.Trim().Length > 0) Touch(line.Trim());
+            string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            int flick;
+            if (words.Length == 1 && words[0] == "Back") BackKey();
+            else if (words.Length == 2 && int.TryParse(words[1], out flick)) Touch(words[0], flick);
+            else if (words.Length > 0) Touch(line.Trim());
             Wait(2f);
         }
         Console.WriteLine(EngineHost.QuitRequested ? "The game quit." : "End of input.");
@@ -94,20 +98,28 @@ static class Program
         Input.SetKey(KeyCode.Escape, false);
     }
 
-    // A touch on the button of that name: NGUI sends the press, the release and the click to the collider it hits
-    static void Touch(string name)
+    // A touch on the object of that name: NGUI sends the press, the release and the click to the collider it hits; a
+    // flick (a distance in pixels up the screen) sends the press, the drag, its stop and the release instead
+    static void Touch(string name, int flick = 0)
     {
-        Console.WriteLine("> " + name);
+        Console.WriteLine("> " + name + (flick != 0 ? " " + flick : ""));
         foreach (GameObject screen in Screens().OrderBy(Front))
             foreach (Collider collider in screen.GetComponentsInChildren<Collider>())
                 if (collider.name == name && Touchable(collider))
                 {
+                    UICamera.lastTouchPosition = new Vector2(640f, 100f);
                     collider.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+                    if (flick != 0)
+                    {
+                        UICamera.lastTouchPosition = new Vector2(640f, 100f + flick);
+                        collider.SendMessage("OnDrag", new Vector2(0f, flick), SendMessageOptions.DontRequireReceiver);
+                        collider.SendMessage("OnDrag", Vector2.zero, SendMessageOptions.DontRequireReceiver);
+                    }
                     collider.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-                    collider.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                    if (flick == 0) collider.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
                     return;
                 }
-        Console.WriteLine("  (no button " + name + " to touch)");
+        Console.WriteLine("  (nothing named " + name + " to touch)");
     }
 
     static bool Touchable(Component button)
@@ -269,6 +281,7 @@ static class Program
         game.HudBehaviour = hud;
         game.Rim = Child(screen.gameObject, "Rim").AddComponent<RimBehaviour>();
         game.Rim.transform.position = new Vector3(0f, 3.05f, 0f);
+        game.InputShootControl = Button(screen.gameObject, "Input").AddComponent<InputShootController>();
         game.Carts = new Cart3PShootoutBehaviour[5];
         game.CartShotPositions = new Transform[5];
         for (int i = 0; i < 5; i++)
