@@ -82,7 +82,9 @@ static class Program
             var sprites = screen.GetComponentsInChildren<UISprite>().Select(sprite => sprite.spriteName).Where(name => !string.IsNullOrEmpty(name));
             var shown = sprites.GroupBy(name => name).Select(g => g.Count() > 1 ? g.Key + " x" + g.Count() : g.Key).ToArray();
             if (shown.Length > 0) view.AppendLine("  sprites: " + string.Join(", ", shown));
-            var buttons = screen.GetComponentsInChildren<ControlInput>().Where(Touchable).Select(button => button.name).ToArray();
+            var buttons = screen.GetComponentsInChildren<Collider>().Where(Touchable)
+                .Where(button => button.GetComponent<ControlInput>() != null || button.GetComponent<UIButton>() != null)
+                .Select(button => button.name).ToArray();
             if (buttons.Length > 0) view.AppendLine("  buttons: " + string.Join(", ", buttons));
         }
         if (view.ToString() != _view) Console.Write(view);
@@ -219,7 +221,11 @@ static class Program
         Profile();
         Screen<LanderexScreen_SelectTeamBehaviour>("SCR_SelectTeam_Landerex");
         new GameObject("LanderexCamera").AddComponent<LanderexCameraManager>();
-        Screen<Screen_Pause>("SCR_Pause", "Btn_MainMenu", "Btn_Retry", "Btn_Options", "Btn_Help", "Btn_Continue");
+        Screen_Pause pause = Screen<Screen_Pause>("SCR_Pause", "Btn_MainMenu", "Btn_Retry", "Btn_Options", "Btn_Help");
+        Wired(pause, "Btn_Continue", pause.OnClickContinue);
+        Bind(pause, "_continueButton", "Btn_Continue");
+        Bind(pause, "_retryButton", "Btn_Retry");
+        Bind(pause, "_exitButton", "Btn_MainMenu");
         Screen<Screen_ExitGameConfirmationBheaviour>("SCR_ExitGameConfirmation", "Btn_Button", "Btn_Back");
         Shootout();
         Game21();
@@ -245,7 +251,9 @@ static class Program
     static void TeamDialog()
     {
         Screen_TeamBehaviour team = Screen<Screen_TeamBehaviour>("SCR_SelectTeam", "Btn_Choose", "Btn_Back", "Btn_ArrowUp",
-            "Btn_ArrowDown", "Star_1", "Star_2", "Star_3", "Tab_YourPlayers", "Tab_AllPlayers", "_AVAILABLE");
+            "Btn_ArrowDown", "Star_1", "Star_2", "Star_3", "Tab_YourPlayers", "Tab_AllPlayers");
+        Set(team, "_toggleStar", new[] { "Star_1", "Star_2", "Star_3" }.Select(star => team.transform.Find(star).gameObject.AddComponent<UIButton>()).ToArray());
+        Child(team.gameObject, "_AVAILABLE");
         Players(team.gameObject, "Players");
         GameObject scroll = Child(Child(Child(team.gameObject, "Panel"), "TeamScroll"), "Panel_TeamScroll");
         scroll.AddComponent<UIPanel>();
@@ -270,6 +278,7 @@ static class Program
     static void Shootout()
     {
         Screen_HUDBehaviour hud = Screen<Screen_HUDBehaviour>("SCR_3PHUD");
+        Wired(hud, "Btn_Pause", hud.OnTogglePauseButton);
         Set(hud, "_ballUISprites", Many<UISprite>(hud.gameObject, "Ball", 25));
         Screen_ResultsBehaviour results = Screen<Screen_ResultsBehaviour>("SCR_3PMatchResult", "Btn_Back", "Btn_TryAgain",
             "Btn_Twitter", "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept");
@@ -338,6 +347,7 @@ static class Program
     static void Game21()
     {
         Screen_21HUDBehaviour hud = Screen<Screen_21HUDBehaviour>("SCR_21HUD");
+        Wired(hud, "Btn_Pause", hud.OnTogglePauseButton);
         Part<UIWidget>(hud, "_normalArrow");
         Part<UILabel>(hud, "_animationScore").gameObject.AddComponent<Animation>();
         Part<Animation>(hud, "_score");
@@ -441,6 +451,12 @@ static class Program
         GameObject button = Child(parent, name);
         button.AddComponent<BoxCollider>();
         return button;
+    }
+
+    // A button whose click the scene wires to a handler of its screen
+    static void Wired(Component screen, string name, EventDelegate.Callback handler)
+    {
+        EventDelegate.Add(Button(screen.gameObject, name).AddComponent<UIButton>().onClick, handler);
     }
 
     // A screen under Root, hidden until the screen manager shows it, with its buttons

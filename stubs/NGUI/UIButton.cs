@@ -1,8 +1,12 @@
 // Stand-in for NGUI's UIButton: a button is enabled while its collider is, so that touches reach it; its normal sprite is shown on its UISprite.
+// A click on an enabled button runs its onClick callbacks, the handlers the scene wires to it.
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UIButton : MonoBehaviour
 {
+	public List<EventDelegate> onClick = new List<EventDelegate>();
+
 	private string _normalSprite;
 
 	public bool isEnabled
@@ -30,5 +34,11 @@ public class UIButton : MonoBehaviour
 			if (sprite != null)
 				sprite.spriteName = value;
 		}
+	}
+
+	void OnClick()
+	{
+		if (isEnabled)
+			EventDelegate.Execute(onClick);
 	}
 }
