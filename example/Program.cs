@@ -1,8 +1,9 @@
 // The start: the Unity player's part for the game's scripts, on the engine stand-in. It registers the builders of the
 // game's two scenes (the intro, then "Game3PShootout con menus"), holding the game's own classes with the field values
 // the scene assets would hold, loads the intro and runs the frames. It prints what the player sees (the screens shown,
-// their labels, the log) and reads each line of standard input as a touch on the button of that name; an empty line
-// waits. It ends at the end of the input or when the game quits.
+// their labels, sprites and buttons, the log) and reads each line of standard input as a touch on the button of that name
+// ("Input 240" flicks the object named Input 240 pixels up the screen, a shot; "Back" is the device's back key; an empty
+// line waits). It ends at the end of the input or when the game quits.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +13,8 @@ using Framework.GUI;
 using Framework.PlatformNetwork;
 using Framework.PlatformNetwork.App42;
 using Framework.Stats;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
 using RalreVio;
 using UnityEngine;
 
@@ -20,7 +23,7 @@ static class Program
     const string IntroScene = "Intro";
     const string MenusScene = "Game3PShootout con menus";
 
-    static GameObject _root;
+    static GameObject _root, _floor;
     static string _shown = "", _view = "";
 
     static void Main()
@@ -35,7 +38,11 @@ static class Program
         string line;
         while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
         {
-            if (line.Trim().Length > 0) Touch(line.Trim());
+            string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            int flick;
+            if (words.Length == 1 && words[0] == "Back") BackKey();
+            else if (words.Length == 2 && int.TryParse(words[1], out flick)) Touch(words[0], flick);
+            else if (words.Length > 0) Touch(line.Trim());
             Wait(2f);
         }
         Console.WriteLine(EngineHost.QuitRequested ? "The game quit." : "End of input.");
@@ -63,7 +70,7 @@ static class Program
             if (t.gameObject.activeSelf) yield return t.gameObject;
     }
 
-    // The screens shown and their labels
+    // The screens shown, their labels, their sprites and the buttons a touch reaches
     static void Print()
     {
         var view = new System.Text.StringBuilder();
@@ -72,25 +79,55 @@ static class Program
             view.AppendLine("[" + screen.name + "]");
             foreach (UILabel label in screen.GetComponentsInChildren<UILabel>())
                 if (!string.IsNullOrEmpty(label.text)) view.AppendLine("  " + label.name + ": " + label.text);
+            var sprites = screen.GetComponentsInChildren<UISprite>().Select(sprite => sprite.spriteName).Where(name => !string.IsNullOrEmpty(name));
+            var shown = sprites.GroupBy(name => name).Select(g => g.Count() > 1 ? g.Key + " x" + g.Count() : g.Key).ToArray();
+            if (shown.Length > 0) view.AppendLine("  sprites: " + string.Join(", ", shown));
+            var buttons = screen.GetComponentsInChildren<Collider>().Where(Touchable)
+                .Where(button => button.GetComponent<ControlInput>() != null || button.GetComponent<UIButton>() != null)
+                .Select(button => button.name).ToArray();
+            if (buttons.Length > 0) view.AppendLine("  buttons: " + string.Join(", ", buttons));
         }
         if (view.ToString() != _view) Console.Write(view);
         _view = view.ToString();
     }
 
-    // A touch on the button of that name: NGUI sends the press, the release and the click to the collider it hits
-    static void Touch(string name)
+    // The device's back key, held for a frame
+    static void BackKey()
     {
-        Console.WriteLine("> " + name);
+        Console.WriteLine("> Back");
+        Input.SetKey(KeyCode.Escape, true);
+        EngineHost.Frame();
+        Input.SetKey(KeyCode.Escape, false);
+    }
+
+    // A touch on the object of that name: NGUI sends the press, the release and the click to the collider it hits; a
+    // flick (a distance in pixels up the screen) sends the press, the drag, its stop and the release instead
+    static void Touch(string name, int flick = 0)
+    {
+        Console.WriteLine("> " + name + (flick != 0 ? " " + flick : ""));
         foreach (GameObject screen in Screens().OrderBy(Front))
             foreach (Collider collider in screen.GetComponentsInChildren<Collider>())
-                if (collider.name == name && collider.enabled)
+                if (collider.name == name && Touchable(collider))
                 {
+                    UICamera.lastTouchPosition = new Vector2(640f, 100f);
                     collider.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+                    if (flick != 0)
+                    {
+                        UICamera.lastTouchPosition = new Vector2(640f, 100f + flick);
+                        collider.SendMessage("OnDrag", new Vector2(0f, flick), SendMessageOptions.DontRequireReceiver);
+                        collider.SendMessage("OnDrag", Vector2.zero, SendMessageOptions.DontRequireReceiver);
+                    }
                     collider.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-                    collider.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                    if (flick == 0) collider.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
                     return;
                 }
-        Console.WriteLine("  (no button " + name + " to touch)");
+        Console.WriteLine("  (nothing named " + name + " to touch)");
+    }
+
+    static bool Touchable(Component button)
+    {
+        Collider collider = button.GetComponent<Collider>();
+        return collider != null && collider.enabled;
     }
 
     // The popups lie in front of the screens, the screens in front of the game board
@@ -113,7 +150,6 @@ static class Program
         splash._Fade = Child(intro, "Fade").AddComponent<UISprite>();
         splash._Fade.color = Color.black;
         splash.Loading = Child(intro, "Loading");
-        Child(splash.Loading, "Lbl_Loading").AddComponent<UILabel>().text = "Loading";
     }
 
     // The menus scene: the managers, the network over the App42 cloud, and Root holding the screens
@@ -141,24 +177,251 @@ static class Program
         network.AddComponent<RalreVio.Twitter>();
         network.AddComponent<ConnectionManager>();
 
+        // the court's floor, mirroring what the menu's camera sees
+        _floor = new GameObject("Floor");
+        _floor.AddComponent<PlanarReflection>();
+
+        PlayerModels();
         _root = new GameObject("Root");
-        Screen_PopUp popUp = Screen<Screen_PopUp>("SCR_TutorialPopUp", "Btn_SkipTutorials");
-        Set(popUp, "_background", Button(popUp.gameObject, "Bkg_CrystalBackground").AddComponent<UISprite>());
-        Set(popUp, "_tutorialButton", popUp.transform.Find("Btn_SkipTutorials").gameObject);
+        Screen_PopUp popUp = Screen<Screen_PopUp>("SCR_TutorialPopUp", "Bkg_CrystalBackground", "Btn_SkipTutorials");
+        Part<UISprite>(popUp, "_background", "Bkg_CrystalBackground");
+        Bind(popUp, "_tutorialButton", "Btn_SkipTutorials");
         Screen_DialogBehaviour dialog = Screen<Screen_DialogBehaviour>("SCR_DialogYesNoCancel", "Btn_Yes", "Btn_No", "Btn_Cancel");
-        Set(dialog, "_yesButton", dialog.transform.Find("Btn_Yes").gameObject);
-        Set(dialog, "_noButton", dialog.transform.Find("Btn_No").gameObject);
-        Set(dialog, "_cancelButton", dialog.transform.Find("Btn_Cancel").gameObject);
+        Bind(dialog, "_yesButton", "Btn_Yes");
+        Bind(dialog, "_noButton", "Btn_No");
+        Bind(dialog, "_cancelButton", "Btn_Cancel");
         Screen<Screen_GenericMessageBoxBehaviour>("SCR_GenericMessageBox", "Btn_Button");
         Screen_MainMenu3DBehaviour menu = Screen<Screen_MainMenu3DBehaviour>("SCR_MainMenu", "Btn_Training", "Btn_Multiplayer",
             "Btn_Rankings", "Btn_Events", "Btn_Profile", "Btn_Teams", "Btn_Enjoy", "Btn_Help", "Btn_Rate", "Btn_Start", "Btn_VS",
             "Btn_Options", "Btn_Facebook", "Btn_Twitter", "Btn_Web", "Btn_LoginFB");
         Set(menu, "_Player", Players(menu.gameObject, "_Player"));
-        Part<PlanarReflection>(menu, "_Reflexion");
+        Set(menu, "_Reflexion", _floor);
         Part<Animation>(menu, "_Logo");
+        foreach (string[] button in new[] { new[] { "_multiButton", "Btn_Multiplayer" }, new[] { "_btnRankings", "Btn_Rankings" },
+            new[] { "_btnProfile", "Btn_Profile" }, new[] { "_btnEvents", "Btn_Events" }, new[] { "_btnFacebookLogin", "Btn_LoginFB" },
+            new[] { "_trainingButton", "Btn_Training" }, new[] { "_teamsButton", "Btn_Teams" }, new[] { "_playerEmptyButton", "Btn_Start" },
+            new[] { "_RateBtn", "Btn_Rate" }, new[] { "_EnterBtn", "Btn_Enjoy" } })
+            Bind(menu, button[0], button[1]);
+        Screen_SelectGame2 select = Screen<Screen_SelectGame2>("SCR_SelectGame", "Btn_3PShoot", "Btn_21", "Btn_Posesion",
+            "Btn_SlamDunk", "Btn_Back", "Btn_Play", "3D_Activated", "Btn_Info");
+        foreach (string image in new[] { "_3PImg", "_21Img", "_PossessionImg", "_SlamdunkImg" }) Part<UITexture>(select, image);
+        TeamDialog();
+        Screen<Screen_BuyConfirmationBheaviour>("SCR_BuyConfirmation", "Btn_Button", "Btn_Back");
+        Screen<Screen_NewPlayer>("SCR_NewPlayer", "Btn_Button", "Btn_Facebook", "Btn_Twitter");
+        Screen<Screen_ExitAppConfirmationBheaviour>("SCR_ExitAppConfirmation", "Btn_Button", "Btn_Back");
+        Screen<Screen_MenuHelpBehaviour>("SCR_Help", "Btn_Back", "Btn_Register", "Btn_ArrowBack", "Btn_ArrowNext");
+        Screen<Screen_MessageBox>("SCR_MessageBox", "Btn_Back", "Btn_Register", "Btn_Login");
+        Screen<Screen_LogoutConfirmation>("SCR_LogoutConfirmation", "Btn_Button", "Btn_Back");
+        Screen<Screen_ShareRanking>("SCR_Share", "Btn_Back", "Btn_Facebook", "Btn_Twitter");
+        Screen<Screen_PublishFacebookConfirmationBehaviour>("SCR_PublishFacebookConfirmation", "Btn_Button", "Btn_Back");
+        Screen<Screen_PublishTwitterConfirmationBehaviour>("SCR_PublishTwitterConfirmation", "Btn_Button", "Btn_Back");
+        Screen<Screen_VersionMessageBox>("SCR_VersionMessageBox", "Btn_Button", "Btn_Back");
+        Screen<Screen_ActiveEventsBehaviour>("SCR_ActiveEvents", "Btn_Back", "Btn_ArrowBack", "Btn_ArrowNext", "Btn_Info", "Btn_Play");
+        Screen<Screen_DialogContestBehaviour>("SCR_DialogContest", "Btn_Button", "Btn_Legal");
+        Profile();
+        Screen<LanderexScreen_SelectTeamBehaviour>("SCR_SelectTeam_Landerex");
+        new GameObject("LanderexCamera").AddComponent<LanderexCameraManager>();
+        Screen_Pause pause = Screen<Screen_Pause>("SCR_Pause", "Btn_MainMenu", "Btn_Retry", "Btn_Options", "Btn_Help");
+        Wired(pause, "Btn_Continue", pause.OnClickContinue);
+        Bind(pause, "_continueButton", "Btn_Continue");
+        Bind(pause, "_retryButton", "Btn_Retry");
+        Bind(pause, "_exitButton", "Btn_MainMenu");
+        Screen<Screen_ExitGameConfirmationBheaviour>("SCR_ExitGameConfirmation", "Btn_Button", "Btn_Back");
+        Shootout();
+        Game21();
         foreach (Component screen in _root.GetComponentsInChildren<ScreenBehaviour>(true)) Wire(screen);
 
         new GameObject("GameScreenManager").AddComponent<GameScreenManager>();
+    }
+
+    // The profile: the player's stats of each game, in training and in multiplayer, on tabs
+    static void Profile()
+    {
+        Screen_ProfileBehaviour profile = Screen<Screen_ProfileBehaviour>("SCR_Profile", "Btn_Register", "Btn_Back", "Btn_Logout",
+            "Btn_ArrowBack", "Btn_ArrowNext", "Btn_Multiplayer", "Btn_Training");
+        GameObject indicators = Child(profile.gameObject, "Indicators");
+        Child(indicators, "0").AddComponent<UISprite>();
+        Set(profile, "_uiGridInd", indicators.AddComponent<UIGrid>());
+        Set(profile, "_rankingPos", Child(Child(profile.gameObject, "Ranking"), "Lbl_Position").AddComponent<UILabel>());
+        Bind(profile, "_TrainingStatsBtn", "Btn_Training");
+        Bind(profile, "_MultiStatsBtn", "Btn_Multiplayer");
+    }
+
+    // The team and player choice: the teams' grid in a scroll view centred on the team shown, the team's three players
+    static void TeamDialog()
+    {
+        Screen_TeamBehaviour team = Screen<Screen_TeamBehaviour>("SCR_SelectTeam", "Btn_Choose", "Btn_Back", "Btn_ArrowUp",
+            "Btn_ArrowDown", "Star_1", "Star_2", "Star_3", "Tab_YourPlayers", "Tab_AllPlayers");
+        Set(team, "_toggleStar", new[] { "Star_1", "Star_2", "Star_3" }.Select(star => team.transform.Find(star).gameObject.AddComponent<UIButton>()).ToArray());
+        Child(team.gameObject, "_AVAILABLE");
+        Players(team.gameObject, "Players");
+        GameObject scroll = Child(Child(Child(team.gameObject, "Panel"), "TeamScroll"), "Panel_TeamScroll");
+        scroll.AddComponent<UIPanel>();
+        GameObject grid = Child(scroll, "Grid");
+        grid.AddComponent<UIGrid>();
+        ScrollPlayerTeamManager teamScroll = Part<ScrollPlayerTeamManager>(team, "_teamScroll");
+        Set(teamScroll, "_scrollViewTeam", scroll.AddComponent<UIScrollView>());
+        Set(teamScroll, "_centerOnChildTeam", grid.AddComponent<UICenterOnChild>());
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        GameObject item = Child(prefabs, "TeamGridItem");
+        item.AddComponent<UISprite>();
+        item.AddComponent<TeamGrid>().StarSprites = new[] { Child(item, "Star1"), Child(item, "Star2"), Child(item, "Star3") };
+        Set(team, "_teamGridPrefab", item);
+        Part<Camera>(team, "_PlayerCamera");
+        Set(team, "_Reflexion", _floor);
+        Part<UIButton>(team, "_backgroundButton");
+        Part<ParticleSystem>(team, "_ChangeTeamShoot").playOnAwake = false;
+    }
+
+    // The 3-point shootout: its HUD, its results, and the court with the basket and the five carts on the arc
+    static void Shootout()
+    {
+        Screen_HUDBehaviour hud = Screen<Screen_HUDBehaviour>("SCR_3PHUD");
+        Wired(hud, "Btn_Pause", hud.OnTogglePauseButton);
+        Set(hud, "_ballUISprites", Many<UISprite>(hud.gameObject, "Ball", 25));
+        Screen_ResultsBehaviour results = Screen<Screen_ResultsBehaviour>("SCR_3PMatchResult", "Btn_Back", "Btn_TryAgain",
+            "Btn_Twitter", "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept");
+        Set(results, "_cartPoints", Many<UILabel>(results.gameObject, "CartPoints", 5));
+        Set(results, "_ballSprites", Many<UISprite>(results.gameObject, "Ball", 25));
+
+        Screen_3PGameBehaviour screen = Screen<Screen_3PGameBehaviour>("SCR_3PGame");
+        BasketballGame3PShootout game = screen.gameObject.AddComponent<BasketballGame3PShootout>();
+        game.HudBehaviour = hud;
+        game.Rim = Child(screen.gameObject, "Rim").AddComponent<RimBehaviour>();
+        game.Rim.transform.position = new Vector3(0f, 3.05f, 0f);
+        game.InputShootControl = Button(screen.gameObject, "Input").AddComponent<InputShootController>();
+        game.Carts = new Cart3PShootoutBehaviour[5];
+        game.CartShotPositions = new Transform[5];
+        for (int i = 0; i < 5; i++)
+        {
+            float angle = Mathf.PI * i / 4f;
+            Vector3 spot = new Vector3(6.75f * Mathf.Cos(angle), 0f, 6.75f * Mathf.Sin(angle));
+            Cart3PShootoutBehaviour cart = Child(screen.gameObject, "Cart" + (i + 1)).AddComponent<Cart3PShootoutBehaviour>();
+            cart.CartID = i + 1;
+            cart.PrefabBallNormal = Ball(cart.gameObject, "Ball Normal");
+            cart.PrefabBallDouble = Ball(cart.gameObject, "Ball Double");
+            cart.BallPositions = new List<GameObject>();
+            for (int j = 0; j < 5; j++)
+            {
+                GameObject position = Child(cart.gameObject, "Position" + j);
+                position.transform.position = spot * 1.1f + new Vector3(0f, 0.8f, 0.25f * j);
+                cart.BallPositions.Add(position);
+            }
+            cart.BallRepositioningDuration = 0.5f;
+            game.Carts[i] = cart;
+            game.CartShotPositions[i] = Child(screen.gameObject, "Spot" + (i + 1)).transform;
+            game.CartShotPositions[i].position = spot;
+        }
+        game.PlayerLayerName = "Player";
+        game.PlayerDummyBallHelperName = "Dummy Ball";
+        game.AnimShootStateName = "Base Layer.Shoot";
+        game.PrepareArmsAnimLength = 0.3f;
+        game.PickBallAnimSpeed = 1f;
+        game.RoundDuration = 60f;
+        game.ShotEasyness = 1f;
+        Wire(game);
+    }
+
+    // The players' prefabs are art, a blank placeholder here: each gets the parts the games look up on a player
+    // (the animator, the body wearing the team's kit and the face, the ball's place in the hand, the foot)
+    static void PlayerModels()
+    {
+        foreach (Team team in TeamsData.Instance.Teams)
+            foreach (BasketballPlayerDesc desc in team.Players)
+            {
+                GameObject prefab = (GameObject)Resources.Load("Prefabs/" + desc.PrefabName);
+                if (prefab.GetComponent<Animator>() != null) continue;
+                prefab.AddComponent<Animator>();
+                prefab.AddComponent<BoxCollider>();
+                Child(prefab, "Body").AddComponent<SkinnedMeshRenderer>().materials = new Material[2];
+                GameObject hand = Child(prefab, "Dummy Ball");
+                hand.transform.localPosition = new Vector3(0f, 2.2f, 0.3f);
+                hand.AddComponent<MeshRenderer>();
+                Child(prefab, "Foot");
+            }
+    }
+
+    // "21" against the computer: its HUD, its results, the court, and the game's state machine, whose graph is a scene
+    // asset: here only its start, the intro, then the 3-2-1 before the sprint to the ball, then the sprint
+    static void Game21()
+    {
+        Screen_21HUDBehaviour hud = Screen<Screen_21HUDBehaviour>("SCR_21HUD");
+        Wired(hud, "Btn_Pause", hud.OnTogglePauseButton);
+        Part<UIWidget>(hud, "_normalArrow");
+        Part<UILabel>(hud, "_animationScore").gameObject.AddComponent<Animation>();
+        Part<Animation>(hud, "_score");
+        Screen<Screen_21ResultsBehaviour>("SCR_21MatchResult", "Btn_Back", "Btn_TryAgain", "Btn_ChangePlayer", "Btn_Twitter",
+            "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept");
+
+        Screen_21GameBehaviour screen = Screen<Screen_21GameBehaviour>("SCR_21Game");
+        BasketballGame21 game = screen.gameObject.AddComponent<BasketballGame21>();
+        PlayMakerFSM fsm = screen.gameObject.AddComponent<PlayMakerFSM>();
+        FsmState intro = new FsmState("Intro + Setup");
+        intro.Actions.Add(new Wait { time = 1f });
+        intro.Transitions["FINISHED"] = "Sprint Setup";
+        fsm.Fsm.States.Add(intro);
+        fsm.Fsm.States.Add(Sends("Sprint Setup", "OnPrepareGame", "OnSprintSetup"));
+        fsm.Fsm.States[1].Transitions["Sprint Setup Finished"] = "Sprint";
+        fsm.Fsm.States.Add(Sends("Sprint", "OnSprintStart"));
+        game.HudBehaviour = hud;
+        game.Rim = Child(screen.gameObject, "Rim").AddComponent<RimBehaviour>();
+        game.Rim.transform.position = new Vector3(0f, 3.05f, 0f);
+        game.Ball = Ball(screen.gameObject, "Ball").GetComponent<BallBehaviour>();
+        game.InputShootControl = Button(screen.gameObject, "Input").AddComponent<InputShootController>();
+        game.HalfCourtCollider = Child(screen.gameObject, "HalfCourt").AddComponent<BoxCollider>();
+        game.HalfCourtCollider.size = new Vector3(15f, 10f, 14f);
+        game.HalfCourtCollider.center = new Vector3(0f, 5f, 6f);
+        game.CollidersThreePoint = Child(screen.gameObject, "ThreePoint");
+        game.CollidersThreePoint.AddComponent<SphereCollider>().radius = 6.75f;
+        Child(screen.gameObject, "FX_BasketFire");
+        Child(screen.gameObject, "FX_BasketFireBlue");
+        game.FreethrowLine = Child(screen.gameObject, "Freethrow").transform;
+        game.FreethrowLine.position = new Vector3(0f, 0f, 4.6f);
+        game.MainCamera = Child(screen.gameObject, "Main Camera").AddComponent<Camera>();
+        Camera21Behaviour near = game.MainCamera.gameObject.AddComponent<Camera21Behaviour>();
+        near.CameraBehaviourName = "Near Camera";
+        near.GameObjectLogic = game;
+        game.NearCameraBehaviourName = near.CameraBehaviourName;
+        game.CameraBehaviourNames = new[] { near.CameraBehaviourName };
+        game.FloorReflection = _floor.GetComponent<PlanarReflection>();
+        game.PlayerLayerName = "Player";
+        game.PlayerDummyBallHelperName = "Dummy Ball";
+        game.Player3PointFootHelperName = "Foot";
+        game.AnimShootStateName = "Base Layer.Shoot";
+        game.PrepareArmsAnimLength = 0.3f;
+        game.InitialShotEasyness = 1f;
+        game.EasynessShotDecrease = 0.05f;
+        game.LowestEasyness = 0.5f;
+        Wire(game);
+    }
+
+    // A state of the game's graph that sends the game these messages
+    static FsmState Sends(string name, params string[] messages)
+    {
+        FsmState state = new FsmState(name);
+        foreach (string message in messages)
+            state.Actions.Add(new ActionSendMessageEx { Target = new FsmOwnerDefault(), EveryFrame = new FsmBool(),
+                functionCall = new FunctionCall { FunctionName = message } });
+        return state;
+    }
+
+    static GameObject Ball(GameObject parent, string name)
+    {
+        GameObject ball = Child(parent, name);
+        ball.AddComponent<BallBehaviour>();
+        ball.AddComponent<Rigidbody>();
+        ball.AddComponent<SphereCollider>().material = new PhysicMaterial { bounciness = 0.6f };
+        ball.AddComponent<MeshRenderer>();
+        ball.transform.localScale = Vector3.one * 0.24f;
+        return ball;
+    }
+
+    static T[] Many<T>(GameObject parent, string name, int count) where T : Component
+    {
+        T[] items = new T[count];
+        for (int i = 0; i < count; i++) items[i] = Child(parent, name + i).AddComponent<T>();
+        return items;
     }
 
     static GameObject Child(GameObject parent, string name)
@@ -190,6 +453,12 @@ static class Program
         return button;
     }
 
+    // A button whose click the scene wires to a handler of its screen
+    static void Wired(Component screen, string name, EventDelegate.Callback handler)
+    {
+        EventDelegate.Add(Button(screen.gameObject, name).AddComponent<UIButton>().onClick, handler);
+    }
+
     // A screen under Root, hidden until the screen manager shows it, with its buttons
     static T Screen<T>(string name, params string[] buttons) where T : ScreenBehaviour
     {
@@ -211,13 +480,22 @@ static class Program
 
     static void Set(object target, string field, object value) { Field(target.GetType(), field).SetValue(target, value); }
 
-    // A field's object holding the component the scene gives it
-    static T Part<T>(Component owner, string field) where T : Component
+    // A field's object in the scene: the child of that name (the field's own name if none is given, made if missing),
+    // holding what the field asks for
+    static GameObject Bind(Component owner, string field, string name = null)
     {
-        T part = Child(owner.gameObject, field).AddComponent<T>();
         FieldInfo f = Field(owner.GetType(), field);
-        f.SetValue(owner, f.FieldType == typeof(GameObject) ? (object)part.gameObject : part);
-        return part;
+        Transform child = owner.transform.Find(name ?? field);
+        GameObject go = child != null ? child.gameObject : Child(owner.gameObject, name ?? field);
+        f.SetValue(owner, f.FieldType == typeof(GameObject) ? go : (object)(go.GetComponent(f.FieldType) ?? go.AddComponent(f.FieldType)));
+        return go;
+    }
+
+    // The same, with a component the scene gives that object
+    static T Part<T>(Component owner, string field, string name = null) where T : Component
+    {
+        GameObject go = Bind(owner, field, name);
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
     // The rest of what the scene holds for a behaviour: each object reference left empty gets a child named after its field
