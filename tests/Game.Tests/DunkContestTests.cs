@@ -221,6 +221,7 @@ namespace Game.Tests
             Set(managers.AddComponent<AppStatsManager>(), "_providers", new IAppStatsProvider[0]);
             var network = managers.AddComponent<ApplicationNetwork>();
             network.enabled = false;
+            managers.AddComponent<ClientMessageScheduler>().enabled = false;
             Set(network, "_loginInfo", new GuestUserData());      // a guest not signed in yet: the updates wait for the sign-in
 
             var root = new GameObject("Root");
@@ -276,11 +277,13 @@ namespace Game.Tests
             Get<UIButton>(Card(dunk), "_btnSelect").gameObject.SendMessage("OnPress", true);
         }
 
-        // The dunk choice opened from the game choice, three free dunks picked and the contest started against the computer
-        void StartContest()
+        // The dunk choice opened as the game choice opens it, for a challenge or not; three free dunks picked and the contest started
+        void StartContest(Challenge challenge = null)
         {
             Start();
-            GameManager.Instance.StartDunkContest();
+            PersistenceManager.Instance.Multiplayer = challenge != null;
+            PersistenceManager.Instance.CurrentChallenge = challenge;
+            GameManager.Instance.Start("mates");
             EngineHost.Frame();
             for (int i = 0; i < 3; i++) PressSelect(i);
             Click(_selectGo, "Btn_Play");
@@ -462,6 +465,116 @@ namespace Game.Tests
             Assert.Equal(runPoints + MyDunk(0)._nScorePhase2 + MyDunk(0)._nScorePhase3, Stats._stats[0]._nFinalScore);
             Event("FinB");
             Assert.Equal(BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.OK, MyDunk(0)._resultPhase2);
+        }
+        // The sum of a player's result cards on a results screen
+        static int CardsTotal(MonoBehaviour screen, string cards)
+        {
+            int total = 0;
+            foreach (SlamDunkStatsCard card in Get<SlamDunkStatsCard[]>(screen, cards)) total += card.TotalScore;
+            return total;
+        }
+
+        static int PhasesTotal(BasketballGameDunkContest.ResultStats.PlayerStats stats)
+        {
+            int total = 0;
+            foreach (BasketballGameDunkContest.ResultStats.DunkStats dunk in stats._aDunkStats) total += dunk._nScorePhase1 + dunk._nScorePhase2 + dunk._nScorePhase3;
+            return total;
+        }
+
+        void PlayContest(bool opponent)
+        {
+            for (int i = 0; i < 3; i++)
+            {
+                PlayDunk(i, true, true);
+                if (opponent) OpponentDunk(i);
+            }
+        }
+
+        // The graph's end: the game exits and the HUD takes the player to the results
+        BasketballGameDunkContest.ResultStats EndContest()
+        {
+            BasketballGameDunkContest.ResultStats stats = Stats;
+            _gameGo.SendMessage("ExitGame", false);
+            EngineHost.Frames(3);
+            Assert.False(_gameGo.activeSelf);
+            return stats;
+        }
+
+        [Fact]
+        public void AContestAgainstTheComputerAddsItsPhasesUpAndTheVSResultsShowBothPlayers()
+        {
+            StartContest();
+            int coins = PersistenceManager.Instance.Coins;
+            PlayContest(true);
+            BasketballGameDunkContest.ResultStats stats = EndContest();
+
+            Assert.True(_vsGo.activeSelf);
+            var vs = _vsGo.GetComponent<Screen_DunkResultVSBehaviour>();
+            Assert.Equal(PhasesTotal(stats._stats[0]), stats._stats[0]._nFinalScore);
+            Assert.Equal(PhasesTotal(_game.GetIAOrRepetitionStats()._stats[0]), stats._stats[1]._nFinalScore);
+            Assert.Equal(stats._stats[0]._nFinalScore.ToString(), Get<UILabel>(vs, "_totalPointsP1").text);
+            Assert.Equal(stats._stats[1]._nFinalScore.ToString(), Get<UILabel>(vs, "_totalPointsP2").text);
+            Assert.Equal(stats._stats[0]._nFinalScore, CardsTotal(vs, "_slamDunkStatsCardP1"));
+            Assert.Equal(stats._stats[1]._nFinalScore, CardsTotal(vs, "_slamDunkStatsCardP2"));
+            Assert.Equal(stats._stats[0]._nFinalScore > stats._stats[1]._nFinalScore, Get<GameObject>(vs, "_p1Medal").activeSelf);
+
+            Assert.Equal(stats._stats[0]._nFinalScore / 95, stats._stats[0]._nFinalCredits);
+            Assert.Equal(coins + stats._stats[0]._nFinalCredits, PersistenceManager.Instance.Coins);
+            Assert.Equal(1, PersistenceManager.Instance.GameStatsDic["mates"].TrainingStats._games);
+        }
+
+        [Fact]
+        public void AStartedChallengeIsPlayedAloneItsResultsScreenShowsTheDunksAndTheResultGoesToTheChallenge()
+        {
+            var challenge = new Challenge { Game = "mates", Challenger = "rival", ChallengerName = "Rival" };
+            StartContest(challenge);
+            Assert.Null(_game.GetIAOrRepetitionStats());
+            PlayContest(false);
+            BasketballGameDunkContest.ResultStats stats = EndContest();
+
+            Assert.True(_resultsGo.activeSelf);
+            var results = _resultsGo.GetComponent<Screen_DunkResultsBehaviour>();
+            Assert.Equal(-1, stats._stats[1]._nFinalScore);
+            Assert.Equal(stats._stats[0]._nFinalScore.ToString(), Get<UILabel>(results, "_totalPoints").text);
+            Assert.Equal(PhasesTotal(stats._stats[0]), CardsTotal(results, "_slamDunkStatsCard"));
+            SlamDunkStatsCard first = Get<SlamDunkStatsCard[]>(results, "_slamDunkStatsCard")[0];
+            Assert.Equal(stats._stats[0]._aDunkStats[0]._nScorePhase3.ToString(), Get<UILabel[]>(first, "_lblStagePoints")[2].text);
+            Assert.True(Get<GameObject>(results, "_buttonMultiplayer").activeSelf);
+            Assert.Equal(1, PersistenceManager.Instance.GameStatsDic["mates"].MultiplayerStats._games);
+            Assert.Equal(stats._stats[0]._nFinalScore, challenge.ChallengedResult["ListResults"][0]["FinalScore"].AsInt);
+        }
+
+        [Fact]
+        public void AContinuedChallengeIsPlayedAgainstTheChallengersDunksAndTheHigherScoreWins()
+        {
+            var rival = new BasketballGameDunkContest.ResultStats();
+            rival._stats[0]._strTeamPlayer = TeamsData.Instance.Teams[1].TeamName;
+            rival._stats[0]._nStarsPlayer = 2;
+            for (int i = 0; i < 3; i++)
+            {
+                BasketballGameDunkContest.ResultStats.DunkStats dunk = rival._stats[0]._aDunkStats[i];
+                dunk._strDunk = (i + 3).ToString();
+                dunk._resultPhase1 = dunk._resultPhase2 = dunk._resultPhase3 = BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.OK;
+                dunk._nScorePhase1 = 100;
+                dunk._nScorePhase2 = 200;
+                dunk._nScorePhase3 = 50;
+            }
+            rival._stats[0]._strFinalScore = "1050";
+            var challenge = new Challenge { Game = "mates", Challenger = "rival", ChallengerName = "Rival", ChallengerResult = rival.serialize() };
+            StartContest(challenge);
+            Assert.Equal("4", _game.GetIAOrRepetitionStats()._stats[0]._aDunkStats[1]._strDunk);
+
+            PlayContest(true);
+            Assert.Equal(1050, Stats._stats[1]._nFinalScore);       // the challenger's score, each phase of each dunk added as it is played
+            BasketballGameDunkContest.ResultStats stats = EndContest();
+            Assert.True(_vsGo.activeSelf);
+            Assert.Equal("1050", Get<UILabel>(_vsGo.GetComponent<Screen_DunkResultVSBehaviour>(), "_totalPointsP2").text);
+            Assert.True(stats._stats[0]._nFinalScore > 1050);
+            Assert.True(challenge.imWinner());
+
+            rival._stats[0]._strFinalScore = (stats._stats[0]._nFinalScore + 1).ToString();
+            challenge.ChallengerResult = rival.serialize();
+            Assert.False(challenge.imWinner());
         }
     }
 }
