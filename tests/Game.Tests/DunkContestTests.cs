@@ -576,5 +576,30 @@ namespace Game.Tests
             challenge.ChallengerResult = rival.serialize();
             Assert.False(challenge.imWinner());
         }
+        [Fact]
+        public void ADunkIsReplayedFromItsResultCardAndTheSkipButtonReturnsToTheResults()
+        {
+            StartContest();
+            PlayDunk(0, true, true);
+            BasketballGameDunkContest.ResultStats stats = EndContest();
+            int coins = PersistenceManager.Instance.Coins;
+
+            SlamDunkStatsCard card = Get<SlamDunkStatsCard[]>(_vsGo.GetComponent<Screen_DunkResultVSBehaviour>(), "_slamDunkStatsCardP1")[0];
+            Get<ControlInput>(card, "_buttonControlInput").gameObject.SendMessage("OnPress", true);
+            EngineHost.Frame();
+            Assert.True(_gameGo.activeSelf);
+            Assert.True(_game.IsRepetition());
+            StartDunk(2, false);
+            Assert.Equal(0, Get<int>(_game, "_nCurrentDunk"));
+            Event("FinA");
+            Assert.Equal(BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.Perfect, _game.GetIAOrRepetitionStats()._stats[0]._aDunkStats[0]._resultPhase1);
+            Assert.False(_hud.GesturePreviewWindowRoot.activeSelf);      // a replay plays the stored results: no minigame
+
+            Click(_hudGo, "Btn_SkipRepetition");
+            EngineHost.Frames(3);
+            Assert.True(_vsGo.activeSelf);
+            Assert.Same(stats, Stats);
+            Assert.Equal(coins, PersistenceManager.Instance.Coins);
+        }
     }
 }
