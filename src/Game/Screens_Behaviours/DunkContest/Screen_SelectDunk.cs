@@ -19,8 +19,6 @@ public class Screen_SelectDunk : ScreenBehaviour
 	private UIGrid _grid;
 	[SerializeField]
 	private UILabel _coins;
-	[SerializeField]
-	private UILabel[] _slotNames;
 
 	private List<SlamDunk_Card_Behavior> _cards = new List<SlamDunk_Card_Behavior>();
 	private bool _bInputLocked;
@@ -66,11 +64,6 @@ public class Screen_SelectDunk : ScreenBehaviour
 		base.Update();
 
 		_coins.text = PersistenceManager.Instance.Coins.ToString();
-		for (int i = 0; i < _slotNames.Length; i++)
-		{
-			string strDunk = PersistenceManager.Instance.getDunkInSlot(i);
-			_slotNames[i].text = string.IsNullOrEmpty(strDunk) ? string.Empty : Localization.Get("_DUNK_NAME_" + int.Parse(strDunk).ToString("00"));
-		}
 	}
 
 	public bool IsInputLocked()
@@ -97,7 +90,7 @@ public class Screen_SelectDunk : ScreenBehaviour
 		Back();
 	}
 
-	// A slot's dunk goes back to its card
+	// A slot's dunk (its card shows the slot's number) goes back to its card
 	private void OnClickSlot(GameObject go)
 	{
 		if (_bInputLocked) return;
