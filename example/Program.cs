@@ -229,6 +229,7 @@ static class Program
         Screen<Screen_ExitGameConfirmationBheaviour>("SCR_ExitGameConfirmation", "Btn_Button", "Btn_Back");
         Shootout();
         Game21();
+        DunkContest();
         foreach (Component screen in _root.GetComponentsInChildren<ScreenBehaviour>(true)) Wire(screen);
 
         new GameObject("GameScreenManager").AddComponent<GameScreenManager>();
@@ -339,6 +340,7 @@ static class Program
                 hand.transform.localPosition = new Vector3(0f, 2.2f, 0.3f);
                 hand.AddComponent<MeshRenderer>();
                 Child(prefab, "Foot");
+                Child(prefab, "Dunk Camera");
             }
     }
 
@@ -349,7 +351,6 @@ static class Program
         Screen_21HUDBehaviour hud = Screen<Screen_21HUDBehaviour>("SCR_21HUD");
         Wired(hud, "Btn_Pause", hud.OnTogglePauseButton);
         Part<UIWidget>(hud, "_normalArrow");
-        Part<UILabel>(hud, "_animationScore").gameObject.AddComponent<Animation>();
         Part<Animation>(hud, "_score");
         Screen<Screen_21ResultsBehaviour>("SCR_21MatchResult", "Btn_Back", "Btn_TryAgain", "Btn_ChangePlayer", "Btn_Twitter",
             "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept");
@@ -357,10 +358,7 @@ static class Program
         Screen_21GameBehaviour screen = Screen<Screen_21GameBehaviour>("SCR_21Game");
         BasketballGame21 game = screen.gameObject.AddComponent<BasketballGame21>();
         PlayMakerFSM fsm = screen.gameObject.AddComponent<PlayMakerFSM>();
-        FsmState intro = new FsmState("Intro + Setup");
-        intro.Actions.Add(new Wait { time = 1f });
-        intro.Transitions["FINISHED"] = "Sprint Setup";
-        fsm.Fsm.States.Add(intro);
+        fsm.Fsm.States.Add(IntroState("Sprint Setup"));
         fsm.Fsm.States.Add(Sends("Sprint Setup", "OnPrepareGame", "OnSprintSetup"));
         fsm.Fsm.States[1].Transitions["Sprint Setup Finished"] = "Sprint";
         fsm.Fsm.States.Add(Sends("Sprint", "OnSprintStart"));
@@ -394,6 +392,81 @@ static class Program
         game.EasynessShotDecrease = 0.05f;
         game.LowestEasyness = 0.5f;
         Wire(game);
+    }
+
+    // The Slam Dunk contest: the dunk choice (a card for each dunk, the gestures' art a blank placeholder), the HUD with the
+    // run-up's bar and its touch area, the results, and the court; the game's state machine holds here only its start: the
+    // intro, then the first dunk, which the dunk's animation (art, not here) would tell the game has begun with its run-up
+    static void DunkContest()
+    {
+        Screen_SelectDunk select = Screen<Screen_SelectDunk>("SCR_DunkContestSelection", "Btn_Back", "Btn_Play", "Btn_Slot_01",
+            "Btn_Slot_02", "Btn_Slot_03");
+        GameObject card = new GameObject("Card");
+        card.SetActive(false);
+        card.AddComponent<UISprite>();
+        card.AddComponent<TweenHeight>();
+        SlamDunk_Card_Behavior cardBehaviour = card.AddComponent<SlamDunk_Card_Behavior>();
+        Part<ControlInput>(cardBehaviour, "_btnSelect", "Btn_Select");
+        Part<SpriteAniQueue>(cardBehaviour, "_DunkPrefix");
+        Set(cardBehaviour, "_DunkDescript", Child(Child(card, "Description"), "Lbl_Description").AddComponent<UILabel>());
+        card.transform.Find("Description").gameObject.AddComponent<TweenAlpha>();
+        Set(cardBehaviour, "_Price", Child(Child(card, "Price"), "Lbl_Price").AddComponent<UILabel>());
+        Wire(cardBehaviour);
+        Set(select, "_cardPrefab", cardBehaviour);
+        foreach (string id in DunkData.Instance.DunkDic.Values.SelectMany(def => def.GesturePool).Distinct())
+        {
+            Gesture gesture = ((GameObject)Resources.Load("Prefabs/Gestures/Gesture" + id)).AddComponent<Gesture>();
+            foreach (string particles in new[] { "PrefabParticlesOK", "PrefabParticlesFail", "PrefabParticlesPerfect" }) Part<ParticleSystem>(gesture, particles);
+            Part<MeshRenderer>(gesture, "CurveMeshObject");
+            Wire(gesture);
+        }
+
+        Screen_DunkContestHUDBehaviour hud = Screen<Screen_DunkContestHUDBehaviour>("SCR_DunkContestHUD", "Btn_SkipRepetition");
+        Set(hud, "DunkColors", new[] { Color.red, Color.white, Color.green, Color.black });
+        Wire(hud);
+        foreach (string box in new[] { "DunkPerfectCheckBox", "DunkRealtimeCheckBox" }) Part<Transform>(hud, box).gameObject.SetActive(false);
+        Part<UILabel>(hud, "_animationScore").gameObject.AddComponent<Animation>();
+        Part<TweenScale>(hud, "_ChronometerFill");
+        Part<BoxCollider>(hud, "_InputRunBar", "Input");
+        foreach (string mark in new[] { "Background_Brd", "MIN_Pt", "MAX_Pt" }) Child(Bind(hud, "_DifficultyBar"), mark).AddComponent<UISprite>();
+        foreach (string mark in new[] { "MIN_run", "MAX_run" }) Child(Bind(hud, "_RunBar"), mark);
+        Screen<Screen_DunkResultsBehaviour>("SCR_DunkContestMatchResult", "Btn_Back", "Btn_TryAgain", "Btn_ChangePlayer",
+            "Btn_Twitter", "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept");
+        Screen<Screen_DunkResultVSBehaviour>("SCR_DunkContestMatchResultVS", "Btn_Back", "Btn_TryAgain", "Btn_ChangePlayer",
+            "Btn_Twitter", "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept");
+
+        Screen_DunkContestGameBehaviour screen = Screen<Screen_DunkContestGameBehaviour>("SCR_DunkContestGame");
+        PlayMakerFSM fsm = screen.gameObject.AddComponent<PlayMakerFSM>();
+        BasketballGameDunkContest game = screen.gameObject.AddComponent<BasketballGameDunkContest>();
+        Set(screen, "_gameDunkContest", game);
+        fsm.Fsm.States.Add(IntroState("Dunk"));
+        FsmState dunk = Sends("Dunk", "StartDunk", "OnDunkStart", "OnRunStart");
+        ((ActionSendMessageEx)dunk.Actions[0]).functionCall.ParameterType = "int";
+        ((ActionSendMessageEx)dunk.Actions[0]).functionCall.IntParameter = fsm.FsmVariables.GetFsmInt("Dunk Index");
+        fsm.Fsm.States.Add(dunk);
+        game.HudBehaviour = hud;
+        game.Ball = Ball(screen.gameObject, "Ball").GetComponent<BallBehaviour>();
+        game.FloorReflection = _floor.GetComponent<PlanarReflection>();
+        game.CameraNames = new[] { "Dunk Camera" };
+        game.DunkControllers = DunkData.Instance.DunkDic.Values.Select(def => new RuntimeAnimatorController()).ToArray();
+        game.DunkSegment1StateName = "Idle";
+        game.DunkSegment2StateName = "Palmando";
+        game.DunkSegment3StateName = "Mate";
+        game.PlayerLayerName = "Player";
+        game.PlayerDummyBallHelperName = "Dummy Ball";
+        Wire(game);
+        Wire(Part<UILabel>(game, "ChangePhaseshoot").GetComponent<AnimTransformations>());
+        Wire(Part<BoardFracture>(game, "BasketFracture"));
+        Part<Animation>(game, "BasketFracture").gameObject.AddComponent<BoxCollider>();
+    }
+
+    // The graph's first state: the intro's second, then the next state
+    static FsmState IntroState(string next)
+    {
+        FsmState intro = new FsmState("Intro + Setup");
+        intro.Actions.Add(new Wait { time = 1f });
+        intro.Transitions["FINISHED"] = next;
+        return intro;
     }
 
     // A state of the game's graph that sends the game these messages
