@@ -230,6 +230,7 @@ static class Program
         Shootout();
         Game21();
         DunkContest();
+        LastPossession();
         foreach (Component screen in _root.GetComponentsInChildren<ScreenBehaviour>(true)) Wire(screen);
 
         new GameObject("GameScreenManager").AddComponent<GameScreenManager>();
@@ -458,6 +459,63 @@ static class Program
         Wire(Part<UILabel>(game, "ChangePhaseshoot").GetComponent<AnimTransformations>());
         Wire(Part<BoardFracture>(game, "BasketFracture"));
         Part<Animation>(game, "BasketFracture").gameObject.AddComponent<BoxCollider>();
+    }
+
+    // Last Possession: the tactics screen (the five players' slots; ten attack spots on three lines and three defence zones,
+    // each with its three actions, over their places on the court)
+    static void LastPossession()
+    {
+        Screen_LastPossessionTacticsBehaviour tactics = Screen<Screen_LastPossessionTacticsBehaviour>("SCR_LastPossessionTactics",
+            "Btn_Back", "Btn_Log", "Btn_Play");
+        GameObject log = Part<UIPanel>(tactics, "_panelLog", "Panel_Log").gameObject;
+        foreach (string button in new[] { "Btn_LogClose" }.Concat(Enumerable.Range(1, 8).Select(i => "Btn_Step" + i))) Button(log, button);
+        GameObject[] slots = new GameObject[5];
+        UISprite[] boxes = new UISprite[5];
+        for (int i = 0; i < 5; i++)
+        {
+            slots[i] = Button(tactics.gameObject, "Player_0" + (i + 1));
+            Child(slots[i], "Lbl_Name").AddComponent<UILabel>();
+            foreach (string part in new[] { "Team", "Fll_Defense", "Fll_Jump", "Fll_Shoot", "Fll_Speed" }) Child(slots[i], part).AddComponent<UISprite>();
+            foreach (string part in new[] { "Active", "Star_1", "Star_2", "Star_3" }) Child(slots[i], part);
+            boxes[i] = Child(tactics.gameObject, "Box_0" + (i + 1)).AddComponent<UISprite>();
+            boxes[i].gameObject.AddComponent<TweenColor>();
+        }
+        Set(tactics, "_playerSlots", slots);
+        Set(tactics, "_playerBoxes", boxes);
+        GameObject attack = Bind(tactics, "_panelAttack", "Panel_Attack"), attack3D = Bind(tactics, "_root3DAttack", "3D_Attack");
+        for (int i = 1; i <= 10; i++)
+        {
+            string n = "_" + i.ToString("00");
+            Place(attack, "Bkg_Position" + n, "Available", n);
+            Child(attack3D, "Position" + n).transform.position = new Vector3((i % 3 - 1) * 2f, 0f, 7.5f - 2.5f * ((i - 1) / 3));
+        }
+        GameObject defense = Bind(tactics, "_panelDefense", "Panel_Defense"), defense3D = Bind(tactics, "_root3DDefense", "3D_Defense");
+        for (int i = 1; i <= 3; i++)
+        {
+            string n = "_0" + i;
+            GameObject zone = Place(defense, "Bkg_Zone" + n, "Inactive", "_Def" + n);
+            Child(zone, "Fll_Hability").AddComponent<UISprite>();
+            Child(zone, "Lbl_Action").AddComponent<UILabel>();
+            foreach (string action in new[] { "Bloqueo", "Robo", "Tapon" })
+            {
+                Child(zone, action + n).AddComponent<TweenRotation>();
+                Button(zone, "Btn_" + action + n).AddComponent<UIButton>().gameObject.AddComponent<UIToggle>();
+            }
+            Child(defense3D, "Position" + n).transform.position = new Vector3(i - 2f, 0f, 3f);
+        }
+        Set(tactics, "_Reflexion", _floor);
+        Set(tactics, "PlayerLayerName", "Player");
+    }
+
+    // A place on the tactics' field, taken or free, with its buttons to take it for the player chosen and to free it
+    static GameObject Place(GameObject panel, string name, string free, string suffix)
+    {
+        GameObject place = Child(panel, name);
+        Child(place, "Active").SetActive(false);
+        Child(place, free);
+        Button(place, "Btn_Back" + suffix);
+        Button(place, "Btn_Orange" + suffix).AddComponent<UISprite>();
+        return place;
     }
 
     // The graph's first state: the intro's second, then the next state
