@@ -352,6 +352,7 @@ static class Program
         Screen_21HUDBehaviour hud = Screen<Screen_21HUDBehaviour>("SCR_21HUD");
         Wired(hud, "Btn_Pause", hud.OnTogglePauseButton);
         Part<UIWidget>(hud, "_normalArrow");
+        Part<UILabel>(hud, "_animationScore").gameObject.AddComponent<Animation>();
         Part<Animation>(hud, "_score");
         Screen<Screen_21ResultsBehaviour>("SCR_21MatchResult", "Btn_Back", "Btn_TryAgain", "Btn_ChangePlayer", "Btn_Twitter",
             "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept");
@@ -364,31 +365,12 @@ static class Program
         fsm.Fsm.States[1].Transitions["Sprint Setup Finished"] = "Sprint";
         fsm.Fsm.States.Add(Sends("Sprint", "OnSprintStart"));
         game.HudBehaviour = hud;
-        game.Rim = Child(screen.gameObject, "Rim").AddComponent<RimBehaviour>();
-        game.Rim.transform.position = new Vector3(0f, 3.05f, 0f);
-        game.Ball = Ball(screen.gameObject, "Ball").GetComponent<BallBehaviour>();
-        game.InputShootControl = Button(screen.gameObject, "Input").AddComponent<InputShootController>();
+        Court<Camera21Behaviour>(game);
         game.HalfCourtCollider = Child(screen.gameObject, "HalfCourt").AddComponent<BoxCollider>();
         game.HalfCourtCollider.size = new Vector3(15f, 10f, 14f);
         game.HalfCourtCollider.center = new Vector3(0f, 5f, 6f);
-        game.CollidersThreePoint = Child(screen.gameObject, "ThreePoint");
-        game.CollidersThreePoint.AddComponent<SphereCollider>().radius = 6.75f;
-        Child(screen.gameObject, "FX_BasketFire");
-        Child(screen.gameObject, "FX_BasketFireBlue");
         game.FreethrowLine = Child(screen.gameObject, "Freethrow").transform;
         game.FreethrowLine.position = new Vector3(0f, 0f, 4.6f);
-        game.MainCamera = Child(screen.gameObject, "Main Camera").AddComponent<Camera>();
-        Camera21Behaviour near = game.MainCamera.gameObject.AddComponent<Camera21Behaviour>();
-        near.CameraBehaviourName = "Near Camera";
-        near.GameObjectLogic = game;
-        game.NearCameraBehaviourName = near.CameraBehaviourName;
-        game.CameraBehaviourNames = new[] { near.CameraBehaviourName };
-        game.FloorReflection = _floor.GetComponent<PlanarReflection>();
-        game.PlayerLayerName = "Player";
-        game.PlayerDummyBallHelperName = "Dummy Ball";
-        game.Player3PointFootHelperName = "Foot";
-        game.AnimShootStateName = "Base Layer.Shoot";
-        game.PrepareArmsAnimLength = 0.3f;
         game.InitialShotEasyness = 1f;
         game.EasynessShotDecrease = 0.05f;
         game.LowestEasyness = 0.5f;
@@ -462,7 +444,8 @@ static class Program
     }
 
     // Last Possession: the tactics screen (the five players' slots; ten attack spots on three lines and three defence zones,
-    // each with its three actions, over their places on the court)
+    // each with its three actions, over their places on the court), the HUD with the actions and their minigames, the
+    // results, the exit confirmation, and the court
     static void LastPossession()
     {
         Screen_LastPossessionTacticsBehaviour tactics = Screen<Screen_LastPossessionTacticsBehaviour>("SCR_LastPossessionTactics",
@@ -505,6 +488,63 @@ static class Program
         }
         Set(tactics, "_Reflexion", _floor);
         Set(tactics, "PlayerLayerName", "Player");
+
+        Screen_LastPossessionHUDBehaviour hud = Screen<Screen_LastPossessionHUDBehaviour>("SCR_LastPossessionHUD", "Btn_Pass",
+            "Btn_Dribble", "Btn_Shoot", "Btn_SkipTutorial");
+        foreach (string[] button in new[] { new[] { "_passButton", "Btn_Pass" }, new[] { "_dribblingButton", "Btn_Dribble" },
+            new[] { "_throwButton", "Btn_Shoot" }, new[] { "_skipButton", "Btn_SkipTutorial" } })
+            Bind(hud, button[0], button[1]);
+        DribblingMinigame dribbling = Part<DribblingMinigame>(hud, "_dribblingMinigame", "Dribbling");
+        dribbling.gameObject.SetActive(false);
+        Wire(dribbling);
+        PassMinigame pass = Part<PassMinigame>(hud, "_passMinigame", "Pass");
+        pass.gameObject.SetActive(false);
+        Wire(pass);
+        Part<UIWidget>(hud, "_normalArrow");
+        Screen<Screen_LastPossessionResultsBehaviour>("SCR_LastPossessionMatchResult", "Btn_Back", "Btn_Accept");
+        Screen<Screen_ExitLPConfirmation>("SCR_ExitLPConfirmation", "Btn_Button", "Btn_Back");
+
+        // the game board's screen, plain as the other games' are; the game's state machine: the intro, then the walk-in
+        Screen_21GameBehaviour screen = Screen<Screen_21GameBehaviour>("SCR_LastPossessionGame");
+        PlayMakerFSM fsm = screen.gameObject.AddComponent<PlayMakerFSM>();
+        fsm.Fsm.States.Add(IntroState("Walk In"));
+        fsm.Fsm.States.Add(Sends("Walk In", "OnPrepareGame", "OnWalkIn"));
+        BasketballGameLastPossession game = screen.gameObject.AddComponent<BasketballGameLastPossession>();
+        game.HudBehaviour = hud;
+        Court<CameraLastPossessionBehaviour>(game).InitialPosition = Child(screen.gameObject, "Camera Start").transform;
+        game.ShotEasyness = 1f;
+        Wire(game);
+    }
+
+    // The court under a game's screen: the basket at 3.05 m over the origin, the ball, the touch area of the shots, the
+    // three-point line's zone, the basket's fire effects, the camera following the game up close and the floor's mirror;
+    // and where the game finds the parts of a player's model
+    static T Court<T>(Component game) where T : CameraBehaviour
+    {
+        RimBehaviour rim = Child(game.gameObject, "Rim").AddComponent<RimBehaviour>();
+        rim.transform.position = new Vector3(0f, 3.05f, 0f);
+        Set(game, "Rim", rim);
+        Set(game, "Ball", Ball(game.gameObject, "Ball").GetComponent<BallBehaviour>());
+        Set(game, "InputShootControl", Button(game.gameObject, "Input").AddComponent<InputShootController>());
+        GameObject threePoint = Child(game.gameObject, "ThreePoint");
+        threePoint.AddComponent<SphereCollider>().radius = 6.75f;
+        Set(game, "CollidersThreePoint", threePoint);
+        Child(game.gameObject, "FX_BasketFire");
+        Child(game.gameObject, "FX_BasketFireBlue");
+        Camera camera = Child(game.gameObject, "Main Camera").AddComponent<Camera>();
+        Set(game, "MainCamera", camera);
+        T near = camera.gameObject.AddComponent<T>();
+        near.CameraBehaviourName = "Near Camera";
+        Set(near, "GameObjectLogic", game);
+        Set(game, "NearCameraBehaviourName", near.CameraBehaviourName);
+        Set(game, "CameraBehaviourNames", new[] { near.CameraBehaviourName });
+        Set(game, "FloorReflection", _floor.GetComponent<PlanarReflection>());
+        Set(game, "PlayerLayerName", "Player");
+        Set(game, "PlayerDummyBallHelperName", "Dummy Ball");
+        Set(game, "Player3PointFootHelperName", "Foot");
+        Set(game, "AnimShootStateName", "Base Layer.Shoot");
+        Set(game, "PrepareArmsAnimLength", 0.3f);
+        return near;
     }
 
     // A place on the tactics' field, taken or free, with its buttons to take it for the player chosen and to free it
