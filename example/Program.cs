@@ -413,10 +413,9 @@ static class Program
         Part<BoxCollider>(hud, "_InputRunBar", "Input");
         foreach (string mark in new[] { "Background_Brd", "MIN_Pt", "MAX_Pt" }) Child(Bind(hud, "_DifficultyBar"), mark).AddComponent<UISprite>();
         foreach (string mark in new[] { "MIN_run", "MAX_run" }) Child(Bind(hud, "_RunBar"), mark);
-        Screen<Screen_DunkResultsBehaviour>("SCR_DunkContestMatchResult", "Btn_Back", "Btn_TryAgain", "Btn_ChangePlayer",
-            "Btn_Twitter", "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept");
-        Screen<Screen_DunkResultVSBehaviour>("SCR_DunkContestMatchResultVS", "Btn_Back", "Btn_TryAgain", "Btn_ChangePlayer",
-            "Btn_Twitter", "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept");
+        string[] resultButtons = { "Btn_Back", "Btn_TryAgain", "Btn_ChangePlayer", "Btn_Twitter", "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept" };
+        Screen<Screen_DunkResultsBehaviour>("SCR_DunkContestMatchResult", resultButtons);
+        Screen<Screen_DunkResultVSBehaviour>("SCR_DunkContestMatchResultVS", resultButtons);
 
         Screen_DunkContestGameBehaviour screen = Screen<Screen_DunkContestGameBehaviour>("SCR_DunkContestGame");
         PlayMakerFSM fsm = screen.gameObject.AddComponent<PlayMakerFSM>();
@@ -558,7 +557,7 @@ static class Program
         return place;
     }
 
-    // The graph's first state: the intro's second, then the next state
+    // The graph's first state: a second of intro, then the next state
     static FsmState IntroState(string next)
     {
         FsmState intro = new FsmState("Intro + Setup");
