@@ -10,11 +10,10 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal int _fullHash;
-        internal float _normalizedTime, _length;
+        internal float _normalizedTime;
 
         public int nameHash { get { return _fullHash; } }
         public float normalizedTime { get { return _normalizedTime; } }
-        public float length { get { return _length; } }
     }
 
     public enum AvatarTarget { Root, Body, LeftFoot, RightFoot, LeftHand, RightHand }
@@ -54,14 +53,11 @@ namespace UnityEngine
         }
 
         public void SetFloat(string name, float value) { _floats[StringToHash(name)] = value; }
-        public void SetFloat(int id, float value) { _floats[id] = value; }
         public float GetFloat(string name) { float v; return _floats.TryGetValue(StringToHash(name), out v) ? v : 0f; }
         public void SetBool(string name, bool value) { _bools[StringToHash(name)] = value; }
-        public void SetBool(int id, bool value) { _bools[id] = value; }
         public bool GetBool(string name) { return GetBool(StringToHash(name)); }
         public bool GetBool(int id) { bool v; return _bools.TryGetValue(id, out v) && v; }
         public void SetTrigger(string name) { _bools[StringToHash(name)] = true; }
-        public void SetTrigger(int id) { _bools[id] = true; }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Enter(stateName, 0, layer, normalizedTime); }
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) { Enter(null, stateNameHash, layer, normalizedTime); }
@@ -71,7 +67,7 @@ namespace UnityEngine
         void Enter(string stateName, int hash, int layer, float normalizedTime)
         {
             if (layer < 0) layer = 0;
-            var info = new AnimatorStateInfo { _length = StateLength };
+            var info = new AnimatorStateInfo();
             info._fullHash = stateName == null ? hash : StringToHash(stateName.Contains(".") ? stateName : "Base Layer." + stateName);
             AnimatorStateInfo current;
             bool same = _states.TryGetValue(layer, out current) && current._fullHash == info._fullHash;
@@ -88,7 +84,6 @@ namespace UnityEngine
             _states.TryGetValue(layerIndex, out info);
             float start;
             _stateStart.TryGetValue(layerIndex, out start);
-            info._length = StateLength;
             info._normalizedTime = (Time.time - start) * speed / StateLength;
             return info;
         }
@@ -112,7 +107,6 @@ namespace UnityEngine
 
         public float speed = 1f;
         public float length = 1f;
-        public WrapMode wrapMode;
 
         float time { get { return _playing ? (Time.time - _start) * speed : 0f; } set { _start = Time.time - value / (speed == 0f ? 1e-6f : speed); } }
         public float normalizedTime { get { return time / length; } set { time = value * length; } }
@@ -121,7 +115,7 @@ namespace UnityEngine
         {
             get
             {
-                WrapMode mode = wrapMode == WrapMode.Default ? _owner.wrapMode : wrapMode;
+                WrapMode mode = _owner.wrapMode;
                 return _playing && (mode == WrapMode.Loop || mode == WrapMode.PingPong || mode == WrapMode.ClampForever || time < length);
             }
         }

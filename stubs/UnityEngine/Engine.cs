@@ -74,9 +74,8 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random _random = new System.Random(0);
-        static int _seed;
 
-        public static int seed { get { return _seed; } set { _seed = value; _random = new System.Random(value); } }
+        public static int seed { set { _random = new System.Random(value); } }
         public static float value { get { return (float)_random.NextDouble(); } }
         public static float Range(float min, float max) { return min + (max - min) * value; }
         public static int Range(int min, int max) { return max <= min ? min : _random.Next(min, max); }
@@ -110,9 +109,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
 
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
 
         internal GameObject(string name, bool inScene)
@@ -73,8 +72,7 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && !t.IsAssignableFrom(componentType) && GetComponent(t) == null) AddComponent(t);
+                if (!req.m_Type0.IsAssignableFrom(componentType) && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             Component c = AttachNew(componentType);
             Behaviour b = c as Behaviour;
             if (b != null && activeInHierarchy) b.Activate();
@@ -121,20 +119,7 @@ namespace UnityEngine
         public static GameObject Find(string name)
         {
             foreach (GameObject go in EngineHost.SceneObjects())
-            {
-                if (!go.activeInHierarchy) continue;
-                if (go.name == name) return go;
-                if (name.Contains("/") && go.transform.parent == null)
-                {
-                    string path = name.TrimStart('/');
-                    int slash = path.IndexOf('/');
-                    if (slash > 0 && path.Substring(0, slash) == go.name)
-                    {
-                        Transform t = go.transform.Find(path.Substring(slash + 1));
-                        if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                    }
-                }
-            }
+                if (go.activeInHierarchy && go.name == name) return go;
             return null;
         }
 

@@ -9,7 +9,7 @@ namespace UnityEngine
     {
         Vector3 _direction;
         public Vector3 origin;
-        public Vector3 direction { get { return _direction; } set { _direction = value.normalized; } }
+        public Vector3 direction { get { return _direction; } }
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; _direction = direction.normalized; }
         public Vector3 GetPoint(float distance) { return origin + _direction * distance; }
         public override string ToString() { return "Origin: " + origin + ", Dir: " + _direction; }
@@ -43,7 +43,7 @@ namespace UnityEngine
 
         public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
 
-        public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
+        public Vector3 size { get { return extents * 2f; } }
         public Vector3 min { get { return center - extents; } }
         public Vector3 max { get { return center + extents; } }
 
@@ -107,7 +107,6 @@ namespace UnityEngine
         static readonly string[] Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "3D Dynamic", "LanderexInput", "Gestures", "Player" };
 
         public int value;
-        public static implicit operator int(LayerMask mask) { return mask.value; }
         public static implicit operator LayerMask(int intVal) { return new LayerMask { value = intVal }; }
 
         public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(Names, layerName); }
@@ -116,7 +115,6 @@ namespace UnityEngine
     public class PhysicMaterial : Object
     {
         public float bounciness;
-        public float dynamicFriction = 0.6f;
     }
 
     public class Collider : Component
@@ -128,8 +126,6 @@ namespace UnityEngine
 
         // A unit box at the object, scaled with it.
         public virtual Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-
-
 
         // The world box around a local box of this object (center and size in its own space).
         internal Bounds WorldBox(Vector3 localCenter, Vector3 localSize)
@@ -203,12 +199,11 @@ namespace UnityEngine
                 p.y = floor;
                 Collider c = GetComponent<Collider>();
                 float bounce = c != null ? c.material.bounciness : 0f;
-                float friction = c != null ? c.material.dynamicFriction : 0.6f;
                 var impact = new Collision { relativeVelocity = new Vector3(0f, -velocity.y, 0f) };
                 bool landing = -velocity.y > 0.5f;
                 velocity.y = -velocity.y * bounce;
                 if (velocity.y < 0.5f) velocity.y = 0f;
-                float keep = Mathf.Max(0f, 1f - friction * dt);
+                float keep = Mathf.Max(0f, 1f - 0.6f * dt);   // Unity's default dynamic friction
                 velocity.x *= keep;
                 velocity.z *= keep;
                 transform.position = p;

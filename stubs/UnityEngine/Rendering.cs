@@ -81,7 +81,6 @@ namespace UnityEngine
             _offsets = new Dictionary<string, Vector2>(source._offsets);
         }
 
-        public Texture mainTexture { get { Texture t; return _textures.TryGetValue("_MainTex", out t) ? t : null; } set { SetTexture("_MainTex", value); } }
         public void SetTexture(string propertyName, Texture texture) { _textures[propertyName] = texture; }
         public Vector2 GetTextureOffset(string propertyName) { Vector2 v; return _offsets.TryGetValue(propertyName, out v) ? v : Vector2.zero; }
         public void SetTextureOffset(string propertyName, Vector2 offset) { _offsets[propertyName] = offset; }
@@ -129,8 +128,6 @@ namespace UnityEngine
         private bool? _playing;
         public bool playOnAwake = true;
         public bool enableEmission = true;
-        public bool loop = true;
-        public float duration = 5f;
         public float time;
 
         public bool isPlaying { get { return (_playing ?? playOnAwake) && gameObject.activeInHierarchy; } }

@@ -16,17 +16,18 @@ namespace UnityEngine
         public Transform parent
         {
             get { return _parent; }
-            set { SetParent(value, true); }
+            set { SetParent(value); }
         }
 
         // The world position and rotation stay; the activity that changes with the new parent is propagated.
-        void SetParent(Transform parent, bool worldPositionStays)
+        void SetParent(Transform parent)
         {
             Vector3 p = position;
             Quaternion r = rotation;
             bool was = gameObject.activeInHierarchy;
             SetParentRaw(parent);
-            if (worldPositionStays) { position = p; rotation = r; }
+            position = p;
+            rotation = r;
             if (was != gameObject.activeInHierarchy) GameObject.Propagate(gameObject, !was);
         }
 
@@ -72,7 +73,7 @@ namespace UnityEngine
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
 
