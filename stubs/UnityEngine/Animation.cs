@@ -16,9 +16,9 @@ namespace UnityEngine
         public float normalizedTime { get { return _normalizedTime; } }
     }
 
-    public enum AvatarTarget { Root, Body, LeftFoot, RightFoot, LeftHand, RightHand }
-    public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
-    public enum HumanBodyBones { Hips = 0, Spine = 7, Chest = 8, Neck = 9, Head = 10, LeftHand = 17, RightHand = 18 }
+    public enum AvatarTarget { LeftFoot, RightFoot, LeftHand, RightHand }
+    public enum AvatarIKGoal { LeftHand, RightHand }
+    public enum HumanBodyBones { Chest = 8, RightHand = 18 }
 
     public struct MatchTargetWeightMask
     {
@@ -97,11 +97,10 @@ namespace UnityEngine
         public Transform GetBoneTransform(HumanBodyBones humanBoneId) { return transform; }
     }
 
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Clamp = 1 }
 
     public class AnimationState
     {
-        internal Animation _owner;
         internal bool _playing;
         internal float _start;
 
@@ -111,14 +110,7 @@ namespace UnityEngine
         float time { get { return _playing ? (Time.time - _start) * speed : 0f; } set { _start = Time.time - value / (speed == 0f ? 1e-6f : speed); } }
         public float normalizedTime { get { return time / length; } set { time = value * length; } }
 
-        internal bool Running
-        {
-            get
-            {
-                WrapMode mode = _owner.wrapMode;
-                return _playing && (mode == WrapMode.Loop || mode == WrapMode.PingPong || mode == WrapMode.ClampForever || time < length);
-            }
-        }
+        internal bool Running { get { return _playing && time < length; } }
     }
 
     // Legacy animation: named clips that play for their length.
@@ -132,7 +124,7 @@ namespace UnityEngine
             get
             {
                 AnimationState s;
-                if (!_states.TryGetValue(name, out s)) _states[name] = s = new AnimationState { _owner = this };
+                if (!_states.TryGetValue(name, out s)) _states[name] = s = new AnimationState();
                 return s;
             }
         }

@@ -29,7 +29,7 @@ namespace UnityEngine
         }
     }
 
-    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
+    public enum FogMode { Linear = 1, ExponentialSquared = 3 }
 
     public static class RenderSettings
     {
@@ -86,7 +86,7 @@ namespace UnityEngine
         public void SetTextureOffset(string propertyName, Vector2 offset) { _offsets[propertyName] = offset; }
     }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum FilterMode { Bilinear = 1 }
     public enum TextureFormat { ARGB32 = 5 }
 
     public class Texture : Object
