@@ -177,14 +177,10 @@ namespace UnityEngine
     // Finds and calls a script's message methods by name, private ones included.
     internal static class Messages
     {
-        static readonly Dictionary<(Type, string, bool), MethodInfo> _cache = new Dictionary<(Type, string, bool), MethodInfo>();
-
         // The most derived method of that name; of its overloads, the one taking an argument when one is given.
         internal static MethodInfo Find(Type type, string name, bool withArgument = false)
         {
-            var key = (type, name, withArgument);
-            MethodInfo found;
-            if (_cache.TryGetValue(key, out found)) return found;
+            MethodInfo found = null;
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
@@ -192,7 +188,6 @@ namespace UnityEngine
                     if (m.Name != name || count > 1 || m.IsGenericMethodDefinition) continue;
                     if (found == null || (count == 1) == withArgument) found = m;
                 }
-            _cache[key] = found;
             return found;
         }
 
