@@ -65,7 +65,6 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
         readonly Dictionary<string, Vector2> _offsets = new Dictionary<string, Vector2>();
 
         public Color color = Color.white;
@@ -77,11 +76,10 @@ namespace UnityEngine
             name = source.name;
             color = source.color;
             renderQueue = source.renderQueue;
-            _textures = new Dictionary<string, Texture>(source._textures);
             _offsets = new Dictionary<string, Vector2>(source._offsets);
         }
 
-        public void SetTexture(string propertyName, Texture texture) { _textures[propertyName] = texture; }
+        public void SetTexture(string propertyName, Texture texture) { }
         public Vector2 GetTextureOffset(string propertyName) { Vector2 v; return _offsets.TryGetValue(propertyName, out v) ? v : Vector2.zero; }
         public void SetTextureOffset(string propertyName, Vector2 offset) { _offsets[propertyName] = offset; }
     }
