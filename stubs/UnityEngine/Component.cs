@@ -48,22 +48,22 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        [SerializeField] private bool m_Enabled = true;
+        [SerializeField] private bool _enabled = true;
         [NonSerialized] internal bool _awoken;
 
         public bool enabled
         {
-            get { return m_Enabled; }
+            get { return _enabled; }
             set
             {
-                if (value == m_Enabled) return;
-                m_Enabled = value;
+                if (value == _enabled) return;
+                _enabled = value;
                 if (!_awoken || _gameObject == null || !_gameObject.activeInHierarchy) return;
                 if (value) Enable(); else Deactivate();
             }
         }
 
-        internal bool isActiveAndEnabled { get { return m_Enabled && _gameObject != null && _gameObject.activeInHierarchy; } }
+        internal bool isActiveAndEnabled { get { return _enabled && _gameObject != null && _gameObject.activeInHierarchy; } }
 
         internal void Activate()
         {
@@ -73,7 +73,7 @@ namespace UnityEngine
                 if (this is MonoBehaviour) Messages.Call(this, "Awake");
                 if (_destroyed || !_gameObject.activeInHierarchy) return;
             }
-            if (m_Enabled) Enable();
+            if (_enabled) Enable();
         }
 
         internal virtual void Enable() { if (this is MonoBehaviour) Messages.Call(this, "OnEnable"); }
