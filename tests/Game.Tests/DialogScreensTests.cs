@@ -13,15 +13,6 @@ namespace Game.Tests
     // The popup, the dialogs, the pause and the confirmations, run through the screen system as the game opens them
     public class DialogScreensTests
     {
-        // The main menu's place in the stack; the menu itself is tested with the menus
-        class MenuScreen : ScreenBehaviour
-        {
-            public override void SetupScreen()
-            {
-                gameObject.SetActive(true);
-            }
-        }
-
         // A running game that records what the pause and exit screens ask of it
         class RecordingGame : BasketballGame
         {
@@ -105,9 +96,9 @@ namespace Game.Tests
             _root = new GameObject("Root");
 
             _main = Screen("SCR_MainMenu");
-            _main.AddComponent<MenuScreen>();
+            _main.AddComponent<Scene.PlainScreen>();
             _lastPossession = Screen("SCR_LastPossessionGame");
-            _lastPossession.AddComponent<MenuScreen>();
+            _lastPossession.AddComponent<Scene.PlainScreen>();
 
             _popUp = Screen("SCR_TutorialPopUp", "Bkg_CrystalBackground", "Btn_SkipTutorials");
             var popUp = _popUp.AddComponent<Screen_PopUp>();

@@ -1,14 +1,10 @@
-using System;
-using System.Reflection;
-using Framework.Audio;
 using Framework.GUI;
 using Framework.PlatformNetwork;
-using Framework.Stats;
-using Framework.Utils;
 using HutongGames.PlayMaker;
 using RalreVio;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Scene;
 
 namespace Game.Tests
 {
@@ -17,87 +13,11 @@ namespace Game.Tests
     // the tests play their part, sending the game and the player the messages they send.
     public class DunkContestTests
     {
-        class PlainScreen : ScreenBehaviour
-        {
-            public override void SetupScreen() { gameObject.SetActive(true); }
-        }
-
         GameObject _dialogGo, _selectGo, _hudGo, _gameGo, _resultsGo, _vsGo;
         Screen_SelectDunk _select;
         Screen_DunkContestHUDBehaviour _hud;
         BasketballGameDunkContest _game;
         PlayMakerFSM _fsm;
-
-        static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            if (parent != null) go.transform.parent = parent.transform;
-            return go;
-        }
-
-        static T Add<T>(GameObject parent, string name) where T : Component
-        {
-            return Child(parent, name).AddComponent<T>();
-        }
-
-        // The inspector's part: every object field of a behaviour left empty gets its own object with that component
-        static void Fill(MonoBehaviour behaviour)
-        {
-            for (Type t = behaviour.GetType(); t != typeof(MonoBehaviour) && t != typeof(ScreenBehaviour); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.GetValue(behaviour) != null || !f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
-                    if (f.FieldType == typeof(GameObject)) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name));
-                    else if (f.FieldType == typeof(Transform)) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name).transform);
-                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name).AddComponent(f.FieldType));
-                    else if (f.FieldType.IsArray && (typeof(UIWidget).IsAssignableFrom(f.FieldType.GetElementType()) || f.FieldType.GetElementType() == typeof(SlamDunkStatsCard)))
-                    {
-                        var items = Array.CreateInstance(f.FieldType.GetElementType(), 3);
-                        for (int i = 0; i < 3; i++) items.SetValue(Child(behaviour.gameObject, f.Name + i).AddComponent(f.FieldType.GetElementType()), i);
-                        f.SetValue(behaviour, items);
-                    }
-                    else if (f.FieldType.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType.GetElementType())) f.SetValue(behaviour, Array.CreateInstance(f.FieldType.GetElementType(), 0));
-                    else if (f.FieldType == typeof(Color[])) f.SetValue(behaviour, new Color[4]);
-                    else if (f.FieldType == typeof(string)) f.SetValue(behaviour, f.Name);
-                    else if (f.FieldType == typeof(string[])) f.SetValue(behaviour, new string[0]);
-                }
-        }
-
-        static void Set(object target, string field, object value)
-        {
-            FieldInfo info = null;
-            for (Type t = target.GetType(); info == null; t = t.BaseType)
-                info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            info.SetValue(target, value);
-        }
-
-        static T Get<T>(object target, string field)
-        {
-            FieldInfo info = null;
-            for (Type t = target.GetType(); info == null; t = t.BaseType)
-                info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            return (T)info.GetValue(target);
-        }
-
-        static GameObject Find(GameObject root, string name)
-        {
-            return GameObjectUtils.SearchForChildByGameObject(root, name);
-        }
-
-        static void Click(GameObject root, string name)
-        {
-            Find(root, name).SendMessage("OnClick");
-        }
-
-        // The players' prefab is art: the placeholder gets what the game looks up on a player
-        static void PlayerPrefab(string name)
-        {
-            var prefab = (GameObject)Resources.Load("Prefabs/" + name);
-            if (prefab.GetComponent<Animator>() != null) return;
-            prefab.AddComponent<Animator>();
-            Child(prefab, "Body").AddComponent<SkinnedMeshRenderer>().materials = new Material[2];
-            Child(prefab, "Dummy Ball").AddComponent<MeshRenderer>();
-        }
 
         // A gesture's prefab is art: the placeholder gets its curve, meshes and particles; its path runs left to right,
         // 10 m in front of the 2D camera
@@ -204,25 +124,12 @@ namespace Game.Tests
 
         void Start()
         {
-            EngineHost.Reset();
-            PersistenceManager.Instance.Coins = 0;
-            PersistenceManager.Reset();
-            PersistenceManager pm = PersistenceManager.Instance;
-            pm.TutorialEnabled[(int)GameManager.eGameType._SlamDunks] = false;
-            pm.Team = TeamsData.Instance.Teams[0].TeamName;
-            pm.PlayerDesc = TeamsData.Instance.Teams[0].Players[0];
-            foreach (Team team in TeamsData.Instance.Teams)
-                foreach (BasketballPlayerDesc desc in team.Players) PlayerPrefab(desc.PrefabName);
+            NewPlayer(GameManager.eGameType._SlamDunks);
             for (int i = 0; i < 3; i++) GesturePrefab(i.ToString());
 
-            var managers = new GameObject("Managers");
-            managers.AddComponent<AudioManager>();
-            managers.AddComponent(typeof(GameScreenManager).Assembly.GetType("CameraManager"));
-            Set(managers.AddComponent<AppStatsManager>(), "_providers", new IAppStatsProvider[0]);
-            var network = managers.AddComponent<ApplicationNetwork>();
-            network.enabled = false;
+            var managers = Managers();
             managers.AddComponent<ClientMessageScheduler>().enabled = false;
-            Set(network, "_loginInfo", new GuestUserData());      // a guest not signed in yet: the updates wait for the sign-in
+            Set(managers.GetComponent<ApplicationNetwork>(), "_loginInfo", new GuestUserData());      // a guest not signed in yet: the updates wait for the sign-in
 
             var root = new GameObject("Root");
             Child(root, "SCR_MainMenu").AddComponent<PlainScreen>();

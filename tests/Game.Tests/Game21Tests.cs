@@ -1,12 +1,8 @@
-using System;
-using System.Reflection;
-using Framework.Audio;
-using Framework.PlatformNetwork;
-using Framework.Stats;
 using HutongGames.PlayMaker;
 using RalreVio;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Scene;
 
 namespace Game.Tests
 {
@@ -21,80 +17,10 @@ namespace Game.Tests
         BasketballGame21 _game21;
         PlayMakerFSM _fsm;
 
-        static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            if (parent != null) go.transform.parent = parent.transform;
-            return go;
-        }
-
-        static T Add<T>(GameObject parent, string name) where T : Component
-        {
-            return Child(parent, name).AddComponent<T>();
-        }
-
-        // The inspector's part: every object field of a behaviour left empty gets its own object with that component
-        static void Fill(MonoBehaviour behaviour)
-        {
-            for (Type t = behaviour.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.GetValue(behaviour) != null || !f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
-                    if (f.FieldType == typeof(GameObject)) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name));
-                    else if (f.FieldType == typeof(Transform)) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name).transform);
-                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name).AddComponent(f.FieldType));
-                    else if (f.FieldType.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType.GetElementType())) f.SetValue(behaviour, Array.CreateInstance(f.FieldType.GetElementType(), 0));
-                    else if (f.FieldType == typeof(string)) f.SetValue(behaviour, f.Name);
-                }
-        }
-
-        static void Set(object target, string field, object value)
-        {
-            FieldInfo info = null;
-            for (Type t = target.GetType(); info == null; t = t.BaseType)
-                info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            info.SetValue(target, value);
-        }
-
-        static T Get<T>(object target, string field)
-        {
-            FieldInfo info = null;
-            for (Type t = target.GetType(); info == null; t = t.BaseType)
-                info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            return (T)info.GetValue(target);
-        }
-
-        // The players' prefab is art: the placeholder gets what the game looks up on a player
-        static void PlayerPrefab(string name)
-        {
-            var prefab = (GameObject)Resources.Load("Prefabs/" + name);
-            if (prefab.GetComponent<Animator>() != null) return;
-            prefab.AddComponent<Animator>();
-            prefab.AddComponent<BoxCollider>();
-            Child(prefab, "Body").AddComponent<SkinnedMeshRenderer>().materials = new Material[2];
-            var hand = Child(prefab, "Dummy Ball");
-            hand.transform.localPosition = new Vector3(0f, 2.2f, 0.3f);
-            hand.AddComponent<MeshRenderer>();
-            Child(prefab, "Foot");
-        }
-
         BasketballGame21 Start21()
         {
-            EngineHost.Reset();
-            PersistenceManager pm = PersistenceManager.Instance;
-            PersistenceManager.Reset();
-            pm = PersistenceManager.Instance;
-            pm.TutorialEnabled[(int)GameManager.eGameType._21] = false;
-            pm.Team = TeamsData.Instance.Teams[0].TeamName;
-            pm.PlayerDesc = TeamsData.Instance.Teams[0].Players[0];
-            foreach (Team team in TeamsData.Instance.Teams)
-                foreach (BasketballPlayerDesc desc in team.Players) PlayerPrefab(desc.PrefabName);
-
-            var managers = new GameObject("Managers");
-            managers.AddComponent<AudioManager>();
-            managers.AddComponent(typeof(GameScreenManager).Assembly.GetType("CameraManager"));
-            Set(managers.AddComponent<AppStatsManager>(), "_providers", new IAppStatsProvider[0]);
-            managers.AddComponent<ApplicationNetwork>().enabled = false;
+            NewPlayer(GameManager.eGameType._21);
+            Managers();
             _root = new GameObject("Root");
 
             _hud = Child(_root, "SCR_21HUD");

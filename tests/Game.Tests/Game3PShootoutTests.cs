@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Framework.Audio;
 using Framework.PlatformNetwork;
-using Framework.Stats;
 using RalreVio;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Scene;
 
 namespace Game.Tests
 {
@@ -17,13 +16,6 @@ namespace Game.Tests
 
         GameObject _game, _results;
         BasketballGame3PShootout _game3P;
-
-        static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            if (parent != null) go.transform.parent = parent.transform;
-            return go;
-        }
 
         // The inspector's part: every object field of a behaviour left empty gets its own object with that component
         static void Fill(MonoBehaviour behaviour, string skip = null)
@@ -45,18 +37,6 @@ namespace Game.Tests
             return items;
         }
 
-        static FieldInfo Field(object target, string field)
-        {
-            FieldInfo info = null;
-            for (Type t = target.GetType(); info == null; t = t.BaseType)
-                info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            return info;
-        }
-
-        static void Set(object target, string field, object value) { Field(target, field).SetValue(target, value); }
-
-        static T Get<T>(object target, string field) { return (T)Field(target, field).GetValue(target); }
-
         static GameObject Ball(GameObject parent, string name)
         {
             GameObject ball = Child(parent, name);
@@ -70,29 +50,8 @@ namespace Game.Tests
 
         BasketballGame3PShootout Start3P(bool bLanderex = false)
         {
-            EngineHost.Reset();
-            PersistenceManager pm = PersistenceManager.Instance;
-            PersistenceManager.Reset();
-            pm = PersistenceManager.Instance;
-            pm.TutorialEnabled[(int)GameManager.eGameType._3PShoot] = false;
-            pm.Team = TeamsData.Instance.Teams[0].TeamName;
-            pm.PlayerDesc = TeamsData.Instance.Teams[0].Players[0];
-
-            // the players' prefabs are art: the placeholder gets what the game looks up on a player
-            foreach (Team team in TeamsData.Instance.Teams)
-                foreach (BasketballPlayerDesc desc in team.Players)
-                {
-                    var prefab = (GameObject)Resources.Load("Prefabs/" + desc.PrefabName);
-                    if (prefab.GetComponent<Animator>() != null) continue;
-                    prefab.AddComponent<Animator>();
-                    Child(prefab, "Body").AddComponent<SkinnedMeshRenderer>().materials = new Material[2];
-                    Child(prefab, "Dummy Ball").transform.localPosition = new Vector3(0f, 2.2f, 0.3f);
-                }
-
-            var managers = new GameObject("Managers");
-            managers.AddComponent<AudioManager>();
-            Set(managers.AddComponent<AppStatsManager>(), "_providers", new IAppStatsProvider[0]);
-            managers.AddComponent<ApplicationNetwork>().enabled = false;
+            NewPlayer(GameManager.eGameType._3PShoot);
+            Managers();
             var root = new GameObject("Root");
 
             GameObject hudScreen = Child(root, "SCR_3PHUD");

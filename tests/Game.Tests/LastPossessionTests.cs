@@ -1,16 +1,11 @@
-using System;
 using System.Collections.Generic;
-using System.Reflection;
-using Framework.Audio;
 using Framework.GUI;
-using Framework.PlatformNetwork;
-using Framework.Stats;
-using Framework.Utils;
 using HutongGames.PlayMaker;
 using RalreVio;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Scene;
 
 namespace Game.Tests
 {
@@ -19,89 +14,15 @@ namespace Game.Tests
     // states send and the events they answer with.
     public class LastPossessionTests
     {
-        // A screen that only shows itself: the main menu, and the game board's screen holding the game
-        class PlainScreen : ScreenBehaviour
-        {
-            public override void SetupScreen() { gameObject.SetActive(true); }
-        }
-
         GameObject _tacticsGo, _hudGo, _gameGo, _resultsGo;
         Screen_LastPossessionTacticsBehaviour _tactics;
         Screen_LastPossessionHUDBehaviour _hud;
         BasketballGameLastPossession _game;
         PlayMakerFSM _fsm;
 
-        static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            if (parent != null) go.transform.parent = parent.transform;
-            return go;
-        }
-
-        static T Add<T>(GameObject parent, string name) where T : Component
-        {
-            return Child(parent, name).AddComponent<T>();
-        }
-
         static GameObject Button(GameObject parent, string name)
         {
             return Add<BoxCollider>(parent, name).gameObject;
-        }
-
-        // The inspector's part: every object field of a behaviour left empty gets its own object with that component
-        static void Fill(MonoBehaviour behaviour)
-        {
-            for (Type t = behaviour.GetType(); t != typeof(MonoBehaviour) && t != typeof(ScreenBehaviour); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.GetValue(behaviour) != null || !f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
-                    if (f.FieldType == typeof(GameObject)) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name));
-                    else if (f.FieldType == typeof(Transform)) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name).transform);
-                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name).AddComponent(f.FieldType));
-                    else if (f.FieldType.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType.GetElementType())) f.SetValue(behaviour, Array.CreateInstance(f.FieldType.GetElementType(), 0));
-                    else if (f.FieldType == typeof(string)) f.SetValue(behaviour, f.Name);
-                    else if (f.FieldType == typeof(string[])) f.SetValue(behaviour, new string[0]);
-                }
-        }
-
-        static void Set(object target, string field, object value)
-        {
-            FieldInfo info = null;
-            for (Type t = target.GetType(); info == null; t = t.BaseType)
-                info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            info.SetValue(target, value);
-        }
-
-        static T Get<T>(object target, string field)
-        {
-            FieldInfo info = null;
-            for (Type t = target.GetType(); info == null; t = t.BaseType)
-                info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            return (T)info.GetValue(target);
-        }
-
-        static GameObject Find(GameObject root, string name)
-        {
-            return GameObjectUtils.SearchForChildByGameObject(root, name);
-        }
-
-        static void Click(GameObject root, string name)
-        {
-            Find(root, name).SendMessage("OnClick");
-        }
-
-        // The players' prefab is art: the placeholder gets what the game looks up on a player
-        static void PlayerPrefab(string name)
-        {
-            var prefab = (GameObject)Resources.Load("Prefabs/" + name);
-            if (prefab.GetComponent<Animator>() != null) return;
-            prefab.AddComponent<Animator>();
-            prefab.AddComponent<BoxCollider>();
-            Child(prefab, "Body").AddComponent<SkinnedMeshRenderer>().materials = new Material[2];
-            var hand = Child(prefab, "Dummy Ball");
-            hand.transform.localPosition = new Vector3(0f, 2.2f, 0.3f);
-            hand.AddComponent<MeshRenderer>();
-            Child(prefab, "Foot");
         }
 
         // The tactics screen: five player slots, ten attack spots on three lines, three defence zones with their three actions
@@ -263,21 +184,8 @@ namespace Game.Tests
 
         void Start()
         {
-            EngineHost.Reset();
-            PersistenceManager pm = PersistenceManager.Instance;
-            PersistenceManager.Reset();
-            pm = PersistenceManager.Instance;
-            pm.TutorialEnabled[(int)GameManager.eGameType._Possession] = false;
-            pm.Team = TeamsData.Instance.Teams[0].TeamName;
-            pm.PlayerDesc = TeamsData.Instance.Teams[0].Players[0];
-            foreach (Team team in TeamsData.Instance.Teams)
-                foreach (BasketballPlayerDesc desc in team.Players) PlayerPrefab(desc.PrefabName);
-
-            var managers = new GameObject("Managers");
-            managers.AddComponent<AudioManager>();
-            managers.AddComponent(typeof(GameScreenManager).Assembly.GetType("CameraManager"));
-            Set(managers.AddComponent<AppStatsManager>(), "_providers", new IAppStatsProvider[0]);
-            managers.AddComponent<ApplicationNetwork>().enabled = false;
+            PersistenceManager pm = NewPlayer(GameManager.eGameType._Possession);
+            Managers();
             for (int i = 0; i < 3; i++)
             {
                 var bought = new Framework.IO.JSONClass();

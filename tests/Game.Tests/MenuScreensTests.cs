@@ -17,15 +17,6 @@ namespace Game.Tests
     // The menus, run through the screen system on the game's server stand-in, as the player reaches them from the main menu
     public class MenuScreensTests
     {
-        // A screen of another area, only shown and hidden here
-        class OtherScreen : ScreenBehaviour
-        {
-            public override void SetupScreen()
-            {
-                gameObject.SetActive(true);
-            }
-        }
-
         GameObject _root;
 
         static GameObject Child(GameObject parent, string name)
@@ -242,7 +233,7 @@ namespace Game.Tests
         void GameScreens()
         {
             foreach (string name in new[] { "SCR_3PHUD", "SCR_3PGame", "SCR_21HUD", "SCR_21Game", "SCR_Multiplayer", "SCR_Rankings", "SCR_VersionMessageBox" })
-                Screen<OtherScreen>(name);
+                Screen<Scene.PlainScreen>(name);
         }
 
         Screen_MainMenu3DBehaviour MainMenu()
