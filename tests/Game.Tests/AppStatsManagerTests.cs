@@ -1,17 +1,12 @@
 using Framework.Stats;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Scene;
 
 namespace Game.Tests
 {
     public class AppStatsManagerTests
     {
-        // A serialized field, as the scene sets it.
-        internal static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
-        }
-
         [Fact]
         public void AnEventReachesEachProvider()
         {

@@ -10,6 +10,7 @@ using Prime31;
 using RalreVio;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Scene;
 
 namespace Game.Tests
 {
@@ -57,15 +58,15 @@ namespace Game.Tests
                 field.SetValue(null, null);
             GameObject go = new GameObject("Network");
             App42Provider provider = go.AddComponent<App42Provider>();
-            AppStatsManagerTests.Set(provider, "_apiKey", "api-key");
-            AppStatsManagerTests.Set(provider, "_secretKey", "secret-key");
-            AppStatsManagerTests.Set(provider, "_adminKey", "admin-key");
-            AppStatsManagerTests.Set(go.AddComponent<PlatformNetworkManager>(), "_provider", provider);
+            Set(provider, "_apiKey", "api-key");
+            Set(provider, "_secretKey", "secret-key");
+            Set(provider, "_adminKey", "admin-key");
+            Set(go.AddComponent<PlatformNetworkManager>(), "_provider", provider);
             ClientMessageScheduler scheduler = go.AddComponent<ClientMessageScheduler>();
-            AppStatsManagerTests.Set(scheduler, "_msgIntervalSeconds", 0.1f);
-            AppStatsManagerTests.Set(scheduler, "_msgRetrySeconds", 5f);
-            AppStatsManagerTests.Set(scheduler, "_msgTimeoutSeconds", 10f);
-            AppStatsManagerTests.Set(go.AddComponent<AppStatsManager>(), "_providers", new IAppStatsProvider[0]);
+            Set(scheduler, "_msgIntervalSeconds", 0.1f);
+            Set(scheduler, "_msgRetrySeconds", 5f);
+            Set(scheduler, "_msgTimeoutSeconds", 10f);
+            Set(go.AddComponent<AppStatsManager>(), "_providers", new IAppStatsProvider[0]);
             go.AddComponent<FacebookValbeza>();
             go.AddComponent<Twitter>();
             ApplicationNetwork network = go.AddComponent<ApplicationNetwork>();
@@ -100,16 +101,16 @@ namespace Game.Tests
             screen.SetActive(false);
             Screen_PopUp popUp = screen.AddComponent<Screen_PopUp>();
             _popUpMessage = Label(screen, "Lbl_Message");
-            AppStatsManagerTests.Set(popUp, "_message", _popUpMessage);
-            AppStatsManagerTests.Set(popUp, "_title", Label(screen, "Lbl_Title"));
-            AppStatsManagerTests.Set(popUp, "_background", new GameObject("Bkg_PopUp").AddComponent<UISprite>());
-            AppStatsManagerTests.Set(popUp, "_btnAnchor", new GameObject("Anchor").AddComponent<UIAnchor>());
-            AppStatsManagerTests.Set(popUp, "_tutorialButton", new GameObject("Btn_SkipTutorials"));
+            Set(popUp, "_message", _popUpMessage);
+            Set(popUp, "_title", Label(screen, "Lbl_Title"));
+            Set(popUp, "_background", new GameObject("Bkg_PopUp").AddComponent<UISprite>());
+            Set(popUp, "_btnAnchor", new GameObject("Anchor").AddComponent<UIAnchor>());
+            Set(popUp, "_tutorialButton", new GameObject("Btn_SkipTutorials"));
             GameObject box = new GameObject("SCR_GenericMessageBox");
             box.transform.parent = root.transform;
             box.SetActive(false);
             _messageBoxText = Label(box, "Lbl_Message");
-            AppStatsManagerTests.Set(box.AddComponent<Screen_GenericMessageBoxBehaviour>(), "_label", _messageBoxText);
+            Set(box.AddComponent<Screen_GenericMessageBoxBehaviour>(), "_label", _messageBoxText);
             new GameObject("GameScreenManager").AddComponent<GameScreenManager>();
             EngineHost.Frame();
         }

@@ -1,12 +1,12 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Framework.Audio;
 using Framework.GUI;
 using Framework.GUI.ScreenActions;
 using RalreVio;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Scene;
 
 namespace Game.Tests
 {
@@ -40,32 +40,11 @@ namespace Game.Tests
 
         GameObject _root, _main, _lastPossession, _popUp, _dialog, _messageBox, _pause, _quitGame, _quitApp, _exitLP, _version;
 
-        static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.parent = parent.transform;
-            return go;
-        }
-
-        static T Widget<T>(GameObject parent, string name) where T : Component
-        {
-            return Child(parent, name).AddComponent<T>();
-        }
-
         static UIButton Button(GameObject parent, string name)
         {
-            var button = Widget<UIButton>(parent, name);
+            var button = Add<UIButton>(parent, name);
             button.gameObject.AddComponent<BoxCollider>();
             return button;
-        }
-
-        // The inspector's part: a screen's serialized fields
-        static void Set(object screen, string field, object value)
-        {
-            FieldInfo info = null;
-            for (Type t = screen.GetType(); info == null; t = t.BaseType)
-                info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            info.SetValue(screen, value);
         }
 
         // A screen object under Root, inactive until the manager shows it
@@ -76,16 +55,6 @@ namespace Game.Tests
             foreach (string button in buttons)
                 Button(go, button);
             return go;
-        }
-
-        void Click(GameObject screen, string button)
-        {
-            Find(screen, button).SendMessage("OnClick");
-        }
-
-        static GameObject Find(GameObject screen, string name)
-        {
-            return Framework.Utils.GameObjectUtils.SearchForChildByGameObject(screen, name);
         }
 
         GameScreenManager Start()
@@ -102,12 +71,12 @@ namespace Game.Tests
 
             _popUp = Screen("SCR_TutorialPopUp", "Bkg_CrystalBackground", "Btn_SkipTutorials");
             var popUp = _popUp.AddComponent<Screen_PopUp>();
-            Set(popUp, "_message", Widget<UILabel>(_popUp, "Lbl_Message"));
-            Set(popUp, "_title", Widget<UILabel>(_popUp, "Lbl_Title"));
-            var background = Widget<UISprite>(_popUp, "Bkg_PopUp");
+            Set(popUp, "_message", Add<UILabel>(_popUp, "Lbl_Message"));
+            Set(popUp, "_title", Add<UILabel>(_popUp, "Lbl_Title"));
+            var background = Add<UISprite>(_popUp, "Bkg_PopUp");
             background.gameObject.AddComponent<BoxCollider>();
             Set(popUp, "_background", background);
-            Set(popUp, "_btnAnchor", Widget<UIAnchor>(_popUp, "Anchor"));
+            Set(popUp, "_btnAnchor", Add<UIAnchor>(_popUp, "Anchor"));
             Set(popUp, "_tutorialButton", Find(_popUp, "Btn_SkipTutorials"));
 
             _dialog = Screen("SCR_DialogYesNoCancel");
@@ -116,28 +85,28 @@ namespace Game.Tests
             Button(buttons, "Btn_No");
             Button(buttons, "Btn_Cancel");
             var dialog = _dialog.AddComponent<Screen_DialogBehaviour>();
-            Set(dialog, "_title", Widget<UILabel>(_dialog, "Lbl_Title"));
-            Set(dialog, "_text", Widget<UILabel>(_dialog, "Lbl_Text"));
-            Set(dialog, "_background", Widget<UISprite>(_dialog, "Bkg_Dialog"));
+            Set(dialog, "_title", Add<UILabel>(_dialog, "Lbl_Title"));
+            Set(dialog, "_text", Add<UILabel>(_dialog, "Lbl_Text"));
+            Set(dialog, "_background", Add<UISprite>(_dialog, "Bkg_Dialog"));
             Set(dialog, "_buttonsGrid", buttons.AddComponent<UIGrid>());
             Set(dialog, "_yesButton", Find(buttons, "Btn_Yes"));
             Set(dialog, "_noButton", Find(buttons, "Btn_No"));
             Set(dialog, "_cancelButton", Find(buttons, "Btn_Cancel"));
 
             _messageBox = Screen("SCR_GenericMessageBox", "Btn_Button");
-            Set(_messageBox.AddComponent<Screen_GenericMessageBoxBehaviour>(), "_label", Widget<UILabel>(_messageBox, "Lbl_Message"));
+            Set(_messageBox.AddComponent<Screen_GenericMessageBoxBehaviour>(), "_label", Add<UILabel>(_messageBox, "Lbl_Message"));
 
             _pause = Screen("SCR_Pause", "Btn_MainMenu", "Btn_Retry", "Btn_Options", "Btn_Help", "Btn_Continue");
             var pause = _pause.AddComponent<Screen_Pause>();
-            Set(pause, "_helpAnchor", Widget<UIAnchor>(_pause, "Anchor"));
+            Set(pause, "_helpAnchor", Add<UIAnchor>(_pause, "Anchor"));
             Set(pause, "_continueButton", Find(_pause, "Btn_Continue").GetComponent<UIButton>());
             Set(pause, "_retryButton", Find(_pause, "Btn_Retry").GetComponent<UIButton>());
             Set(pause, "_exitButton", Find(_pause, "Btn_MainMenu").GetComponent<UIButton>());
 
             _quitGame = Screen("SCR_ExitGameConfirmation", "Btn_Button", "Btn_Back");
-            Set(_quitGame.AddComponent<Screen_ExitGameConfirmationBheaviour>(), "_popupText", Widget<UILabel>(_quitGame, "Lbl_Text"));
+            Set(_quitGame.AddComponent<Screen_ExitGameConfirmationBheaviour>(), "_popupText", Add<UILabel>(_quitGame, "Lbl_Text"));
             _exitLP = Screen("SCR_ExitLPConfirmation", "Btn_Button", "Btn_Back");
-            Set(_exitLP.AddComponent<Screen_ExitLPConfirmation>(), "_popupText", Widget<UILabel>(_exitLP, "Lbl_Text"));
+            Set(_exitLP.AddComponent<Screen_ExitLPConfirmation>(), "_popupText", Add<UILabel>(_exitLP, "Lbl_Text"));
             _quitApp = Screen("SCR_ExitAppConfirmation", "Btn_Button", "Btn_Back");
             _quitApp.AddComponent<Screen_ExitAppConfirmationBheaviour>();
             _version = Screen("SCR_VersionMessageBox", "Btn_Button", "Btn_Back");

@@ -1,29 +1,13 @@
-using System.Reflection;
 using Framework.Audio;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Scene;
 
 namespace Game.Tests
 {
     // The head-tracked team choice: the head rig's camera gazes through the input manager, the screen answers the side touches
     public class LanderexTests
     {
-        static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.parent = parent.transform;
-            return go;
-        }
-
-        // A serialized field, as the scene sets it
-        static void Set(object target, string field, object value)
-        {
-            FieldInfo info = null;
-            for (System.Type t = target.GetType(); info == null; t = t.BaseType)
-                info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
-            info.SetValue(target, value);
-        }
-
         static void Touch(float x)
         {
             foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })

@@ -1,25 +1,12 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Scene;
 
 namespace Game.Tests
 {
     // The menus' helpers: the team scroll, the intro, the splash and the scrolling banners
     public class MenuHelpersTests
     {
-        static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.parent = parent.transform;
-            return go;
-        }
-
-        // The inspector's part: a serialized field
-        static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-        }
-
         [Fact]
         public void LettingGoOfTheTeamScrollTellsTheTeamNowInTheCentre()
         {

@@ -11,6 +11,7 @@ using Framework.Stats;
 using RalreVio;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Scene;
 
 namespace Game.Tests
 {
@@ -18,13 +19,6 @@ namespace Game.Tests
     public class MenuScreensTests
     {
         GameObject _root;
-
-        static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.parent = parent.transform;
-            return go;
-        }
 
         static void Button(GameObject parent, string name)
         {
