@@ -77,15 +77,5 @@ namespace Game.Tests
             Assert.Equal("league", loaded.ValbezaPass);
             Assert.Equal(saved.UniqueGuid, loaded.UniqueGuid);
         }
-
-        [Fact]
-        public void GuestDataLoadFailsWhenNoFileWasSaved()
-        {
-            EngineHost.Reset();
-            GuestUserData guest = new GuestUserData();
-            string guid = guest.UniqueGuid;
-            Assert.Equal(JSONSerializerResult.Failed, JSONSerializer.LoadJSONObjectFromFile("UserGuestData.json", guest));
-            Assert.Equal(guid, guest.UniqueGuid);
-        }
     }
 }

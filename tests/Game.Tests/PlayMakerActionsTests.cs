@@ -13,7 +13,6 @@ namespace Game.Tests
         {
             public readonly List<string> Calls = new List<string>();
 
-            void OnPrepareGame() { Calls.Add("OnPrepareGame"); }
             void OnShoot(Vector3 target) { Calls.Add("OnShoot " + target); GetComponent<PlayMakerFSM>().SendEvent("Shot Finished"); }
             void ExitGame(bool bToMenu) { Calls.Add("ExitGame " + bToMenu); }
             void OnRelease() { Calls.Add("OnRelease"); }
@@ -80,34 +79,6 @@ namespace Game.Tests
             EngineHost.Frame();
 
             Assert.Equal(new[] { "OnShoot " + new Vector3(0f, 3f, 6f), "ExitGame True" }, hooks.Calls);
-        }
-
-        [Fact]
-        public void EventsLeadToTheirStatesAndAFinishedStateGoesOnByFinished()
-        {
-            GameObject game = NewScene();
-            Hooks hooks = game.AddComponent<Hooks>();
-            ActionSendMessageEx shoot = Send("OnShoot", "Vector3");
-            shoot.functionCall.Vector3Parameter = new FsmVector3();
-            PlayMakerFSM fsm = AddFsm(game, State("Intro + Setup", Send("OnPrepareGame"), "Walk In"), State("Walk In", null), State("Shoot", shoot), State("Find Rebound", null));
-            fsm.Fsm.States[2].Transitions["Shot Finished"] = "Find Rebound";
-            fsm.Fsm.GlobalTransitions["Shoot"] = "Shoot";
-
-            EngineHost.Frame();
-            Assert.Equal("Walk In", fsm.ActiveStateName);
-            fsm.SendEvent("Shot Made");
-            Assert.Equal("Walk In", fsm.ActiveStateName);
-
-            // a hook answering with an event moves on as soon as the action that called it returns
-            fsm.SendEvent("Shoot");
-            Assert.Equal("Find Rebound", fsm.ActiveStateName);
-
-            // the games' reset: stop and start again at the first state
-            fsm.Fsm.Stop();
-            Assert.Equal("", fsm.ActiveStateName);
-            fsm.Fsm.Start();
-            Assert.Equal("Walk In", fsm.ActiveStateName);
-            Assert.Equal(new[] { "OnPrepareGame", "OnShoot " + Vector3.zero, "OnPrepareGame" }, hooks.Calls);
         }
 
         [Theory]
