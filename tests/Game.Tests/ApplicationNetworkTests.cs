@@ -4,7 +4,6 @@ using System.Reflection;
 using com.shephertz.app42.paas.sdk.csharp;
 using Framework.Audio;
 using Framework.PlatformNetwork;
-using Framework.PlatformNetwork.App42;
 using Framework.Stats;
 using Prime31;
 using RalreVio;
@@ -57,15 +56,7 @@ namespace Game.Tests
             foreach (FieldInfo field in typeof(TwitterManager).GetFields())
                 field.SetValue(null, null);
             GameObject go = new GameObject("Network");
-            App42Provider provider = go.AddComponent<App42Provider>();
-            Set(provider, "_apiKey", "api-key");
-            Set(provider, "_secretKey", "secret-key");
-            Set(provider, "_adminKey", "admin-key");
-            Set(go.AddComponent<PlatformNetworkManager>(), "_provider", provider);
-            ClientMessageScheduler scheduler = go.AddComponent<ClientMessageScheduler>();
-            Set(scheduler, "_msgIntervalSeconds", 0.1f);
-            Set(scheduler, "_msgRetrySeconds", 5f);
-            Set(scheduler, "_msgTimeoutSeconds", 10f);
+            Network(go, 5f);
             Set(go.AddComponent<AppStatsManager>(), "_providers", new IAppStatsProvider[0]);
             go.AddComponent<FacebookValbeza>();
             go.AddComponent<Twitter>();

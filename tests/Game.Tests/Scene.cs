@@ -3,6 +3,7 @@ using System.Reflection;
 using Framework.Audio;
 using Framework.GUI;
 using Framework.PlatformNetwork;
+using Framework.PlatformNetwork.App42;
 using Framework.Stats;
 using Framework.Utils;
 using RalreVio;
@@ -112,6 +113,20 @@ namespace Game.Tests
             Set(managers.AddComponent<AppStatsManager>(), "_providers", new IAppStatsProvider[0]);
             managers.AddComponent<ApplicationNetwork>().enabled = false;
             return managers;
+        }
+
+        // The network's parts under the game's own: the App42 cloud's provider and the messages' scheduler
+        public static void Network(GameObject go, float retrySeconds)
+        {
+            App42Provider provider = go.AddComponent<App42Provider>();
+            Set(provider, "_apiKey", "api-key");
+            Set(provider, "_secretKey", "secret-key");
+            Set(provider, "_adminKey", "admin-key");
+            Set(go.AddComponent<PlatformNetworkManager>(), "_provider", provider);
+            ClientMessageScheduler scheduler = go.AddComponent<ClientMessageScheduler>();
+            Set(scheduler, "_msgIntervalSeconds", 0.1f);
+            Set(scheduler, "_msgRetrySeconds", retrySeconds);
+            Set(scheduler, "_msgTimeoutSeconds", 10f);
         }
     }
 }
