@@ -11,8 +11,6 @@ namespace Game.Tests
     // sending the game the messages its states send.
     public class Game21Tests
     {
-        const string Near = "Near Camera";
-
         GameObject _root, _game, _hud, _results;
         BasketballGame21 _game21;
         PlayMakerFSM _fsm;
@@ -46,7 +44,7 @@ namespace Game.Tests
                 Add<BoxCollider>(_results, button);
             Fill(_results.AddComponent<Screen_21ResultsBehaviour>());
 
-            // the court: the basket at 3.05 m facing the court (+z), the free throw line 4.6 m out, the three-point zone a 6.75 m disc
+            // the court, with the half court and the free throw line 4.6 m out
             _game = Child(_root, "SCR_21Game");
             _game.SetActive(false);
             _fsm = _game.AddComponent<PlayMakerFSM>();
@@ -62,36 +60,13 @@ namespace Game.Tests
             _game.AddComponent<Screen_21GameBehaviour>();
             _game21 = _game.AddComponent<BasketballGame21>();
 
-            var rim = Add<RimBehaviour>(_game, "Rim");
-            rim.transform.position = new Vector3(0f, 3.05f, 0f);
-            var ball = Add<BallBehaviour>(_game, "Ball");
-            ball.gameObject.AddComponent<Rigidbody>();
-            ball.gameObject.AddComponent<SphereCollider>().material = new PhysicMaterial { bounciness = 0.6f };
-            ball.gameObject.AddComponent<MeshRenderer>();
-            ball.transform.localScale = Vector3.one * 0.24f;
-            _game21.Rim = rim;
-            _game21.Ball = ball;
-            _game21.InputShootControl = Add<BoxCollider>(_game, "Input").gameObject.AddComponent<InputShootController>();
+            Court<Camera21Behaviour>(_game21);
             _game21.HalfCourtCollider = Add<BoxCollider>(_game, "HalfCourt");
             _game21.HalfCourtCollider.size = new Vector3(15f, 10f, 14f);
             _game21.HalfCourtCollider.center = new Vector3(0f, 5f, 6f);
-            _game21.CollidersThreePoint = Child(_game, "ThreePoint");
-            _game21.CollidersThreePoint.AddComponent<SphereCollider>().radius = 6.75f;
-            Child(_game, "FX_BasketFire");
-            Child(_game, "FX_BasketFireBlue");
             _game21.FreethrowLine = Child(_game, "Freethrow").transform;
             _game21.FreethrowLine.position = new Vector3(0f, 0f, 4.6f);
-            _game21.MainCamera = Add<Camera>(_game, "Main Camera");
-            var near = _game21.MainCamera.gameObject.AddComponent<Camera21Behaviour>();
-            near.CameraBehaviourName = Near;
-            near.GameObjectLogic = _game21;
-            _game21.NearCameraBehaviourName = Near;
-            _game21.CameraBehaviourNames = new[] { Near };
             _game21.HudBehaviour = hud;
-            _game21.PlayerDummyBallHelperName = "Dummy Ball";
-            _game21.Player3PointFootHelperName = "Foot";
-            _game21.AnimShootStateName = "Base Layer.Shoot";
-            _game21.PrepareArmsAnimLength = 0.3f;
             _game21.InitialShotEasyness = 1f;
             _game21.EasynessShotDecrease = 0.05f;
             _game21.LowestEasyness = 0.5f;
@@ -154,11 +129,7 @@ namespace Game.Tests
             GameObject input = _game21.InputShootControl.gameObject;
 
             // press, flick up a third of the screen (half the strength: straight at the rim), then stop: the shot goes off
-            UICamera.lastTouchPosition = new Vector2(640f, 100f);
-            input.SendMessage("OnPress", true);
-            UICamera.lastTouchPosition = new Vector2(640f, 340f);
-            input.SendMessage("OnDrag", new Vector2(0f, 240f));
-            input.SendMessage("OnDrag", new Vector2(0f, 0f));
+            Flick(input);
             Assert.False(Human.GetController<BasketballPlayerControllerShoot>().CanShoot());
 
             BallBehaviour.ShotResult planned = Release();

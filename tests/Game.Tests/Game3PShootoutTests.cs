@@ -37,17 +37,6 @@ namespace Game.Tests
             return items;
         }
 
-        static GameObject Ball(GameObject parent, string name)
-        {
-            GameObject ball = Child(parent, name);
-            ball.AddComponent<BallBehaviour>();
-            ball.AddComponent<Rigidbody>();
-            ball.AddComponent<SphereCollider>().material = new PhysicMaterial { bounciness = 0.6f };
-            ball.AddComponent<MeshRenderer>();
-            ball.transform.localScale = Vector3.one * 0.24f;
-            return ball;
-        }
-
         BasketballGame3PShootout Start3P(bool bLanderex = false)
         {
             NewPlayer(GameManager.eGameType._3PShoot);

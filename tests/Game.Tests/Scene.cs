@@ -115,6 +115,57 @@ namespace Game.Tests
             return managers;
         }
 
+        public static GameObject Ball(GameObject parent, string name)
+        {
+            GameObject ball = Child(parent, name);
+            ball.AddComponent<BallBehaviour>();
+            ball.AddComponent<Rigidbody>();
+            ball.AddComponent<SphereCollider>().material = new PhysicMaterial { bounciness = 0.6f };
+            ball.AddComponent<MeshRenderer>();
+            ball.transform.localScale = Vector3.one * 0.24f;
+            return ball;
+        }
+
+        // The court under a game's screen: the basket at 3.05 m facing the court (+z), the ball, the shots' touch area, the
+        // three-point zone a 6.75 m disc, the basket's fire, the camera following the game up close; and where the game
+        // finds the parts of a player's model
+        public static T Court<T>(MonoBehaviour game) where T : CameraBehaviour
+        {
+            GameObject go = game.gameObject;
+            RimBehaviour rim = Add<RimBehaviour>(go, "Rim");
+            rim.transform.position = new Vector3(0f, 3.05f, 0f);
+            Set(game, "Rim", rim);
+            Set(game, "Ball", Ball(go, "Ball").GetComponent<BallBehaviour>());
+            Set(game, "InputShootControl", Add<BoxCollider>(go, "Input").gameObject.AddComponent<InputShootController>());
+            GameObject threePoint = Child(go, "ThreePoint");
+            threePoint.AddComponent<SphereCollider>().radius = 6.75f;
+            Set(game, "CollidersThreePoint", threePoint);
+            Child(go, "FX_BasketFire");
+            Child(go, "FX_BasketFireBlue");
+            Camera camera = Add<Camera>(go, "Main Camera");
+            Set(game, "MainCamera", camera);
+            T near = camera.gameObject.AddComponent<T>();
+            near.CameraBehaviourName = "Near Camera";
+            Set(near, "GameObjectLogic", game);
+            Set(game, "NearCameraBehaviourName", near.CameraBehaviourName);
+            Set(game, "CameraBehaviourNames", new[] { near.CameraBehaviourName });
+            Set(game, "PlayerDummyBallHelperName", "Dummy Ball");
+            Set(game, "Player3PointFootHelperName", "Foot");
+            Set(game, "AnimShootStateName", "Base Layer.Shoot");
+            Set(game, "PrepareArmsAnimLength", 0.3f);
+            return near;
+        }
+
+        // A flick up a third of the screen on a shot's touch area (half the strength: straight at the rim), then a stop
+        public static void Flick(GameObject input)
+        {
+            UICamera.lastTouchPosition = new Vector2(640f, 100f);
+            input.SendMessage("OnPress", true);
+            UICamera.lastTouchPosition = new Vector2(640f, 340f);
+            input.SendMessage("OnDrag", new Vector2(0f, 240f));
+            input.SendMessage("OnDrag", new Vector2(0f, 0f));
+        }
+
         // The network's parts under the game's own: the App42 cloud's provider and the messages' scheduler
         public static void Network(GameObject go, float retrySeconds)
         {
