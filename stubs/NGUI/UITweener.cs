@@ -1,18 +1,10 @@
 // Stand-in for NGUI's UITweener: the base of the tweens. After its delay, an enabled tween moves its factor from 0 to 1
-// (or back, played in reverse) over its duration on the engine's frames, in real time, and applies it to its value:
-// once (then it disables itself), in a loop, or in ping-pong.
+// (or back, played in reverse) over its duration on the engine's frames, in real time, applies it to its value and,
+// at the end, disables itself.
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Style
-	{
-		Once,
-		Loop,
-		PingPong,
-	}
-
-	public Style style = Style.Once;
 	public float delay = 0f;
 	public float duration = 1f;
 
@@ -32,27 +24,9 @@ public abstract class UITweener : MonoBehaviour
 			return;
 
 		float step = duration > 0f ? RealTime.deltaTime / duration : 1f;
-		_factor += _forward ? step : -step;
-
-		if (style == Style.Loop)
-		{
-			_factor -= Mathf.Floor(_factor);
-		}
-		else if (style == Style.PingPong && (_factor > 1f || _factor < 0f))
-		{
-			_factor = _factor > 1f ? 2f - _factor : -_factor;
-			_forward = !_forward;
-		}
-
-		if (style == Style.Once && (_forward ? _factor >= 1f : _factor <= 0f))
-		{
-			Sample(Mathf.Clamp01(_factor));
+		Sample(_factor + (_forward ? step : -step));
+		if (_forward ? _factor >= 1f : _factor <= 0f)
 			enabled = false;
-		}
-		else
-		{
-			Sample(_factor);
-		}
 	}
 
 	public void PlayForward()
@@ -87,7 +61,6 @@ public abstract class UITweener : MonoBehaviour
 		tween._started = false;
 		tween._factor = 0f;
 		tween._forward = true;
-		tween.style = Style.Once;
 		tween.duration = duration;
 		tween.enabled = true;
 		return tween;
