@@ -1,5 +1,5 @@
-// Stand-in for NGUI's UIGrid: places its active children in cells of cellWidth x cellHeight, maxPerLine to a line
-// (0: one line), in hierarchy order or sorted by name; at start, on Reposition(), and on the frame after repositionNow is set.
+// Stand-in for NGUI's UIGrid: places its active children on one line of cells of cellWidth x cellHeight, in hierarchy
+// order or sorted by name; at start, on Reposition(), and on the frame after repositionNow is set.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -21,7 +21,6 @@ public class UIGrid : MonoBehaviour
 	public Sorting sorting = Sorting.None;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
-	public int maxPerLine = 0;
 	public bool repositionNow = false;
 
 	void Start()
@@ -51,12 +50,10 @@ public class UIGrid : MonoBehaviour
 
 		for (int i = 0; i < children.Count; ++i)
 		{
-			int line = maxPerLine > 0 ? i / maxPerLine : 0;
-			int cell = maxPerLine > 0 ? i % maxPerLine : i;
 			float z = children[i].localPosition.z;
 			children[i].localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(cellWidth * cell, -cellHeight * line, z)
-				: new Vector3(cellWidth * line, -cellHeight * cell, z);
+				? new Vector3(cellWidth * i, 0f, z)
+				: new Vector3(0f, -cellHeight * i, z);
 		}
 	}
 }
