@@ -1,6 +1,7 @@
-// Stand-in for NGUI's UICenterOnChild: on a grid inside a UIScrollView, moves the scroll view so that a child stands at the
-// centre of its clip region: the child asked for (CenterOn), or the active child nearest the centre (Recenter, on enable and
-// when a drag is let go). onFinished is called on the next frame, when NGUI's spring would have arrived.
+// Stand-in for NGUI's UICenterOnChild: on a grid inside a UIScrollView, moves the scroll view sideways so that a child
+// stands at the centre of its clip region: the child asked for (CenterOn), or the active child nearest the centre
+// (Recenter, on enable and when a drag is let go). onFinished is called on the next frame, when NGUI's spring would have
+// arrived.
 using UnityEngine;
 
 public class UICenterOnChild : MonoBehaviour
@@ -65,13 +66,7 @@ public class UICenterOnChild : MonoBehaviour
 		_centeredObject = target != null ? target.gameObject : null;
 		if (target != null && _scrollView != null)
 		{
-			Vector3 offset = Centre() - Position(target);
-			if (_scrollView.movement == UIScrollView.Movement.Horizontal)
-				offset.y = 0f;
-			else if (_scrollView.movement == UIScrollView.Movement.Vertical)
-				offset.x = 0f;
-			offset.z = 0f;
-			_scrollView.MoveRelative(offset);
+			_scrollView.MoveRelative(new Vector3(Centre().x - Position(target).x, 0f, 0f));
 		}
 		_finishPending = true;
 	}

@@ -1,19 +1,12 @@
 // Stand-in for NGUI's UIScrollView: moves its content (its children) inside the clip region of the UIPanel on the same object.
-// Drags arrive as the messages OnPress(bool) and OnDrag(Vector2); onDragFinished is called when a drag is let go.
+// Drags arrive as the messages OnPress(bool) and OnDrag(Vector2) and move it sideways; onDragFinished is called when a drag
+// is let go.
 using UnityEngine;
 
 public class UIScrollView : MonoBehaviour
 {
-	public enum Movement
-	{
-		Horizontal,
-		Vertical,
-		Unrestricted,
-	}
-
 	public delegate void OnDragNotification();
 
-	public Movement movement = Movement.Horizontal;
 	public OnDragNotification onDragFinished;
 
 	private bool _hasStartPosition;
@@ -100,10 +93,7 @@ public class UIScrollView : MonoBehaviour
 	void OnDrag(Vector2 delta)
 	{
 		_dragged = true;
-		MoveRelative(new Vector3(
-			movement == Movement.Vertical ? 0f : delta.x,
-			movement == Movement.Horizontal ? 0f : delta.y,
-			0f));
+		MoveRelative(new Vector3(delta.x, 0f, 0f));
 	}
 
 	// The centre of the clip region in the content's space: the region stays where it was while the content moves.
