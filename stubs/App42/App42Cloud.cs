@@ -76,13 +76,11 @@ namespace com.shephertz.app42.paas.sdk.csharp
             return Guid.NewGuid().ToString("N");
         }
 
-        internal static Game CreateGame(string name, string description)
+        internal static Game CreateGame(string name)
         {
             if (Games.ContainsKey(name))
                 return null;
             Game game = new Game();
-            game._name = name;
-            game._description = description;
             Games.Add(name, game);
             return game;
         }

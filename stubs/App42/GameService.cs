@@ -29,20 +29,14 @@ namespace com.shephertz.app42.paas.sdk.csharp.game
             public double GetValue() { return _value; }
         }
 
-        internal string _name;
-        internal string _description;
         internal List<Score> _scores = new List<Score>();
-
-        public string GetName() { return _name; }
-        public string GetDescription() { return _description; }
-        public IList<Score> GetScoreList() { return _scores; }
     }
 
     public class GameService : App42Service
     {
         public void CreateGame(string name, string description, App42CallBack callBack)
         {
-            Game game = App42Cloud.CreateGame(name, description);
+            Game game = App42Cloud.CreateGame(name);
             if (game != null)
                 App42Cloud.Answer(callBack, game);
             else
@@ -76,8 +70,6 @@ namespace com.shephertz.app42.paas.sdk.csharp.game
             for (int i = 0; i < best.Count; ++i)
                 best[i]._rank = (i + 1).ToString();
             Game answer = new Game();
-            answer._name = game._name;
-            answer._description = game._description;
             answer._scores = filter != null ? filter(best) : best;
             App42Cloud.Answer(callBack, answer);
         }
