@@ -1,4 +1,5 @@
 // Stands in for the ShepHertz App42 C# SDK (the services the game's App42 provider builds), over App42Cloud.
+// The cloud here asks for no keys: the API, secret and admin keys the game gives are not kept.
 using System;
 
 namespace com.shephertz.app42.paas.sdk.csharp
@@ -20,12 +21,10 @@ namespace com.shephertz.app42.paas.sdk.csharp
 
     public abstract class App42Service
     {
-        protected string _adminKey;
-        protected string _sessionId;
+        private string _sessionId;
 
         public void SetAdminKey(string adminKey)
         {
-            _adminKey = adminKey;
         }
 
         public void SetSessionId(string sessionId)
@@ -41,13 +40,8 @@ namespace com.shephertz.app42.paas.sdk.csharp
 
     public class ServiceAPI
     {
-        private string _apiKey;
-        private string _secretKey;
-
         public ServiceAPI(string apiKey, string secretKey)
         {
-            _apiKey = apiKey;
-            _secretKey = secretKey;
         }
 
         public user.UserService BuildUserService() { return new user.UserService(); }
