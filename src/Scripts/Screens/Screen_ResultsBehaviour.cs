@@ -85,7 +85,7 @@ public class Screen_ResultsBehaviour : ScreenBehaviour
         {
             BasketballGame game = BasketballGame.GetCurrentGame();
 
-            if (game != null && game.GetType() == typeof(BasketballGame3PShootout))
+            if (game.GetType() == typeof(BasketballGame3PShootout))
             {
                 stats = (game as BasketballGame3PShootout).GetFinalResultStats(1, true, false);
                 bNewGame = _Played_Games != game.GetSessionGamesPlayed();

@@ -111,7 +111,7 @@ public class Screen_SelectDunk : ScreenBehaviour
 
 		BasketballGameDunkContest game = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.GameDunkContest).GetComponent<Screen_DunkContestGameBehaviour>().GameDunkContest;
 		Challenge challenge = PersistenceManager.Instance.CurrentChallenge;
-		if (PersistenceManager.Instance.Multiplayer && challenge != null)
+		if (PersistenceManager.Instance.Multiplayer)
 		{
 			JSONClass opponentResult = SingletonComponent<ApplicationNetwork>.Instance.itsMe(challenge.Challenger) ? challenge.ChallengedResult : challenge.ChallengerResult;
 			if (opponentResult == null)

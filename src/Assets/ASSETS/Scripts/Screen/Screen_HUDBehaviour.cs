@@ -66,7 +66,7 @@ public class Screen_HUDBehaviour : ScreenBehaviour
 	{
 		for(int i = 0; i < carts.Length; i++)
 		{
-			for(int j = 0; j < carts[i].Length && i * carts[i].Length + j < _ballUISprites.Length; j++)
+			for(int j = 0; j < carts[i].Length; j++)
 			{
 				ScreenUtils.SetTextureSpriteByName(_ballUISprites[i * carts[i].Length + j], ScreenUtils.GetTextureName.ByShotResult(carts[i][j]));
 			}
