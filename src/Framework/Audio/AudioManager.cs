@@ -14,9 +14,7 @@ namespace Framework.Audio
 		private class Sound
 		{
 			public string ClipName;
-			public Object Clip;
 			public bool Loop;
-			public GameObject Source;
 		}
 
 		private class SoundChannel
@@ -77,9 +75,7 @@ namespace Framework.Audio
 
 			Sound sound = new Sound();
 			sound.ClipName = clipName;
-			sound.Clip = Resources.Load(clipName);
 			sound.Loop = bLoop;
-			sound.Source = source;
 
 			channel.Sounds.Clear();
 			channel.Sounds.Add(sound);
