@@ -1,12 +1,8 @@
-using System;
-using System.Reflection;
-using Framework.Audio;
-using Framework.PlatformNetwork;
-using Framework.Stats;
 using HutongGames.PlayMaker;
 using RalreVio;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Scene;
 
 namespace Game.Tests
 {
@@ -15,86 +11,14 @@ namespace Game.Tests
     // sending the game the messages its states send.
     public class Game21Tests
     {
-        const string Near = "Near Camera";
-
         GameObject _root, _game, _hud, _results;
         BasketballGame21 _game21;
         PlayMakerFSM _fsm;
 
-        static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            if (parent != null) go.transform.parent = parent.transform;
-            return go;
-        }
-
-        static T Add<T>(GameObject parent, string name) where T : Component
-        {
-            return Child(parent, name).AddComponent<T>();
-        }
-
-        // The inspector's part: every object field of a behaviour left empty gets its own object with that component
-        static void Fill(MonoBehaviour behaviour)
-        {
-            for (Type t = behaviour.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.GetValue(behaviour) != null || !f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
-                    if (f.FieldType == typeof(GameObject)) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name));
-                    else if (f.FieldType == typeof(Transform)) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name).transform);
-                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) f.SetValue(behaviour, Child(behaviour.gameObject, f.Name).AddComponent(f.FieldType));
-                    else if (f.FieldType.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType.GetElementType())) f.SetValue(behaviour, Array.CreateInstance(f.FieldType.GetElementType(), 0));
-                    else if (f.FieldType == typeof(string)) f.SetValue(behaviour, f.Name);
-                }
-        }
-
-        static void Set(object target, string field, object value)
-        {
-            FieldInfo info = null;
-            for (Type t = target.GetType(); info == null; t = t.BaseType)
-                info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            info.SetValue(target, value);
-        }
-
-        static T Get<T>(object target, string field)
-        {
-            FieldInfo info = null;
-            for (Type t = target.GetType(); info == null; t = t.BaseType)
-                info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            return (T)info.GetValue(target);
-        }
-
-        // The players' prefab is art: the placeholder gets what the game looks up on a player
-        static void PlayerPrefab(string name)
-        {
-            var prefab = (GameObject)Resources.Load("Prefabs/" + name);
-            if (prefab.GetComponent<Animator>() != null) return;
-            prefab.AddComponent<Animator>();
-            prefab.AddComponent<BoxCollider>();
-            Child(prefab, "Body").AddComponent<SkinnedMeshRenderer>().materials = new Material[2];
-            var hand = Child(prefab, "Dummy Ball");
-            hand.transform.localPosition = new Vector3(0f, 2.2f, 0.3f);
-            hand.AddComponent<MeshRenderer>();
-            Child(prefab, "Foot");
-        }
-
         BasketballGame21 Start21()
         {
-            EngineHost.Reset();
-            PersistenceManager pm = PersistenceManager.Instance;
-            PersistenceManager.Reset();
-            pm = PersistenceManager.Instance;
-            pm.TutorialEnabled[(int)GameManager.eGameType._21] = false;
-            pm.Team = TeamsData.Instance.Teams[0].TeamName;
-            pm.PlayerDesc = TeamsData.Instance.Teams[0].Players[0];
-            foreach (Team team in TeamsData.Instance.Teams)
-                foreach (BasketballPlayerDesc desc in team.Players) PlayerPrefab(desc.PrefabName);
-
-            var managers = new GameObject("Managers");
-            managers.AddComponent<AudioManager>();
-            managers.AddComponent(typeof(GameScreenManager).Assembly.GetType("CameraManager"));
-            Set(managers.AddComponent<AppStatsManager>(), "_providers", new IAppStatsProvider[0]);
-            managers.AddComponent<ApplicationNetwork>().enabled = false;
+            NewPlayer(GameManager.eGameType._21);
+            Managers();
             _root = new GameObject("Root");
 
             _hud = Child(_root, "SCR_21HUD");
@@ -120,7 +44,7 @@ namespace Game.Tests
                 Add<BoxCollider>(_results, button);
             Fill(_results.AddComponent<Screen_21ResultsBehaviour>());
 
-            // the court: the basket at 3.05 m facing the court (+z), the free throw line 4.6 m out, the three-point zone a 6.75 m disc
+            // the court, with the half court and the free throw line 4.6 m out
             _game = Child(_root, "SCR_21Game");
             _game.SetActive(false);
             _fsm = _game.AddComponent<PlayMakerFSM>();
@@ -136,36 +60,13 @@ namespace Game.Tests
             _game.AddComponent<Screen_21GameBehaviour>();
             _game21 = _game.AddComponent<BasketballGame21>();
 
-            var rim = Add<RimBehaviour>(_game, "Rim");
-            rim.transform.position = new Vector3(0f, 3.05f, 0f);
-            var ball = Add<BallBehaviour>(_game, "Ball");
-            ball.gameObject.AddComponent<Rigidbody>();
-            ball.gameObject.AddComponent<SphereCollider>().material = new PhysicMaterial { bounciness = 0.6f };
-            ball.gameObject.AddComponent<MeshRenderer>();
-            ball.transform.localScale = Vector3.one * 0.24f;
-            _game21.Rim = rim;
-            _game21.Ball = ball;
-            _game21.InputShootControl = Add<BoxCollider>(_game, "Input").gameObject.AddComponent<InputShootController>();
+            Court<Camera21Behaviour>(_game21);
             _game21.HalfCourtCollider = Add<BoxCollider>(_game, "HalfCourt");
             _game21.HalfCourtCollider.size = new Vector3(15f, 10f, 14f);
             _game21.HalfCourtCollider.center = new Vector3(0f, 5f, 6f);
-            _game21.CollidersThreePoint = Child(_game, "ThreePoint");
-            _game21.CollidersThreePoint.AddComponent<SphereCollider>().radius = 6.75f;
-            Child(_game, "FX_BasketFire");
-            Child(_game, "FX_BasketFireBlue");
             _game21.FreethrowLine = Child(_game, "Freethrow").transform;
             _game21.FreethrowLine.position = new Vector3(0f, 0f, 4.6f);
-            _game21.MainCamera = Add<Camera>(_game, "Main Camera");
-            var near = _game21.MainCamera.gameObject.AddComponent<Camera21Behaviour>();
-            near.CameraBehaviourName = Near;
-            near.GameObjectLogic = _game21;
-            _game21.NearCameraBehaviourName = Near;
-            _game21.CameraBehaviourNames = new[] { Near };
             _game21.HudBehaviour = hud;
-            _game21.PlayerDummyBallHelperName = "Dummy Ball";
-            _game21.Player3PointFootHelperName = "Foot";
-            _game21.AnimShootStateName = "Base Layer.Shoot";
-            _game21.PrepareArmsAnimLength = 0.3f;
             _game21.InitialShotEasyness = 1f;
             _game21.EasynessShotDecrease = 0.05f;
             _game21.LowestEasyness = 0.5f;
@@ -228,11 +129,7 @@ namespace Game.Tests
             GameObject input = _game21.InputShootControl.gameObject;
 
             // press, flick up a third of the screen (half the strength: straight at the rim), then stop: the shot goes off
-            UICamera.lastTouchPosition = new Vector2(640f, 100f);
-            input.SendMessage("OnPress", true);
-            UICamera.lastTouchPosition = new Vector2(640f, 340f);
-            input.SendMessage("OnDrag", new Vector2(0f, 240f));
-            input.SendMessage("OnDrag", new Vector2(0f, 0f));
+            Flick(input);
             Assert.False(Human.GetController<BasketballPlayerControllerShoot>().CanShoot());
 
             BallBehaviour.ShotResult planned = Release();

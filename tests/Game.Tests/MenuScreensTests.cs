@@ -6,34 +6,18 @@ using Framework.Audio;
 using Framework.GUI;
 using Framework.GUI.ScreenActions;
 using Framework.PlatformNetwork;
-using Framework.PlatformNetwork.App42;
 using Framework.Stats;
 using RalreVio;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Scene;
 
 namespace Game.Tests
 {
     // The menus, run through the screen system on the game's server stand-in, as the player reaches them from the main menu
     public class MenuScreensTests
     {
-        // A screen of another area, only shown and hidden here
-        class OtherScreen : ScreenBehaviour
-        {
-            public override void SetupScreen()
-            {
-                gameObject.SetActive(true);
-            }
-        }
-
         GameObject _root;
-
-        static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.parent = parent.transform;
-            return go;
-        }
 
         static void Button(GameObject parent, string name)
         {
@@ -167,15 +151,7 @@ namespace Game.Tests
             GA.API.Design.Events.Clear();
             var network = new GameObject("Network");
             network.SetActive(false);
-            var provider = network.AddComponent<App42Provider>();
-            Set(provider, "_apiKey", "api");
-            Set(provider, "_secretKey", "secret");
-            Set(provider, "_adminKey", "admin");
-            Set(network.AddComponent<PlatformNetworkManager>(), "_provider", provider);
-            var scheduler = network.AddComponent<ClientMessageScheduler>();
-            Set(scheduler, "_msgIntervalSeconds", 0.1f);
-            Set(scheduler, "_msgRetrySeconds", 2f);
-            Set(scheduler, "_msgTimeoutSeconds", 10f);
+            Network(network, 2f);
             network.AddComponent<ApplicationNetwork>();
             network.AddComponent<FacebookValbeza>();
             network.AddComponent<RalreVio.Twitter>();
@@ -242,7 +218,7 @@ namespace Game.Tests
         void GameScreens()
         {
             foreach (string name in new[] { "SCR_3PHUD", "SCR_3PGame", "SCR_21HUD", "SCR_21Game", "SCR_Multiplayer", "SCR_Rankings", "SCR_VersionMessageBox" })
-                Screen<OtherScreen>(name);
+                Screen<Scene.PlainScreen>(name);
         }
 
         Screen_MainMenu3DBehaviour MainMenu()
