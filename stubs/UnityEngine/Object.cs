@@ -59,17 +59,11 @@ namespace UnityEngine
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation); }
 
         // A copy of the whole object (its children, components and their serialized fields, references inside it pointing
-        // at the copy), placed and then woken as a new scene object; any other asset is copied as it is.
+        // at the copy), placed and then woken as a new scene object.
         static Object Clone(Object original, Vector3? position, Quaternion? rotation)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject source = original as GameObject ?? (original is Component ? ((Component)original).gameObject : null);
-            if (source == null)
-            {
-                Object asset = original is Material ? new Material((Material)original) : (Object)original.MemberwiseClone();
-                asset.name = original.name + "(Clone)";
-                return asset;
-            }
+            GameObject source = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
             GameObject copy = CopyHierarchy(source, null, map);
             foreach (KeyValuePair<Object, Object> pair in map)

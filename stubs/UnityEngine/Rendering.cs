@@ -96,19 +96,16 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        Color32[] _pixels;
-
         public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
             this.width = width;
             this.height = height;
-            _pixels = new Color32[width * height];
         }
         internal Texture2D() : this(1, 1) { }
 
-        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = color; }
-        public void SetPixels32(Color32[] colors) { _pixels = (Color32[])colors.Clone(); }
+        public void SetPixel(int x, int y, Color color) { }
+        public void SetPixels32(Color32[] colors) { }
         public void Apply() { }
 
         // The image file isn't decoded: the texture keeps its bytes and hands them back when encoded.
@@ -126,17 +123,13 @@ namespace UnityEngine
         private bool? _playing;
         public bool playOnAwake = true;
         public bool enableEmission = true;
-        public float time;
 
         public bool isPlaying { get { return (_playing ?? playOnAwake) && gameObject.activeInHierarchy; } }
 
         public void Play(bool withChildren = true) { foreach (ParticleSystem p in Family(withChildren)) p._playing = true; }
         public void Stop(bool withChildren = true) { foreach (ParticleSystem p in Family(withChildren)) p._playing = false; }
-        public void Clear(bool withChildren = true) { foreach (ParticleSystem p in Family(withChildren)) p.time = 0f; }
-        public void Simulate(float t, bool withChildren = true, bool restart = true)
-        {
-            foreach (ParticleSystem p in Family(withChildren)) { p.time = restart ? t : p.time + t; p._playing = false; }
-        }
+        public void Clear(bool withChildren = true) { }
+        public void Simulate(float t, bool withChildren = true, bool restart = true) { foreach (ParticleSystem p in Family(withChildren)) p._playing = false; }
 
         ParticleSystem[] Family(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }; }
     }
