@@ -12,7 +12,6 @@ namespace UnityEngine
         public Vector3 direction { get { return _direction; } }
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; _direction = direction.normalized; }
         public Vector3 GetPoint(float distance) { return origin + _direction * distance; }
-        public override string ToString() { return "Origin: " + origin + ", Dir: " + _direction; }
     }
 
     public struct Plane
@@ -84,8 +83,6 @@ namespace UnityEngine
             enter = tMin;
             return true;
         }
-
-        public override string ToString() { return "Center: " + center + ", Extents: " + extents; }
     }
 
     public struct RaycastHit

@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         internal byte[] _bytes = new byte[0];
         public string text { get { return System.Text.Encoding.UTF8.GetString(_bytes); } }
-        public override string ToString() { return text; }
     }
 
     public static class Resources
