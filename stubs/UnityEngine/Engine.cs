@@ -68,7 +68,7 @@ namespace UnityEngine
         public static void Quit() { EngineHost.QuitRequested = true; }
 
         public static void LoadLevel(string name) { EngineHost.LoadScene(name, false); }
-        public static AsyncOperation LoadLevelAdditiveAsync(string name) { return EngineHost.LoadSceneAsync(name, true); }
+        public static AsyncOperation LoadLevelAdditiveAsync(string name) { return EngineHost.LoadSceneAsync(name); }
     }
 
     public static class Random

@@ -19,7 +19,7 @@ namespace UnityEngine
     public static class EngineHost
     {
         class Invocation { public MonoBehaviour Owner; public string Method; public float Time; public float Rate; }
-        class Pending { public string Scene; public bool Additive; public AsyncOperation Operation; }
+        class Pending { public string Scene; public AsyncOperation Operation; }
 
         static readonly List<GameObject> _scene = new List<GameObject>();
         static readonly List<Coroutine> _coroutines = new List<Coroutine>();
@@ -77,7 +77,7 @@ namespace UnityEngine
             foreach (Pending load in _loads.ToArray())
             {
                 _loads.Remove(load);
-                LoadScene(load.Scene, load.Additive);
+                LoadScene(load.Scene, true);
                 load.Operation.isDone = true;
             }
             RunStarts();
@@ -161,10 +161,10 @@ namespace UnityEngine
             build();
         }
 
-        internal static AsyncOperation LoadSceneAsync(string name, bool additive)
+        internal static AsyncOperation LoadSceneAsync(string name)
         {
             var op = new AsyncOperation();
-            _loads.Add(new Pending { Scene = name, Additive = additive, Operation = op });
+            _loads.Add(new Pending { Scene = name, Operation = op });
             return op;
         }
 
