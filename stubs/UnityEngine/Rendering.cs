@@ -102,7 +102,6 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
-        internal Texture2D() : this(1, 1) { }
 
         public void SetPixel(int x, int y, Color color) { }
         public void SetPixels32(Color32[] colors) { }

@@ -1,5 +1,5 @@
 // Stands in for the Unity engine: assets loaded by path. Text data comes from the Resources folders copied beside the
-// program; art that isn't here (prefabs, materials, textures, sounds, animations) comes back as a blank placeholder.
+// program; art that isn't here (prefabs, materials) comes back as a blank placeholder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,7 +31,7 @@ namespace UnityEngine
             if (file != null && (systemTypeInstance == null || systemTypeInstance.IsAssignableFrom(typeof(TextAsset))))
                 found = ReadText(file);
             else if (systemTypeInstance != typeof(TextAsset))
-                found = Placeholder(path, systemTypeInstance);
+                found = Placeholder(path);
             _loaded[key] = found;
             return found;
         }
@@ -69,28 +69,12 @@ namespace UnityEngine
             return new TextAsset { name = Path.GetFileNameWithoutExtension(file), _bytes = File.ReadAllBytes(file) };
         }
 
-        // A blank asset of the asked type, or of the kind the folder names; a prefab is an empty GameObject outside the scene.
-        static Object Placeholder(string path, Type type)
+        // A blank material where the folder names materials; else a prefab, an empty GameObject outside the scene.
+        static Object Placeholder(string path)
         {
             string name = Path.GetFileName(path);
-            if (type == null) type = Guess(path.ToLowerInvariant());
-            if (type == typeof(GameObject) || type == typeof(Object)) return new GameObject(name, false);
-            if (typeof(Component).IsAssignableFrom(type)) return new GameObject(name, false).AddComponent(type);
-            var asset = (Object)Activator.CreateInstance(type, true);
-            asset.name = name;
-            return asset;
+            if (path.ToLowerInvariant().Contains("material")) return new Material { name = name };
+            return new GameObject(name, false);
         }
-
-        static Type Guess(string path)
-        {
-            foreach (KeyValuePair<string, Type> kind in Kinds) if (path.Contains(kind.Key)) return kind.Value;
-            return typeof(GameObject);
-        }
-
-        static readonly KeyValuePair<string, Type>[] Kinds =
-        {
-            new KeyValuePair<string, Type>("material", typeof(Material)),
-            new KeyValuePair<string, Type>("texture", typeof(Texture2D)),
-        };
     }
 }
