@@ -41,7 +41,6 @@ namespace UnityEngine
             foreach (GameObject go in EngineHost.SceneObjects())
             {
                 if (!go.activeInHierarchy) continue;
-                if (type.IsInstanceOfType(go)) found.Add(go);
                 foreach (Component c in go._components) if (type.IsInstanceOfType(c)) found.Add(c);
             }
             Array typed = Array.CreateInstance(type, found.Count);

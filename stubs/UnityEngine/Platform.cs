@@ -21,7 +21,6 @@ namespace UnityEngine
 
         static Task<byte[]> Fetch(string url)
         {
-            if (url.StartsWith("file://")) return Task.Run(() => File.ReadAllBytes(new Uri(url).LocalPath));
             if (!EngineHost.NetworkAvailable) return Task.FromException<byte[]>(new IOException("Could not resolve host: network unreachable"));
             byte[] page = WebSites.Get(url);
             if (page != null) return Task.FromResult(page);
