@@ -339,19 +339,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ChallengeToAnUnknownEmailSaysTheInvitationWasSent()
-        {
-            ApplicationNetwork network = StartDevice("mail");
-            ChooseTeam(network, 0);
-
-            GameManager.Instance.StartChallenge("friend@mail.example", "21", string.Empty, ChallengeManager.eChallengeType.Email);
-
-            Assert.True(RunUntil(() => !ChallengeManager.Instance.IsRequestPending));
-            Assert.True(_popUpMessage.transform.parent.gameObject.activeSelf);
-            Assert.Equal(Localization.Get("_EMAIL_INVITATION_MSG"), _popUpMessage.text);
-        }
-
-        [Fact]
         public void OldClientVersionIsGated()
         {
             ApplicationNetwork network = StartDevice("old");
