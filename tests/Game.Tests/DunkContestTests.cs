@@ -46,9 +46,7 @@ namespace Game.Tests
 
         void Hud(GameObject root)
         {
-            _hudGo = Child(root, "SCR_DunkContestHUD");
-            _hudGo.SetActive(false);
-            Child(_hudGo, "Btn_SkipRepetition");
+            _hudGo = Hidden(root, "SCR_DunkContestHUD", "Btn_SkipRepetition");
             _hud = _hudGo.AddComponent<Screen_DunkContestHUDBehaviour>();
             Fill(_hud);
             Get<GameObject>(_hud, "DunkPerfectCheckBox").SetActive(false);
@@ -74,8 +72,7 @@ namespace Game.Tests
 
         void Game(GameObject root)
         {
-            _gameGo = Child(root, "SCR_DunkContestGame");
-            _gameGo.SetActive(false);
+            _gameGo = Hidden(root, "SCR_DunkContestGame");
             _fsm = _gameGo.AddComponent<PlayMakerFSM>();
             foreach (string state in new[] { "Intro + Setup", "Walk In", "Dunk", "Exit Game Dunk Contest" })
             {
@@ -133,17 +130,11 @@ namespace Game.Tests
 
             var root = new GameObject("Root");
             Child(root, "SCR_MainMenu").AddComponent<PlainScreen>();
-            var popUp = Child(root, "SCR_TutorialPopUp");
-            popUp.SetActive(false);
-            Fill(popUp.AddComponent<Screen_PopUp>());
-            _dialogGo = Child(root, "SCR_DialogYesNoCancel");
-            _dialogGo.SetActive(false);
-            foreach (string b in new[] { "Btn_Yes", "Btn_No", "Btn_Cancel" }) Child(_dialogGo, b);
+            Fill(Hidden(root, "SCR_TutorialPopUp").AddComponent<Screen_PopUp>());
+            _dialogGo = Hidden(root, "SCR_DialogYesNoCancel", "Btn_Yes", "Btn_No", "Btn_Cancel");
             Fill(_dialogGo.AddComponent<Screen_DialogBehaviour>());
 
-            _selectGo = Child(root, "SCR_DunkContestSelection");
-            _selectGo.SetActive(false);
-            foreach (string b in new[] { "Btn_Back", "Btn_Play", "Btn_Slot_01", "Btn_Slot_02", "Btn_Slot_03" }) Child(_selectGo, b);
+            _selectGo = Hidden(root, "SCR_DunkContestSelection", "Btn_Back", "Btn_Play", "Btn_Slot_01", "Btn_Slot_02", "Btn_Slot_03");
             var card = Child(null, "Card");
             card.SetActive(false);
             card.AddComponent<UISprite>();
@@ -161,12 +152,10 @@ namespace Game.Tests
 
             Hud(root);
             Game(root);
-            _resultsGo = Child(root, "SCR_DunkContestMatchResult");
-            _resultsGo.SetActive(false);
+            _resultsGo = Hidden(root, "SCR_DunkContestMatchResult");
             _resultsGo.AddComponent<Screen_DunkResultsBehaviour>();
             Results(_resultsGo, "_slamDunkStatsCard");
-            _vsGo = Child(root, "SCR_DunkContestMatchResultVS");
-            _vsGo.SetActive(false);
+            _vsGo = Hidden(root, "SCR_DunkContestMatchResultVS");
             _vsGo.AddComponent<Screen_DunkResultVSBehaviour>();
             Results(_vsGo, "_slamDunkStatsCardP1", "_slamDunkStatsCardP2");
 

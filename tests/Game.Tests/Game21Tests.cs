@@ -21,8 +21,7 @@ namespace Game.Tests
             Managers();
             _root = new GameObject("Root");
 
-            _hud = Child(_root, "SCR_21HUD");
-            _hud.SetActive(false);
+            _hud = Hidden(_root, "SCR_21HUD");
             var hud = _hud.AddComponent<Screen_21HUDBehaviour>();
             Fill(hud);
             Get<GameObject>(hud, "_normalArrow").AddComponent<UIWidget>();
@@ -30,23 +29,14 @@ namespace Game.Tests
             Get<GameObject>(hud, "_animationScore").AddComponent<Animation>();
             Get<UILabel>(hud, "_score").gameObject.AddComponent<Animation>();
 
-            var popUp = Child(_root, "SCR_TutorialPopUp");
-            popUp.SetActive(false);
-            Fill(popUp.AddComponent<Screen_PopUp>());
+            Fill(Hidden(_root, "SCR_TutorialPopUp").AddComponent<Screen_PopUp>());
+            Fill(Hidden(_root, "SCR_Pause").AddComponent<Screen_Pause>());
 
-            var pause = Child(_root, "SCR_Pause");
-            pause.SetActive(false);
-            Fill(pause.AddComponent<Screen_Pause>());
-
-            _results = Child(_root, "SCR_21MatchResult");
-            _results.SetActive(false);
-            foreach (string button in new[] { "Btn_Back", "Btn_TryAgain", "Btn_ChangePlayer", "Btn_Twitter", "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept" })
-                Add<BoxCollider>(_results, button);
+            _results = Hidden(_root, "SCR_21MatchResult", "Btn_Back", "Btn_TryAgain", "Btn_ChangePlayer", "Btn_Twitter", "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept");
             Fill(_results.AddComponent<Screen_21ResultsBehaviour>());
 
             // the court, with the half court and the free throw line 4.6 m out
-            _game = Child(_root, "SCR_21Game");
-            _game.SetActive(false);
+            _game = Hidden(_root, "SCR_21Game");
             _fsm = _game.AddComponent<PlayMakerFSM>();
             _fsm.Fsm.States.Add(new FsmState("Intro + Setup"));
             _fsm.Fsm.States.Add(new FsmState("Shoot"));

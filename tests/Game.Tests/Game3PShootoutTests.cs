@@ -43,14 +43,12 @@ namespace Game.Tests
             Managers();
             var root = new GameObject("Root");
 
-            GameObject hudScreen = Child(root, "SCR_3PHUD");
-            hudScreen.SetActive(false);
+            GameObject hudScreen = Hidden(root, "SCR_3PHUD");
             var hud = hudScreen.AddComponent<Screen_HUDBehaviour>();
             Set(hud, "_ballUISprites", Many<UISprite>(hudScreen, 25));
             Fill(hud);
 
-            _results = Child(root, "SCR_3PMatchResult");
-            _results.SetActive(false);
+            _results = Hidden(root, "SCR_3PMatchResult");
             var results = _results.AddComponent<Screen_ResultsBehaviour>();
             Set(results, "_cartPoints", Many<UILabel>(_results, 5));
             Set(results, "_ballSprites", Many<UISprite>(_results, 25));
@@ -130,11 +128,9 @@ namespace Game.Tests
             results.ShotsPerfect = 25;
             results.PointsForMessage1 = 5000;
             results.PointsForMessage2 = 15000;
-            GameObject hud = Child(root, "SCR_3PGame_Landerex_HUD");
-            hud.SetActive(false);
+            GameObject hud = Hidden(root, "SCR_3PGame_Landerex_HUD");
             Fill(hud.AddComponent<LanderexScreenBehaviour>());
-            _resultsLanderex = Child(root, "SCR_3PGame_Landerex_Results");
-            _resultsLanderex.SetActive(false);
+            _resultsLanderex = Hidden(root, "SCR_3PGame_Landerex_Results");
             var screen = _resultsLanderex.AddComponent<LanderexScreen_3PResultsBehaviour>();
             var carts = Get<Array>(screen, "_cartObjects");
             for (int i = 0; i < carts.Length; i++)
@@ -258,10 +254,7 @@ namespace Game.Tests
         public void APauseStopsTheClockARetryStartsANewRoundAndAnExitGivesNoCoins()
         {
             Start3P();
-            var pause = Child(GameObject.Find("Root"), "SCR_Pause");
-            pause.SetActive(false);
-            foreach (string button in new[] { "Btn_MainMenu", "Btn_Retry", "Btn_Options", "Btn_Help" })
-                Child(pause, button).AddComponent<BoxCollider>();
+            var pause = Hidden(GameObject.Find("Root"), "SCR_Pause", "Btn_MainMenu", "Btn_Retry", "Btn_Options", "Btn_Help");
             Fill(pause.AddComponent<Screen_Pause>());
             GameScreenManager.Instance.RegisterScreen("SCR_Pause");
             Shoot(Vector2.zero);

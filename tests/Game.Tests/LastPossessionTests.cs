@@ -28,9 +28,7 @@ namespace Game.Tests
         // The tactics screen: five player slots, ten attack spots on three lines, three defence zones with their three actions
         void Tactics(GameObject root)
         {
-            _tacticsGo = Child(root, "SCR_LastPossessionTactics");
-            _tacticsGo.SetActive(false);
-            foreach (string b in new[] { "Btn_Back", "Btn_Log", "Btn_Play" }) Button(_tacticsGo, b);
+            _tacticsGo = Hidden(root, "SCR_LastPossessionTactics", "Btn_Back", "Btn_Log", "Btn_Play");
             var log = Add<UIPanel>(_tacticsGo, "Panel_Log");
             Button(log.gameObject, "Btn_LogClose");
             for (int i = 1; i <= 8; i++) Button(log.gameObject, "Btn_Step" + i);
@@ -99,8 +97,7 @@ namespace Game.Tests
         // The HUD with its action buttons and the two minigames
         void Hud(GameObject root)
         {
-            _hudGo = Child(root, "SCR_LastPossessionHUD");
-            _hudGo.SetActive(false);
+            _hudGo = Hidden(root, "SCR_LastPossessionHUD");
             _hud = _hudGo.AddComponent<Screen_LastPossessionHUDBehaviour>();
             Set(_hud, "_passButton", Button(_hudGo, "Btn_Pass"));
             Set(_hud, "_dribblingButton", Button(_hudGo, "Btn_Dribble"));
@@ -132,8 +129,7 @@ namespace Game.Tests
         // The court: the basket at 3.05 m over the origin facing +z; the three-point zone a 6.75 m disc
         void Game(GameObject root)
         {
-            _gameGo = Child(root, "SCR_LastPossessionGame");
-            _gameGo.SetActive(false);
+            _gameGo = Hidden(root, "SCR_LastPossessionGame");
             _fsm = _gameGo.AddComponent<PlayMakerFSM>();
             foreach (string state in new[] { "Intro + Setup", "Walk In", "Get Actions Input", "Perform Player Actions", "Defender Reposition", "Last Possession Game Finished", "Exit Game Last Possession" })
             {
@@ -174,16 +170,11 @@ namespace Game.Tests
 
             var root = new GameObject("Root");
             Child(root, "SCR_MainMenu").AddComponent<PlainScreen>();
-            var popUp = Child(root, "SCR_TutorialPopUp");
-            popUp.SetActive(false);
-            Fill(popUp.AddComponent<Screen_PopUp>());
+            Fill(Hidden(root, "SCR_TutorialPopUp").AddComponent<Screen_PopUp>());
             Tactics(root);
             Hud(root);
             Game(root);
-            _resultsGo = Child(root, "SCR_LastPossessionMatchResult");
-            _resultsGo.SetActive(false);
-            Button(_resultsGo, "Btn_Back");
-            Button(_resultsGo, "Btn_Accept");
+            _resultsGo = Hidden(root, "SCR_LastPossessionMatchResult", "Btn_Back", "Btn_Accept");
             Fill(_resultsGo.AddComponent<Screen_LastPossessionResultsBehaviour>());
 
             new GameObject("GameScreenManager").AddComponent<GameScreenManager>();

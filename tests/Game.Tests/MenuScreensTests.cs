@@ -19,11 +19,6 @@ namespace Game.Tests
     {
         GameObject _root;
 
-        static void Button(GameObject parent, string name)
-        {
-            Child(parent, name).AddComponent<BoxCollider>();
-        }
-
         static FieldInfo Field(Type type, string field)
         {
             FieldInfo info = null;
@@ -83,11 +78,7 @@ namespace Game.Tests
         // A screen object under Root, inactive until the manager shows it
         T Screen<T>(string name, params string[] buttons) where T : Component
         {
-            var go = Child(_root, name);
-            go.SetActive(false);
-            foreach (string button in buttons)
-                Button(go, button);
-            return go.AddComponent<T>();
+            return Hidden(_root, name, buttons).AddComponent<T>();
         }
 
         static GameObject Find(Component screen, string name)

@@ -27,6 +27,15 @@ namespace Game.Tests
             return go;
         }
 
+        // A screen under Root, hidden until the screen manager shows it, with the buttons a touch reaches
+        public static GameObject Hidden(GameObject root, string name, params string[] buttons)
+        {
+            GameObject screen = Child(root, name);
+            screen.SetActive(false);
+            foreach (string button in buttons) Add<BoxCollider>(screen, button);
+            return screen;
+        }
+
         public static T Add<T>(GameObject parent, string name) where T : Component
         {
             return Child(parent, name).AddComponent<T>();
