@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Framework.Audio;
-using Framework.GUI;
 using Framework.GUI.ScreenActions;
 using RalreVio;
 using UnityEngine;
