@@ -19,17 +19,13 @@ namespace UnityEngine
         public Camera camera { get { return _gameObject.camera; } }
         public Animation animation { get { return _gameObject.animation; } }
 
-        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
         public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
 
-        public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, SendMessageOptions options) { _gameObject.SendMessage(methodName, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _gameObject.SendMessage(methodName, value, options); }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _gameObject.SendMessageUpwards(methodName, value, options); }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _gameObject.BroadcastMessage(methodName, value, options); }
 
         internal override void DestroyNow()
         {
@@ -52,22 +48,22 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        [SerializeField] private bool m_Enabled = true;
+        [SerializeField] private bool _enabled = true;
         [NonSerialized] internal bool _awoken;
 
         public bool enabled
         {
-            get { return m_Enabled; }
+            get { return _enabled; }
             set
             {
-                if (value == m_Enabled) return;
-                m_Enabled = value;
+                if (value == _enabled) return;
+                _enabled = value;
                 if (!_awoken || _gameObject == null || !_gameObject.activeInHierarchy) return;
                 if (value) Enable(); else Deactivate();
             }
         }
 
-        internal bool isActiveAndEnabled { get { return m_Enabled && _gameObject != null && _gameObject.activeInHierarchy; } }
+        internal bool isActiveAndEnabled { get { return _enabled && _gameObject != null && _gameObject.activeInHierarchy; } }
 
         internal void Activate()
         {
@@ -77,7 +73,7 @@ namespace UnityEngine
                 if (this is MonoBehaviour) Messages.Call(this, "Awake");
                 if (_destroyed || !_gameObject.activeInHierarchy) return;
             }
-            if (m_Enabled) Enable();
+            if (_enabled) Enable();
         }
 
         internal virtual void Enable() { if (this is MonoBehaviour) Messages.Call(this, "OnEnable"); }

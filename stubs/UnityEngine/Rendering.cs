@@ -29,7 +29,7 @@ namespace UnityEngine
         }
     }
 
-    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
+    public enum FogMode { Linear = 1, ExponentialSquared = 3 }
 
     public static class RenderSettings
     {
@@ -65,7 +65,6 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
         readonly Dictionary<string, Vector2> _offsets = new Dictionary<string, Vector2>();
 
         public Color color = Color.white;
@@ -77,17 +76,15 @@ namespace UnityEngine
             name = source.name;
             color = source.color;
             renderQueue = source.renderQueue;
-            _textures = new Dictionary<string, Texture>(source._textures);
             _offsets = new Dictionary<string, Vector2>(source._offsets);
         }
 
-        public Texture mainTexture { get { Texture t; return _textures.TryGetValue("_MainTex", out t) ? t : null; } set { SetTexture("_MainTex", value); } }
-        public void SetTexture(string propertyName, Texture texture) { _textures[propertyName] = texture; }
+        public void SetTexture(string propertyName, Texture texture) { }
         public Vector2 GetTextureOffset(string propertyName) { Vector2 v; return _offsets.TryGetValue(propertyName, out v) ? v : Vector2.zero; }
         public void SetTextureOffset(string propertyName, Vector2 offset) { _offsets[propertyName] = offset; }
     }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum FilterMode { Bilinear = 1 }
     public enum TextureFormat { ARGB32 = 5 }
 
     public class Texture : Object
@@ -129,8 +126,6 @@ namespace UnityEngine
         private bool? _playing;
         public bool playOnAwake = true;
         public bool enableEmission = true;
-        public bool loop = true;
-        public float duration = 5f;
         public float time;
 
         public bool isPlaying { get { return (_playing ?? playOnAwake) && gameObject.activeInHierarchy; } }
