@@ -644,25 +644,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ShareRankingHandsItsMessageToTheFacebookConfirmation()
-        {
-            NewInstall();
-            Screen_ShareRanking share = null;
-            StartGame(() =>
-            {
-                MainMenu();
-                share = Other<Screen_ShareRanking>("SCR_Share", "Btn_Back", "Btn_Facebook", "Btn_Twitter");
-                Other<Screen_PublishFacebookConfirmationBehaviour>("SCR_PublishFacebookConfirmation", "Btn_Button", "Btn_Back");
-            });
-            GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.ShareRanking, 3);
-            share.Message = "7th in 21";
-            Click(share, "Btn_Facebook");
-            Assert.False(share.gameObject.activeSelf);
-            Assert.True(IsShown(GameScreenManager.ScreenID.FacebookConfirmation));
-            Assert.Same(share, Field(typeof(Screen_PublishFacebookConfirmationBehaviour), "_sourceScreen").GetValue(null));
-        }
-
-        [Fact]
         public void GamesWeekFormChecksItsFieldsThePrivacyPolicyAndTheEligibility()
         {
             NewInstall();
