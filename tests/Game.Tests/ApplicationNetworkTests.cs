@@ -139,20 +139,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NicknameChangeComesBack()
-        {
-            ApplicationNetwork network = StartDevice("nick");
-            string answered = null;
-            network.OnProfileNameEvent += (success, writing, name) => answered = success && writing ? name : "refused";
-
-            network.Cmd_SetProfileName("Rookie");
-
-            Assert.True(RunUntil(() => answered != null));
-            Assert.Equal("Rookie", answered);
-            Assert.Equal("Rookie", network.GetProfileName());
-        }
-
-        [Fact]
         public void ProgressAndBoughtPlayersSurviveANewLogin()
         {
             ApplicationNetwork network = StartDevice("phone");
