@@ -11,7 +11,8 @@ using UnityEngine;
 
 namespace Game.Tests
 {
-    // The scene's part in the games' tests: objects, the inspector's fields, the players' placeholder prefabs and the managers
+    // The scene's part in the tests: objects and screens, the inspector's fields, the players' placeholder prefabs, the
+    // managers, the courts and the network
     static class Scene
     {
         // A screen that only shows itself: the menus of another area, and the game board's screen holding a game
