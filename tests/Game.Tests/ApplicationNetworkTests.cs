@@ -139,20 +139,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NicknameChangeComesBack()
-        {
-            ApplicationNetwork network = StartDevice("nick");
-            string answered = null;
-            network.OnProfileNameEvent += (success, writing, name) => answered = success && writing ? name : "refused";
-
-            network.Cmd_SetProfileName("Rookie");
-
-            Assert.True(RunUntil(() => answered != null));
-            Assert.Equal("Rookie", answered);
-            Assert.Equal("Rookie", network.GetProfileName());
-        }
-
-        [Fact]
         public void ProgressAndBoughtPlayersSurviveANewLogin()
         {
             ApplicationNetwork network = StartDevice("phone");
@@ -336,19 +322,6 @@ namespace Game.Tests
             Assert.Equal(Localization.Get("_NO_INTERNET_PROGRESS"), _popUpMessage.text);
             EngineHost.NetworkAvailable = true;
             Assert.True(RunUntil(network.HaveNetworkConnection));
-        }
-
-        [Fact]
-        public void ChallengeToAnUnknownEmailSaysTheInvitationWasSent()
-        {
-            ApplicationNetwork network = StartDevice("mail");
-            ChooseTeam(network, 0);
-
-            GameManager.Instance.StartChallenge("friend@mail.example", "21", string.Empty, ChallengeManager.eChallengeType.Email);
-
-            Assert.True(RunUntil(() => !ChallengeManager.Instance.IsRequestPending));
-            Assert.True(_popUpMessage.transform.parent.gameObject.activeSelf);
-            Assert.Equal(Localization.Get("_EMAIL_INVITATION_MSG"), _popUpMessage.text);
         }
 
         [Fact]

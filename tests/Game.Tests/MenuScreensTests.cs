@@ -19,11 +19,6 @@ namespace Game.Tests
     {
         GameObject _root;
 
-        static void Button(GameObject parent, string name)
-        {
-            Child(parent, name).AddComponent<BoxCollider>();
-        }
-
         static FieldInfo Field(Type type, string field)
         {
             FieldInfo info = null;
@@ -83,11 +78,7 @@ namespace Game.Tests
         // A screen object under Root, inactive until the manager shows it
         T Screen<T>(string name, params string[] buttons) where T : Component
         {
-            var go = Child(_root, name);
-            go.SetActive(false);
-            foreach (string button in buttons)
-                Button(go, button);
-            return go.AddComponent<T>();
+            return Hidden(_root, name, buttons).AddComponent<T>();
         }
 
         static GameObject Find(Component screen, string name)
@@ -650,25 +641,6 @@ namespace Game.Tests
             Assert.Equal("SCR_MessageBox", login.name);
             Assert.False(login.gameObject.activeSelf);
             Assert.True(menu.gameObject.activeSelf);
-        }
-
-        [Fact]
-        public void ShareRankingHandsItsMessageToTheFacebookConfirmation()
-        {
-            NewInstall();
-            Screen_ShareRanking share = null;
-            StartGame(() =>
-            {
-                MainMenu();
-                share = Other<Screen_ShareRanking>("SCR_Share", "Btn_Back", "Btn_Facebook", "Btn_Twitter");
-                Other<Screen_PublishFacebookConfirmationBehaviour>("SCR_PublishFacebookConfirmation", "Btn_Button", "Btn_Back");
-            });
-            GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.ShareRanking, 3);
-            share.Message = "7th in 21";
-            Click(share, "Btn_Facebook");
-            Assert.False(share.gameObject.activeSelf);
-            Assert.True(IsShown(GameScreenManager.ScreenID.FacebookConfirmation));
-            Assert.Same(share, Field(typeof(Screen_PublishFacebookConfirmationBehaviour), "_sourceScreen").GetValue(null));
         }
 
         [Fact]

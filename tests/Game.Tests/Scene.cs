@@ -11,7 +11,8 @@ using UnityEngine;
 
 namespace Game.Tests
 {
-    // The scene's part in the games' tests: objects, the inspector's fields, the players' placeholder prefabs and the managers
+    // The scene's part in the tests: objects and screens, the inspector's fields, the players' placeholder prefabs, the
+    // managers, the courts and the network
     static class Scene
     {
         // A screen that only shows itself: the menus of another area, and the game board's screen holding a game
@@ -25,6 +26,15 @@ namespace Game.Tests
             var go = new GameObject(name);
             if (parent != null) go.transform.parent = parent.transform;
             return go;
+        }
+
+        // A screen under Root, hidden until the screen manager shows it, with the buttons a touch reaches
+        public static GameObject Hidden(GameObject root, string name, params string[] buttons)
+        {
+            GameObject screen = Child(root, name);
+            screen.SetActive(false);
+            foreach (string button in buttons) Add<BoxCollider>(screen, button);
+            return screen;
         }
 
         public static T Add<T>(GameObject parent, string name) where T : Component
