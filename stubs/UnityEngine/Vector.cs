@@ -18,8 +18,8 @@ namespace UnityEngine
 
         public float this[int index]
         {
-            get { return index == 0 ? x : index == 1 ? y : index == 2 ? z : throw new IndexOutOfRangeException(); }
-            set { if (index == 0) x = value; else if (index == 1) y = value; else if (index == 2) z = value; else throw new IndexOutOfRangeException(); }
+            get { return index == 0 ? x : index == 1 ? y : z; }
+            set { if (index == 0) x = value; else if (index == 1) y = value; else z = value; }
         }
 
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
