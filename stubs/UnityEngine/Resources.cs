@@ -14,7 +14,7 @@ namespace UnityEngine
 
     public static class Resources
     {
-        static readonly string[] TextExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv" };
+        static readonly string[] TextExtensions = { ".txt" };
         static readonly Dictionary<string, Object> _loaded = new Dictionary<string, Object>();
 
         static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
