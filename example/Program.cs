@@ -10,6 +10,7 @@ using System.Linq;
 using System.Reflection;
 using Framework.Audio;
 using Framework.GUI;
+using Framework.GUI.ScreenActions;
 using Framework.PlatformNetwork;
 using Framework.PlatformNetwork.App42;
 using Framework.Stats;
@@ -32,16 +33,27 @@ static class Program
         EngineHost.RegisterScene(IntroScene, Intro);
         EngineHost.RegisterScene(MenusScene, Menus);
         Application.LoadLevel(IntroScene);
-        // the intro, then the main menu while the player's guest account signs in
+        // the intro, which the first line may touch, then the main menu while the player's guest account signs in
+        Wait(0f);
+        string line = Console.ReadLine();
+        if (line != null && line.Trim() == "SCR_SceneIntro")
+        {
+            Console.WriteLine("> SCR_SceneIntro");
+            Input.SetMouse(new Vector3(640f, 360f, 0f), true);
+            EngineHost.Frame();
+            Input.SetMouse(new Vector3(640f, 360f, 0f), false);
+            line = Console.ReadLine();
+        }
         Wait(4f);
         for (int i = 0; i < 30 && !ApplicationNetwork.Instance.IsLogged(); i++) Wait(1f);
-        string line;
-        while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+        for (; !EngineHost.QuitRequested && line != null; line = Console.ReadLine())
         {
             string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            int flick;
-            if (words.Length == 1 && words[0] == "Back") BackKey();
+            int flick, taps;
+            if (line.Contains("=")) Type(line.Substring(0, line.IndexOf('=')).Trim(), line.Substring(line.IndexOf('=') + 1));
+            else if (words.Length == 1 && words[0] == "Back") BackKey();
             else if (words.Length == 2 && int.TryParse(words[1], out flick)) Touch(words[0], flick);
+            else if (words.Length == 2 && words[1].StartsWith("x") && int.TryParse(words[1].Substring(1), out taps)) Touch(words[0], 0, taps);
             else if (words.Length > 0) Touch(line.Trim());
             Wait(2f);
         }
@@ -100,15 +112,47 @@ static class Program
         Input.SetKey(KeyCode.Escape, false);
     }
 
-    // A touch on the object of that name: NGUI sends the press, the release and the click to the collider it hits; a
-    // flick (a distance in pixels up the screen) sends the press, the drag, its stop and the release instead
-    static void Touch(string name, int flick = 0)
+    // Text typed into the field of that name, then submitted as the Return key does
+    static void Type(string name, string text)
     {
-        Console.WriteLine("> " + name + (flick != 0 ? " " + flick : ""));
-        foreach (GameObject screen in Screens().OrderBy(Front))
+        Console.WriteLine("> " + name + "=" + text);
+        UIInput input = Reached().SelectMany(screen => screen.GetComponentsInChildren<UIInput>()).FirstOrDefault(field => field.name == name);
+        if (input == null)
+        {
+            Console.WriteLine("  (no field named " + name + ")");
+            return;
+        }
+        input.value = text;
+        EventDelegate.Execute(input.onSubmit);
+    }
+
+    // The screens a touch reaches, the front first: a popup or a modal dialog shown takes the touches alone
+    static IEnumerable<GameObject> Reached()
+    {
+        var screens = Screens().OrderBy(Front).ToList();
+        var modal = screens.Where(screen => Front(screen) < 0 || screen.GetComponent<ScreenBehaviour>() != null
+            && screen.GetComponent<ScreenBehaviour>().Modal != GotoScreenInfo.ModalMode.None).ToList();
+        return modal.Count > 0 ? modal : screens;
+    }
+
+    // A touch on the object of that name (name#2, the second of that name): NGUI sends the press, the release and the
+    // click to the collider it hits; a flick (a distance in pixels up the screen) sends the press, the drag, its stop and
+    // the release instead; quick taps, a tenth of a second apart, touch it again and again
+    static void Touch(string name, int flick = 0, int taps = 1)
+    {
+        Console.WriteLine("> " + name + (flick != 0 ? " " + flick : "") + (taps > 1 ? " x" + taps : ""));
+        int nth = name.Contains("#") ? int.Parse(name.Substring(name.IndexOf('#') + 1)) : 1;
+        name = name.Split('#')[0];
+        foreach (GameObject screen in Reached())
             foreach (Collider collider in screen.GetComponentsInChildren<Collider>())
-                if (collider.name == name && Touchable(collider))
+                if (collider.name == name && Touchable(collider) && --nth == 0)
                 {
+                    for (; taps > 1; taps--, EngineHost.RunFor(0.1f))
+                    {
+                        collider.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+                        collider.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+                        collider.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                    }
                     UICamera.lastTouchPosition = new Vector2(640f, 100f);
                     collider.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
                     if (flick != 0)
@@ -247,15 +291,22 @@ static class Program
         Set(profile, "_rankingPos", Child(Child(profile.gameObject, "Ranking"), "Lbl_Position").AddComponent<UILabel>());
         Bind(profile, "_TrainingStatsBtn", "Btn_Training");
         Bind(profile, "_MultiStatsBtn", "Btn_Multiplayer");
+        UIInput nick = Part<UIInput>(profile, "_profileNameInput");
+        nick.label = Part<UILabel>(profile, "_profileName");
+        EventDelegate.Add(nick.onSubmit, profile.OnNickChanged);
     }
 
     // The team and player choice: the teams' grid in a scroll view centred on the team shown, the team's three players
     static void TeamDialog()
     {
         Screen_TeamBehaviour team = Screen<Screen_TeamBehaviour>("SCR_SelectTeam", "Btn_Choose", "Btn_Back", "Btn_ArrowUp",
-            "Btn_ArrowDown", "Star_1", "Star_2", "Star_3", "Tab_YourPlayers", "Tab_AllPlayers");
+            "Btn_ArrowDown", "Star_1", "Star_2", "Star_3");
         Set(team, "_toggleStar", new[] { "Star_1", "Star_2", "Star_3" }.Select(star => team.transform.Find(star).gameObject.AddComponent<UIButton>()).ToArray());
         Child(team.gameObject, "_AVAILABLE");
+        // the tabs, hidden while no player is bought
+        GameObject bought = Bind(team, "_boughtTeamsObject");
+        Set(team, "_YourPlayersSpr", Button(bought, "Tab_YourPlayers").AddComponent<UISprite>());
+        Set(team, "_AllPlayersSpr", Button(bought, "Tab_AllPlayers").AddComponent<UISprite>());
         Players(team.gameObject, "Players");
         GameObject scroll = Child(Child(Child(team.gameObject, "Panel"), "TeamScroll"), "Panel_TeamScroll");
         scroll.AddComponent<UIPanel>();
@@ -290,8 +341,7 @@ static class Program
         Screen_3PGameBehaviour screen = Screen<Screen_3PGameBehaviour>("SCR_3PGame");
         BasketballGame3PShootout game = screen.gameObject.AddComponent<BasketballGame3PShootout>();
         game.HudBehaviour = hud;
-        game.Rim = Child(screen.gameObject, "Rim").AddComponent<RimBehaviour>();
-        game.Rim.transform.position = new Vector3(0f, 3.05f, 0f);
+        game.Rim = Basket(screen.gameObject);
         game.InputShootControl = Button(screen.gameObject, "Input").AddComponent<InputShootController>();
         game.Carts = new Cart3PShootoutBehaviour[5];
         game.CartShotPositions = new Transform[5];
@@ -342,6 +392,7 @@ static class Program
                 hand.AddComponent<MeshRenderer>();
                 Child(prefab, "Foot");
                 Child(prefab, "Dunk Camera");
+                prefab.AddComponent<SprintRun>();
             }
     }
 
@@ -375,6 +426,10 @@ static class Program
         game.EasynessShotDecrease = 0.05f;
         game.LowestEasyness = 0.5f;
         Wire(game);
+        // the sprint from the half-court line to the ball
+        game.PlayerSprintStart.position = new Vector3(-1f, 0f, 14f);
+        game.IASprintStart.position = new Vector3(1f, 0f, 14f);
+        game.SprintEnd.position = new Vector3(0f, 0f, 2f);
     }
 
     // The Slam Dunk contest: the dunk choice (a card for each dunk, the gestures' art a blank placeholder), the HUD with the
@@ -405,6 +460,7 @@ static class Program
         }
 
         Screen_DunkContestHUDBehaviour hud = Screen<Screen_DunkContestHUDBehaviour>("SCR_DunkContestHUD", "Btn_SkipRepetition");
+        Wired(hud, "Btn_Pause", hud.OnTogglePauseButton);
         Set(hud, "DunkColors", new[] { Color.red, Color.white, Color.green, Color.black });
         Wire(hud);
         foreach (string box in new[] { "DunkPerfectCheckBox", "DunkRealtimeCheckBox" }) Part<Transform>(hud, box).gameObject.SetActive(false);
@@ -414,8 +470,11 @@ static class Program
         foreach (string mark in new[] { "Background_Brd", "MIN_Pt", "MAX_Pt" }) Child(Bind(hud, "_DifficultyBar"), mark).AddComponent<UISprite>();
         foreach (string mark in new[] { "MIN_run", "MAX_run" }) Child(Bind(hud, "_RunBar"), mark);
         string[] resultButtons = { "Btn_Back", "Btn_TryAgain", "Btn_ChangePlayer", "Btn_Twitter", "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept" };
-        Screen<Screen_DunkResultsBehaviour>("SCR_DunkContestMatchResult", resultButtons);
-        Screen<Screen_DunkResultVSBehaviour>("SCR_DunkContestMatchResultVS", resultButtons);
+        Screen_DunkResultsBehaviour results = Screen<Screen_DunkResultsBehaviour>("SCR_DunkContestMatchResult", resultButtons);
+        Screen_DunkResultVSBehaviour resultsVS = Screen<Screen_DunkResultVSBehaviour>("SCR_DunkContestMatchResultVS", resultButtons);
+        Set(results, "_slamDunkStatsCard", StatsCards(results, "_slamDunkStatsCard"));
+        Set(resultsVS, "_slamDunkStatsCardP1", StatsCards(resultsVS, "_slamDunkStatsCardP1"));
+        Set(resultsVS, "_slamDunkStatsCardP2", StatsCards(resultsVS, "_slamDunkStatsCardP2"));
 
         Screen_DunkContestGameBehaviour screen = Screen<Screen_DunkContestGameBehaviour>("SCR_DunkContestGame");
         PlayMakerFSM fsm = screen.gameObject.AddComponent<PlayMakerFSM>();
@@ -427,6 +486,7 @@ static class Program
         ((ActionSendMessageEx)dunk.Actions[0]).functionCall.IntParameter = fsm.FsmVariables.GetFsmInt("Dunk Index");
         fsm.Fsm.States.Add(dunk);
         game.HudBehaviour = hud;
+        game.Rim = Basket(screen.gameObject);
         game.Ball = Ball(screen.gameObject, "Ball").GetComponent<BallBehaviour>();
         game.FloorReflection = _floor.GetComponent<PlanarReflection>();
         game.CameraNames = new[] { "Dunk Camera" };
@@ -490,6 +550,7 @@ static class Program
 
         Screen_LastPossessionHUDBehaviour hud = Screen<Screen_LastPossessionHUDBehaviour>("SCR_LastPossessionHUD", "Btn_Pass",
             "Btn_Dribble", "Btn_Shoot", "Btn_SkipTutorial");
+        Wired(hud, "Btn_Pause", hud.OnTogglePauseButton);
         foreach (string[] button in new[] { new[] { "_passButton", "Btn_Pass" }, new[] { "_dribblingButton", "Btn_Dribble" },
             new[] { "_throwButton", "Btn_Shoot" }, new[] { "_skipButton", "Btn_SkipTutorial" } })
             Bind(hud, button[0], button[1]);
@@ -515,14 +576,12 @@ static class Program
         Wire(game);
     }
 
-    // The court under a game's screen: the basket at 3.05 m over the origin, the ball, the touch area of the shots, the
+    // The court under a game's screen: the basket, the ball, the touch area of the shots, the
     // three-point line's zone, the basket's fire effects, the camera following the game up close and the floor's mirror;
     // and where the game finds the parts of a player's model
     static T Court<T>(Component game) where T : CameraBehaviour
     {
-        RimBehaviour rim = Child(game.gameObject, "Rim").AddComponent<RimBehaviour>();
-        rim.transform.position = new Vector3(0f, 3.05f, 0f);
-        Set(game, "Rim", rim);
+        Set(game, "Rim", Basket(game.gameObject));
         Set(game, "Ball", Ball(game.gameObject, "Ball").GetComponent<BallBehaviour>());
         Set(game, "InputShootControl", Button(game.gameObject, "Input").AddComponent<InputShootController>());
         GameObject threePoint = Child(game.gameObject, "ThreePoint");
@@ -544,6 +603,25 @@ static class Program
         Set(game, "AnimShootStateName", "Base Layer.Shoot");
         Set(game, "PrepareArmsAnimLength", 0.3f);
         return near;
+    }
+
+    // The basket: the rim at 3.05 m over the origin with its net, and the board behind it that the ball bounces off
+    static RimBehaviour Basket(GameObject court)
+    {
+        RimBehaviour rim = Child(court, "Rim").AddComponent<RimBehaviour>();
+        rim.transform.position = new Vector3(0f, 3.05f, 0f);
+        rim.GenerateNetAtStartup = true;
+        rim.NetGameObject = Child(rim.gameObject, "Net");
+        GameObject board = Child(court, "Board");
+        board.transform.position = rim.transform.position + new Vector3(0f, rim.BoardVerticalOffset, -rim.BoardDistance);
+        board.AddComponent<BoxCollider>().size = new Vector3(rim.BoardWidth, rim.BoardHeight, 0.05f);
+        return rim;
+    }
+
+    // A results screen's stat card for each of the three dunks
+    static SlamDunkStatsCard[] StatsCards(Component screen, string field)
+    {
+        return Enumerable.Range(0, 3).Select(i => (SlamDunkStatsCard)Made(screen.gameObject, field + i, typeof(SlamDunkStatsCard))).ToArray();
     }
 
     // A place on the tactics' field, taken or free, with its buttons to take it for the player chosen and to free it
@@ -697,5 +775,15 @@ static class Program
         Component made = go.AddComponent(type);
         if (type.Assembly == typeof(GameManager).Assembly) Wire(made);
         return made;
+    }
+}
+
+// The players' run clip is art too: here it moves the player down the court as fast as the animator's sprint says
+class SprintRun : MonoBehaviour
+{
+    void Update()
+    {
+        Animator animator = GetComponent<Animator>();
+        transform.position += Vector3.back * animator.GetFloat("Sprint") * (2f + 10f * animator.GetFloat("Sprint Speed")) * Time.deltaTime;
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for NGUI's UIInput: a text field whose value is shown on its label (the label's first text when it is empty);
-// each change runs its onChange callbacks.
+// each change runs its onChange callbacks; the Return key, which the host types, runs its onSubmit callbacks.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,6 +7,7 @@ public class UIInput : MonoBehaviour
 {
 	public UILabel label;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
+	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 
 	private string _value = "";
 	private string _defaultText;
