@@ -97,7 +97,7 @@ namespace UnityEngine
             return copy;
         }
 
-        static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
+        static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
             for (Type t = from.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -123,6 +123,13 @@ namespace UnityEngine
             {
                 IList copy = (IList)Activator.CreateInstance(value.GetType());
                 foreach (object item in list) copy.Add(Remap(item, map));
+                return copy;
+            }
+            // an object of a serializable class of the game or of a library is held by value, as Unity serializes it
+            if (value != null && value.GetType().IsClass && value.GetType().IsDefined(typeof(SerializableAttribute), false) && value.GetType().Assembly != typeof(object).Assembly)
+            {
+                object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(value.GetType());
+                CopyFields(value, copy, map);
                 return copy;
             }
             return value;

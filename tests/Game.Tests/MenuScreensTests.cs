@@ -896,6 +896,74 @@ namespace Game.Tests
             Prime31.TwitterCombo.logout();
         }
 
+        // The rankings: the grid's rows made from the row prefab, whose share button runs the row's click
+        Screen_RankingBehaviour Rankings()
+        {
+            var rankings = Screen<Screen_RankingBehaviour>("SCR_Rankings", "Btn_Back", "Btn_ArrowBack", "Btn_ArrowNext");
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            var row = Child(prefabs, "PlayerGrid");
+            row.AddComponent<UISprite>();
+            var player = row.AddComponent<PlayerGrid>();
+            var button = Child(row, "Btn_Icon");
+            button.AddComponent<BoxCollider>();
+            EventDelegate.Add(button.AddComponent<UIButton>().onClick, player.OnClicked);
+            Set(player, "_icon", Child(button, "Icon").AddComponent<UISprite>());
+            Set(player, "_team", Child(row, "_team").AddComponent<UISprite>());
+            foreach (string label in new[] { "_name", "_points", "_position" })
+                Set(player, label, Child(row, label).AddComponent<UILabel>());
+            Set(rankings, "_playerGridPrefab", row);
+            Wire(rankings);
+            return rankings;
+        }
+
+        [Fact]
+        public void RankingsListThePlayersByTheirScoreAndTheOwnRowIsShared()
+        {
+            NewInstall();
+            foreach (FieldInfo f in typeof(Prime31.TwitterManager).GetFields(BindingFlags.Public | BindingFlags.Static))
+                f.SetValue(null, null);
+            Screen_MainMenu3DBehaviour menu = null;
+            Screen_RankingBehaviour rankings = null;
+            Screen_ShareRanking share = null;
+            ScreenBehaviour twitter = null;
+            StartGame(() =>
+            {
+                menu = MainMenu();
+                rankings = Rankings();
+                share = Other<Screen_ShareRanking>("SCR_Share", "Btn_Back", "Btn_Facebook", "Btn_Twitter");
+                twitter = Other<Screen_PublishTwitterConfirmationBehaviour>("SCR_PublishTwitterConfirmation", "Btn_Button", "Btn_Back");
+            });
+            // another player: the first guest, 12 in the shootout; then this device's league account, 17
+            PersistenceManager.Instance.GameStatsDic["triples"].TrainingStats._bestScore = 12;
+            ApplicationNetwork.Instance.Cmd_UpdateStats();
+            EngineHost.RunFor(1f);
+            ApplicationNetwork.Instance.LogOut();
+            ApplicationNetwork.Instance.Cmd_NewGuestUser();
+            Assert.True(RunUntil(() => ApplicationNetwork.Instance.IsLogged()));
+            SignIn("fan@league.example", 1);
+            PersistenceManager.Instance.GameStatsDic["triples"].TrainingStats._bestScore = 17;
+            ApplicationNetwork.Instance.Cmd_UpdateStats();
+            EngineHost.RunFor(1f);
+
+            Click(menu, "Btn_Rankings");
+            EngineHost.RunFor(1f);
+            Transform grid = Get<UIGrid>(rankings, "_rankingGrid").transform;
+            Assert.Equal(2, grid.childCount);
+            PlayerGrid first = grid.GetChild(0).GetComponent<PlayerGrid>(), second = grid.GetChild(1).GetComponent<PlayerGrid>();
+            Assert.Equal(new[] { ApplicationNetwork.Instance.GetProfileName(), "17", "1" }, new[] { Get<UILabel>(first, "_name").text, Get<UILabel>(first, "_points").text, Get<UILabel>(first, "_position").text });
+            Assert.Equal(new[] { "Guest1", "12", "2" }, new[] { Get<UILabel>(second, "_name").text, Get<UILabel>(second, "_points").text, Get<UILabel>(second, "_position").text });
+
+            Prime31.TwitterCombo.deviceAccount = "fan";
+            int posts = Prime31.TwitterCombo.posts.Count;
+            Click(first, "Btn_Icon");
+            Assert.True(share.gameObject.activeSelf);
+            Click(share, "Btn_Twitter");
+            Click(twitter, "Btn_Button");
+            Assert.Equal(posts + 1, Prime31.TwitterCombo.posts.Count);
+            Prime31.TwitterCombo.logout();
+        }
+
         [Fact]
         public void TheHeadTrackedModeOpensOnItsGlassesMessageOnceItsDialogIsAccepted()
         {
