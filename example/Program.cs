@@ -257,6 +257,7 @@ static class Program
         Screen<Screen_MessageBox>("SCR_MessageBox", "Btn_Back", "Btn_Register", "Btn_Login");
         Screen<Screen_LogoutConfirmation>("SCR_LogoutConfirmation", "Btn_Button", "Btn_Back");
         Screen<Screen_ShareRanking>("SCR_Share", "Btn_Back", "Btn_Facebook", "Btn_Twitter");
+        Rankings();
         Screen<Screen_PublishFacebookConfirmationBehaviour>("SCR_PublishFacebookConfirmation", "Btn_Button", "Btn_Back");
         Screen<Screen_PublishTwitterConfirmationBehaviour>("SCR_PublishTwitterConfirmation", "Btn_Button", "Btn_Back");
         Screen<Screen_VersionMessageBox>("SCR_VersionMessageBox", "Btn_Button", "Btn_Back");
@@ -294,6 +295,22 @@ static class Program
         UIInput nick = Part<UIInput>(profile, "_profileNameInput");
         nick.label = Part<UILabel>(profile, "_profileName");
         EventDelegate.Add(nick.onSubmit, profile.OnNickChanged);
+    }
+
+    // The rankings: a row for each player of the game shown, with its share button
+    static void Rankings()
+    {
+        Screen_RankingBehaviour rankings = Screen<Screen_RankingBehaviour>("SCR_Rankings", "Btn_Back", "Btn_ArrowBack", "Btn_ArrowNext");
+        GameObject rows = new GameObject("Prefabs");
+        rows.SetActive(false);
+        GameObject row = Child(rows, "PlayerGridItem");
+        row.AddComponent<UISprite>();
+        PlayerGrid playerGrid = row.AddComponent<PlayerGrid>();
+        Wired(playerGrid, "Btn_Icon", playerGrid.OnClicked);
+        Set(playerGrid, "_icon", Child(row.transform.Find("Btn_Icon").gameObject, "Icon").AddComponent<UISprite>());
+        Part<UISprite>(playerGrid, "_team");
+        foreach (string label in new[] { "_name", "_points", "_position" }) Part<UILabel>(playerGrid, label);
+        Set(rankings, "_playerGridPrefab", row);
     }
 
     // The team and player choice: the teams' grid in a scroll view centred on the team shown, the team's three players
@@ -464,7 +481,7 @@ static class Program
         Set(hud, "DunkColors", new[] { Color.red, Color.white, Color.green, Color.black });
         Wire(hud);
         foreach (string box in new[] { "DunkPerfectCheckBox", "DunkRealtimeCheckBox" }) Part<Transform>(hud, box).gameObject.SetActive(false);
-        Part<UILabel>(hud, "_animationScore").gameObject.AddComponent<Animation>();
+        foreach (string score in new[] { "_animationScore", "_GlobalScore" }) Part<UILabel>(hud, score).gameObject.AddComponent<Animation>();
         Part<TweenScale>(hud, "_ChronometerFill");
         Part<BoxCollider>(hud, "_InputRunBar", "Input");
         foreach (string mark in new[] { "Background_Brd", "MIN_Pt", "MAX_Pt" }) Child(Bind(hud, "_DifficultyBar"), mark).AddComponent<UISprite>();
