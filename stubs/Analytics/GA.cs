@@ -1,4 +1,4 @@
-// Stands in for the GameAnalytics Unity SDK: design events are recorded here instead of being sent.
+// Stands in for the GameAnalytics Unity SDK: design events are recorded here and logged instead of being sent.
 using System.Collections.Generic;
 
 public static class GA
@@ -12,6 +12,7 @@ public static class GA
             public static void NewEvent(string eventName, float value)
             {
                 Events.Add(new KeyValuePair<string, float>(eventName, value));
+                UnityEngine.Debug.Log("GameAnalytics event: " + eventName + " " + value);
             }
         }
     }

@@ -1,4 +1,4 @@
-// Stands in for the Google Analytics Unity plugin (its scene component and its hit types): hits are recorded here instead of being sent.
+// Stands in for the Google Analytics Unity plugin (its scene component and its hit types): hits are recorded here and logged instead of being sent.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -37,10 +37,12 @@ public class GoogleAnalytics : MonoBehaviour
     public void Add(GALevel level)
     {
         Hits.Add(level);
+        Debug.Log("Google Analytics page: " + level.Name);
     }
 
     public void Add(GAEvent gaEvent)
     {
         Hits.Add(gaEvent);
+        Debug.Log("Google Analytics event: " + gaEvent.Category + ":" + gaEvent.Action + ":" + gaEvent.Label + " " + gaEvent.Value);
     }
 }

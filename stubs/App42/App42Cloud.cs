@@ -60,8 +60,10 @@ namespace com.shephertz.app42.paas.sdk.csharp
             return true;
         }
 
+        // The users include the custom code's accounts that another launch sharing its cloud file has made.
         public static UserRecord FindUser(string name)
         {
+            RalreVioNetworkAPI.Load();
             UserRecord user;
             return name != null && _users.TryGetValue(name, out user) ? user : null;
         }

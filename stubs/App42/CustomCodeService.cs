@@ -5,9 +5,14 @@ namespace com.shephertz.app42.paas.sdk.csharp.customcode
 {
     public class CustomCodeService : App42Service
     {
-        // The body crosses the wire as JSON text, and so does the answer.
+        // The body crosses the wire as JSON text, and so does the answer; with the device's network off it never arrives.
         public void RunJavaCode(string name, JSONClass body, App42CallBack callBack)
         {
+            if (!UnityEngine.EngineHost.NetworkAvailable)
+            {
+                App42Cloud.Fail(callBack, 0, 0, "Network unreachable", "Could not resolve host: network unreachable");
+                return;
+            }
             if (name != RalreVioNetworkAPI.Name)
             {
                 App42Cloud.Fail(callBack, 404, 1401, "Not Found", "Custom code '" + name + "' is not deployed.");

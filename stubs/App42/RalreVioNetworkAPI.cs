@@ -1,8 +1,11 @@
 // Stands in for the game's server code on the App42 cloud, the custom code "RalreVioNetworkAPI": it answers each
-// command of the game from the accounts, challenges, game events and league accounts it keeps in memory.
+// command of the game from the accounts, challenges, game events and league accounts it keeps.
 // Every answer echoes "Command" and carries "Result" (0 = done).
+// The environment variable CLOUD_FILE names the JSON file that keeps them between launches, shared by the launches that
+// name it: read before each command and each sign-in, written after each command. Without it they live in memory.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using SimpleJSON;
 
 namespace com.shephertz.app42.paas.sdk.csharp
@@ -40,6 +43,10 @@ namespace com.shephertz.app42.paas.sdk.csharp
         private static HashSet<string> _gamesWeekEmails = new HashSet<string>();
         private static int _lastGuest, _lastChallenge;
         private static Random _random = new Random(42);
+        private static string CloudFile
+        {
+            get { return Environment.GetEnvironmentVariable("CLOUD_FILE"); }
+        }
 
         internal static void Reset()
         {
@@ -72,10 +79,128 @@ namespace com.shephertz.app42.paas.sdk.csharp
 
         internal static JObject Run(JSONClass request)
         {
+            Load();
             JSONClass answer = new JSONClass();
             answer.Add("Command", request["Command"].Value);
             answer.Add("Result", Handle(request["Command"].Value, request, answer).ToString());
+            Save();
             return answer;
+        }
+
+        // The cloud file as the last launch that named it left it (a missing file: the cloud as it is).
+        internal static void Load()
+        {
+            if (string.IsNullOrEmpty(CloudFile) || !File.Exists(CloudFile))
+                return;
+            JObject cloud = JSON.Parse(File.ReadAllText(CloudFile));
+            Reset();
+            Version = cloud["Version"];
+            Maintenance = cloud["Maintenance"].AsBool;
+            _lastGuest = cloud["LastGuest"].AsInt;
+            _lastChallenge = cloud["LastChallenge"].AsInt;
+            foreach (JObject j in cloud["LeagueAccounts"].Childs)
+                AddLeagueAccount(j["Email"].Value, j["Password"].Value, j["Credentials"].AsInt);
+            foreach (JObject j in cloud["GameEvents"].Childs)
+                _gameEvents.Add(j);
+            foreach (JObject j in cloud["GamesWeekEmails"].Childs)
+                _gamesWeekEmails.Add(j.Value);
+            foreach (JObject j in cloud["Accounts"].Childs)
+            {
+                Account x = new Account();
+                x.UserName = j["UserName"].Value;
+                x.Password = j["Password"].Value;
+                x.ProfileName = j["ProfileName"].Value;
+                x.Email = j["Email"].Value;
+                x.FacebookId = j["FacebookId"].Value;
+                x.Team = j["Team"].Value;
+                x.Player = j["Player"].Value;
+                x.BoughtDunks = j["BoughtDunks"].Value;
+                x.DeviceId = j["DeviceId"].Value;
+                x.Phone = j["Phone"].Value;
+                x.PushService = j["PushService"].Value;
+                x.Credentials = j["ValbezaUser"].AsInt;
+                x.Coins = j["Coins"].AsInt;
+                x.Stats = j["Stats"];
+                x.PlayersBought = j["PlayersBought"];
+                foreach (KeyValuePair<string, JObject> e in j["GameEvents"].AsObject)
+                    x.GameEvents[e.Key] = new string[] { e.Value[0].Value, e.Value[1].Value };
+                App42Cloud.CreateUser(x.UserName, x.Password, string.Empty);
+                _accounts.Add(x);
+            }
+            foreach (JObject j in cloud["Challenges"].Childs)
+            {
+                Challenge c = new Challenge();
+                c.Id = j["IdChallenge"].AsInt;
+                c.Challenger = Find(x => x.UserName == j["Challenger"].Value);
+                c.Challenged = Find(x => x.UserName == j["Challenged"].Value);
+                c.Game = j["Game"].Value;
+                c.GameEvent = j["GameEvent"].Value;
+                c.TeamChallenger = j["TeamChallenger"].Value;
+                c.TeamChallenged = j["TeamChallenged"].Value;
+                c.PlayerChallenger = j["PlayerChallenger"].Value;
+                c.PlayerChallenged = j["PlayerChallenged"].Value;
+                foreach (KeyValuePair<string, JObject> result in j["Result"].AsObject)
+                    c.Results.Add(result.Key, result.Value);
+                _challenges.Add(c);
+            }
+        }
+
+        // Writes the cloud file whole, under a new name first, so that a launch reading it never sees half of it.
+        private static void Save()
+        {
+            if (string.IsNullOrEmpty(CloudFile))
+                return;
+            JSONClass cloud = new JSONClass();
+            if (Version != null)
+                cloud.Add("Version", Version);
+            cloud.Add("Maintenance", Maintenance ? "true" : "false");
+            cloud.Add("LastGuest", _lastGuest.ToString());
+            cloud.Add("LastChallenge", _lastChallenge.ToString());
+            JArray list = new JArray();
+            foreach (KeyValuePair<string, KeyValuePair<string, int>> league in _league)
+            {
+                JSONClass j = new JSONClass();
+                j.Add("Email", league.Key);
+                j.Add("Password", league.Value.Key);
+                j.Add("Credentials", league.Value.Value.ToString());
+                list.Add(j);
+            }
+            cloud.Add("LeagueAccounts", list);
+            list = new JArray();
+            foreach (JObject gameEvent in _gameEvents)
+                list.Add(gameEvent);
+            cloud.Add("GameEvents", list);
+            list = new JArray();
+            foreach (string email in _gamesWeekEmails)
+                list.Add(email);
+            cloud.Add("GamesWeekEmails", list);
+            list = new JArray();
+            foreach (Account x in _accounts)
+            {
+                JSONClass j = new JSONClass();
+                Profile(j, x);
+                j.Add("Email", x.Email);
+                j.Add("DeviceId", x.DeviceId);
+                j.Add("Phone", x.Phone);
+                j.Add("PushService", x.PushService);
+                JSONClass gameEvents = new JSONClass();
+                foreach (KeyValuePair<string, string[]> e in x.GameEvents)
+                {
+                    JArray choice = new JArray();
+                    choice.Add(e.Value[0]);
+                    choice.Add(e.Value[1]);
+                    gameEvents.Add(e.Key, choice);
+                }
+                j.Add("GameEvents", gameEvents);
+                list.Add(j);
+            }
+            cloud.Add("Accounts", list);
+            list = new JArray();
+            foreach (Challenge c in _challenges)
+                list.Add(DescribeWithResults(c));
+            cloud.Add("Challenges", list);
+            File.WriteAllText(CloudFile + "." + Environment.ProcessId, cloud.ToString());
+            File.Move(CloudFile + "." + Environment.ProcessId, CloudFile, true);
         }
 
         private static Account Find(Predicate<Account> match)
@@ -157,6 +282,16 @@ namespace com.shephertz.app42.paas.sdk.csharp
             j.Add("TeamChallenged", c.TeamChallenged);
             j.Add("PlayerChallenger", c.PlayerChallenger);
             j.Add("PlayerChallenged", c.PlayerChallenged);
+            return j;
+        }
+
+        private static JSONClass DescribeWithResults(Challenge c)
+        {
+            JSONClass j = Describe(c);
+            JSONClass results = new JSONClass();
+            foreach (KeyValuePair<string, JObject> result in c.Results)
+                results.Add(result.Key, result.Value);
+            j.Add("Result", results);
             return j;
         }
 
@@ -293,12 +428,8 @@ namespace com.shephertz.app42.paas.sdk.csharp
                     JArray list = new JArray();
                     foreach (Challenge c in _challenges.FindAll(x => x.Challenger == me || x.Challenged == me))
                     {
-                        JSONClass j = Describe(c);
+                        JSONClass j = DescribeWithResults(c);
                         j.Add("Pending", Pending(c).ToString());
-                        JSONClass results = new JSONClass();
-                        foreach (KeyValuePair<string, JObject> result in c.Results)
-                            results.Add(result.Key, result.Value);
-                        j.Add("Result", results);
                         list.Add(j);
                     }
                     a.Add("Ranking", list);
@@ -394,8 +525,6 @@ namespace com.shephertz.app42.paas.sdk.csharp
                     return 0;
                 case "ChangePushService":
                     me.PushService = q["PushService"].Value;
-                    return 0;
-                case "CheckFacebookUsers":
                     return 0;
             }
             return 1;

@@ -1,8 +1,9 @@
 // Stands in for Prime31's Facebook plugin (sign-in, permissions, the current user, dialogs): no Facebook here.
 // The session opens for the Facebook account the device holds (deviceAccountId, one of App42Cloud's Facebook
-// accounts, whose friends the App42 stand-in serves); dialogs are recorded and succeed.
+// accounts, whose friends the App42 stand-in serves); dialogs are recorded, logged and succeed.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using com.shephertz.app42.paas.sdk.csharp;
 
 namespace Prime31
@@ -93,6 +94,7 @@ namespace Prime31
             Dictionary<string, string> dialog = new Dictionary<string, string>(parameters);
             dialog["method"] = method;
             shownDialogs.Add(dialog);
+            UnityEngine.Debug.Log("Facebook dialog: " + string.Join(", ", dialog.Select(p => p.Key + "=" + p.Value)));
             if (FacebookManager.dialogCompletedWithUrlEvent != null)
                 FacebookManager.dialogCompletedWithUrlEvent("fbconnect://success?post_id=" + shownDialogs.Count);
         }

@@ -1,5 +1,5 @@
 // Stands in for Prime31's Twitter plugin (sign-in and posting): no Twitter here. The login dialog signs in the
-// account the device holds (deviceAccount), and posts are recorded.
+// account the device holds (deviceAccount), and posts are recorded and logged.
 using System;
 using System.Collections.Generic;
 
@@ -56,6 +56,7 @@ namespace Prime31
                 return;
             }
             posts.Add(pathToImage == null ? status : status + " [" + pathToImage + "]");
+            UnityEngine.Debug.Log("Twitter post: " + posts[posts.Count - 1]);
             if (TwitterManager.requestDidFinishEvent != null)
                 TwitterManager.requestDidFinishEvent(status);
         }

@@ -1,15 +1,14 @@
 // Stands in for the Unity engine: web requests, and the Android bridge, which answers defaults as there is no Android here.
 using System;
 using System.IO;
-using System.Net.Http;
 using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    // A request that runs in the background and is done on a later frame; with EngineHost.NetworkAvailable off, http fails.
+    // A request to the web sites of stubs/Web, done on a later frame; with EngineHost.NetworkAvailable off, or for an address
+    // those sites don't answer, it fails.
     public sealed class WWW : YieldInstruction
     {
-        static readonly HttpClient _http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         readonly Task<byte[]> _task;
         readonly int _startFrame;
 
@@ -24,7 +23,7 @@ namespace UnityEngine
             if (!EngineHost.NetworkAvailable) return Task.FromException<byte[]>(new IOException("Could not resolve host: network unreachable"));
             byte[] page = WebSites.Get(url);
             if (page != null) return Task.FromResult(page);
-            return _http.GetByteArrayAsync(url);
+            return Task.FromException<byte[]>(new IOException("Could not resolve host: " + url));
         }
 
         public bool isDone { get { return _task.IsCompleted && Time.frameCount > _startFrame; } }

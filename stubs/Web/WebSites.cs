@@ -1,6 +1,7 @@
-// Stands in for the web sites the game loads, answered on this machine as long as the network is on: the studio's site
-// (http://studio.example), loaded to check that the device is online, and Facebook's profile pictures
-// (http://graph.facebook.com/<id>/picture), which are art: a blank image.
+// Stands in for the web sites the game loads, answered inside the program, without any request leaving it, as long as
+// the network is on: the studio's site (http://studio.example), loaded to check that the device is online, and
+// Facebook's profile pictures (http://graph.facebook.com/<id>/picture), which are art: a blank image. No other address
+// answers.
 using System;
 
 internal static class WebSites

@@ -27,6 +27,8 @@ namespace Game.Tests
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", null);
+            Environment.SetEnvironmentVariable("CLOUD_FILE", null);
+            Environment.SetEnvironmentVariable("NO_NETWORK", null);
             if (Directory.Exists(Path.Combine(Path.GetTempPath(), "network-" + _run)))
                 Directory.Delete(Path.Combine(Path.GetTempPath(), "network-" + _run), true);
             EngineHost.NetworkAvailable = true;
@@ -63,7 +65,7 @@ namespace Game.Tests
             ApplicationNetwork network = go.AddComponent<ApplicationNetwork>();
             go.AddComponent<ConnectionManager>();
             Screens();
-            Assert.True(RunUntil(network.IsLogged));
+            Assert.Equal(EngineHost.NetworkAvailable, RunUntil(network.IsLogged));
             return network;
         }
 
@@ -136,6 +138,32 @@ namespace Game.Tests
 
             Assert.NotNull(App42Cloud.FindUser(network.GetUserName()));
             Assert.NotEqual("Lost", network.GetProfileName());
+        }
+
+        [Fact]
+        public void CloudFileKeepsTheGuestForTheServersNextStart()
+        {
+            Environment.SetEnvironmentVariable("CLOUD_FILE", Path.Combine(Path.GetTempPath(), "network-" + _run, "cloud.json"));
+            ApplicationNetwork network = StartDevice("home");
+            string guest = network.GetUserName();
+            network.Cmd_SetProfileName("Home");
+            EngineHost.Frames(10);
+            App42Cloud.Reset();
+
+            network = StartDevice("home");
+
+            Assert.Equal(guest, network.GetUserName());
+            Assert.Equal("Home", network.GetProfileName());
+        }
+
+        [Fact]
+        public void NoAccountIsMadeWhileTheNetworkIsOff()
+        {
+            Environment.SetEnvironmentVariable("NO_NETWORK", "1");
+
+            ApplicationNetwork network = StartDevice("offline");
+
+            Assert.False(network.HaveLogin());
         }
 
         [Fact]
