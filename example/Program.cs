@@ -30,6 +30,8 @@ static class Program
     static void Main()
     {
         EngineHost.Reset();
+        // the device holds a Twitter account, which Twitter's sign-in opens for
+        Prime31.TwitterCombo.deviceAccount = "player";
         EngineHost.RegisterScene(IntroScene, Intro);
         EngineHost.RegisterScene(MenusScene, Menus);
         Application.LoadLevel(IntroScene);
@@ -292,6 +294,7 @@ static class Program
         Set(profile, "_rankingPos", Child(Child(profile.gameObject, "Ranking"), "Lbl_Position").AddComponent<UILabel>());
         Bind(profile, "_TrainingStatsBtn", "Btn_Training");
         Bind(profile, "_MultiStatsBtn", "Btn_Multiplayer");
+        Bind(profile, "_loading").SetActive(false);
         UIInput nick = Part<UIInput>(profile, "_profileNameInput");
         nick.label = Part<UILabel>(profile, "_profileName");
         EventDelegate.Add(nick.onSubmit, profile.OnNickChanged);
