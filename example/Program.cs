@@ -2,8 +2,8 @@
 // game's two scenes (the intro, then "Game3PShootout con menus"), holding the game's own classes with the field values
 // the scene assets would hold, loads the intro and runs the frames. It prints what the player sees (the screens shown,
 // their labels, sprites and buttons, the log) and reads each line of standard input as a touch on the button of that name
-// ("Input 240" flicks the object named Input 240 pixels up the screen, a shot; "Back" is the device's back key; an empty
-// line waits). It ends at the end of the input or when the game quits.
+// ("Input 240" flicks the object named Input 240 pixels up the screen, a shot; "Back" is the device's back key; "Left" and
+// "Right" touch the left and right half of the screen; an empty line waits). It ends at the end of the input or when the game quits.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,6 +41,7 @@ static class Program
             string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             int flick;
             if (words.Length == 1 && words[0] == "Back") BackKey();
+            else if (words.Length == 1 && (words[0] == "Left" || words[0] == "Right")) SideTouch(words[0]);
             else if (words.Length == 2 && int.TryParse(words[1], out flick)) Touch(words[0], flick);
             else if (words.Length > 0) Touch(line.Trim());
             Wait(2f);
@@ -219,8 +220,7 @@ static class Program
         Screen<Screen_ActiveEventsBehaviour>("SCR_ActiveEvents", "Btn_Back", "Btn_ArrowBack", "Btn_ArrowNext", "Btn_Info", "Btn_Play");
         Screen<Screen_DialogContestBehaviour>("SCR_DialogContest", "Btn_Button", "Btn_Legal");
         Profile();
-        Screen<LanderexScreen_SelectTeamBehaviour>("SCR_SelectTeam_Landerex");
-        new GameObject("LanderexCamera").AddComponent<LanderexCameraManager>();
+        Multiplayer();
         Screen_Pause pause = Screen<Screen_Pause>("SCR_Pause", "Btn_MainMenu", "Btn_Retry", "Btn_Options", "Btn_Help");
         Wired(pause, "Btn_Continue", pause.OnClickContinue);
         Bind(pause, "_continueButton", "Btn_Continue");
@@ -228,9 +228,11 @@ static class Program
         Bind(pause, "_exitButton", "Btn_MainMenu");
         Screen<Screen_ExitGameConfirmationBheaviour>("SCR_ExitGameConfirmation", "Btn_Button", "Btn_Back");
         Shootout();
+        Landerex();
         Game21();
         DunkContest();
         LastPossession();
+        foreach (Component screen in _root.GetComponentsInChildren<ScreenBehaviour>(true)) ResultButtons(screen);
         foreach (Component screen in _root.GetComponentsInChildren<ScreenBehaviour>(true)) Wire(screen);
 
         new GameObject("GameScreenManager").AddComponent<GameScreenManager>();
@@ -279,16 +281,31 @@ static class Program
     // The 3-point shootout: its HUD, its results, and the court with the basket and the five carts on the arc
     static void Shootout()
     {
-        Screen_HUDBehaviour hud = Screen<Screen_HUDBehaviour>("SCR_3PHUD");
-        Wired(hud, "Btn_Pause", hud.OnTogglePauseButton);
-        Set(hud, "_ballUISprites", Many<UISprite>(hud.gameObject, "Ball", 25));
+        Screen_HUDBehaviour hud = ShootoutHUD("SCR_3PHUD");
         Screen_ResultsBehaviour results = Screen<Screen_ResultsBehaviour>("SCR_3PMatchResult", "Btn_Back", "Btn_TryAgain",
             "Btn_Twitter", "Btn_Facebook", "Btn_Multiplayer", "Btn_Accept");
         Set(results, "_cartPoints", Many<UILabel>(results.gameObject, "CartPoints", 5));
         Set(results, "_ballSprites", Many<UISprite>(results.gameObject, "Ball", 25));
+        results.ShotsPerfect = 25;
+        results.PointsForMessage1 = 10000;
+        results.PointsForMessage2 = 20000;
 
         Screen_3PGameBehaviour screen = Screen<Screen_3PGameBehaviour>("SCR_3PGame");
-        BasketballGame3PShootout game = screen.gameObject.AddComponent<BasketballGame3PShootout>();
+        ShootoutCourt(screen, screen.gameObject.AddComponent<BasketballGame3PShootout>(), hud);
+    }
+
+    // The shootout's HUD: the pause, and the balls of the carts
+    static Screen_HUDBehaviour ShootoutHUD(string name)
+    {
+        Screen_HUDBehaviour hud = Screen<Screen_HUDBehaviour>(name);
+        Wired(hud, "Btn_Pause", hud.OnTogglePauseButton);
+        Set(hud, "_ballUISprites", Many<UISprite>(hud.gameObject, "Ball", 25));
+        return hud;
+    }
+
+    // The shootout's court: the basket, the five carts on the arc and the spots the player shoots from
+    static void ShootoutCourt(Component screen, BasketballGame3PShootout game, Screen_HUDBehaviour hud)
+    {
         game.HudBehaviour = hud;
         game.Rim = Child(screen.gameObject, "Rim").AddComponent<RimBehaviour>();
         game.Rim.transform.position = new Vector3(0f, 3.05f, 0f);
@@ -323,6 +340,168 @@ static class Program
         game.RoundDuration = 60f;
         game.ShotEasyness = 1f;
         Wire(game);
+    }
+
+    // The head-tracked shootout: the team choice around the head (the teams on an arc, the first straight ahead; once one is
+    // chosen, its three players before it, the first straight ahead), the round on its own court with the shootout's HUD, its
+    // results, and the head's rig, whose camera gazes and reads the touches on either half of the screen
+    static void Landerex()
+    {
+        new GameObject("LanderexCamera").AddComponent<LanderexCameraManager>();
+        LanderexScreen_SelectTeamBehaviour select = Screen<LanderexScreen_SelectTeamBehaviour>("SCR_SelectTeam_Landerex");
+        Child(Bind(select, "_popUpObject", "PopUp"), "Lbl_Message").AddComponent<UILabel>();
+        GameObject teams = Part<Animation>(select, "_Teams").gameObject;
+        Team[] all = TeamsData.Instance.Teams;
+        for (int i = 0; i < all.Length; i++)
+        {
+            float angle = 40f * i;
+            GameObject team = Gazed(teams, "Team_" + all[i].TeamName, all[i].TeamName, LanderexIdComponent.Type.Team,
+                Quaternion.Euler(0f, angle, 0f) * new Vector3(0f, 0f, 8f));
+            team.transform.localEulerAngles = new Vector3(0f, angle, 0f);
+            team.AddComponent<Animation>();
+            Set(team.AddComponent<LanderexScaleVisualComponent>(), "_Glow", Child(team, "Glow"));
+        }
+        GameObject spawn = Bind(select, "_playerSpawnPositionObject", "PlayerSpawn");
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject slot = Gazed(spawn, "Player" + i, i.ToString(), LanderexIdComponent.Type.Player, new Vector3(new[] { 0f, -1.5f, 1.5f }[i], 0f, 5f));
+            LanderexPlayerVisualComponent visual = slot.AddComponent<LanderexPlayerVisualComponent>();
+            Bind(visual, "_Selected_Player", "Selected").AddComponent<ParticleSystem>();
+            Wire(visual);
+        }
+
+        LanderexScreen_3PGameBehaviour screen = Screen<LanderexScreen_3PGameBehaviour>("SCR_3PGame_Landerex");
+        ShootoutCourt(screen, screen.gameObject.AddComponent<BasketballGame3PShootoutLanderex>(), ShootoutHUD("SCR_3PGame_Landerex_HUD"));
+
+        LanderexScreen_3PResultsBehaviour results = Screen<LanderexScreen_3PResultsBehaviour>("SCR_3PGame_Landerex_Results");
+        Type cartType = typeof(LanderexScreen_3PResultsBehaviour).GetNestedType("CartObject", BindingFlags.NonPublic);
+        Array carts = Array.CreateInstance(cartType, 5);
+        for (int i = 0; i < carts.Length; i++)
+        {
+            object cart = Activator.CreateInstance(cartType, true);
+            Set(cart, "_cartScore", Child(results.gameObject, "CartPoints" + i).AddComponent<UILabel>());
+            UISprite[] balls = Many<UISprite>(results.gameObject, "Cart" + i + "Ball", 5);
+            foreach (UISprite ball in balls) Child(ball.gameObject, "Clean");
+            Set(cart, "_ballSprites", balls);
+            carts.SetValue(cart, i);
+        }
+        Set(results, "_cartObjects", carts);
+        Results_BallBehaviour splash = Part<Results_BallBehaviour>(results, "_resultBallBehaviour", "BallSplash");
+        Set(splash, "_Flash_Times", new[] { 1f, 1f, 1f, 1f });
+        Set(splash, "_Flash_Fracciones", new[] { 0.25f, 0.25f, 0.25f, 0.25f });
+        Set(splash, "_Text_Colors", new[] { Color.white, Color.white, Color.white, Color.white });
+        Set(splash, "_resultsScreens", new[] { results.gameObject });
+        Part<Animation>(splash, "_Ball_Results");
+        Part<Animation>(splash, "_Results_Text").gameObject.AddComponent<UILabel>().gameObject.AddComponent<UILocalize>();
+        Wire(splash);
+
+        // the rig after the screens: a player the gaze meets is seen on the frame after the touch that shows it
+        GameObject head = new GameObject("Landerex Head");
+        head.transform.position = new Vector3(0f, 1.7f, 0f);
+        GameObject eye = Child(head, "Camera");
+        eye.AddComponent<Camera>();
+        LanderexInputManager input = eye.AddComponent<LanderexInputManager>();
+        head.AddComponent<LanderexCameraBehaviour>();
+        Set(select, "_landerexInput", input);
+        Set(results, "_landerexInput", input);
+        foreach (LanderexPlayerVisualComponent visual in spawn.GetComponentsInChildren<LanderexPlayerVisualComponent>(true)) Set(visual, "_Landerex_Camera", eye);
+    }
+
+    // What the head's gaze picks: an object on the gaze's layer, standing there, with its id
+    static GameObject Gazed(GameObject parent, string name, string id, LanderexIdComponent.Type type, Vector3 position)
+    {
+        GameObject gazed = Child(parent, name);
+        gazed.transform.localPosition = position;
+        gazed.layer = LayerMask.NameToLayer("LanderexInput");
+        BoxCollider box = gazed.AddComponent<BoxCollider>();
+        box.center = new Vector3(0f, 1f, 0f);
+        box.size = new Vector3(1f, 2f, 1f);
+        LanderexIdComponent component = gazed.AddComponent<LanderexIdComponent>();
+        Set(component, "_id", id);
+        Set(component, "_type", type);
+        return gazed;
+    }
+
+    // A touch on the left or right half of the screen, begun on a frame and ended on the next, as the head-tracked mode reads it
+    static void SideTouch(string side)
+    {
+        Console.WriteLine("> " + side);
+        float x = UnityEngine.Screen.width * (side == "Left" ? 0.25f : 0.75f);
+        foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
+        {
+            Input.SetTouches(new UnityEngine.Touch { position = new Vector2(x, UnityEngine.Screen.height / 2f), phase = phase });
+            EngineHost.Frame();
+        }
+        Input.SetTouches();
+    }
+
+    // Multiplayer: the player's challenges (a row each, pending or played, to play or to view), a new challenge (to an
+    // address or a nickname, or to a Facebook friend of a paged list) and a played challenge's two results
+    static void Multiplayer()
+    {
+        Screen_MultiPlayerBehaviour challenges = Screen<Screen_MultiPlayerBehaviour>("SCR_Multiplayer", "Btn_Back", "Btn_NewMatch",
+            "Btn_RandomMatch", "Tab_PendingMatches", "Tab_Archive", "Btn_ArrowBottom", "Btn_ArrowTop", "Btn_Update");
+        GameObject row = new GameObject("MultiplayerGridItem");
+        row.SetActive(false);
+        row.AddComponent<UISprite>();
+        MultiplayerGrid grid = row.AddComponent<MultiplayerGrid>();
+        foreach (string[] button in new[] { new[] { "_PlayButton", "Btn_Play" }, new[] { "_ViewButton", "Btn_View" }, new[] { "_deleteButton", "Btn_Delete" } })
+            Part<BoxCollider>(grid, button[0], button[1]).gameObject.AddComponent<ControlInput>();
+        FacebookFriend(Bind(grid, "_facebookGrid", "Facebook"));
+        Wire(grid);
+        Set(challenges, "_multiGridPrefab", row);
+        GameObject scroll = Child(challenges.gameObject, "Scroll");
+        scroll.AddComponent<UIPanel>();
+        scroll.AddComponent<UIScrollView>();
+        Set(challenges, "_multiGrid", Child(scroll, "Grid").AddComponent<UIGrid>());
+        Part<UISprite>(challenges, "_pendingToggle", "Tab_PendingMatches");
+        Part<UISprite>(challenges, "_resolvedToggle", "Tab_Archive");
+
+        Screen_NewChallenge match = Screen<Screen_NewChallenge>("SCR_NewMatch", "Btn_Back", "Btn_FriendMatch", "Btn_Facebook",
+            "Btn_FacebookMatch", "Tab_3PShoot", "Tab_21", "Tab_Possession", "Tab_FB_Invites");
+        Set(match, "_friendMail", TextField(match, "Input_Mail", "_INPUT_MAIL").label);
+        Set(match, "_uiFindFbFriendFilterInput", TextField(match, "Input_FacebookFriend", "_INPUT_FB_USER"));
+        UIPanel panel = Part<UIPanel>(match, "_ScrollFacebook", "Panel_Facebook");
+        panel.gameObject.AddComponent<UIScrollView>();
+        GameObject friends = Child(panel.gameObject, "Grid");
+        Set(match, "_fbFriendsGrid", friends.AddComponent<UIGrid>());
+        friends.AddComponent<UICenterOnChild>();
+        GameObject friend = new GameObject("FacebookGridItem");
+        friend.SetActive(false);
+        FacebookFriend(friend);
+        friends.AddComponent<UIMultiPageGrid>().GridItemPrefab = friend;
+        Bind(match, "_Btn_FBChallenge", "Btn_FacebookMatch");
+        Bind(match, "_loginFacebookButton", "Btn_Facebook");
+        Bind(match, "_btnInviteFbFriends", "Tab_FB_Invites");
+        Part<UILabel>(match, "_TXTInviteFbFriends").gameObject.AddComponent<UILocalize>();
+
+        Screen_MultiPlayerResultsBehaviour result = Screen<Screen_MultiPlayerResultsBehaviour>("SCR_MultiplayerResult", "Btn_MyDetails",
+            "Btn_TheirDetails", "Btn_Back", "Btn_Accept", "Btn_Rematch", "Btn_Facebook", "Btn_Twitter");
+        GameObject players = Players(result.gameObject, "Players");
+        foreach (SkinnedMeshRenderer body in players.GetComponentsInChildren<SkinnedMeshRenderer>(true)) body.transform.parent.gameObject.AddComponent<Animator>();
+        Set(result, "_3Dplayer", players);
+        Set(result, "_Reflexion", _floor);
+    }
+
+    // A row of a Facebook friend: the picture, the name, and the button to challenge the friend
+    static void FacebookFriend(GameObject row)
+    {
+        row.AddComponent<UISprite>();
+        FacebookGrid friend = row.AddComponent<FacebookGrid>();
+        Set(friend, "_photo", Child(Child(row, "Picture"), "Photo").AddComponent<UITexture>());
+        GameObject button = Button(row, "Btn_Challenge");
+        button.AddComponent<ControlInput>();
+        Set(friend, "_buttonIcon", Child(button, "Icon").AddComponent<UISprite>());
+        Wire(friend);
+    }
+
+    // A text field, showing its hint until something is typed
+    static UIInput TextField(Component screen, string name, string hint)
+    {
+        UIInput input = Button(screen.gameObject, name).AddComponent<UIInput>();
+        input.label = Child(input.gameObject, "Lbl_" + name.Substring("Input_".Length)).AddComponent<UILabel>();
+        input.label.text = Localization.Get(hint);
+        return input;
     }
 
     // The players' prefabs are art, a blank placeholder here: each gets the parts the games look up on a player
@@ -621,6 +800,18 @@ static class Program
         GameObject button = Child(parent, name);
         button.AddComponent<BoxCollider>();
         return button;
+    }
+
+    // The results' buttons the screen shows or hides by the game played: retry, change of player, back to the challenges,
+    // accept, and the social ones together
+    static void ResultButtons(Component screen)
+    {
+        foreach (string[] button in new[] { new[] { "_buttonretry", "Btn_TryAgain" }, new[] { "_buttonchangeplayer", "Btn_ChangePlayer" },
+            new[] { "_buttonMultiplayer", "Btn_Multiplayer" }, new[] { "_buttonAccept", "Btn_Accept" } })
+            if (Field(screen.GetType(), button[0]) != null) Bind(screen, button[0], button[1]);
+        if (Field(screen.GetType(), "_social") == null) return;
+        GameObject social = Bind(screen, "_social", "Social");
+        foreach (string button in new[] { "Btn_Twitter", "Btn_Facebook" }) screen.transform.Find(button).parent = social.transform;
     }
 
     // A button whose click the scene wires to a handler of its screen
