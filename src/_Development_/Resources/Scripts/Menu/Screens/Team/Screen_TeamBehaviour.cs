@@ -530,6 +530,7 @@ public class Screen_TeamBehaviour : ScreenBehaviour
         }
 
         _availableTeams.Clear();
+        SelectedTeam = null;
 
         Transform Grid = transform.FindChild("Panel/TeamScroll/Panel_TeamScroll/Grid");
         Team[] Teams = TeamsData.Instance.Teams;
