@@ -86,6 +86,12 @@ public class GameScreenManager : Framework.Utils.SingletonComponent<GameScreenMa
 		DunkContestSelection
 	}
 
+	// Where the in-game dialogs go back to: the pause menu they were opened from
+	public enum E_ScreenID
+	{
+		eSCREEN_EVENT_LANDING_PAGE = (int)ScreenID.Pause
+	}
+
 	// Screen managing data
 	public struct ScreenInfo
 	{

@@ -106,6 +106,12 @@ namespace RalreVio
                 }
         }
 
+        // The channel the in-game dialogs go back on: the pause menu's
+        public enum E_LandingPageScreenTabs
+        {
+            LandingPageScreenTabsChallenge = (int)GameScreenManager.ChannelID.PopUp
+        }
+
         public static void EnableMusicChannels ( bool bEnable ) {
                 float enabled = bEnable ? 1 : 0;
                 if ( SingletonComponent<AudioManager>.Instance != null ) {

@@ -63,7 +63,7 @@ public class Screen_ExitGameConfirmationBheaviour : ScreenBehaviour
 
 	protected override void Back()
 	{
-		SingletonComponent<GameScreenManager>.Instance.CloseScreen(this.gameObject);		
+		SingletonComponent<GameScreenManager>.Instance.GotoScreen((Int32)GameScreenManager.E_ScreenID.eSCREEN_EVENT_LANDING_PAGE, (Int32)GlobalParams.E_LandingPageScreenTabs.LandingPageScreenTabsChallenge, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);		
 		SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(GlobalParams._sndMenuBack, GlobalParams._sndChannelMenuFX, false, null);
 
 	}// Back
@@ -89,7 +89,7 @@ public class Screen_ExitGameConfirmationBheaviour : ScreenBehaviour
 			return;
 
 		bBack = true;
-		SingletonComponent<GameScreenManager>.Instance.CloseScreen(this.gameObject);		
+		SingletonComponent<GameScreenManager>.Instance.GotoScreen((Int32)GameScreenManager.E_ScreenID.eSCREEN_EVENT_LANDING_PAGE, (Int32)GlobalParams.E_LandingPageScreenTabs.LandingPageScreenTabsChallenge, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);		
 		SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(GlobalParams._sndMenuBack, GlobalParams._sndChannelMenuFX, false, null);		
 	}// OnClickBackButton
 }// Screen_ExitGameConfirmationBheaviour
