@@ -85,6 +85,7 @@ public class Screen_Pause : ScreenBehaviour
 	{
 		GameScreenManager.Instance.CloseScreen(gameObject);
 		AudioManager.Instance.CreateAudioAndPlay(GlobalParams._sndMenuBack,GlobalParams._sndChannelMenuFX);
+		BasketballGame.GetCurrentGame().TogglePauseGame();
 	}
 	
 	public void OnClickExitButton(GameObject go)
