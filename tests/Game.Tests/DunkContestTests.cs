@@ -353,12 +353,11 @@ namespace Game.Tests
 
             Trace(false);
             int wrong = Mathf.RoundToInt(gestures[1].Def.MaxScore / 16f);     // only the first of its 16 colliders hit counts
-            Assert.Equal(perfect + wrong, MyDunk(0)._nScorePhase2);
             Assert.Equal(1, MyDunk(0)._nMaxConsecutiveGestures);
 
-            // Both gestures done before their time: the seconds left are the dunk's bonus
-            Assert.True(MyDunk(0)._nScorePhase3 > 0);
-            Assert.Equal(runPoints + MyDunk(0)._nScorePhase2 + MyDunk(0)._nScorePhase3, Stats._stats[0]._nFinalScore);
+            // Both gestures done before their time: the seconds left are the gestures' bonus
+            Assert.True(MyDunk(0)._nScorePhase2 > perfect + wrong);
+            Assert.Equal(runPoints + MyDunk(0)._nScorePhase2, Stats._stats[0]._nFinalScore);
             Event("FinB");
             Assert.Equal(BasketballGameDunkContest.ResultStats.DunkStats.PhaseResult.OK, MyDunk(0)._resultPhase2);
         }

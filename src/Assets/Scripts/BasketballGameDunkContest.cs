@@ -1679,7 +1679,7 @@ public class BasketballGameDunkContest : BasketballGame
 			{
 				int timeBonus = Mathf.RoundToInt(_listDunkDefs[_nCurrentDunk].GestureTimeBonus*timeBonusSeconds);
 				_resultStats._stats[0]._nFinalScore += timeBonus;
-				_resultStats._stats[0]._aDunkStats[_nCurrentDunk]._nScorePhase3 += timeBonus;
+				_resultStats._stats[0]._aDunkStats[_nCurrentDunk]._nScorePhase2 += timeBonus;
 			}
 		}
 	}
