@@ -772,9 +772,9 @@ public class Screen_LastPossessionTacticsBehaviour : ScreenBehaviour
 		{
 			stepActions._listDefensiveSelections = new List<BasketballGameLastPossession.eDefensiveSelect>();
 			
-			stepActions._listDefensiveSelections.Add((BasketballGameLastPossession.eDefensiveSelect)Random.Range(0,3));
-			stepActions._listDefensiveSelections.Add((BasketballGameLastPossession.eDefensiveSelect)Random.Range(0,3));
-			stepActions._listDefensiveSelections.Add((BasketballGameLastPossession.eDefensiveSelect)Random.Range(0,3));
+			stepActions._listDefensiveSelections.Add((BasketballGameLastPossession.eDefensiveSelect)Random.Range(0,2));
+			stepActions._listDefensiveSelections.Add((BasketballGameLastPossession.eDefensiveSelect)Random.Range(0,2));
+			stepActions._listDefensiveSelections.Add((BasketballGameLastPossession.eDefensiveSelect)Random.Range(0,2));
 		}
 	}
 	
