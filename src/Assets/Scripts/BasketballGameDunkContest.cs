@@ -1656,7 +1656,7 @@ public class BasketballGameDunkContest : BasketballGame
 				_resultStats._stats[0]._aDunkStats[_nCurrentDunk]._nMaxConsecutiveGestures = _resultStats._stats[0]._aDunkStats[_nCurrentDunk]._nConsecutiveGestures;
 			}
 			
-			int chainBonus = _listDunkDefs[_nCurrentDunk].GestureChainBonus[Mathf.Min(_resultStats._stats[0]._aDunkStats[_nCurrentDunk]._nConsecutiveGestures, _listDunkDefs[_nCurrentDunk].GestureChainBonus.Count - 1)];
+			int chainBonus = _listDunkDefs[_nCurrentDunk].GestureChainBonus[_resultStats._stats[0]._aDunkStats[_nCurrentDunk]._nConsecutiveGestures];
 			_resultStats._stats[0]._nFinalScore += chainBonus;
 			_resultStats._stats[0]._aDunkStats[_nCurrentDunk]._nScorePhase2 += chainBonus;
 		}

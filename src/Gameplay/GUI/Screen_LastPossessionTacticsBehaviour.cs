@@ -494,7 +494,7 @@ public class Screen_LastPossessionTacticsBehaviour : ScreenBehaviour
                             _DoSelectFieldPosition(slot._defenseSlotIdx);
                             _DoSelectPlayerSlot(i);
                             _DoSelectDefensiveAction(slot._defenseSlotIdx, slot._defenseType);
-                            if (slot._defenseType != BasketballGameLastPossession.eDefensiveSelect.NONE) _aDefenseButtons[(slot._defenseSlotIdx * 3) + (int)slot._defenseType].value = true;
+                            _aDefenseButtons[(slot._defenseSlotIdx * 3) + (int)slot._defenseType].value = true;
                         }
 
                     }

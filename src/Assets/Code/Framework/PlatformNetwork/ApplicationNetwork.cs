@@ -1079,7 +1079,6 @@ namespace Framework.PlatformNetwork
                 else
                 {
                     PersistenceManager.Instance.Team = string.Empty;
-                    PersistenceManager.Instance.PlayerDesc = null;
                     Debug.LogError("Team is empty. This should not happen!!!");
                 }
                 PersistenceManager.Instance.storePlayer();
