@@ -16,13 +16,13 @@ namespace Game.Tests
         class RecordingGame : BasketballGame
         {
             public bool Paused;
-            public int Starts, Ends;
+            public int Starts;
             public bool? Exited;
 
             public void MakeCurrent() { NotifyCurrentGame(this); }
             public override void GameStart(GameMode eGameMode) { Starts++; }
             public override void GameReset() { }
-            public override void GameEnd() { Ends++; }
+            public override void GameEnd() { }
             public override GameMode GetGameMode() { return GameMode.Game; }
             public override int GetSessionGamesPlayed() { return Starts; }
             public override void OnShotBegin(BasketballPlayer player, RimBehaviour rim, BallBehaviour ball, BallBehaviour.ShotResult shotResult) { }
@@ -138,6 +138,7 @@ namespace Game.Tests
             Language("PopUpTest", "_TITLE = Pick a team\n_PICK_TEAM = Choose your player first");
 
             Screen_PopUp.ShowPopup("_TITLE", "_PICK_TEAM", GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, ScreenAction.ScreenActionID.Transition_Center);
+            EngineHost.Frame();
             Assert.True(_popUp.activeSelf);
             Assert.Equal("Choose your player first", Find(_popUp, "Lbl_Message").GetComponent<UILabel>().text);
             Assert.Equal("Pick a team", Find(_popUp, "Lbl_Title").GetComponent<UILabel>().text);
@@ -158,6 +159,7 @@ namespace Game.Tests
             PersistenceManager.Instance.TutorialEnabled[(int)GameManager.eGameType._Possession] = true;
 
             Screen_PopUp.ShowTutorialPopup("_TITLE", "_TUTORIAL");
+            EngineHost.Frame();
             Assert.True(Screen_PopUp.Instance.TutorialEnabled);
             Click(_popUp, "Btn_SkipTutorials");
 
@@ -173,6 +175,7 @@ namespace Game.Tests
             Screen_DialogBehaviour.eDialogResult? answer = null;
             Screen_DialogBehaviour.StartDialog(string.Empty, "_PRIVACY_POLICY", result => answer = result,
                 Screen_DialogBehaviour.eDialogFlags.ShowYes | Screen_DialogBehaviour.eDialogFlags.ShowNo | Screen_DialogBehaviour.eDialogFlags.AlignVertical, 730, 970);
+            EngineHost.Frame();
 
             Assert.True(_dialog.activeSelf);
             Assert.Equal("_PRIVACY_POLICY", Find(_dialog, "Lbl_Text").GetComponent<UILabel>().text);
@@ -196,6 +199,7 @@ namespace Game.Tests
             Screen_DialogBehaviour.eDialogResult? answer = null;
             Screen_DialogBehaviour.StartDialog(string.Empty, "_BUY_DUNK_CONFIRMAION", result => answer = result,
                 Screen_DialogBehaviour.eDialogFlags.ShowYes | Screen_DialogBehaviour.eDialogFlags.ShowCancel | Screen_DialogBehaviour.eDialogFlags.IsPopUp, 730, 516);
+            EngineHost.Frame();
             Assert.True(_messageBox.activeSelf);
 
             Input.SetKey(KeyCode.Escape, true);
@@ -211,6 +215,7 @@ namespace Game.Tests
             var manager = Start();
             manager.GetScreen((int)GameScreenManager.ScreenID.GenericMessageBox).GetComponent<Screen_GenericMessageBoxBehaviour>().ShowMessage("Fill in every field");
             Assert.True(manager.GotoScreen((int)GameScreenManager.ScreenID.GenericMessageBox, 3, GotoScreenInfo.GotoScreenMode.PUSH_Top, 32));
+            EngineHost.Frame();
 
             Assert.True(_messageBox.activeSelf);
             Assert.Equal("Fill in every field", Find(_messageBox, "Lbl_Message").GetComponent<UILabel>().text);
@@ -219,32 +224,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PauseResumesRetriesAndExitsTheRunningGame()
+        public void PauseMenusExitAsksFirstAndACancelGoesBackToThePauseMenu()
         {
             Start();
             var game = RunningGame();
-
             game.TogglePauseGame();
             Screen_Pause.ShowDialog();
             EngineHost.Frame();
-            Assert.True(_pause.activeSelf);
-            _pause.GetComponent<Screen_Pause>().OnClickContinue();
-            Assert.False(_pause.activeSelf);
-            Assert.False(game.Paused);
-
-            game.TogglePauseGame();
-            Screen_Pause.ShowDialog();
-            EngineHost.Frame();
-            Click(_pause, "Btn_Retry");
-            Assert.False(_pause.activeSelf);
-            Assert.False(game.Paused);
-            Assert.Equal(1, game.Ends);
-            Assert.Equal(1, game.Starts);
-
-            Screen_Pause.ShowDialog();
             Click(_pause, "Btn_MainMenu");
+            EngineHost.Frame();
             Assert.False(_pause.activeSelf);
             Assert.True(_quitGame.activeSelf);
+
+            Click(_quitGame, "Btn_Back");
+            EngineHost.Frame();
+            Assert.False(_quitGame.activeSelf);
+            Assert.True(_pause.activeSelf);
+            Assert.True(game.Paused);
+            Assert.Null(game.Exited);
+
+            Click(_pause, "Btn_MainMenu");
+            EngineHost.Frame();
             Click(_quitGame, "Btn_Button");
             Assert.False(_quitGame.activeSelf);
             Assert.Equal(true, game.Exited);
@@ -263,28 +263,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ExitGameConfirmationBackClosesItAndLeavesTheGameRunning()
-        {
-            var manager = Start();
-            var game = RunningGame();
-            manager.GotoScreen((int)GameScreenManager.ScreenID.QuitGame, 3);
-
-            Click(_quitGame, "Btn_Back");
-            Assert.False(_quitGame.activeSelf);
-            Assert.True(_main.activeSelf);
-            Assert.Null(game.Exited);
-        }
-
-        [Fact]
         public void ExitAppConfirmationQuitsOnAcceptAndClosesOnBack()
         {
             var manager = Start();
             manager.GotoScreen((int)GameScreenManager.ScreenID.QuitApp, 3);
+            EngineHost.Frame();
             Click(_quitApp, "Btn_Back");
             Assert.False(_quitApp.activeSelf);
             Assert.False(EngineHost.QuitRequested);
 
             manager.GotoScreen((int)GameScreenManager.ScreenID.QuitApp, 3);
+            EngineHost.Frame();
             Click(_quitApp, "Btn_Button");
             Assert.True(EngineHost.QuitRequested);
         }
@@ -295,9 +284,11 @@ namespace Game.Tests
             var manager = Start();
             manager.GotoScreen((int)GameScreenManager.ScreenID.GameLastPossession, 0);
             manager.GotoScreen((int)GameScreenManager.ScreenID.ExitLPConfirmation, 3);
+            EngineHost.Frame();
             Assert.False(_main.activeSelf);
 
             Click(_exitLP, "Btn_Button");
+            EngineHost.Frame();
             Assert.False(_exitLP.activeSelf);
             Assert.False(_lastPossession.activeSelf);
             Assert.True(_main.activeSelf);

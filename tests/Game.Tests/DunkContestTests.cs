@@ -183,7 +183,7 @@ namespace Game.Tests
             EngineHost.Frame();
             for (int i = 0; i < 3; i++) PressSelect(i);
             Click(_selectGo, "Btn_Play");
-            EngineHost.Frame();
+            EngineHost.Frames(2);
         }
 
         BasketballGameDunkContest.ResultStats Stats { get { return _game.GetFinalResultStats(1f, true, false); } }
@@ -267,12 +267,14 @@ namespace Game.Tests
             // A locked dunk asks to be bought: without the coins it stays locked
             PersistenceManager.Instance.Coins = 100;
             PressSelect(3);
+            EngineHost.Frame();
             Assert.True(_dialogGo.activeSelf);
             Click(_dialogGo, "Btn_Yes");
             Assert.False(PersistenceManager.Instance.isDunkBought("3"));
 
             PersistenceManager.Instance.Coins = 1000;
             PressSelect(3);
+            EngineHost.Frame();
             Click(_dialogGo, "Btn_Yes");
             Assert.True(PersistenceManager.Instance.isDunkBought("3"));
             Assert.Equal(700, PersistenceManager.Instance.Coins);
@@ -290,7 +292,7 @@ namespace Game.Tests
 
             Click(_selectGo, "Btn_Play");
             Assert.True(_select.IsInputLocked());
-            EngineHost.Frame();
+            EngineHost.Frames(2);
             Assert.True(_hudGo.activeSelf);
             Assert.True(_gameGo.activeSelf);
             Assert.True(_game.IsGameRunning());
@@ -481,7 +483,7 @@ namespace Game.Tests
 
             SlamDunkStatsCard card = Get<SlamDunkStatsCard[]>(_vsGo.GetComponent<Screen_DunkResultVSBehaviour>(), "_slamDunkStatsCardP1")[0];
             Get<ControlInput>(card, "_buttonControlInput").gameObject.SendMessage("OnPress", true);
-            EngineHost.Frame();
+            EngineHost.Frames(2);
             Assert.True(_gameGo.activeSelf);
             Assert.True(_game.IsRepetition());
             StartDunk(2, false);

@@ -202,13 +202,27 @@ namespace Game.Tests
         {
             Start21();
             Input.SetKey(KeyCode.Escape, true);
-            EngineHost.Frame();
+            EngineHost.Frames(2);
             var pause = GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.Pause);
             Assert.True(pause.activeSelf);
             Assert.True(_game21.IsGamePaused());
 
             pause.GetComponent<Screen_Pause>().OnClickContinue();
             Assert.False(pause.activeSelf);
+            Assert.False(_game21.IsGamePaused());
+        }
+
+        [Fact]
+        public void TheBackKeyOnThePauseScreenResumesTheGame()
+        {
+            Start21();
+            Input.SetKey(KeyCode.Escape, true);
+            EngineHost.Frames(2);
+            Input.SetKey(KeyCode.Escape, false);
+            EngineHost.Frame();
+            Input.SetKey(KeyCode.Escape, true);
+            EngineHost.Frame();
+            Assert.False(GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.Pause).activeSelf);
             Assert.False(_game21.IsGamePaused());
         }
     }

@@ -115,7 +115,7 @@ namespace Game.Tests
                 GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.HUD3P, 0);
                 GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.TripleGame, 2);
             }
-            EngineHost.Frame();
+            EngineHost.Frames(2);
             return _game3P;
         }
 
@@ -244,7 +244,7 @@ namespace Game.Tests
             Assert.Equal(BasketballPlayerShoot.AnimationState.Fail, ((BasketballGame3PShootoutLanderex)_game3P).GetAnimationStateByScore());
 
             screen.GetType().GetMethod("LaunchRetryGame", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(screen, null);
-            EngineHost.Frame();
+            EngineHost.Frames(2);
             Assert.False(_resultsLanderex.activeSelf);
             Assert.NotSame(goPlayer, Player.GetPlayerGameObject());
             Assert.Equal(0, Stats._nShotsAttempted);
@@ -260,6 +260,7 @@ namespace Game.Tests
             Shoot(Vector2.zero);
 
             _game3P.HudBehaviour.OnTogglePauseButton();
+            EngineHost.Frame();
             Assert.True(pause.activeSelf);
             float fTimePlayed = Stats._fTimePlayed;
             EngineHost.RunFor(5f);

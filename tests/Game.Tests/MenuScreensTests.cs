@@ -338,6 +338,7 @@ namespace Game.Tests
 
             ChoosePlayer("Toros", 0);
             GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.SelectGame, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);
+            EngineHost.Frame();
             Click(select, "Btn_Posesion");
             Click(select, "Btn_Play");
             Assert.Equal("_3PLAYERS_TO_PLAY", PopUpText());
@@ -362,12 +363,14 @@ namespace Game.Tests
             });
             var answers = new List<GameManager.eGameType>();
             Screen_SelectGame2.StartDialog(answers.Add);
+            EngineHost.Frame();
             Assert.False(Get<GameObject>(select, "_3dMode").activeSelf);
             Click(select, "Btn_SlamDunk");
             Click(select, "Btn_Play");
             Assert.False(select.gameObject.activeSelf);
 
             Screen_SelectGame2.StartDialog(answers.Add);
+            EngineHost.Frame();
             Click(select, "Btn_21");
             Input.SetKey(KeyCode.Escape, true);
             EngineHost.Frame();
@@ -388,6 +391,7 @@ namespace Game.Tests
                 new GameObject("LanderexCamera").AddComponent<LanderexCameraManager>();
             });
             GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.SelectGame, 0);
+            EngineHost.Frame();
             Click(select, "3D_Activated");
             var dialog = Shown((int)GameScreenManager.ScreenID.DialogYesNoCancel).GetComponent<ScreenBehaviour>();
             Assert.Equal("_LANDEREX_MSG_LAUNCH_MODE", Get<UILabel>(dialog, "_text").text);
@@ -411,11 +415,13 @@ namespace Game.Tests
                 GameScreens();
             });
             GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.SelectGame, 0);
+            EngineHost.Frame();
             Click(select, "Btn_3PShoot");
             Assert.True(IsShown(GameScreenManager.ScreenID.SelectTeam));
 
             ChoosePlayer("Halcones", 0);
             GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.SelectGame, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);
+            EngineHost.Frame();
             Click(select, "Btn_3PShoot");
             Assert.True(IsShown(GameScreenManager.ScreenID.HUD3P));
             Assert.True(IsShown(GameScreenManager.ScreenID.TripleGame));
@@ -436,7 +442,7 @@ namespace Game.Tests
             var answers = new List<bool>();
             Screen_TeamBehaviour.ShowDialog(GotoScreenInfo.GotoScreenMode.PUSH_Top, ScreenAction.ScreenActionID.Transition_Center, answers.Add,
                 new List<string> { "Toros", "Lobos", "Halcones" });
-            EngineHost.Frame();
+            EngineHost.Frames(2);
             Transform grid = team.transform.Find("Panel/TeamScroll/Panel_TeamScroll/Grid");
             Assert.Equal(new[] { "Halcones", "Lobos", "Toros" }, new[] { grid.GetChild(0).name, grid.GetChild(1).name, grid.GetChild(2).name });
             Assert.Equal(3, grid.childCount);
@@ -495,8 +501,7 @@ namespace Game.Tests
             Click(newPlayer, "Btn_Button");
             Assert.False(newPlayer.gameObject.activeSelf);
 
-            Input.SetKey(KeyCode.Escape, true);
-            EngineHost.Frame();
+            Click(team, "Btn_Back");
             Assert.Equal(new[] { false }, answers.ToArray());
         }
 
@@ -566,6 +571,7 @@ namespace Game.Tests
             });
             ChoosePlayer("Delfines", 0);
             GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.Profile, 0);
+            EngineHost.Frame();
             var input = Get<UIInput>(profile, "_profileNameInput");
             input.label = Get<UILabel>(profile, "_profileName");
             EventDelegate.Add(input.onChange, profile.OnNickChanged);
@@ -656,6 +662,7 @@ namespace Game.Tests
             });
             var messageBox = Shown((int)GameScreenManager.ScreenID.GenericMessageBox).GetComponent<Screen_GenericMessageBoxBehaviour>();
             GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.GamesWeekCompetitionForm, 0);
+            EngineHost.Frame();
             Get<UIInput>(form, "_name").value = "Ana";
             Get<UIInput>(form, "_surname").value = "Ruiz";
             Click(form, "Btn_Login");
@@ -695,6 +702,7 @@ namespace Game.Tests
                 pause = Other<Screen_Pause>("SCR_Pause");
             });
             GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.MainMenuContest, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);
+            EngineHost.Frame();
             Assert.False(PersistenceManager.Instance.TutorialEnabled[(int)GameManager.eGameType._3PShoot]);
 
             Click(contest, "Btn_Training");
@@ -740,6 +748,7 @@ namespace Game.Tests
             SignIn("fan@league.example", 1);
             ChoosePlayer("Lobos", 0);
             GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.NewChallenge, 0);
+            EngineHost.Frame();
             var friend = Get<UILabel>(challenge, "_friendMail");
 
             friend.text = "Fan@League.example";
@@ -783,6 +792,7 @@ namespace Game.Tests
             Assert.Equal(2, GameEventMgr.Instance.GameEvents.Count);
 
             Screen_ActiveEventsBehaviour.ShowScreen("liga");
+            EngineHost.Frame();
             Assert.True(events.gameObject.activeSelf);
             Assert.Equal("Liga", Get<UILabel>(events, "_title").text);
             Assert.Equal("Icn_3PShoot", Get<UISprite>(events, "_gameIcon").spriteName);
@@ -804,6 +814,7 @@ namespace Game.Tests
             StartGame(() => MainMenu());
             TutorialManager.Instance.Initialize();
             Assert.True(TutorialManager.Instance.ShowTutorialPopup("_TUTORIAL", "_TUTORIAL_21_SHOOT", GameManager.eGameType._21));
+            EngineHost.Frame();
             Assert.True(TutorialManager.IsTutorialPopupVisible());
             Assert.True(Screen_PopUp.Instance.TutorialEnabled);
             Assert.Equal("_TUTORIAL_21_SHOOT", PopUpText());
@@ -837,6 +848,7 @@ namespace Game.Tests
 
             Click(profile, "Btn_Logout");
             Find(logout, "Btn_Button").SendMessage("OnClick");
+            EngineHost.Frame();
             Assert.False(logout.gameObject.activeSelf);
             Assert.False(profile.gameObject.activeSelf);
             Assert.True(menu.gameObject.activeSelf);
@@ -870,6 +882,7 @@ namespace Game.Tests
             int dialogs = Prime31.FacebookCombo.shownDialogs.Count, posts = Prime31.TwitterCombo.posts.Count;
 
             GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.ShareRanking, 3);
+            EngineHost.Frame();
             share.Message = "estoy el #3 en el ranking de RalreVio!";
             share.PîctureURL = "http://www.studio.example/league/facebook/logos/logo100.png";
             Click(share, "Btn_Facebook");
@@ -880,6 +893,7 @@ namespace Game.Tests
             Assert.Equal(dialogs, Prime31.FacebookCombo.shownDialogs.Count);
 
             GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.ShareRanking, 3);
+            EngineHost.Frame();
             Click(share, "Btn_Facebook");
             Click(facebook, "Btn_Button");
             Assert.False(facebook.gameObject.activeSelf);
@@ -887,6 +901,7 @@ namespace Game.Tests
             Assert.Equal(share.PîctureURL, Prime31.FacebookCombo.shownDialogs[dialogs]["picture"]);
 
             GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.ShareRanking, 3);
+            EngineHost.Frame();
             Click(share, "Btn_Twitter");
             Click(twitter, "Btn_Button");
             Assert.False(twitter.gameObject.activeSelf);
@@ -914,6 +929,7 @@ namespace Game.Tests
             for (int visit = 0; visit < 2; visit++)
             {
                 GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.SelectGame, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All);
+                EngineHost.Frame();
                 Click(select, "3D_Activated");
                 Click(Shown((int)GameScreenManager.ScreenID.DialogYesNoCancel).GetComponent<ScreenBehaviour>(), "Btn_Yes");
                 EngineHost.RunFor(1f);

@@ -68,6 +68,8 @@ namespace Game.Tests
         {
             var manager = Start();
             Assert.True(manager.GotoScreen((int)GameScreenManager.ScreenID.SelectGame, 0));
+            Assert.False(_selectGame.activeSelf);
+            EngineHost.Frame();
             Assert.True(_selectGame.activeSelf);
             Assert.False(_main.activeSelf);
 
@@ -133,6 +135,7 @@ namespace Game.Tests
         {
             var manager = Start();
             manager.GotoScreen((int)GameScreenManager.ScreenID.SelectGame, 0);
+            EngineHost.Frame();
             _selectGame.transform.Find("Panel").Find("Btn_Back").gameObject.SendMessage("OnClick");
             Assert.False(_selectGame.activeSelf);
             Assert.True(_main.activeSelf);

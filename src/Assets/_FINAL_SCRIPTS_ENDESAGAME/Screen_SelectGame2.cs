@@ -46,12 +46,12 @@ public class Screen_SelectGame2 : ScreenBehaviour
 	
 	public static void StartDialog(OnCloseDelegate _callback)
 	{
-		Screen_SelectGame2 _screen = SingletonComponent<GameScreenManager>.Instance.GetScreen(18).GetComponent<Screen_SelectGame2>();
-		_screen.OnClose = _callback;
-		_screen.IsDialog = true;
 		SingletonComponent<GameScreenManager>.Instance.GotoScreen(18, 0,
 		                                                          GotoScreenInfo.GotoScreenMode.PUSH_Top, 1,
 		                                                          GotoScreenInfo.ModalMode.None, -1);
+		Screen_SelectGame2 _screen = SingletonComponent<GameScreenManager>.Instance.GetScreen(18).GetComponent<Screen_SelectGame2>();
+		_screen.OnClose = _callback;
+		_screen.IsDialog = true;
 	}
 
 	public override void SetupScreen()
@@ -148,9 +148,9 @@ public class Screen_SelectGame2 : ScreenBehaviour
 		switch(result)
 		{
 		case Screen_DialogBehaviour.eDialogResult.YES:
-			SingletonComponent<GameScreenManager>.Instance.GetScreen(42).GetComponent<LanderexScreen_SelectTeamBehaviour>().ShowLanderexGlassesPopUp();
 			SingletonComponent<GameScreenManager>.Instance.GotoScreen(42, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, 4,
 			                                                          GotoScreenInfo.ModalMode.None, -1);
+			SingletonComponent<GameScreenManager>.Instance.GetScreen(42).GetComponent<LanderexScreen_SelectTeamBehaviour>().ShowLanderexGlassesPopUp();
 			
 			SingletonComponent<LanderexCameraManager>.Instance.Enable();
 			break;

@@ -32,6 +32,11 @@ namespace Framework.GUI
 
 		public void SetActiveScreen(GameObject screen, bool active)
 		{
+			if (active && _screenManager.IsPending(screen))
+			{
+				return;
+			}
+
 			ScreenBehaviour screenBehav = screen.GetComponent<ScreenBehaviour>();
 			if (screenBehav != null)
 			{

@@ -10,9 +10,22 @@ namespace Framework.GUI
 		private Dictionary<int, ScreenChannel> _channels = new Dictionary<int, ScreenChannel>();
 		private Dictionary<int, GameObject> _screens = new Dictionary<int, GameObject>();
 		private ScreenActionManager _screenActionManager = new ScreenActionManager();
+		// Screens pushed since the last update: their callers configure them after GotoScreen returns
+		private List<GameObject> _pendingScreens = new List<GameObject>();
 
 		public void Update()
 		{
+			foreach (GameObject screen in _pendingScreens.ToArray())
+			{
+				_pendingScreens.Remove(screen);
+				ScreenBehaviour screenBehav = screen.GetComponent<ScreenBehaviour>();
+				if (screenBehav != null)
+				{
+					screenBehav.SetupScreen();
+				}
+				screen.SetActive(true);
+			}
+
 			foreach (ScreenChannel channel in _channels.Values)
 			{
 				foreach (ScreenAction action in channel.ScreenActions.Values)
@@ -64,6 +77,12 @@ namespace Framework.GUI
 			return null;
 		}
 
+		// A pushed screen not shown yet: the next update sets it up and shows it
+		public bool IsPending(GameObject screen)
+		{
+			return _pendingScreens.Contains(screen);
+		}
+
 		// The channel's request to fill, or null while the channel is busy
 		public GotoScreenInfo RequestGotoScreenInfo(int channelID, int screenID)
 		{
@@ -96,6 +115,8 @@ namespace Framework.GUI
 			// A screen already in the stack moves to the top
 			channel.Screens.Remove(screen);
 			GameObject oldTop = channel.PeekScreen(0);
+			_pendingScreens.Remove(screen);
+			_pendingScreens.Add(screen);
 
 			ScreenBehaviour screenBehav = screen.GetComponent<ScreenBehaviour>();
 			if (screenBehav != null)
@@ -103,7 +124,6 @@ namespace Framework.GUI
 				screenBehav.ScreenID = info.ScreenID;
 				screenBehav.ChannelID = channel.ID;
 				screenBehav.Modal = info.Modal;
-				screenBehav.SetupScreen();
 			}
 
 			_screenActionManager.SetupScreenActions(channel);
@@ -140,6 +160,7 @@ namespace Framework.GUI
 			foreach (GameObject removedScreen in removed)
 			{
 				channel.Screens.Remove(removedScreen);
+				_pendingScreens.Remove(removedScreen);
 				SetEnable(removedScreen, false);
 				if (removedScreen != oldTop || !slideOut)
 				{
@@ -152,12 +173,12 @@ namespace Framework.GUI
 				SetEnable(oldTop, false);
 				if (!modal && !slideOut)
 				{
+					_pendingScreens.Remove(oldTop);
 					channel.SetActiveScreen(oldTop, false);
 				}
 			}
 
 			channel.Screens.Add(screen);
-			channel.SetActiveScreen(screen, true);
 			SetEnable(screen, true);
 
 			return true;
@@ -180,6 +201,7 @@ namespace Framework.GUI
 			}
 
 			channel.Screens.Remove(screen);
+			_pendingScreens.Remove(screen);
 			SetEnable(screen, false);
 			if (!slideOut)
 			{

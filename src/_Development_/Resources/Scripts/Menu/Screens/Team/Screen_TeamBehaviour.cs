@@ -127,10 +127,6 @@ public class Screen_TeamBehaviour : ScreenBehaviour
 		} else {
 			SingletonComponent<GameScreenManager>.Instance.CloseScreen(this.gameObject, (int)ScreenAction.ScreenActionID.Transition_Left);
 		}
-
-		if (_callback != null) {
-			_callback(false);
-		}
     }
 
     public override void Awake()
@@ -177,6 +173,14 @@ public class Screen_TeamBehaviour : ScreenBehaviour
 
     static public bool ShowDialog(GotoScreenInfo.GotoScreenMode gotoScreenMode, ScreenAction.ScreenActionID screenAction = ScreenAction.ScreenActionID.Transition_Center, OnCloseHandler callback = null, List<string> teamFilter = null, Dictionary<string, List<int>> playerBlackListFilter = null)
     {
+        bool result = SingletonComponent<GameScreenManager>.Instance.GotoScreen(	(int)GameScreenManager.ScreenID.SelectTeam, 
+                                                                                    0, 
+                                                                                    gotoScreenMode, 
+                                                                                    (int)screenAction, 
+                                                                                    GotoScreenInfo.ModalMode.None,
+                                                                                    -1);
+
+		
 		Debug.Log ("ENTRAMOS POR EL SHOW DIALOG A SELECCIONAR JUGADOR");
 		
 		Screen_TeamBehaviour screen = SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)GameScreenManager.ScreenID.SelectTeam ).GetComponent<Screen_TeamBehaviour>();
@@ -187,13 +191,6 @@ public class Screen_TeamBehaviour : ScreenBehaviour
         screen._fixAvailable = GameObjectUtils.SearchForChildByGameObject(screen.gameObject, "_AVAILABLE");
 
         screen._fixAvailable.SetActive(false);
-
-        bool result = SingletonComponent<GameScreenManager>.Instance.GotoScreen(	(int)GameScreenManager.ScreenID.SelectTeam, 
-                                                                                    0, 
-                                                                                    gotoScreenMode, 
-                                                                                    (int)screenAction, 
-                                                                                    GotoScreenInfo.ModalMode.None,
-                                                                                    -1);
 		
 		return result;
     }
@@ -329,12 +326,10 @@ public class Screen_TeamBehaviour : ScreenBehaviour
             }
 			
 			_selectedPlayerDesc = TeamsData.Instance.getTeam( SelectedTeam.name ).Players[ _selectedPlayerIdx ];
-			OnCloseHandler callback = _callback;
-			_callback = null;
 			Back();
 
-			if (callback != null) {
-				callback(true);
+			if (_callback != null) {
+				_callback(true);
 			}
 
             _ChangeTeamShoot.gameObject.SetActive(false);
@@ -455,6 +450,10 @@ public class Screen_TeamBehaviour : ScreenBehaviour
     {
 		Back();
 		_selectedPlayerDesc = null;
+		
+		if (_callback != null) {
+			_callback(false);
+		}
     }
 	
     void setupDataScreen()
