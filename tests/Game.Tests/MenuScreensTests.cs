@@ -469,6 +469,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheTeamScreenOpenedAgainStartsOnThePlayersTeamAndMovesFromIt()
+        {
+            NewInstall();
+            Screen_TeamBehaviour team = null;
+            StartGame(() =>
+            {
+                MainMenu();
+                team = TeamDialog();
+            });
+            ChoosePlayer("Lobos", 0);
+            Screen_TeamBehaviour.ShowDialog(GotoScreenInfo.GotoScreenMode.PUSH_Top);
+            EngineHost.Frames(2);
+            Click(team, "Btn_Back");
+            EngineHost.RunFor(1f);
+
+            Screen_TeamBehaviour.ShowDialog(GotoScreenInfo.GotoScreenMode.PUSH_Top);
+            EngineHost.Frames(2);
+            Assert.Equal("Lobos de la Sierra", Get<UILabel>(team, "_currentTeamName").text);
+            Click(team, "Btn_ArrowUp");
+            EngineHost.Frame();
+            Assert.Equal("Delfines del Puerto", Get<UILabel>(team, "_currentTeamName").text);
+        }
+
+        [Fact]
         public void AnUnownedPlayerGoesToTheBuyConfirmationAndABoughtOneIsCelebrated()
         {
             NewInstall();
