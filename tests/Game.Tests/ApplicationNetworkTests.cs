@@ -274,6 +274,11 @@ namespace Game.Tests
         [Fact]
         public void GeneralRankingGivesThePlayersPositionInEachGame()
         {
+            ApplicationNetwork best = StartDevice("best");
+            PersistenceManager.Instance.GameStatsDic["21"].TrainingStats._bestScore = 17;
+            best.Cmd_UpdateStats();
+            EngineHost.Frames(10);
+
             ApplicationNetwork network = StartDevice("ranking");
             int? answer = null;
             network.OnGetGeneralRankinEvent += (code, table) => answer = code;
@@ -281,7 +286,7 @@ namespace Game.Tests
             network.Cmd_GetGeneralRanking();
 
             Assert.True(RunUntil(() => answer != null));
-            Assert.Equal(1, PersistenceManager.Instance.RankingPosition[(int)GameManager.eGameType._21]);
+            Assert.Equal(2, PersistenceManager.Instance.RankingPosition[(int)GameManager.eGameType._21]);
         }
 
         [Fact]
