@@ -1,10 +1,11 @@
 // The start: the Unity player's part for the game's scripts, on the engine stand-in. It registers the builders of the
 // game's two scenes (the intro, then "Game3PShootout con menus"), holding the game's own classes with the field values
 // the scene assets would hold, loads the intro and runs the frames. It prints what the player sees (the screens shown,
-// their labels, sprites and buttons, the log) and reads each line of standard input as a touch on the button of that name
-// ("Input 240" flicks the object named Input 240 pixels up the screen, a shot; "Back" is the device's back key; "Left" and
-// "Right" touch the left and right half of the screen; an empty line waits). It ends at the end of the input or when the
-// game quits.
+// their labels, sprites, buttons and text fields, the log) and reads each line of standard input as a touch on the button
+// of that name ("Btn_Select#2", the second of that name; "Input 240" flicks the object named Input 240 pixels up the
+// screen, a shot; "Input x30" taps it 30 times; "_email=text" types the text into that field and submits it; "Back" is the
+// device's back key; "Left" and "Right" touch the left and right half of the screen; an empty line waits). A first line
+// "SCR_SceneIntro" touches the intro. It ends at the end of the input or when the game quits.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -86,7 +87,7 @@ static class Program
             if (t.gameObject.activeSelf) yield return t.gameObject;
     }
 
-    // The screens shown, their labels, their sprites and the buttons a touch reaches
+    // The screens shown, their labels, their sprites, the buttons a touch reaches and the fields to type in
     static void Print()
     {
         var view = new System.Text.StringBuilder();
@@ -102,6 +103,8 @@ static class Program
                 .Where(button => button.GetComponent<ControlInput>() != null || button.GetComponent<UIButton>() != null)
                 .Select(button => button.name).ToArray();
             if (buttons.Length > 0) view.AppendLine("  buttons: " + string.Join(", ", buttons));
+            var fields = screen.GetComponentsInChildren<UIInput>().Select(field => field.name).ToArray();
+            if (fields.Length > 0) view.AppendLine("  fields: " + string.Join(", ", fields));
         }
         if (view.ToString() != _view) Console.Write(view);
         _view = view.ToString();
