@@ -9,15 +9,15 @@ public class EventDelegate
 {
 	public delegate void Callback();
 
-	[SerializeField] private MonoBehaviour mTarget;
-	[SerializeField] private string mMethodName;
-	[NonSerialized] private Callback mCachedCallback;
+	[SerializeField] private MonoBehaviour _target;
+	[SerializeField] private string _methodName;
+	[NonSerialized] private Callback _callback;
 
 	public EventDelegate(Callback callback)
 	{
-		mCachedCallback = callback;
-		mTarget = callback.Target as MonoBehaviour;
-		mMethodName = callback.Method.Name;
+		_callback = callback;
+		_target = callback.Target as MonoBehaviour;
+		_methodName = callback.Method.Name;
 	}
 
 	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
@@ -31,10 +31,10 @@ public class EventDelegate
 	{
 		foreach (EventDelegate del in list.ToArray())
 		{
-			if (del.mCachedCallback == null && del.mTarget != null)
-				del.mCachedCallback = (Callback)Delegate.CreateDelegate(typeof(Callback), del.mTarget, del.mMethodName);
-			if (del.mCachedCallback != null)
-				del.mCachedCallback();
+			if (del._callback == null && del._target != null)
+				del._callback = (Callback)Delegate.CreateDelegate(typeof(Callback), del._target, del._methodName);
+			if (del._callback != null)
+				del._callback();
 		}
 	}
 }
