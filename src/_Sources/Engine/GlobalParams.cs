@@ -107,9 +107,8 @@ namespace RalreVio
         }
 
         // The channel the in-game dialogs go back on: the pause menu's
-        public enum E_LandingPageScreenTabs
-        {
-            LandingPageScreenTabsChallenge = (int)GameScreenManager.ChannelID.PopUp
+        public enum E_LandingPageScreenTabs {
+                LandingPageScreenTabsChallenge = (int)GameScreenManager.ChannelID.PopUp
         }
 
         public static void EnableMusicChannels ( bool bEnable ) {

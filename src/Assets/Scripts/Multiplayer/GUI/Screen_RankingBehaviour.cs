@@ -10,10 +10,17 @@ using RalreVio;
 
 public class Screen_RankingBehaviour : ScreenBehaviour
 {
-	[SerializeField] private GameObject	_playerGridPrefab;
-	[SerializeField] private UIGrid		_rankingGrid;
-	[SerializeField] private GameObject	_loading;
-	[SerializeField] private UISprite	_gameIcon;
+	[SerializeField]
+	private GameObject _playerGridPrefab;
+
+	[SerializeField]
+	private UIGrid _rankingGrid;
+
+	[SerializeField]
+	private GameObject _loading;
+
+	[SerializeField]
+	private UISprite _gameIcon;
 
 	private JObject _ranking;
 	private GameManager.eGameType _selectedGame = GameManager.eGameType._3PShoot;
