@@ -34,6 +34,8 @@ static class Program
         EngineHost.Reset();
         // the device holds a Twitter account, which Twitter's sign-in opens for
         Prime31.TwitterCombo.deviceAccount = "player";
+        // and the cloud's Facebook account that FACEBOOK_ACCOUNT names, if any, which Facebook's sign-in opens for
+        Prime31.FacebookCombo.deviceAccountId = Environment.GetEnvironmentVariable("FACEBOOK_ACCOUNT");
         EngineHost.RegisterScene(IntroScene, Intro);
         EngineHost.RegisterScene(MenusScene, Menus);
         Application.LoadLevel(IntroScene);
@@ -284,6 +286,7 @@ static class Program
         DunkContest();
         LastPossession();
         foreach (Component screen in _root.GetComponentsInChildren<ScreenBehaviour>(true)) ResultButtons(screen);
+        foreach (Component screen in _root.GetComponentsInChildren<ScreenBehaviour>(true)) BallSplash(screen, "_BallSplash");
         foreach (Component screen in _root.GetComponentsInChildren<ScreenBehaviour>(true)) Wire(screen);
 
         new GameObject("GameScreenManager").AddComponent<GameScreenManager>();
@@ -460,14 +463,7 @@ static class Program
             carts.SetValue(cart, i);
         }
         Set(results, "_cartObjects", carts);
-        Results_BallBehaviour splash = Part<Results_BallBehaviour>(results, "_resultBallBehaviour", "BallSplash");
-        Set(splash, "_Flash_Times", new[] { 1f, 1f, 1f, 1f });
-        Set(splash, "_Flash_Fracciones", new[] { 0.25f, 0.25f, 0.25f, 0.25f });
-        Set(splash, "_Text_Colors", new[] { Color.white, Color.white, Color.white, Color.white });
-        Set(splash, "_resultsScreens", new[] { results.gameObject });
-        Part<Animation>(splash, "_Ball_Results");
-        Part<Animation>(splash, "_Results_Text").gameObject.AddComponent<UILabel>().gameObject.AddComponent<UILocalize>();
-        Wire(splash);
+        BallSplash(results, "_resultBallBehaviour");
 
         // the rig after the screens: a player the gaze meets is seen on the frame after the touch that shows it
         GameObject head = new GameObject("Landerex Head");
@@ -521,7 +517,8 @@ static class Program
         MultiplayerGrid grid = row.AddComponent<MultiplayerGrid>();
         foreach (string[] button in new[] { new[] { "_PlayButton", "Btn_Play" }, new[] { "_ViewButton", "Btn_View" }, new[] { "_deleteButton", "Btn_Delete" } })
             Part<BoxCollider>(grid, button[0], button[1]).gameObject.AddComponent<ControlInput>();
-        FacebookFriend(Bind(grid, "_facebookGrid", "Facebook"));
+        FacebookFriend(Child(row, "Facebook"));
+        Bind(grid, "_facebookGrid", "Facebook");
         Wire(grid);
         Set(challenges, "_multiGridPrefab", row);
         GameObject scroll = Child(challenges.gameObject, "Scroll");
@@ -914,6 +911,22 @@ static class Program
         if (Field(screen.GetType(), "_social") == null) return;
         GameObject social = Bind(screen, "_social", "Social");
         foreach (string button in new[] { "Btn_Twitter", "Btn_Facebook" }) screen.transform.Find(button).parent = social.transform;
+    }
+
+    // The results' feedback splash, if the screen has one: the ball thrown in with the message, hidden until the screen
+    // shows it
+    static void BallSplash(Component results, string field)
+    {
+        if (Field(results.GetType(), field) == null) return;
+        Results_BallBehaviour splash = Part<Results_BallBehaviour>(results, field, "BallSplash");
+        splash.gameObject.SetActive(false);
+        Set(splash, "_Flash_Times", new[] { 1f, 1f, 1f, 1f });
+        Set(splash, "_Flash_Fracciones", new[] { 0.25f, 0.25f, 0.25f, 0.25f });
+        Set(splash, "_Text_Colors", new[] { Color.white, Color.white, Color.white, Color.white });
+        Set(splash, "_resultsScreens", new[] { results.gameObject });
+        Part<Animation>(splash, "_Ball_Results");
+        Part<Animation>(splash, "_Results_Text").gameObject.AddComponent<UILabel>().gameObject.AddComponent<UILocalize>();
+        Wire(splash);
     }
 
     // A button whose click the scene wires to a handler of its screen

@@ -108,6 +108,14 @@ namespace com.shephertz.app42.paas.sdk.csharp
             }
         }
 
+        // The Facebook accounts include those of the cloud file that the launches naming it share.
+        public static FacebookAccount FindFacebookAccount(string id)
+        {
+            RalreVioNetworkAPI.Load();
+            FacebookAccount account;
+            return id != null && Facebook.TryGetValue(id, out account) ? account : null;
+        }
+
         public static string FacebookToken(string id)
         {
             return "fb-token-" + id;

@@ -1,8 +1,9 @@
 // Stands in for the game's server code on the App42 cloud, the custom code "RalreVioNetworkAPI": it answers each
 // command of the game from the accounts, challenges, game events and league accounts it keeps.
 // Every answer echoes "Command" and carries "Result" (0 = done).
-// The environment variable CLOUD_FILE names the JSON file that keeps them between launches, shared by the launches that
-// name it: read before each command and each sign-in, written after each command. Without it they live in memory.
+// The environment variable CLOUD_FILE names the JSON file that keeps them, and the cloud's Facebook accounts (an id, a
+// name, the friends' ids), between launches, shared by the launches that name it: read before each command, sign-in and
+// Facebook sign-in, written after each command. Without it they live in memory.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -104,6 +105,15 @@ namespace com.shephertz.app42.paas.sdk.csharp
                 _gameEvents.Add(j);
             foreach (JObject j in cloud["GamesWeekEmails"].Childs)
                 _gamesWeekEmails.Add(j.Value);
+            App42Cloud.Facebook.Clear();
+            foreach (JObject j in cloud["FacebookAccounts"].Childs)
+            {
+                App42Cloud.FacebookAccount facebook = new App42Cloud.FacebookAccount();
+                facebook.Name = j["Name"].Value;
+                foreach (JObject friend in j["Friends"].Childs)
+                    facebook.Friends.Add(friend.Value);
+                App42Cloud.Facebook[j["Id"].Value] = facebook;
+            }
             foreach (JObject j in cloud["Accounts"].Childs)
             {
                 Account x = new Account();
@@ -174,6 +184,19 @@ namespace com.shephertz.app42.paas.sdk.csharp
             foreach (string email in _gamesWeekEmails)
                 list.Add(email);
             cloud.Add("GamesWeekEmails", list);
+            list = new JArray();
+            foreach (KeyValuePair<string, App42Cloud.FacebookAccount> facebook in App42Cloud.Facebook)
+            {
+                JSONClass j = new JSONClass();
+                j.Add("Id", facebook.Key);
+                j.Add("Name", facebook.Value.Name);
+                JArray friends = new JArray();
+                foreach (string friend in facebook.Value.Friends)
+                    friends.Add(friend);
+                j.Add("Friends", friends);
+                list.Add(j);
+            }
+            cloud.Add("FacebookAccounts", list);
             list = new JArray();
             foreach (Account x in _accounts)
             {

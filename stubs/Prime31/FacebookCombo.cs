@@ -1,8 +1,10 @@
 // Stands in for Prime31's Facebook plugin (sign-in, permissions, the current user, dialogs): no Facebook here.
 // The session opens for the Facebook account the device holds (deviceAccountId, one of App42Cloud's Facebook
-// accounts, whose friends the App42 stand-in serves); dialogs are recorded, logged and succeed.
+// accounts, whose friends the App42 stand-in serves), and stays open from one launch to the next, kept in the device's
+// folder as the plugin keeps it; dialogs are recorded, logged and succeed.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using com.shephertz.app42.paas.sdk.csharp;
 
@@ -42,8 +44,14 @@ namespace Prime31
         public static readonly List<Dictionary<string, string>> shownDialogs = new List<Dictionary<string, string>>();
         private static List<object> _permissions;
 
+        private static string SessionFile
+        {
+            get { return Path.Combine(UnityEngine.Application.persistentDataPath, "FacebookSession.txt"); }
+        }
+
         public static void init()
         {
+            _permissions = File.Exists(SessionFile) ? new List<object>(File.ReadAllLines(SessionFile)) : null;
         }
 
         public static bool isSessionValid()
@@ -53,7 +61,7 @@ namespace Prime31
 
         public static void loginWithReadPermissions(string[] permissions)
         {
-            if (deviceAccountId == null || !App42Cloud.Facebook.ContainsKey(deviceAccountId))
+            if (App42Cloud.FindFacebookAccount(deviceAccountId) == null)
             {
                 P31Error error = new P31Error();
                 error.code = 1;
@@ -63,6 +71,7 @@ namespace Prime31
                 return;
             }
             _permissions = new List<object>(permissions);
+            File.WriteAllLines(SessionFile, permissions);
             if (FacebookManager.sessionOpenedEvent != null)
                 FacebookManager.sessionOpenedEvent();
         }
@@ -70,6 +79,7 @@ namespace Prime31
         public static void reauthorizeWithPublishPermissions(string[] permissions, FacebookSessionDefaultAudience audience)
         {
             _permissions.AddRange(permissions);
+            File.WriteAllLines(SessionFile, _permissions.Cast<string>());
             if (FacebookManager.reauthorizationSucceededEvent != null)
                 FacebookManager.reauthorizationSucceededEvent();
         }
@@ -87,6 +97,7 @@ namespace Prime31
         public static void logout()
         {
             _permissions = null;
+            File.Delete(SessionFile);
         }
 
         public static void showDialog(string method, Dictionary<string, string> parameters)
@@ -113,7 +124,7 @@ namespace Prime31
             }
             FacebookMeResult me = new FacebookMeResult();
             me.id = FacebookCombo.deviceAccountId;
-            me.name = App42Cloud.Facebook[me.id].Name;
+            me.name = App42Cloud.FindFacebookAccount(me.id).Name;
             me.username = me.name;
             completionHandler(null, me);
         }

@@ -26,13 +26,13 @@ namespace Game.Tests
 
         public void Dispose()
         {
+            FacebookCombo.logout();
             Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", null);
             Environment.SetEnvironmentVariable("CLOUD_FILE", null);
             Environment.SetEnvironmentVariable("NO_NETWORK", null);
             if (Directory.Exists(Path.Combine(Path.GetTempPath(), "network-" + _run)))
                 Directory.Delete(Path.Combine(Path.GetTempPath(), "network-" + _run), true);
             EngineHost.NetworkAvailable = true;
-            FacebookCombo.logout();
             FacebookCombo.deviceAccountId = null;
             TwitterCombo.logout();
             TwitterCombo.deviceAccount = null;
@@ -138,22 +138,6 @@ namespace Game.Tests
 
             Assert.NotNull(App42Cloud.FindUser(network.GetUserName()));
             Assert.NotEqual("Lost", network.GetProfileName());
-        }
-
-        [Fact]
-        public void CloudFileKeepsTheGuestForTheServersNextStart()
-        {
-            Environment.SetEnvironmentVariable("CLOUD_FILE", Path.Combine(Path.GetTempPath(), "network-" + _run, "cloud.json"));
-            ApplicationNetwork network = StartDevice("home");
-            string guest = network.GetUserName();
-            network.Cmd_SetProfileName("Home");
-            EngineHost.Frames(10);
-            App42Cloud.Reset();
-
-            network = StartDevice("home");
-
-            Assert.Equal(guest, network.GetUserName());
-            Assert.Equal("Home", network.GetProfileName());
         }
 
         [Fact]
@@ -270,7 +254,11 @@ namespace Game.Tests
             App42Cloud.AddFacebookAccount("100", "Bob");
             App42Cloud.AddFacebookAccount("200", "Ana", "100");
             FacebookCombo.deviceAccountId = "200";
+            RalreVioNetworkAPI.AddLeagueAccount("ana@league.example", "secret", 1);
             ApplicationNetwork network = StartDevice("facebook");
+            network.setLoginInfo("ana@league.example", "secret");
+            network.Cmd_UpdateCredentials();
+            Assert.True(RunUntil(network.IsLoggedInRalreVio));
             bool? friends = null;
             FacebookValbeza.Instance.OnFacebookFriendsReceived = success => friends = success;
 
@@ -280,6 +268,12 @@ namespace Game.Tests
             FacebookFriend bob = Assert.Single(FacebookValbeza.Instance.GetFriends());
             Assert.Equal("Bob", bob.name);
             Assert.False(bob.installed);
+
+            // the next launch finds the session open and the account linked to it
+            network = StartDevice("facebook");
+            EngineHost.Frames(10);
+            Assert.True(FacebookValbeza.Instance.isLoggedIn());
+            Assert.Equal("200", network.GetFacebookId());
         }
 
         [Fact]

@@ -53,6 +53,10 @@ namespace Game.Tests
             Set(results, "_cartPoints", Many<UILabel>(_results, 5));
             Set(results, "_ballSprites", Many<UISprite>(_results, 25));
             Fill(results);
+            results.ShotsPerfect = 25;
+            results.PointsForMessage1 = 5000;
+            results.PointsForMessage2 = 15000;
+            Splash(Get<GameObject>(results, "_BallSplash").AddComponent<Results_BallBehaviour>(), _results);
 
             // the court: the basket at 3.05 m facing the court (+z), the five carts on the 6.75 m arc from corner to corner
             _game = Child(root, bLanderex ? "SCR_3PGame_Landerex" : "SCR_3PGame");
@@ -124,10 +128,6 @@ namespace Game.Tests
         // The head-tracked screens: the HUD, a plain head-tracked screen, and the results, that show the player in front of the camera
         void LanderexScreens(GameObject root)
         {
-            var results = _results.GetComponent<Screen_ResultsBehaviour>();
-            results.ShotsPerfect = 25;
-            results.PointsForMessage1 = 5000;
-            results.PointsForMessage2 = 15000;
             GameObject hud = Hidden(root, "SCR_3PGame_Landerex_HUD");
             Fill(hud.AddComponent<LanderexScreenBehaviour>());
             _resultsLanderex = Hidden(root, "SCR_3PGame_Landerex_Results");
@@ -143,12 +143,17 @@ namespace Game.Tests
                 carts.SetValue(cart, i);
             }
             Fill(screen);
-            var splash = Get<Results_BallBehaviour>(screen, "_resultBallBehaviour");
+            Splash(Get<Results_BallBehaviour>(screen, "_resultBallBehaviour"), _resultsLanderex);
+        }
+
+        // The results' feedback splash, hidden until its screen shows it with the message
+        void Splash(Results_BallBehaviour splash, GameObject results)
+        {
             splash.gameObject.SetActive(false);
             Set(splash, "_Flash_Times", new float[4]);
             Set(splash, "_Flash_Fracciones", new float[4]);
             Set(splash, "_Text_Colors", new Color[4]);
-            Set(splash, "_resultsScreens", new[] { _resultsLanderex });
+            Set(splash, "_resultsScreens", new[] { results });
             Fill(splash);
             Get<GameObject>(splash, "_Results_Text").AddComponent<UILabel>();
             Get<GameObject>(splash, "_Results_Text").AddComponent<UILocalize>();
@@ -223,6 +228,7 @@ namespace Game.Tests
             Assert.Equal(3000, Stats._nFinalScore);
             Assert.Equal("3", Get<UILabel>(_results.GetComponent<Screen_ResultsBehaviour>(), "_points").text);
             Assert.Equal("3", Get<UILabel[]>(_results.GetComponent<Screen_ResultsBehaviour>(), "_cartPoints")[0].text);
+            Assert.Equal("_VICTORY_MSG1", Get<GameObject>(_results.GetComponent<Screen_ResultsBehaviour>(), "_BallSplash").GetComponentInChildren<UILocalize>().key);
             Assert.Equal(nCoins + 3000 / 195, PersistenceManager.Instance.Coins);
             Assert.Equal(1, PersistenceManager.Instance.GameStatsDic["triples"].TrainingStats._games);
         }
