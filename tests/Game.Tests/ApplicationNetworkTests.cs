@@ -28,7 +28,6 @@ namespace Game.Tests
         {
             FacebookCombo.logout();
             Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", null);
-            Environment.SetEnvironmentVariable("CLOUD_FILE", null);
             Environment.SetEnvironmentVariable("NO_NETWORK", null);
             if (Directory.Exists(Path.Combine(Path.GetTempPath(), "network-" + _run)))
                 Directory.Delete(Path.Combine(Path.GetTempPath(), "network-" + _run), true);
