@@ -486,11 +486,12 @@ public class Screen_21HUDBehaviour : ScreenBehaviour
     }
 	public void Update_Score()
 	{
-       float Result = float.Parse(_score.text);
+       float Result = _Score_Begin;
 
 		if(Result < _Score_Prev )
 		{
             Result = Result + (Sec_Time * Time.deltaTime);
+            _Score_Begin = Result;
             _score.text = Mathf.RoundToInt(Result).ToString();
 		}
         else if (Result >= _Score_Prev)
