@@ -537,6 +537,8 @@ namespace Framework.PlatformNetwork
                 var j = new JSONClass();
 
                 j.Add(k_Command_Command, k_Command_GetTeamRanking);
+                j.Add(k_Attrib_UserName, _loginInfo.PlatformUser);
+                j.Add(k_Attrib_Team, team);
 
                 ClientMessageScheduler.Instance.ScheduleMessage(j, 0, -1);
 
