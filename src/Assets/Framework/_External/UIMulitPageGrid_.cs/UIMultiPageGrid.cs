@@ -57,7 +57,7 @@ public class UIMultiPageGrid : MonoBehaviour
         set
         {
             // Change current page and refresh grid.
-            _currentPage = Mathf.Clamp(value, 0, TotalPages - 1);
+            _currentPage = Mathf.Clamp(value, 0, Mathf.Max(0, TotalPages - 1));
             RefreshGrid();
         }
     }
