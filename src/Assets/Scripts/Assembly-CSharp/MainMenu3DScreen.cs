@@ -254,7 +254,7 @@ public class Screen_MainMenu3DBehaviour : ScreenBehaviour
         SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(GlobalParams._sndMenuMusicLoop01, GlobalParams._sndChannelMenuMusic, false, null, true);
     }
 
-	if (FacebookValbeza.Instance.UserData != null) {
+	if (FacebookValbeza.Instance && FacebookValbeza.Instance.UserData != null) {
 		FacebookFriend usuario = new FacebookFriend();
 		usuario.id = FacebookValbeza.Instance.UserData.id;
 		usuario.name = FacebookValbeza.Instance.UserData.name;
@@ -466,8 +466,8 @@ public class Screen_MainMenu3DBehaviour : ScreenBehaviour
                     ++activeWaitingChallenges;
                 }
                 else if ( c.Game == "ultimaPosesion" &&
-                          SingletonComponent<ApplicationNetwork>.Instance.itsMe(c.Challenger) && c.ChallengerResult["nSteps"].AsInt % 2 == 0 ||
-                          SingletonComponent<ApplicationNetwork>.Instance.itsMe(c.Challenged) && c.ChallengerResult["nSteps"].AsInt % 2 == 1 )
+                          (SingletonComponent<ApplicationNetwork>.Instance.itsMe(c.Challenger) && c.ChallengerResult["nSteps"].AsInt % 2 == 0 ||
+                          SingletonComponent<ApplicationNetwork>.Instance.itsMe(c.Challenged) && c.ChallengerResult["nSteps"].AsInt % 2 == 1) )
                 {
                     ++activeWaitingChallenges;
                 }
