@@ -216,6 +216,8 @@ public class BasketballPlayerLastPossession : BasketballPlayerShoot
 					}
 				}
 
+				m_bDelayInterceptTrigger = false;
+				m_bDelayStealTrigger = false;
 				m_fDelayTimer = -1f;
 			}
 		}
