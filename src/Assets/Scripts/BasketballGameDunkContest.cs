@@ -1314,7 +1314,7 @@ public class BasketballGameDunkContest : BasketballGame
 			HudBehaviour.RunPercent = fFinalPercent;
 			_resultStats._stats[0]._aDunkStats[_nCurrentDunk]._nScorePhase1 = Mathf.RoundToInt((fFinalPercent/100.0f) * _listDunkDefs[_nCurrentDunk].RunSuccessPoints);
 			
-			bool bFail = _bFailA || fFinalPercent < _listDunkDefs[_nCurrentDunk].RunSuccessPercent;
+			bool bFail = _bFailA || fFinalPercent < GetRunProbabilityValue(_playerDunk.GetPlayerDesc(), _listDunkDefs[_nCurrentDunk].RunSuccessPercent / 100.0f) * 100.0f;
 			if(HudBehaviour.DebugDunkPerfectEnabled)
 			{
 				bFail = false;
@@ -1329,7 +1329,7 @@ public class BasketballGameDunkContest : BasketballGame
 			else
 			{
 				SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(GlobalParams._sndGestureSuccess, GlobalParams._sndChannelGameFX);
-				if(fFinalPercent >= _listDunkDefs[_nCurrentDunk].RunPerfectPercent)
+				if(fFinalPercent >= GetRunProbabilityValue(_playerDunk.GetPlayerDesc(), _listDunkDefs[_nCurrentDunk].RunPerfectPercent / 100.0f) * 100.0f)
 				{
 					_resultStats._stats[0]._aDunkStats[_nCurrentDunk]._nScorePhase1 = Mathf.RoundToInt((fFinalPercent/100.0f) * _listDunkDefs[_nCurrentDunk].RunPerfectPoints);
 					_resultStats._stats[0]._aDunkStats[_nCurrentDunk]._resultPhase1 = ResultStats.DunkStats.PhaseResult.Perfect;
