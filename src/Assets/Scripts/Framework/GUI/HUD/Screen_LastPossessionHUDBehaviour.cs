@@ -543,9 +543,10 @@ public class Screen_LastPossessionHUDBehaviour : Framework.GUI.ScreenBehaviour {
 	}
 
 	public void Update_Score(){
-		float _iteration = float.Parse(_score.text);
+		float _iteration = _Score_Begin;
 		if (_iteration < _Score_Prev) {
 			_iteration += Sec_Time * Time.deltaTime;
+			_Score_Begin = _iteration;
 			_score.text = Mathf.RoundToInt (_iteration).ToString ();
 		} else if (_iteration >= _Score_Prev) {
 			_score.text = _Score_Prev.ToString ();
