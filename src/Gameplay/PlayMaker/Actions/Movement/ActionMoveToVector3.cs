@@ -68,7 +68,7 @@ namespace HutongGames.PlayMaker.Actions
 			_bStarted = false;
 			_bFinishedMoveTo = false;
 			
-			_animator.SetFloat(SpeedName.Value, Speed.Value);
+			_animator.SetFloat(SpeedName.Value, 0.0f);
 		}
 		
 		public override void OnUpdate()
