@@ -961,7 +961,7 @@ public class BasketballGameLastPossession : BasketballGameShoot
 		}
 		else
 		{
-			fDistanceModifier = (1f - (fDistanceToHoop / 6f)) * 5f;
+			fDistanceModifier = 0.8f + (1f - (fDistanceToHoop / 6f)) * 5f;
 		}
 
 		if(!_bGameStarted || _bGameFinished)
