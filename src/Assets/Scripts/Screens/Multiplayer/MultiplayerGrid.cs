@@ -279,6 +279,7 @@ public class MultiplayerGrid : MonoBehaviour
 			if((PersistenceManager.Instance.PlayerDesc == null || TeamsData.Instance.getTeam(PersistenceManager.Instance.Team) == null))
 			{
 				Screen_TeamBehaviour.ShowDialog(GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, ScreenAction.ScreenActionID.Transition_Center);
+				return;
 			}
 			
 			GameManager.Instance.StartCurrentChallenge();
