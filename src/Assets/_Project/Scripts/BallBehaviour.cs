@@ -540,6 +540,7 @@ public class BallBehaviour : MonoBehaviour {
 	public void PassIntercepted(BasketballGame game, Vector3 v3InterceptPosition, float fPassDuration) {
 		ShootBlocked(game, v3InterceptPosition, fPassDuration);
 		_bShotBlockedIsPass = true;
+		_bPass = false;
 	}
 
 	public void ShootBlocked(BasketballGame game, Vector3 v3BlockPosition, float fShotDuration) {
@@ -584,7 +585,7 @@ public class BallBehaviour : MonoBehaviour {
 		_bShot = false;
 		_bShootingOurPhysics = false;
 		_nBounceCount = 0;
-		_fShotTime = 0;
+		_fShotTime = -1;
 		_fLastBounceTime = -100;
 		_nCartID = -1;
 		_nBallID = -1;
@@ -660,7 +661,7 @@ public class BallBehaviour : MonoBehaviour {
 		Plane boardPlane = new Plane(tfRim.forward, tfRim.position);
 		if (!boardPlane.GetSide(v3TargetPointOfImpactPosition)) {
 			//push to board plane
-			v3TargetPointOfImpactPosition += tfRim.forward * boardPlane.GetDistanceToPoint(v3TargetPointOfImpactPosition);
+			v3TargetPointOfImpactPosition -= tfRim.forward * boardPlane.GetDistanceToPoint(v3TargetPointOfImpactPosition);
 		}
 		
 		if (Vector3.Distance(v3TargetPointOfImpactPosition, tfRim.position) < fRimRadius + fBallRadius) { 
