@@ -96,7 +96,7 @@ public class CatmullPath : MonoBehaviour
 		}
 		
 		Vector3 v3NextPosition;
-		bOK = EvaluateUsingT( fT + ( EvalDirectionDistance / fSegmentLength ), out v3NextPosition );
+		bOK = EvaluateUsingT( fT + ( EvalDirectionDistance / fSegmentLength ) / ( ControlPoints.Length - 1 ), out v3NextPosition );
 		
 		if ( !bOK )
 		{
