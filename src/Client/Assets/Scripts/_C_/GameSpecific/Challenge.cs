@@ -82,7 +82,8 @@ namespace RalreVio
 			
 			return 
 				cResultIn._stats[0]._nPoints>cResultIn._stats[1]._nPoints && cResultOut._stats[0]._nPoints<cResultOut._stats[1]._nPoints || 
-				cResultIn._stats[0]._nMaxConsecutive>cResultOut._stats[0]._nMaxConsecutive || cResultIn._stats[0]._nMaxConsecutive==cResultOut._stats[0]._nMaxConsecutive && cResultIn._stats[0]._nFinalScore > cResultOut._stats[0]._nFinalScore;
+				!(cResultIn._stats[0]._nPoints<cResultIn._stats[1]._nPoints && cResultOut._stats[0]._nPoints>cResultOut._stats[1]._nPoints) &&
+				(cResultIn._stats[0]._nMaxConsecutive>cResultOut._stats[0]._nMaxConsecutive || cResultIn._stats[0]._nMaxConsecutive==cResultOut._stats[0]._nMaxConsecutive && cResultIn._stats[0]._nFinalScore > cResultOut._stats[0]._nFinalScore);
 		}
 		bool getLPWinner()
 		{
