@@ -79,6 +79,11 @@ namespace Framework.Audio
 
 			channel.Sounds.Clear();
 			channel.Sounds.Add(sound);
+			if (channel.StopOnFadeEnd && channel.FadeTo == 0.0f && !bFadeIn)
+			{
+				channel.FadeElapsed = -1.0f;
+				channel.Fade = 1.0f;
+			}
 			channel.StopOnFadeEnd = false;
 
 			if (bFadeIn)
