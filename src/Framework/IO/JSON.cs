@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.Json;
 
@@ -33,7 +34,7 @@ namespace Framework.IO
 
         public float AsFloat
         {
-            get { float v; return float.TryParse(Value, out v) ? v : 0f; }
+            get { float v; return float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v) || float.TryParse(Value, out v) ? v : 0f; }
         }
 
         public bool AsBool
@@ -174,6 +175,11 @@ namespace Framework.IO
         public override JSONArray AsArray
         {
             get { JSONArray a = new JSONArray(); _parent.Add(_key, a); return a; }
+        }
+
+        public override void Add(string key, JSONNode item)
+        {
+            AsObject.Add(key, item);
         }
     }
 
