@@ -135,7 +135,8 @@ public class PlayerGrid: MonoBehaviour
 		
 		_onTeamViewClicked = OnTeamClick;
 
-		_name.text = (string.IsNullOrEmpty(strTeam)) ? string.Empty : RalreVio.TeamsData.Instance.getTeam(strTeam).DisplayName;
+		RalreVio.Team nameTeam = (string.IsNullOrEmpty(strTeam)) ? null : RalreVio.TeamsData.Instance.getTeam(strTeam);
+		_name.text = (nameTeam == null) ? string.Empty : nameTeam.DisplayName;
 		_userName = _name.text;
 		_strTeam = strTeam;
 		_game = gameEvent.TargetGame;
