@@ -28,9 +28,9 @@ namespace com.shephertz.app42.paas.sdk.csharp.pushNotification
 {
     public class PushNotificationService : App42Service
     {
-        public void SendPushMessageToAll(string message)
+        public void SendPushMessageToUser(string userName, string message)
         {
-            App42Cloud.Pushes.Add(message);
+            App42Cloud.Pushes.Add(userName + ": " + message);
         }
     }
 }

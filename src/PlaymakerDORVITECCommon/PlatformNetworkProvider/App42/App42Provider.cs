@@ -321,7 +321,7 @@ namespace Framework.PlatformNetwork.App42
 		public override void SendUserNotifiaction(string userName, string message)
 		{
 			if (_pushNotificationService != null)
-				_pushNotificationService.SendPushMessageToAll(message);
+				_pushNotificationService.SendPushMessageToUser(userName, message);
 		}
 		
 		//Social methods
