@@ -47,6 +47,10 @@ namespace Framework.PlatformNetwork.App42
 					}
 					_socialListener.OnGetFriendsSuccess(friendsList);
 				}
+				else
+				{
+					_socialListener.OnGetFriendsSuccess(new List<FacebookFriend>());
+				}
 			}
 		}
 		#endregion
