@@ -53,7 +53,7 @@ public class LanderexPlayerVisualComponent : LanderexVisualComponent
     {
 
         ParticleSystem[] particles = _Selected_Player.GetComponentsInChildren<ParticleSystem>();
-        if (particles[0] != null)
+        if (particles.Length > 0)
         {
             _Player_Particles = particles[0];
         }
@@ -67,7 +67,10 @@ public class LanderexPlayerVisualComponent : LanderexVisualComponent
         _HabilitiesPanel.transform.position = _Stats_Pos.position;
         _HabilitiesPanel.transform.LookAt(_Landerex_Camera.transform);
         _Selected_Player.SetActive(true);
-        _Player_Particles.Play();
+        if (_Player_Particles != null)
+        {
+            _Player_Particles.Play();
+        }
 
         _SpeedLB.text = _Speed.ToString();
 		_JumpLB.text = _Jump.ToString();
@@ -84,8 +87,11 @@ public class LanderexPlayerVisualComponent : LanderexVisualComponent
     public override void OnExitVisual()
     {
         TweenAlpha.Begin(_HabilitiesPanel, 0.1f, 0f);
-        _Player_Particles.Clear();
-        _Player_Particles.Stop();
+        if (_Player_Particles != null)
+        {
+            _Player_Particles.Clear();
+            _Player_Particles.Stop();
+        }
         _Selected_Player.SetActive(false);
     }
 
