@@ -44,6 +44,7 @@ public class DunkHud_IncreaseCounterFx : MonoBehaviour {
 	[SerializeField] private  GameObject					_ShootParticles;
 
 	private float 			_from;
+	private float 			_scaleFrom;
 	private float 			_incr;
 	private float			_FinalPos;
 	private float 			_baseY;
@@ -56,6 +57,7 @@ public class DunkHud_IncreaseCounterFx : MonoBehaviour {
 		 _ShootParticles.SetActive(false);
 		if(igTimeScale){
 			_from = RealTime.time;
+			_scaleFrom = RealTime.time;
 		}
 		
 		gameObject.transform.position = _Bar.transform.position;
@@ -70,12 +72,12 @@ public class DunkHud_IncreaseCounterFx : MonoBehaviour {
 		if (_ScaleCurve != null && _time != 0.0f && igTimeScale == true) {
 			switch (_ScaleType) {
 			case _Type.Loop :
-					if (RealTime.time < _from + _time) {
-						gameObject.transform.localScale = new Vector3(_ScaleCurve.Evaluate (( RealTime.time -  _from) * _incr) * _FinalScale,
-						                                              _ScaleCurve.Evaluate (( RealTime.time -  _from) * _incr) * _FinalScale,
-						                                              _ScaleCurve.Evaluate (( RealTime.time -  _from) * _incr) * _FinalScale) ;
+					if (RealTime.time < _scaleFrom + _time) {
+						gameObject.transform.localScale = new Vector3(_ScaleCurve.Evaluate (( RealTime.time -  _scaleFrom) * _incr) * _FinalScale,
+						                                              _ScaleCurve.Evaluate (( RealTime.time -  _scaleFrom) * _incr) * _FinalScale,
+						                                              _ScaleCurve.Evaluate (( RealTime.time -  _scaleFrom) * _incr) * _FinalScale) ;
 					} else {
-						_from = RealTime.time;	
+						_scaleFrom = RealTime.time;	
 					}
 			break;
 			case _Type.Once:
@@ -94,8 +96,8 @@ public class DunkHud_IncreaseCounterFx : MonoBehaviour {
 			switch (_PosType) {
 			case _Type.Loop :
 					if (RealTime.time < _from + _time) {
-						gameObject.transform.position = new Vector3(0,
-																	_baseY+ _PosCurve.Evaluate((RealTime.time - _from)*_incr) * _FinalPos,0);
+						gameObject.transform.position = new Vector3(gameObject.transform.position.x,
+																	_baseY+ _PosCurve.Evaluate((RealTime.time - _from)*_incr) * _FinalPos,gameObject.transform.position.z);
 					}else{
 						_from= RealTime.time;
 						_ShootParticles.transform.position = gameObject.transform.position;
