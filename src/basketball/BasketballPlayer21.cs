@@ -239,11 +239,11 @@ namespace RalreVio
 
 		public void SetPlayerDummyBallEnabled(GameObject goRealBall, bool bEnabled)
 		{
-			if(goRealBall != null && bEnabled)
+			if(goRealBall != null)
 			{
 				// Position ball in hands without changing duumyball position
 				BallBehaviour ball = goRealBall.GetComponent<BallBehaviour>();
-				ball.LinkBallTo((bEnabled) ? goRealBall.transform : null);
+				ball.LinkBallTo((bEnabled) ? GetDummyBallTransform() : null);
 			}
 			
 			// Store currently managed or referenced ball.
