@@ -14,6 +14,7 @@ public class PlayerEyesFixedUpdate : MonoBehaviour
 
 	private int counter;
 	private int index;
+	private float step;
 
 	
 	// Update is called once per frame
@@ -26,11 +27,11 @@ public class PlayerEyesFixedUpdate : MonoBehaviour
 	void SetSpriteAnimation(int colCount, int rowCount, int rowNumber, int colNumber, int totalCells, float speed, int resetnth)
 	{
 		// Calculate index
-		index = index + (int)Time.fixedDeltaTime;
-		index += 1;
+		step += speed;
+		index += (int)step;
 		
-		counter = counter + (int) Time.fixedDeltaTime;
-		counter += 1;
+		counter += (int)step;
+		step -= (int)step;
 
 		if (counter >= totalCells) {
 			index = 0;
