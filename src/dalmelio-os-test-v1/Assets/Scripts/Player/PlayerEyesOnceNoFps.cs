@@ -13,8 +13,8 @@ public class PlayerEyesOnceNoFps : MonoBehaviour {
 
 	private int counter;
 	
-	// Update is called once per frame
-	void Update ()
+	// OnEnable is called each time the object is enabled
+	void OnEnable ()
 	{
 		StartCoroutine(SetSpriteAnimation(colCount, rowCount, rowNumber, colNumber, totalCells, fps, delay1, counter));
 
@@ -45,7 +45,7 @@ public class PlayerEyesOnceNoFps : MonoBehaviour {
 		
 		if (counter < 4) {
 			counter = counter + 1;
-			yield return new WaitForSeconds(0f);
+			yield return new WaitForSeconds(delay1);
 			StartCoroutine (SetSpriteAnimation(colCount, rowCount, rowNumber, colNumber, totalCells, fps, delay1, counter));
 		} else {
 			StopCoroutine("SetSpriteAnimation");
