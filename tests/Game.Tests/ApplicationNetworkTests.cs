@@ -107,11 +107,12 @@ namespace Game.Tests
             EngineHost.Frame();
         }
 
-        private static SimpleJSON.JSONClass Result21(int points, int opponentPoints)
+        private static SimpleJSON.JSONClass Result21(int points, int opponentPoints, int maxConsecutive = 0)
         {
             BasketballGame21.ResultStats stats = new BasketballGame21.ResultStats();
             stats._stats[0]._nPoints = points;
             stats._stats[1]._nPoints = opponentPoints;
+            stats._stats[0]._nMaxConsecutive = maxConsecutive;
             return stats.serialize();
         }
 
@@ -181,7 +182,7 @@ namespace Game.Tests
             ChallengeManager.Instance.RequestChallenge("Ana", "21", null, ChallengeManager.eChallengeType.Nick, (success, code) => sent = success);
             Assert.True(RunUntil(() => sent != null));
             Assert.True(sent.Value);
-            bob.Cmd_SubmitChallengeResult(Result21(11, 21));
+            bob.Cmd_SubmitChallengeResult(Result21(11, 21, 5));
             EngineHost.Frames(10);
 
             ana = StartDevice("ana");
@@ -200,6 +201,7 @@ namespace Game.Tests
 
             Assert.Empty(pending);
             Assert.True(Assert.Single(resolved).imWinner());
+            challenge = resolved[0];
 
             ana.Cmd_DeleteChallenge(resolved[0]);
             EngineHost.Frames(10);
@@ -207,6 +209,10 @@ namespace Game.Tests
             ana.Cmd_GetChallenges();
             Assert.True(RunUntil(() => resolved != null));
             Assert.Empty(resolved);
+
+            // Bob lost his game and Ana won hers: his longer streak doesn't make him a winner too
+            StartDevice("bob");
+            Assert.False(challenge.imWinner());
         }
 
         [Fact]
@@ -273,6 +279,16 @@ namespace Game.Tests
             EngineHost.Frames(10);
             Assert.True(FacebookValbeza.Instance.isLoggedIn());
             Assert.Equal("200", network.GetFacebookId());
+
+            // an account without friends is told so: its list is empty
+            App42Cloud.AddFacebookAccount("300", "Eve");
+            FacebookCombo.deviceAccountId = "300";
+            StartDevice("friendless");
+            friends = null;
+            FacebookValbeza.Instance.OnFacebookFriendsReceived = success => friends = success;
+            FacebookValbeza.Instance.Login();
+            Assert.True(RunUntil(() => friends == true));
+            Assert.Empty(FacebookValbeza.Instance.GetFriends());
         }
 
         [Fact]
