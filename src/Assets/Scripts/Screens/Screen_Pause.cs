@@ -65,12 +65,12 @@ public class Screen_Pause : ScreenBehaviour
 		BasketballGame game = BasketballGame.GetCurrentGame();
 		if(_retryButton.isEnabled)
 		{
-			if(PersistenceManager.Instance.Multiplayer || (System.Object)game.GetType() == typeof(BasketballGameLastPossession))
+			if(PersistenceManager.Instance.Multiplayer || game.GetType() == typeof(BasketballGameLastPossession))
 			{
 				_retryButton.isEnabled = false;
 			}
 		}
-		else if(_retryEnabled && !PersistenceManager.Instance.Multiplayer && (System.Object)game.GetType() != typeof(BasketballGameLastPossession))
+		else if(_retryEnabled && !PersistenceManager.Instance.Multiplayer && game.GetType() != typeof(BasketballGameLastPossession))
 		{
 			_retryButton.isEnabled = true;
 		}
@@ -142,15 +142,15 @@ public class Screen_Pause : ScreenBehaviour
 
 	private void updateHUD()
 	{
-		if((System.Object)BasketballGame.GetCurrentGame().GetType() == typeof(BasketballGame21))	
+		if(BasketballGame.GetCurrentGame().GetType() == typeof(BasketballGame21))	
 		{
 			GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.HUD21).GetComponent<Screen_21HUDBehaviour>().updateHUDInformation();
 		}
-		else if((System.Object)BasketballGame.GetCurrentGame().GetType() == typeof(BasketballGameLastPossession))
+		else if(BasketballGame.GetCurrentGame().GetType() == typeof(BasketballGameLastPossession))
 		{
 			GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.HUDLastPossession).GetComponent<Screen_LastPossessionHUDBehaviour>().updateHUDInformation();
 		}
-		else if((System.Object)BasketballGame.GetCurrentGame().GetType() == typeof(BasketballGame3PShootout))
+		else if(BasketballGame.GetCurrentGame().GetType() == typeof(BasketballGame3PShootout))
 		{
 			GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.HUD3P).GetComponent<Screen_HUDBehaviour>().updateHUDInformation();
 		}

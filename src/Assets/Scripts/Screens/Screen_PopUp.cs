@@ -126,15 +126,15 @@ public class Screen_PopUp : ScreenBehaviour
 		{
 			PersistenceManager.Instance.TutorialEnabled[(int)GameManager.eGameType._Possession] = false;
 		}
-		else if ((System.Object)BasketballGame.GetCurrentGame().GetType() == typeof(BasketballGame3PShootout))
+		else if (BasketballGame.GetCurrentGame().GetType() == typeof(BasketballGame3PShootout))
 		{
 			PersistenceManager.Instance.TutorialEnabled[(int)GameManager.eGameType._3PShoot] = false;
 		}
-		else if ((System.Object)BasketballGame.GetCurrentGame().GetType() == typeof(BasketballGame21))
+		else if (BasketballGame.GetCurrentGame().GetType() == typeof(BasketballGame21))
 		{
 			PersistenceManager.Instance.TutorialEnabled[(int)GameManager.eGameType._21] = false;
 		}
-		else if((System.Object)BasketballGame.GetCurrentGame().GetType() == typeof(BasketballGameDunkContest))
+		else if(BasketballGame.GetCurrentGame().GetType() == typeof(BasketballGameDunkContest))
 		{
 			PersistenceManager.Instance.TutorialEnabled[(int)GameManager.eGameType._SlamDunks] = false;
 		}

@@ -243,7 +243,7 @@ public class MultiplayerGrid : MonoBehaviour
 		if(_thisChallenge.Result == 0)
 		{
 			
-			Screen_LastPossessionTacticsBehaviour lp = (Screen_LastPossessionTacticsBehaviour)(SingletonComponent<GameScreenManager>.Instance.GetScreen((int) GameScreenManager.ScreenID.TacticsLastPossession).GetComponent<Screen_LastPossessionTacticsBehaviour>());
+			Screen_LastPossessionTacticsBehaviour lp = SingletonComponent<GameScreenManager>.Instance.GetScreen((int) GameScreenManager.ScreenID.TacticsLastPossession).GetComponent<Screen_LastPossessionTacticsBehaviour>();
 			lp.ProcessStoredActions(_thisChallenge.ChallengerResult);
 			if(lp.GetNumStepActions() > 1)
 			{
