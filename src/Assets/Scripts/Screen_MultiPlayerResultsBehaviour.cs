@@ -138,7 +138,7 @@ public class Screen_MultiPlayerResultsBehaviour : ScreenBehaviour
         // member result screen is visible or has been visible. So go back to the current dashboard
         if (PersistenceManager.Instance.CurrentChallenge == null || string.IsNullOrEmpty(PersistenceManager.Instance.CurrentChallenge.GameEvent))
         {
-            SingletonComponent<GameScreenManager>.Instance.GotoScreen(2, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
+            SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.MultiPlayer, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
         }
         else
         {
@@ -182,17 +182,17 @@ public class Screen_MultiPlayerResultsBehaviour : ScreenBehaviour
             BasketballGame3PShootout.ResultStats result = new BasketballGame3PShootout.ResultStats();
             result.deserialize(isChallengerDetails ? challenge.ChallengerResult : challenge.ChallengedResult);
 
-            SingletonComponent<GameScreenManager>.Instance.GetScreen(19).GetComponent<Screen_ResultsBehaviour>().setStats(result);
-            SingletonComponent<GameScreenManager>.Instance.GotoScreen(19, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top);
+            SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.IndResult).GetComponent<Screen_ResultsBehaviour>().setStats(result);
+            SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.IndResult, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top);
         }
         else if (challenge.Game.Equals("21"))
         {
             BasketballGame21.ResultStats result = new BasketballGame21.ResultStats();
             result.deserialize(isChallengerDetails ? challenge.ChallengerResult : challenge.ChallengedResult);
 
-            SingletonComponent<GameScreenManager>.Instance.GetScreen(20).GetComponent<Screen_21ResultsBehaviour>().PlayerNickName = isChallengerDetails ? challenge.ChallengerName : challenge.ChallengedName;
-            SingletonComponent<GameScreenManager>.Instance.GetScreen(20).GetComponent<Screen_21ResultsBehaviour>().setStats(result);
-            SingletonComponent<GameScreenManager>.Instance.GotoScreen(20, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top);
+            SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.Result21).GetComponent<Screen_21ResultsBehaviour>().PlayerNickName = isChallengerDetails ? challenge.ChallengerName : challenge.ChallengedName;
+            SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.Result21).GetComponent<Screen_21ResultsBehaviour>().setStats(result);
+            SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.Result21, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top);
         }
         else if (challenge.Game.Equals("mates"))
         {
@@ -205,18 +205,18 @@ public class Screen_MultiPlayerResultsBehaviour : ScreenBehaviour
                 auxResult._stats[1].CopyFrom(result._stats[0]);
                 result = auxResult;
             }
-            SingletonComponent<GameScreenManager>.Instance.GetScreen(23).GetComponent<Screen_DunkResultVSBehaviour>().setStats(result);
-            SingletonComponent<GameScreenManager>.Instance.GotoScreen(23, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top);
+            SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.ResultDunkContestVS).GetComponent<Screen_DunkResultVSBehaviour>().setStats(result);
+            SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.ResultDunkContestVS, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top);
         }
         else if (challenge.Game.Equals("ultimaPosesion"))
         {
-			Screen_LastPossessionTacticsBehaviour tacticScreen = SingletonComponent<GameScreenManager>.Instance.GetScreen(11).GetComponent<Screen_LastPossessionTacticsBehaviour>();
+			Screen_LastPossessionTacticsBehaviour tacticScreen = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.TacticsLastPossession).GetComponent<Screen_LastPossessionTacticsBehaviour>();
 			tacticScreen.ProcessStoredActions( PersistenceManager.Instance.CurrentChallenge.ChallengerResult );
 			tacticScreen.SetSelectedStep( tacticScreen.GetNumStepActions() - 1);
             Screen_LastPossessionTacticsBehaviour.StepActions lastStepActions = tacticScreen.GetStepActions( tacticScreen.GetNumStepActions() - 1 );
 
-			SingletonComponent<GameScreenManager>.Instance.GetScreen(21).GetComponent<Screen_LastPossessionResultsBehaviour>().setStats( lastStepActions._resultStats );
-			SingletonComponent<GameScreenManager>.Instance.GotoScreen(21, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top);
+			SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.ResultLastPossession).GetComponent<Screen_LastPossessionResultsBehaviour>().setStats( lastStepActions._resultStats );
+			SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.ResultLastPossession, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top);
         }
     }
 
@@ -390,7 +390,7 @@ public class Screen_MultiPlayerResultsBehaviour : ScreenBehaviour
 	public void fillWithLP()
 	{
 		fillWithGenericStuff(null, null);
-		Screen_LastPossessionTacticsBehaviour tacticScreen = SingletonComponent<GameScreenManager>.Instance.GetScreen(11).GetComponent<Screen_LastPossessionTacticsBehaviour>();
+		Screen_LastPossessionTacticsBehaviour tacticScreen = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.TacticsLastPossession).GetComponent<Screen_LastPossessionTacticsBehaviour>();
 		tacticScreen.ProcessStoredActions( PersistenceManager.Instance.CurrentChallenge.ChallengerResult );
 		Screen_LastPossessionTacticsBehaviour.StepActions lastStepActions = tacticScreen.GetStepActions( tacticScreen.GetNumStepActions() - 1 );
 		

@@ -52,13 +52,13 @@ public class Screen_SelectGame : ScreenBehaviour
 			return;
 		}
 
-		if(!SingletonComponent<GameScreenManager>.Instance.GotoScreen(7, 0,
+		if(!SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.HUD3P, 0,
 		                                                          GotoScreenInfo.GotoScreenMode.PUSH_Top, 1,
 		                                                          GotoScreenInfo.ModalMode.None, -1))
 			return;
 		
 
-		SingletonComponent<GameScreenManager>.Instance.GotoScreen(12, 2,
+		SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.TripleGame, 2,
 		                                                          GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1,
 		                                                          GotoScreenInfo.ModalMode.None, -1);
 		
@@ -88,11 +88,11 @@ public class Screen_SelectGame : ScreenBehaviour
 			return;
 		}
 
-		if(!SingletonComponent<GameScreenManager>.Instance.GotoScreen(8, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1,
+		if(!SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.HUD21, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1,
 		                                                          GotoScreenInfo.ModalMode.None, -1))
 			return;
 		
-		SingletonComponent<GameScreenManager>.Instance.GotoScreen(13, 2, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1,
+		SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.Game21, 2, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1,
 		                                                          GotoScreenInfo.ModalMode.None, -1);
 		
 		RalreVio.PersistenceManager.Instance.Multiplayer = false;
@@ -138,7 +138,7 @@ public class Screen_SelectGame : ScreenBehaviour
 	
 	private void OnClickExit(GameObject go)
 	{
-		SingletonComponent<GameScreenManager>.Instance.GotoScreen(0, 0,
+		SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.Main, 0,
 		                                                          GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1,
 		                                                          GotoScreenInfo.ModalMode.None, -1);
 			

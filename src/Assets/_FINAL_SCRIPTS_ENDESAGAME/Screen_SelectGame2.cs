@@ -46,10 +46,10 @@ public class Screen_SelectGame2 : ScreenBehaviour
 	
 	public static void StartDialog(OnCloseDelegate _callback)
 	{
-		SingletonComponent<GameScreenManager>.Instance.GotoScreen(18, 0,
+		SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.SelectGame, 0,
 		                                                          GotoScreenInfo.GotoScreenMode.PUSH_Top, 1,
 		                                                          GotoScreenInfo.ModalMode.None, -1);
-		Screen_SelectGame2 _screen = SingletonComponent<GameScreenManager>.Instance.GetScreen(18).GetComponent<Screen_SelectGame2>();
+		Screen_SelectGame2 _screen = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.SelectGame).GetComponent<Screen_SelectGame2>();
 		_screen.OnClose = _callback;
 		_screen.IsDialog = true;
 	}
@@ -148,9 +148,9 @@ public class Screen_SelectGame2 : ScreenBehaviour
 		switch(result)
 		{
 		case Screen_DialogBehaviour.eDialogResult.YES:
-			SingletonComponent<GameScreenManager>.Instance.GotoScreen(42, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, 4,
+			SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.ScreenLanderex_SelectTeam, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, 4,
 			                                                          GotoScreenInfo.ModalMode.None, -1);
-			SingletonComponent<GameScreenManager>.Instance.GetScreen(42).GetComponent<LanderexScreen_SelectTeamBehaviour>().ShowLanderexGlassesPopUp();
+			SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.ScreenLanderex_SelectTeam).GetComponent<LanderexScreen_SelectTeamBehaviour>().ShowLanderexGlassesPopUp();
 			
 			SingletonComponent<LanderexCameraManager>.Instance.Enable();
 			break;

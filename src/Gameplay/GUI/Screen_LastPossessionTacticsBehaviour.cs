@@ -1811,7 +1811,7 @@ public class Screen_LastPossessionTacticsBehaviour : ScreenBehaviour
 				SendLastMultiplayerStepActions(nPrevStep);
 				
                 if (string.IsNullOrEmpty(PersistenceManager.Instance.CurrentChallenge.GameEvent))
-					GameScreenManager.Instance.GotoScreen( 2, 0, ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, 1, ScreenActions.GotoScreenInfo.ModalMode.None, -1); 
+					GameScreenManager.Instance.GotoScreen( (int)GameScreenManager.ScreenID.MultiPlayer, 0, ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, 1, ScreenActions.GotoScreenInfo.ModalMode.None, -1); 
                 else
                     Screen_ActiveEventsBehaviour.ShowScreen(RalreVio.PersistenceManager.Instance.CurrentChallenge != null ? RalreVio.PersistenceManager.Instance.CurrentChallenge.GameEvent 
                                                                                                                             : string.Empty);

@@ -205,14 +205,14 @@ public class PlayerGrid: MonoBehaviour
 	{
 		if (_icon.spriteName == "Icn_Share")
 		{
-			SingletonComponent<GameScreenManager>.Instance.GotoScreen(34, 3, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
+			SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.ShareRanking, 3, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
 			SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(RalreVio.GlobalParams._sndMenuSelectionChange, RalreVio.GlobalParams._sndChannelMenuFX);
 			
 			GameManager.eGameType eGame = GameManager.GetGameByName(_game);
 
 			if (eGame != GameManager.eGameType._None)
 			{
-				Screen_ShareRanking ss = SingletonComponent<GameScreenManager>.Instance.GetScreen(34).GetComponent<Screen_ShareRanking>();
+				Screen_ShareRanking ss = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.ShareRanking).GetComponent<Screen_ShareRanking>();
 				ss.Message = "estoy el #" + RalreVio.PersistenceManager.Instance.RankingPosition[(int)eGame] + " en el ranking de RalreVio!";
 				ss.PîctureURL = "http://www.studio.example/league/facebook/logos/logo100.png"; 
 			}

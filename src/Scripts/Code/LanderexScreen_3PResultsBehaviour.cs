@@ -207,13 +207,13 @@ public class LanderexScreen_3PResultsBehaviour : LanderexScreenBehaviour
 	#region On Button Functions
 	private void LaunchRetryGame()
 	{
-		if (GameScreenManager.Instance.GotoScreen(43,2,Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_All,1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None,-1)) 
+		if (GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.ScreenLanderex_3PGame,2,Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_All,1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None,-1)) 
 		{	
-			LanderexScreen_3PGameBehaviour screenGame = GameScreenManager.Instance.GetScreen(43).GetComponent<LanderexScreen_3PGameBehaviour>();
+			LanderexScreen_3PGameBehaviour screenGame = GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.ScreenLanderex_3PGame).GetComponent<LanderexScreen_3PGameBehaviour>();
 			screenGame.SetPlayer(screenGame.PlayerTeam,screenGame.PlayerIndex);
 			
 			// Instantiate HUD
-			GameScreenManager.Instance.GotoScreen(48, 0, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
+			GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.ScreenLanderex_3PGame_HUD, 0, Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, 1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None, -1);
 
 			AudioManager.Instance.StopChannel(GlobalParams._sndChannelMenuMusic,false);
 		}
@@ -221,7 +221,7 @@ public class LanderexScreen_3PResultsBehaviour : LanderexScreenBehaviour
 	
 	private void LaunchSelectTeam()
 	{
-		GameScreenManager.Instance.GotoScreen(42,0,Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current,1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None,-1);
+		GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.ScreenLanderex_SelectTeam,0,Framework.GUI.ScreenActions.GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current,1, Framework.GUI.ScreenActions.GotoScreenInfo.ModalMode.None,-1);
 		AudioManager.Instance.StopChannel(GlobalParams._sndChannelMenuMusic,false);
 		AudioManager.Instance.CreateAudioAndPlay (GlobalParams._sndMenuMusicLoop01,GlobalParams._sndChannelMenuMusic,false,null,true);
 	}

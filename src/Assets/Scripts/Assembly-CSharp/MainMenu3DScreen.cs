@@ -493,14 +493,14 @@ public class Screen_MainMenu3DBehaviour : ScreenBehaviour
                                   Dictionary<string, List<int>> playerBlackListFilter = null)
     {
         var retValue = SingletonComponent<GameScreenManager>.Instance.
-            GotoScreen(0, 0, gotoScreenMode, (int)screenAction, GotoScreenInfo.ModalMode.None);
+            GotoScreen((int)GameScreenManager.ScreenID.Main, 0, gotoScreenMode, (int)screenAction, GotoScreenInfo.ModalMode.None);
         return retValue;
     }
 
     protected override void Back()
     {
         SingletonComponent<GameScreenManager>.Instance.
-            GotoScreen(32, 3, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
+            GotoScreen((int)GameScreenManager.ScreenID.QuitApp, 3, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
     }
 
     private void MoveCamera()
@@ -555,7 +555,7 @@ public class Screen_MainMenu3DBehaviour : ScreenBehaviour
     private void OnClickTrainButton(GameObject go)
     {
         SingletonComponent<GameScreenManager>.Instance.
-            GotoScreen(18, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
+            GotoScreen((int)GameScreenManager.ScreenID.SelectGame, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
         SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(GlobalParams._sndMenuOK, GlobalParams._sndChannelMenuFX, false, null);
     }
 
@@ -581,7 +581,7 @@ public class Screen_MainMenu3DBehaviour : ScreenBehaviour
             // check if app is Valid
         } else if ( !PersistenceManager.Instance.ValidVersion ) {
             SingletonComponent<GameScreenManager>.Instance.
-                GotoScreen(30, 3, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
+                GotoScreen((int)GameScreenManager.ScreenID.VersionMessageBox, 3, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
             SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(GlobalParams._sndMenuOK, GlobalParams._sndChannelMenuFX, false, null);
             return false;
         } else if ( PersistenceManager.Instance.Maintenance ) {
@@ -595,7 +595,7 @@ public class Screen_MainMenu3DBehaviour : ScreenBehaviour
         SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(GlobalParams._sndMenuOK, GlobalParams._sndChannelMenuFX, false, null);
         if ( _DoMultiplayerAvailableCheck() ) {
             SingletonComponent<GameScreenManager>.Instance.
-                GotoScreen(2, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
+                GotoScreen((int)GameScreenManager.ScreenID.MultiPlayer, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
         }
     }
 
@@ -770,7 +770,7 @@ public class Screen_MainMenu3DBehaviour : ScreenBehaviour
             if (SingletonComponent<ApplicationNetwork>.Instance.GetCredentials() > 0)
             {
                 SingletonComponent<GameScreenManager>.Instance.
-                    GotoScreen(4, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
+                    GotoScreen((int)GameScreenManager.ScreenID.Ranking, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
             }else{
                 Screen_PopUp.ShowPopup("_ERROR", "_RANKING_ERROR",
                                        GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current, 
@@ -782,7 +782,7 @@ public class Screen_MainMenu3DBehaviour : ScreenBehaviour
                 Screen_PopUp.Instance.PopUpYPosition = 0;
 
                 SingletonComponent<GameScreenManager>.Instance.
-                    GotoScreen(5, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
+                    GotoScreen((int)GameScreenManager.ScreenID.Profile, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
 
 
 
@@ -809,7 +809,7 @@ public class Screen_MainMenu3DBehaviour : ScreenBehaviour
                 Screen_PopUp.Instance.PopUpYPosition = 0;
 
                 SingletonComponent<GameScreenManager>.Instance.
-                    GotoScreen(5, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
+                    GotoScreen((int)GameScreenManager.ScreenID.Profile, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
             }
         }
     }
@@ -817,14 +817,14 @@ public class Screen_MainMenu3DBehaviour : ScreenBehaviour
     private void OnClickProfileButton(GameObject go)
     {
         SingletonComponent<GameScreenManager>.Instance.
-            GotoScreen(5, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
+            GotoScreen((int)GameScreenManager.ScreenID.Profile, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
         SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(GlobalParams._sndMenuOK, GlobalParams._sndChannelMenuFX, false, null);
     }
 
     private void OnClickLockedButton(GameObject go)
     {
         SingletonComponent<GameScreenManager>.Instance.
-            GotoScreen(16, 3, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
+            GotoScreen((int)GameScreenManager.ScreenID.MessageBox, 3, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
         SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(GlobalParams._sndMenuOK, GlobalParams._sndChannelMenuFX, false, null);
     }
 
@@ -839,7 +839,7 @@ public class Screen_MainMenu3DBehaviour : ScreenBehaviour
     private void OnClickOptions(GameObject go)
     {
         SingletonComponent<GameScreenManager>.Instance.
-            GotoScreen(27, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
+            GotoScreen((int)GameScreenManager.ScreenID.Options, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
         SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(GlobalParams._sndMenuOK, GlobalParams._sndChannelMenuFX, false, null);
     }
 
@@ -870,7 +870,7 @@ public class Screen_MainMenu3DBehaviour : ScreenBehaviour
     public void OnClickHelp(GameObject go)
     {
         SingletonComponent<GameScreenManager>.Instance.
-            GotoScreen(38, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
+            GotoScreen((int)GameScreenManager.ScreenID.MenuHelp, 0, GotoScreenInfo.GotoScreenMode.PUSH_Top, 1);
         SingletonComponent<AudioManager>.Instance.CreateAudioAndPlay(GlobalParams._sndMenuOK, GlobalParams._sndChannelMenuFX, false, null);
     }
 

@@ -490,7 +490,7 @@ public class BasketballGameLastPossession : BasketballGameShoot
 		_fsmGame.Fsm.RestartOnEnable = bPrevRestartOnEnable;
 		_fsmGame.Fsm.Start();
 
-		_screenTactics = SingletonComponent<GameScreenManager>.Instance.GetScreen(11).GetComponent<Screen_LastPossessionTacticsBehaviour>();
+		_screenTactics = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.TacticsLastPossession).GetComponent<Screen_LastPossessionTacticsBehaviour>();
 
 		bool bIsChallenge = true;
 		if(PersistenceManager.Instance.Multiplayer)

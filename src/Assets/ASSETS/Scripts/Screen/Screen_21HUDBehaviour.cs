@@ -475,10 +475,10 @@ public class Screen_21HUDBehaviour : ScreenBehaviour
 
 
 		if(_exit){
-			if(Framework.Utils.SingletonComponent<GameScreenManager>.Instance.GotoScreen( 20, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1, GotoScreenInfo.ModalMode.None, -1 ))
+			if(Framework.Utils.SingletonComponent<GameScreenManager>.Instance.GotoScreen( (int)GameScreenManager.ScreenID.Result21, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1, GotoScreenInfo.ModalMode.None, -1 ))
 				_exit = false;
 
-			Framework.Utils.SingletonComponent<GameScreenManager>.Instance.CloseScreen( Framework.Utils.SingletonComponent<GameScreenManager>.Instance.GetScreen( 13 ), 1 );
+			Framework.Utils.SingletonComponent<GameScreenManager>.Instance.CloseScreen( Framework.Utils.SingletonComponent<GameScreenManager>.Instance.GetScreen( (int)GameScreenManager.ScreenID.Game21 ), 1 );
 		}
 
 

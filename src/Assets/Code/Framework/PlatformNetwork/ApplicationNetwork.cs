@@ -1257,10 +1257,10 @@ namespace Framework.PlatformNetwork
 
         private void OnSocialMediaFeedbackMessage(string strMessage)
         {
-            GameScreenManager.Instance.GetScreen(37).GetComponent<Screen_GenericMessageBoxBehaviour>().ShowMessage(strMessage);
+            GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.GenericMessageBox).GetComponent<Screen_GenericMessageBoxBehaviour>().ShowMessage(strMessage);
 
             // Change Screen To GenericMessageBox
-            GameScreenManager.Instance.GotoScreen(37, 3, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
+            GameScreenManager.Instance.GotoScreen((int)GameScreenManager.ScreenID.GenericMessageBox, 3, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
         }
 
         #endregion

@@ -41,7 +41,7 @@ public class CameraLastPossessionBehaviour : CameraBehaviour
         }
         v3LookAt.y = 3.0f;
         
-        Screen_LastPossessionHUDBehaviour pLPGUI = GameScreenManager.Instance.GetScreen(9).GetComponent<Screen_LastPossessionHUDBehaviour>();
+        Screen_LastPossessionHUDBehaviour pLPGUI = GameScreenManager.Instance.GetScreen((int)GameScreenManager.ScreenID.HUDLastPossession).GetComponent<Screen_LastPossessionHUDBehaviour>();
 
         if (pLPGUI.IsDribblingMinigameEnabled)
         {

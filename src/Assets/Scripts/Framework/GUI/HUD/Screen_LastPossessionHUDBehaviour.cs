@@ -526,18 +526,18 @@ public class Screen_LastPossessionHUDBehaviour : Framework.GUI.ScreenBehaviour {
 			Update_Score();
 		}
 		if(_exit) {
-			Screen_LastPossessionTacticsBehaviour screen = SingletonComponent<GameScreenManager>.Instance.GetScreen(11).GetComponent<Screen_LastPossessionTacticsBehaviour>();
+			Screen_LastPossessionTacticsBehaviour screen = SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.TacticsLastPossession).GetComponent<Screen_LastPossessionTacticsBehaviour>();
 			if(!screen.IsRepetition()) {
-				if(SingletonComponent<GameScreenManager>.Instance.GotoScreen(21, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1)) {
+				if(SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.ResultLastPossession, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1)) {
 					_exit = false;
 				}
-				SingletonComponent<GameScreenManager>.Instance.CloseScreen(SingletonComponent<GameScreenManager>.Instance.GetScreen(14),1);
+				SingletonComponent<GameScreenManager>.Instance.CloseScreen(SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.GameLastPossession),1);
 			}
 			else {
-				if(SingletonComponent<GameScreenManager>.Instance.GotoScreen(11, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1)) {
+				if(SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.TacticsLastPossession, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All, 1)) {
 					_exit = false;
 				}
-				SingletonComponent<GameScreenManager>.Instance.CloseScreen(SingletonComponent<GameScreenManager>.Instance.GetScreen(14),1);
+				SingletonComponent<GameScreenManager>.Instance.CloseScreen(SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.GameLastPossession),1);
 			}
 		}
 	}

@@ -175,11 +175,11 @@ public class LanderexScreen_SelectTeamBehaviour : LanderexScreenBehaviour
 	private void LaunchGame(string indexId)
 	{
 		SingletonComponent<Framework.Audio.AudioManager>.Instance.StopChannel(GlobalParams._sndChannelMenuMusic, false);
-		if (SingletonComponent<GameScreenManager>.Instance.GotoScreen(43, 2, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All))
+		if (SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.ScreenLanderex_3PGame, 2, GotoScreenInfo.GotoScreenMode.PUSH_Remove_All))
 		{
-			SingletonComponent<GameScreenManager>.Instance.GetScreen(43).GetComponent<LanderexScreen_3PGameBehaviour>()
+			SingletonComponent<GameScreenManager>.Instance.GetScreen((int)GameScreenManager.ScreenID.ScreenLanderex_3PGame).GetComponent<LanderexScreen_3PGameBehaviour>()
 				.SetPlayer(_team, int.Parse(indexId));
-			SingletonComponent<GameScreenManager>.Instance.GotoScreen(48, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
+			SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.ScreenLanderex_3PGame_HUD, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current);
 		}
 	}
 
@@ -300,7 +300,7 @@ public class LanderexScreen_SelectTeamBehaviour : LanderexScreenBehaviour
 
 	private void GoToOptionsScreen()
 	{
-		if (SingletonComponent<GameScreenManager>.Instance.GotoScreen(18, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current))
+		if (SingletonComponent<GameScreenManager>.Instance.GotoScreen((int)GameScreenManager.ScreenID.SelectGame, 0, GotoScreenInfo.GotoScreenMode.PUSH_Remove_Current))
 		{
 			_state = State.SelectTeam;
 			SingletonComponent<LanderexCameraManager>.Instance.Disable();
