@@ -86,7 +86,7 @@ namespace HutongGames.PlayMaker.Actions
 			anim_pos.y = 0.0f;
 			target_pos.y = 0.0f;
 			
-			float fDistSq = Vector3.Distance(anim_pos, target_pos);
+			float fDist = Vector3.Distance(anim_pos, target_pos);
 			
 			if(!_bStarted)
 			{
@@ -98,7 +98,7 @@ namespace HutongGames.PlayMaker.Actions
 					
 					_bFinishedMoveTo = false;
 					
-					if(Mathf.Approximately(fDistSq, 0.0f) == false)
+					if(Mathf.Approximately(fDist, 0.0f) == false)
 					{
 						_animator.rootRotation = Quaternion.LookRotation(target_pos - anim_pos);
 					}
@@ -112,7 +112,7 @@ namespace HutongGames.PlayMaker.Actions
 				{
 					float dot = Vector3.Dot(target_pos - anim_pos, _animator.transform.forward);
 					
-					if(fDistSq < 0.1f || dot < 0.0f)
+					if(fDist < 0.1f || dot < 0.0f)
 					{
 						_animator.SetFloat(SpeedName.Value, 0.0f);
 						
