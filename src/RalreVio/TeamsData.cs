@@ -31,7 +31,6 @@ namespace RalreVio
 
 		public Team getTeam( string team )
 		{
-			Team teamSelected = null;
 			foreach ( Team teamLoop in _teams )
 			{
 				if ( teamLoop.TeamName == team )
@@ -39,7 +38,7 @@ namespace RalreVio
 					return teamLoop;	
 				}
 			}
-			return teamSelected;
+			return null;
 		}
 
         public Team[] Teams
