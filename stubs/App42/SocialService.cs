@@ -1,4 +1,5 @@
-// Stands in for the App42 SDK's social service: Facebook friends come from the Facebook accounts App42Cloud holds.
+// Stands in for the App42 SDK's social service: Facebook friends come from the Facebook accounts App42Cloud holds;
+// with the device's network off the friend list never arrives.
 using System.Collections.Generic;
 
 namespace com.shephertz.app42.paas.sdk.csharp.social
@@ -39,6 +40,11 @@ namespace com.shephertz.app42.paas.sdk.csharp.social
     {
         public void GetFacebookFriendsFromAccessToken(string accessToken, App42CallBack callBack)
         {
+            if (!UnityEngine.EngineHost.NetworkAvailable)
+            {
+                App42Cloud.Fail(callBack, 0, 0, "Network unreachable", "Could not resolve host: network unreachable");
+                return;
+            }
             App42Cloud.FacebookAccount account = App42Cloud.FacebookByToken(accessToken);
             if (account == null)
             {

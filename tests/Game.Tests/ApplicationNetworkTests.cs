@@ -289,6 +289,13 @@ namespace Game.Tests
             FacebookValbeza.Instance.Login();
             Assert.True(RunUntil(() => friends == true));
             Assert.Empty(FacebookValbeza.Instance.GetFriends());
+
+            // offline, the friend list never arrives, and the listener is told so
+            FacebookValbeza.Instance.Logout();
+            EngineHost.NetworkAvailable = false;
+            friends = null;
+            FacebookValbeza.Instance.Login();
+            Assert.True(RunUntil(() => friends == false));
         }
 
         [Fact]

@@ -25,6 +25,10 @@ namespace Framework.PlatformNetwork.App42
 		#region App42CallBack implementation
 		public void OnException (Exception ex)
 		{
+			if (_socialListener != null)
+			{
+				_socialListener.OnGetFriendsFailed();
+			}
 		}
 
 		public void OnSuccess (object response)

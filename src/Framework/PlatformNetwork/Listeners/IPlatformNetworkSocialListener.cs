@@ -5,5 +5,6 @@ namespace Framework.PlatformNetwork.Listeners
     public interface IPlatformNetworkSocialListener
     {
         void OnGetFriendsSuccess(List<FacebookFriend> friends);
+        void OnGetFriendsFailed();
     }
 }
